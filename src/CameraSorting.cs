@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class CameraSorting : MonoBehaviour 
+{
+	public TransparencySortMode SortMode;
+	public Texture2D 			TestTexture;
+	public Shader 				OverDrawShader;
+	
+	void Awake () 
+	{
+		camera.transparencySortMode = SortMode;
+	}	
+}

@@ -1,0 +1,13 @@
+using System;
+
+using UnityEngine;
+
+public class CardExtraLaser : TCard
+{
+	public static event Action EventCollected;
+	public override void EvCollectedCard()
+	{
+	    base.EvCollectedCard();		
+		if (EventCollected != null) EventCollected();
+	}
+}

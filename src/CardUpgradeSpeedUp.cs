@@ -1,0 +1,21 @@
+using System;
+
+using UnityEngine;
+
+public class CardUpgradeSpeedUp : TCard
+{
+	public float _UpgradeSpeedModificator = 0.05f;
+	
+	public static event Action EventCollected;
+	
+	public override void EvCollectedCard()
+	{
+	    base.EvCollectedCard();		
+		if (EventCollected != null) EventCollected();
+	}
+
+    public override float GetValue()
+    {
+        return _UpgradeSpeedModificator;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IDAdsAdapter_Vungle : IDAdsAdapter
+{
+    public override string AdapterName
+    {
+        get { return "Vungle"; }
+    }
+}

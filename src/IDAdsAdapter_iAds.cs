@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IDAdsAdapter_iAds : IDAdsAdapter
+{
+    public override string AdapterName
+    {
+        get { return "iAds"; }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IDAdsAdapter_iAdsPreRoll : IDAdsAdapter
+{
+    public override string AdapterName
+    {
+        get { return "iAdsPreRoll"; }
+    }
+}

@@ -1,0 +1,8 @@
+public class IDCloudManagerAmazon : IDCloudManager {
+
+	#region Constructor / Destructor
+	#endregion
+
+	#region Runtime
+	#endregion
+}

@@ -1,0 +1,8 @@
+public class IDCloudManagerEditor : IDCloudManager {
+
+	#region Constructor / Destructor
+	#endregion
+
+	#region Runtime
+	#endregion
+}

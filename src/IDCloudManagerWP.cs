@@ -1,0 +1,8 @@
+public class IDCloudManagerWP : IDCloudManager {
+
+	#region Constructor / Destructor
+	#endregion
+
+	#region Runtime
+	#endregion
+}

@@ -1,0 +1,8 @@
+public class IDCloudManageriOS : IDCloudManager {
+
+	#region Constructor / Destructor
+	#endregion
+
+	#region Runtime
+	#endregion
+}

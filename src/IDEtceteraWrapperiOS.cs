@@ -1,0 +1,8 @@
+/*
+ * Declares an empty class with no fields, properties or methods.
+ */
+using UnityEngine;
+
+public class IDEtceteraWrapperiOS
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class IDGameCenterWrapperAndroidTv  : IDGameCenterWrapper
+{
+    #region Constructors
+
+	public IDGameCenterWrapperAndroidTv() {}
+
+    #endregion
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class IDGameCenterWrapperWP : IDGameCenterWrapper
+{
+    #region Constructors
+
+	public IDGameCenterWrapperWP() {}
+
+    #endregion
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class IDGameCenterWrapperiOS  : IDGameCenterWrapper
+{
+    #region Constructors
+
+	public IDGameCenterWrapperiOS() {}
+
+    #endregion
+}

@@ -1,0 +1,8 @@
+/*
+ * Subclass adding no members; it inherits all base behaviour, including the BASE config path.
+ */
+using UnityEngine;
+
+public class IDInAppManagerAmazon : IDInAppManager
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LocalizationTextMeshFont : LocalizationTextMesh
+{
+	protected override void UpdateText()
+	{
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class LogoGlowShake : MonoBehaviour
+{
+	public float			_TimeMin;
+	public float			_TimeMax;
+	public float			_Distance;
+	
+	Transform				m_CoTransform;
+	Vector3					m_vOriginalPosition;
+
+	
+	/////////////////////////////////////////////////////////////////////
+	// Callback Functions
+	/////////////////////////////////////////////////////////////////////
+	void Start(){
+
+		m_CoTransform = transform;
+		m_vOriginalPosition = m_CoTransform.position;
+		
+		Invoke("Shake", Random.Range(_TimeMin, _TimeMax));
+
+	}
+
+	/////////////////////////////////////////////////////////////////////
+	// Own Functions
+	/////////////////////////////////////////////////////////////////////
+	void	Shake()
+	{		
+		m_CoTransform.position = m_vOriginalPosition + Vector3.up * Random.Range(-_Distance, _Distance) + Vector3.right * Random.Range(-_Distance, _Distance);
+		
+		Invoke("Shake", Random.Range(_TimeMin, _TimeMax));
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SOColorToMaterials : ScriptableObject
+{
+    public SOColor _Color;
+
+    public Material[] _ConnectedMaterials;
+}

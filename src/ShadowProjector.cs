@@ -1,0 +1,470 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class ShadowProjector : MonoBehaviour
+{
+	private Material ShadowBlurMaterial
+	{
+		get
+		{
+			if (!m_ShadowBlurMaterial && _ShadowBlurShader)
+			{
+				m_ShadowBlurMaterial = new Material(_ShadowBlurShader);
+				m_ShadowBlurMaterial.hideFlags = HideFlags.HideAndDontSave;
+			}
+			return m_ShadowBlurMaterial;
+		}
+	}
+
+	private Transform CoTransform
+	{
+		get
+		{
+			if (!m_CoTransform)
+			{
+				m_CoTransform = transform;
+			}
+			return m_CoTransform;
+		}
+	}
+
+	private Camera CoCamera
+	{
+		get
+		{
+			if (!m_CoCamera)
+			{
+				m_CoCamera = GetComponent<Camera>();
+			}
+			return m_CoCamera;
+		}
+	}
+
+	private int ShadowResolution
+	{
+		get
+		{
+			return Mathf.Clamp(_Resolution, 2, 1024);
+		}
+	}
+
+	private void Awake()
+	{
+		if (Application.isPlaying)
+		{
+			if (QualityManager._Selected != null && !QualityManager._Selected._RenderShadows)
+			{
+				UnityEngine.Object.Destroy(gameObject);
+			}
+			else
+			{
+				if (QualityManager._Selected != null)
+				{
+					_Resolution = QualityManager._Selected._ShadowsResolution;
+				}
+				FindCasters();
+				if (GameCamera.singleton != null)
+				{
+					m_nFastPos = GameCamera.singleton.DistanceToFastPos(CoTransform.position.z);
+				}
+				GameObject[] blobShadows = _BlobShadows;
+				foreach (GameObject gameObject in blobShadows)
+				{
+					if ((bool)gameObject)
+					{
+						gameObject.GetComponent<Renderer>().enabled &= gameObject.gameObject.activeSelf;
+						gameObject.SetActive(!_AnimatedProjector);
+					}
+				}
+				enabled = _AnimatedProjector;
+				UpdateProjection();
+				m_bInitialized = true;
+				m_ShadowCastMaterial = new Material(_ShadowCastShader);
+				m_ShadowReceiverMaterial = new Material(_ShadowReceiverShader);
+				m_ShadowClearMaterial = new Material(_ShadowClearShader);
+			}
+		}
+	}
+
+	private void OnEnable()
+	{
+		if (GameCamera.singleton != null)
+		{
+			m_nFastPos = GameCamera.singleton.DistanceToFastPos(CoTransform.position.z);
+		}
+	}
+
+	private void OnDestroy()
+	{
+		CustomDestroy(m_RenderTexture);
+		m_RenderTexture = null;
+		CustomDestroy(m_ShadowTexture);
+		m_ShadowTexture = null;
+		CustomDestroy(m_ShadowBlurMaterial);
+		m_ShadowBlurMaterial = null;
+		CustomDestroy(m_ShadowCastMaterial);
+		m_ShadowCastMaterial = null;
+		CustomDestroy(m_ShadowReceiverMaterial);
+		m_ShadowReceiverMaterial = null;
+		CustomDestroy(m_ShadowClearMaterial);
+		m_ShadowClearMaterial = null;
+	}
+
+	private void CustomDestroy(UnityEngine.Object obj)
+	{
+		if (obj != null)
+		{
+			UnityEngine.Object.Destroy(obj);
+		}
+	}
+
+	private bool IsActive()
+	{
+		if (_AlwaysActive)
+		{
+			return true;
+		}
+		bool result = false;
+		if (Application.isPlaying)
+		{
+			int num = GameCamera.singleton.FastPos - m_nFastPos;
+			if (num < -20 || num > 10)
+			{
+			}
+			else if (!m_bInitialized || _AnimatedProjector || m_bActivated)
+			{
+				result = true;
+			}
+		}
+		else
+		{
+			result = true;
+		}
+		return result;
+	}
+
+	private void Update()
+	{
+		if (!IsActive())
+		{
+			return;
+		}
+		if (!Application.isPlaying || _AnimatedProjector || !m_bInitialized)
+		{
+			UpdateProjection();
+			m_bInitialized = true;
+		}
+		CreateTextures();
+		int dynamicShadowsLayer = GameSettings.DynamicShadowsLayer;
+		foreach (ShadowObject shadowCaster in m_ShadowCasters)
+		{
+			if ((bool)shadowCaster._GameObject && shadowCaster._GameObject.activeSelf && shadowCaster._GameObject.activeInHierarchy)
+			{
+				Matrix4x4 matrix4x = Matrix4x4.TRS(shadowCaster._Transform.position, shadowCaster._Transform.rotation, shadowCaster._Transform.lossyScale);
+				shadowCaster._Material.SetMatrix("_ShadowClip", m_mtxClipping * matrix4x);
+				DrawMesh(shadowCaster, dynamicShadowsLayer);
+			}
+		}
+		foreach (ShadowObject shadowReceiver in m_ShadowReceivers)
+		{
+			if ((bool)shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
+			{
+				DrawMesh(shadowReceiver, dynamicShadowsLayer);
+			}
+		}
+		CoCamera.Render();
+		if (_MainLightOrientation)
+		{
+			FixOrientation();
+		}
+	}
+
+	private void OnRenderImage(RenderTexture src, RenderTexture dst)
+	{
+		ShadowBlurMaterial.SetFloat("OFFSETS", 1f * _Softness / (float)ShadowResolution);
+		ShadowBlurMaterial.SetFloat("OFFSET_1", 1f * _Softness / (float)ShadowResolution);
+		ShadowBlurMaterial.SetFloat("OFFSET_2", 2f * _Softness / (float)ShadowResolution);
+		ShadowBlurMaterial.SetFloat("OFFSET_3", 3f * _Softness / (float)ShadowResolution);
+		ShadowBlurMaterial.color = Color.white - _ShadowColor;
+		RenderTexture temporary = RenderTexture.GetTemporary(ShadowResolution, ShadowResolution);
+		m_ShadowTexture.DiscardContents();
+		Graphics.Blit(src, temporary, ShadowBlurMaterial, 0);
+		Graphics.Blit(temporary, m_ShadowTexture, ShadowBlurMaterial, 1);
+		RenderTexture.ReleaseTemporary(temporary);
+		m_bImageReady = true;
+	}
+
+	private void LateUpdate()
+	{
+		if (!IsActive() || !m_bImageReady)
+		{
+			return;
+		}
+		int defaultLayer = GameSettings.DefaultLayer;
+		foreach (ShadowObject shadowReceiver in m_ShadowReceivers)
+		{
+			if ((bool)shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
+			{
+				Matrix4x4 identity = Matrix4x4.identity;
+				Transform transform = shadowReceiver._Transform;
+				identity = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+				shadowReceiver._Material2.SetMatrix("_ShadowProj", m_mtxProjection * identity);
+				shadowReceiver._Material2.mainTexture = m_ShadowTexture;
+				Graphics.DrawMesh(shadowReceiver._Mesh, identity, shadowReceiver._Material2, defaultLayer);
+			}
+		}
+	}
+
+	private void DrawMesh(ShadowObject shadowObject, int layer)
+	{
+		if ((bool)shadowObject._GameObject && shadowObject._GameObject.activeSelf && shadowObject._GameObject.activeInHierarchy)
+		{
+			Matrix4x4 identity = Matrix4x4.identity;
+			Transform transform = shadowObject._Transform;
+			identity = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+			Graphics.DrawMesh(shadowObject._Mesh, identity, shadowObject._Material, layer, CoCamera);
+		}
+	}
+
+	private void UpdateProjection()
+	{
+		Color black = Color.black;
+		black.a = 0f;
+		CoCamera.enabled = false;
+		CoCamera.renderingPath = RenderingPath.VertexLit;
+		CoCamera.aspect = 1f;
+		CoCamera.clearFlags = CameraClearFlags.Color;
+		CoCamera.backgroundColor = black;
+		Matrix4x4 matrix4x;
+		if (CoCamera.orthographic)
+		{
+			float num = CoCamera.orthographicSize * 0.5f;
+			matrix4x = Matrix4x4.Ortho(0f - num * CoCamera.fieldOfView, num * CoCamera.fieldOfView, 0f - num, num, CoCamera.nearClipPlane, CoCamera.farClipPlane);
+		}
+		else
+		{
+			matrix4x = Matrix4x4.Perspective(CoCamera.fieldOfView, CoCamera.aspect, CoCamera.nearClipPlane, CoCamera.farClipPlane);
+		}
+		Matrix4x4 matrix4x2 = Matrix4x4.TRS(base.transform.position, base.transform.rotation, base.transform.lossyScale);
+		Matrix4x4 inverse = matrix4x2.inverse;
+		Matrix4x4 matrix4x3 = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
+		Matrix4x4 matrix4x4 = Matrix4x4.Scale(new Vector3(0.5f, 0.5f, 1f));
+		Matrix4x4 matrix4x5 = Matrix4x4.TRS(new Vector3(0.5f, 0.5f, 0f), Quaternion.identity, Vector3.one);
+		m_mtxProjection = matrix4x5 * matrix4x * matrix4x3 * matrix4x4 * inverse;
+		if (!_FalloffTexture)
+		{
+			return;
+		}
+		float num2 = 1f / _FalloffDistance;
+		matrix4x4 = Matrix4x4.Scale(Vector3.one * num2);
+		matrix4x5 = Matrix4x4.TRS(Vector3.one * (0f - CoCamera.nearClipPlane), Quaternion.identity, Vector3.one);
+		matrix4x3 = Matrix4x4.identity;
+		matrix4x3[0, 0] = 0f;
+		matrix4x3[0, 1] = 0f;
+		matrix4x3[0, 2] = 1f;
+		m_mtxClipping = matrix4x3 * matrix4x4 * matrix4x5 * inverse;
+	}
+
+	private void CreateTextures()
+	{
+		if (!m_RenderTexture || m_RenderTexture.width != ShadowResolution)
+		{
+			m_RenderTexture = new RenderTexture(ShadowResolution, ShadowResolution, 16, RenderTextureFormat.Default);
+			m_RenderTexture.useMipMap = false;
+			m_RenderTexture.Create();
+			m_RenderTexture.hideFlags = HideFlags.HideAndDontSave;
+			CoCamera.targetTexture = m_RenderTexture;
+		}
+		if (!m_ShadowTexture || m_ShadowTexture.width != ShadowResolution)
+		{
+			m_ShadowTexture = new RenderTexture(ShadowResolution, ShadowResolution, 0, RenderTextureFormat.Default);
+			m_ShadowTexture.useMipMap = false;
+			m_ShadowTexture.hideFlags = HideFlags.HideAndDontSave;
+			m_ShadowTexture.Create();
+		}
+	}
+
+	[ContextMenu("Main Light Orientation")]
+	private void FixOrientation()
+	{
+		if ((bool)_MainLight)
+		{
+			transform.rotation = _MainLight.transform.rotation;
+		}
+	}
+
+	[ContextMenu("Find Shadow Casters")]
+	private void FindCasters()
+	{
+		if (_ShadowCastParents != null)
+		{
+			ClearObjects(ref m_ShadowCasters);
+			GameObject[] shadowCastParents = _ShadowCastParents;
+			foreach (GameObject gameObject in shadowCastParents)
+			{
+				ShadowCaster[] componentsInChildren = gameObject.GetComponentsInChildren<ShadowCaster>(true);
+				for (int j = 0; j < componentsInChildren.Length; j++)
+				{
+					MeshFilter component = componentsInChildren[j].GetComponent<MeshFilter>();
+					if ((bool)component)
+					{
+						m_ShadowCasters.Add(CreateObject(component, _ShadowCastShader, null));
+					}
+				}
+			}
+		}
+		if (_ShadowReceivers == null)
+		{
+			return;
+		}
+		ClearObjects(ref m_ShadowReceivers);
+		MeshFilter[] shadowReceivers = _ShadowReceivers;
+		foreach (MeshFilter meshFilter in shadowReceivers)
+		{
+			if ((bool)meshFilter)
+			{
+				m_ShadowReceivers.Add(CreateObject(meshFilter, _ShadowClearShader, _ShadowReceiverShader));
+			}
+		}
+	}
+
+	private ShadowObject CreateObject(MeshFilter mesh_filter, Shader shader, Shader shader2)
+	{
+		ShadowObject shadowObject = new ShadowObject();
+		shadowObject._Mesh = mesh_filter.sharedMesh;
+		shadowObject._Transform = mesh_filter.transform;
+		shadowObject._GameObject = mesh_filter.gameObject;
+		shadowObject._MeshFilter = mesh_filter;
+		shadowObject._Renderer = mesh_filter.GetComponent<Renderer>();
+		shadowObject._Material = new Material(shader);
+		shadowObject._Material.hideFlags = HideFlags.HideAndDontSave;
+		shadowObject._Material.mainTexture = _FalloffTexture;
+		if ((bool)shader2)
+		{
+			shadowObject._Material2 = new Material(shader2);
+			shadowObject._Material2.hideFlags = HideFlags.HideAndDontSave;
+			shadowObject._Material2.mainTexture = m_ShadowTexture;
+		}
+		return shadowObject;
+	}
+
+	private void ClearObjects(ref List<ShadowObject> objects)
+	{
+		foreach (ShadowObject shadowObject in objects)
+		{
+			UnityEngine.Object.DestroyImmediate(shadowObject._Material);
+		}
+		objects.Clear();
+	}
+
+	private void Activate()
+	{
+		enabled = true;
+		m_bActivated = true;
+	}
+
+	private void Deactivate()
+	{
+		m_bActivated = false;
+	}
+
+	[ContextMenu("Set Ambient Color as Shadow")]
+	private void AmbientAsShadowColor()
+	{
+		_ShadowColor = RenderSettings.ambientLight;
+	}
+
+	private void OnDrawGizmos()
+	{
+		Gizmos.color = Color.yellow;
+		Gizmos.matrix = Matrix4x4.TRS(CoTransform.position, CoTransform.rotation, CoTransform.lossyScale);
+		CoCamera.aspect = 1f;
+		Gizmos.DrawFrustum(Vector3.zero, CoCamera.fieldOfView, CoCamera.farClipPlane, CoCamera.nearClipPlane, CoCamera.aspect);
+		Gizmos.color = Color.red;
+		Gizmos.DrawFrustum(Vector3.zero, CoCamera.fieldOfView, CoCamera.nearClipPlane, CoCamera.nearClipPlane + _FalloffDistance, CoCamera.aspect);
+	}
+
+	public int _Resolution = 128;
+
+	public Light _MainLight;
+
+	public bool _MainLightOrientation;
+
+	public GameObject[] _ShadowCastParents;
+
+	public MeshFilter[] _ShadowReceivers;
+
+	public GameObject[] _BlobShadows;
+
+	public Shader _ShadowCastShader;
+
+	public Shader _ShadowReceiverShader;
+
+	public Shader _ShadowClearShader;
+
+	public Shader _ShadowBlurShader;
+
+	public bool _AlwaysActive;
+
+	public Color _ShadowColor;
+
+	public Texture2D _FalloffTexture;
+
+	public float _FalloffDistance = 10f;
+
+	public bool _AnimatedProjector;
+
+	[Range(0f, 5f)]
+	public float _Softness = 1f;
+
+	private List<ShadowObject> m_ShadowCasters = new List<ShadowObject>();
+
+	private List<ShadowObject> m_ShadowReceivers = new List<ShadowObject>();
+
+	private Material m_ShadowBlurMaterial;
+
+	private Material m_ShadowCastMaterial;
+
+	private Material m_ShadowReceiverMaterial;
+
+	private Material m_ShadowClearMaterial;
+
+	private RenderTexture m_ShadowTexture;
+
+	private RenderTexture m_RenderTexture;
+
+	private Matrix4x4 m_mtxProjection;
+
+	private Matrix4x4 m_mtxClipping;
+
+	private bool m_bInitialized;
+
+	private bool m_bActivated;
+
+	private int m_nFastPos;
+
+	private Transform m_CoTransform;
+
+	private Camera m_CoCamera;
+
+	private bool m_bImageReady;
+
+	public class ShadowObject
+	{
+		public MeshFilter _MeshFilter;
+
+		public Mesh _Mesh;
+
+		public Transform _Transform;
+
+		public GameObject _GameObject;
+
+		public Renderer _Renderer;
+
+		public Material _Material;
+
+		public Material _Material2;
+	}
+}

@@ -1,0 +1,37 @@
+using System.Collections;
+
+using UnityEngine;
+
+public class TextPopUp : MonoBehaviour
+{
+	public DialogInOut		_DialogInOut;
+	public TextMesh			_Text;
+	public float			_TimeActive = 2;
+
+	public void SetText( string strText )
+	{
+		_Text.text = strText;
+	}
+
+	void Start() 
+	{
+		_DialogInOut.Visible = true;
+		_DialogInOut._EvEndShowing += EvEndShowing;
+		_DialogInOut._EvEndHiding += EvEndHiding;
+	}
+
+ 	void EvEndShowing()
+	{
+		StartCoroutine( UpdateActive() );
+	}	
+	private IEnumerator UpdateActive()
+	{
+		yield return new WaitForSeconds( _TimeActive );
+		_DialogInOut.Visible = false;
+	}
+
+	void EvEndHiding()
+	{
+		Destroy( gameObject );
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class WindZone : MonoBehaviour
+{
+	public WindManager.eWindType	_Type = WindManager.eWindType.Custom;
+	
+	private void Awake()
+	{
+		if ( _Type != WindManager.eWindType.Custom && _Type != WindManager.eWindType.Disabled )
+		{
+			WindManager.singleton.ApplyWind( transform.position, _Type );
+			this.enabled = false;
+		}
+	}
+}
