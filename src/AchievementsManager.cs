@@ -688,7 +688,7 @@ public class AchievementsManager : TSingleton<AchievementsManager> {
 	/// </summary>
 	private void EvStage3CheckAllStarsCollected()
 	{
-		if( !m_tAchievementsStatus[24] && GameSettings.SelectedStage == 3 && GameSettings.SelectedStageType == GameSettings.EStageType.ADVENTURE && 
+		if( !m_tAchievementsStatus[24] && GameSettings.SelectedStage == 3 && GameSettings.SelectedStageType == GameSettings.EStageType.NORMAL && 
 			Stage.singleton._Stats_StarsTotal <= Stage.singleton._Stats_StarsCollected )
 		{
 			m_tAchievementsStatus[24] = true;
@@ -704,7 +704,7 @@ public class AchievementsManager : TSingleton<AchievementsManager> {
 	/// </summary>
 	private void EvStage5CheckAllEnemiesDestroyed()
 	{
-		if( !m_tAchievementsStatus[26] && GameSettings.SelectedStage == 5 && GameSettings.SelectedStageType == GameSettings.EStageType.ADVENTURE && 
+		if( !m_tAchievementsStatus[26] && GameSettings.SelectedStage == 5 && GameSettings.SelectedStageType == GameSettings.EStageType.NORMAL && 
 			Stage.singleton._Stats_UnitsTotal > 0 && Stage.singleton._Stats_UnitsDestroyed == Stage.singleton._Stats_UnitsTotal )
 		{
 			m_tAchievementsStatus[26] = true;

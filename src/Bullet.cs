@@ -233,7 +233,7 @@ public class Bullet : MonoBehaviour
         m_vSpeed = vSpeed * speedMultiplier;
     }
 
-    public virtual void DestroyBullet(bool hit)
+    public virtual void DestroyBullet(bool hit = true)
     {
         if (EventDestroyed != null)
             EventDestroyed(this, hit);

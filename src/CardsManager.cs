@@ -686,7 +686,7 @@ public class CardsManager : TSingleton<CardsManager>
         // Activation comes after the counting, so finishing normal stage 3 for the first time does
         // not count as a game without a card.
         if (GameSettings.SelectedStage == 3 &&
-            GameSettings.SelectedStageType == EStageType.NORMAL)
+            GameSettings.SelectedStageType == GameSettings.EStageType.NORMAL)
         {
             IsActive = true;
         }

@@ -15,7 +15,7 @@ public class Debris : MonoBehaviour
         if (QualityManager._Selected != null)
         {
             // reducing fx count on low quality to prevent crashing
-            if (QualityManager._Selected._QualityLevel <= QualityManager.eQualityLevel.Low)
+            if (QualityManager._Selected._QualityLevel <= CustomQualityLevel.Low)
             {
                 showFx = Random.value < 0.5f;
             }

@@ -276,7 +276,7 @@ public class DialogEquipShip : TDialog
 				{
 					SaveGame.CollectedNumLaser = TSingleton<CardsManager>.singleton.NumExtraLasers;
 				}
-				_LaserSlot.SetNumQuadsActive( SaveGame.CollectedNumLaser, _MaterialQuadLaserActive, _DialogInOut );
+				_LaserSlot.SetNumQuadsActive( SaveGame.CollectedNumLaser, _MaterialQuadLaserActive, _DialogInOut as DialogFadeInOut );
 			}
 			if ( SaveGame.UpgradeLevelEnergyShield >= 0 )
 			{
@@ -284,7 +284,7 @@ public class DialogEquipShip : TDialog
 				{
 					SaveGame.CollectedNumEnergyShield = TSingleton<CardsManager>.singleton.NumExtraEnergyShields;
 				}
-				_EnergyShieldSlot.SetNumQuadsActive( SaveGame.CollectedNumEnergyShield, _MaterialQuadEnergyShieldActive, _DialogInOut );
+				_EnergyShieldSlot.SetNumQuadsActive( SaveGame.CollectedNumEnergyShield, _MaterialQuadEnergyShieldActive, _DialogInOut as DialogFadeInOut );
 			}
 			if( SaveGame.UpgradeLevelMegaBomb >= 0 )
 			{
@@ -292,7 +292,7 @@ public class DialogEquipShip : TDialog
 				{
 					SaveGame.CollectedNumMegaBomb = TSingleton<CardsManager>.singleton.NumExtraMegaBombs;
 				}
-				_MegabombSlot.SetNumQuadsActive( SaveGame.CollectedNumMegaBomb, _MaterialQuadMegabombActive, _DialogInOut );
+				_MegabombSlot.SetNumQuadsActive( SaveGame.CollectedNumMegaBomb, _MaterialQuadMegabombActive, _DialogInOut as DialogFadeInOut );
 			}
 		}
 		else

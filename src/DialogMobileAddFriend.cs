@@ -839,9 +839,9 @@ public class DialogMobileAddFriend : TDialog
 				{	
 					Dictionary<string, IDServiceFriendData> vOnlineFriends = new Dictionary<string, IDServiceFriendData>();
 
-					string strLeaderboardId;
-    				List<object> vScores;
-    				if (IDLeaderboards.DecodeGetScores(scores_data, out strLeaderboardId, out vScores))
+					string strLeaderboardId = null;
+    				List<object> vScores = null;
+    				if (IDLeaderboards.DecodeGetScores(scores_data, ref strLeaderboardId, ref vScores))
     				{
 	    				foreach (object objScore in vScores)
 	    				{

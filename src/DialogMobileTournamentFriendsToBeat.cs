@@ -1,4 +1,4 @@
-using IDGameCenterWrapper;
+using static IDGameCenterWrapper;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

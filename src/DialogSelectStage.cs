@@ -2241,7 +2241,7 @@ public class DialogSelectStage : TDialog
 			string strTitle = LocalizationManager.singleton.GetText("ID_M_091");
 			string strMessage = LocalizationManager.singleton.GetText("ID_M_092");
 			if(AskForReviewActivated == 2)
-				EtceteraWrapper.AskForReview(0, 0.0f, 24.0f, strTitle, strMessage, "YOUR_APP_STORE_ID", false);
+				IDEtceteraWrapper.AskForReview(0, 0.0f, 24.0f, strTitle, strMessage, "YOUR_APP_STORE_ID", false);
 			AskForReviewActivated = 1;
 		}
 	}

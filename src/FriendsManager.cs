@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Diagnostics;
 using System.Linq;
-using IDGameCenterWrapper;
+using static IDGameCenterWrapper;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

@@ -651,7 +651,7 @@ public class GameCamera : MonoBehaviour
 	/// <summary>
 	/// The radius lets spheres that overlap a plane pass; wide tests only the two z-facing planes.
 	/// </summary>
-	public bool IsInsideFrustrum(Vector3 point, float radius, bool wide = false)
+	public bool IsInsideFrustrum(Vector3 point, float radius = 0f, bool wide = false)
 	{
 		if (m_bBonusStage)
 		{

@@ -217,7 +217,7 @@ public class GamePadGUIController : MonoBehaviour
 		{
 			if (m_BtnStartGame != null)
 			{
-				if (m_BtnStartGame.IsActive && m_BtnStartGame.State == TPressableButton.EState.Normal)
+				if (m_BtnStartGame.IsActive && m_BtnStartGame.State == ButtonStartGame.EState.ACTIVE)
 				{
 					m_coDialog.EvGamePadGUIButtonSelected(m_BtnStartGame);
 				}

@@ -74,7 +74,7 @@ public class GameSettings
     {
         get 
         {
-            return (LocalizationManager.ELanguageID)PlayerPrefsWrapper.GetInt("SelectedLanguage", (int)LocalizationManager.ELanguageID.EN);
+            return (LocalizationManager.ELanguageID)PlayerPrefsWrapper.GetInt("SelectedLanguage", (int)LocalizationManager.ELanguageID.ENGLISH);
         }
     }
 

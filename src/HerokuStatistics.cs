@@ -679,7 +679,7 @@ public class HerokuStatistics : MonoBehaviour {
 				onDone(result, data);
 		}, true);
 	}
-	public static void IDID_RegisterFB(string fb_id, string idid_data, Action<bool, string> onDone) {
+	public static void IDID_RegisterFB(string fb_id, string idid_data, Action<bool, string> onDone = null) {
 		Hashtable json = new Hashtable();
 		json.Add("user_fb", fb_id);
 		json.Add("user_idid", idid_data);

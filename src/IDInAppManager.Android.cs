@@ -71,7 +71,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 		
 		if ( IsShopReady() )
 		{
-			m_ProductsListRetrieved = RequestProductsListState.Requesting;
+			m_eStateRetrievingProductsList = RequestProductsListState.Requesting;
 			
 			string[] vProducts = GetAllInAppsID();
 			
@@ -82,11 +82,11 @@ public class IDInAppManagerAndroid : IDInAppManager
 		}
 	}
 	
-	public override void RequestProductData()
+	public override void RetrieveProductsList()
 	{
-		if ( IsShopReady() && m_ProductsListRetrieved == RequestProductsListState.Idle )
+		if ( IsShopReady() && m_eStateRetrievingProductsList == RequestProductsListState.Idle )
 		{
-			base.RequestProductData();
+			base.RetrieveProductsList();
 
 			RestoreCompletedTransactions( true );
 		}
@@ -98,7 +98,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 	//
 	private void EvPurchaseSuccesfull( GooglePurchase purchase )
 	{
-		if ( IsConsumable( purchase.productId ) )
+		if ( IsConsumableByID( purchase.productId ) )
 		{
 			GoogleIAB.consumeProduct( purchase.productId );
 		}
@@ -123,7 +123,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 	{
 		m_bRetrievingRefund = false;
 		
-		if ( m_ProductsListRetrieved == RequestProductsListState.Idle )
+		if ( m_eStateRetrievingProductsList == RequestProductsListState.Idle )
 		{
 			EtceteraAndroid.showToast( "Restore Purchases succeeded.", true );
 		}
@@ -133,7 +133,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 	{
 		m_bRetrievingRefund = false;
 		
-		if ( m_ProductsListRetrieved == RequestProductsListState.Idle )
+		if ( m_eStateRetrievingProductsList == RequestProductsListState.Idle )
 		{
 			if ( HasRestoredTransactions )
 			{
@@ -155,7 +155,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 	
 	private void EvQueryInventorySucceeded( List< GooglePurchase > purchases, List< GoogleSkuInfo > skus )
 	{
-		m_ProductsListRetrieved = RequestProductsListState.Retrieved;
+		m_eStateRetrievingProductsList = RequestProductsListState.Retrieved;
 		
 		// Update in app data
 		foreach( GoogleSkuInfo skuInfo in skus )
@@ -171,7 +171,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 		{
 			foreach( GooglePurchase purchase in purchases )
 			{
-				if ( IsConsumable( purchase.productId ) )
+				if ( IsConsumableByID( purchase.productId ) )
 				{
 					GoogleIAB.consumeProduct( purchase.productId );
 				}
@@ -202,7 +202,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 	
 	private void EvQueryInventoryFailed( string error )
 	{
-		m_ProductsListRetrieved = RequestProductsListState.Idle;
+		m_eStateRetrievingProductsList = RequestProductsListState.Idle;
 		
 		if ( ! m_bSilentRestore )
 		{

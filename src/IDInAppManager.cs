@@ -29,6 +29,7 @@ public class IDInAppManager : TSingleton<IDInAppManager>
 
 	protected bool m_bRestoringTransactions = false;
 	protected bool m_bSilentRestore = false;
+	protected bool m_bRetrievingRefund = false;
 	protected RequestProductsListState m_eStateRetrievingProductsList = RequestProductsListState.Idle;
 	#endregion
 	#region Methods

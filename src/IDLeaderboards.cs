@@ -13,7 +13,7 @@ public class IDLeaderboards : MonoBehaviour {
 
 	public static void Init() {
 		if(string.IsNullOrEmpty(NetConfig.region))
-			region = EtceteraWrapper.GetCountryCode();
+			region = IDEtceteraWrapper.GetCountryCode();
 		else
 			region = NetConfig.region;
 		initialized = true;

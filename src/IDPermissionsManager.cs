@@ -153,9 +153,9 @@ public class IDPermissionsManager : Prime31.AbstractManager
 			string strMsg = string.Format("{0}\n{1}", strDescription, strPostString);
 
 		m_strAlertPermission = strPermission;
-		EtceteraWrapper.AddAlertDelegate(EvAlertButtonPostWarningRequestPermission);
+		IDEtceteraWrapper.AddAlertDelegate(EvAlertButtonPostWarningRequestPermission);
 		
-		EtceteraWrapper.ShowAlertWithTitleMessageAndButtons( "", strMsg, vButtons);	
+		IDEtceteraWrapper.ShowAlertWithTitleMessageAndButtons( "", strMsg, vButtons);	
 	}
 
 	private static void ShowWarningRequestDialog(string strPermission, string strTitle, string strDescription)
@@ -166,9 +166,9 @@ public class IDPermissionsManager : Prime31.AbstractManager
 		string[] vButtons = new string[] {strOk, strCancel};
 		
 		m_strAlertPermission = strPermission;
-		EtceteraWrapper.AddAlertDelegate(EvAlertButtonWarningRequestPermission);
+		IDEtceteraWrapper.AddAlertDelegate(EvAlertButtonWarningRequestPermission);
 		
-		EtceteraWrapper.ShowAlertWithTitleMessageAndButtons( "", strDescription, vButtons);
+		IDEtceteraWrapper.ShowAlertWithTitleMessageAndButtons( "", strDescription, vButtons);
 	}
 
 	private static void SetPermission(string strPermission, bool bResult)
@@ -191,13 +191,13 @@ public class IDPermissionsManager : Prime31.AbstractManager
 	
 	private static void EvAlertButtonPostWarningRequestPermission(string strButton)
 	{
-		EtceteraWrapper.RemoveAlertDelegate(EvAlertButtonPostWarningRequestPermission);
+		IDEtceteraWrapper.RemoveAlertDelegate(EvAlertButtonPostWarningRequestPermission);
 		SetPermission(m_strAlertPermission, false);
 	}
 	
 	private static void EvAlertButtonWarningRequestPermission(string strButton)
 	{
-		EtceteraWrapper.RemoveAlertDelegate(EvAlertButtonWarningRequestPermission);
+		IDEtceteraWrapper.RemoveAlertDelegate(EvAlertButtonWarningRequestPermission);
 		
 		if(LocalizationManager.singleton.GetText("ID_PERM_OK") == strButton)
 		{

@@ -16,7 +16,8 @@ public class IDServiceFriendData
     { 
         UNKNOWN = 0,
         NOT_A_FRIEND = 1, // Suggested friends for example
-        REAL_FRIEND = 2
+        REAL_FRIEND = 2,
+        NOT_CONNECTED_TO_IDGAMESERVICES = 3
     }
 
     #region Fields

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class IDT_QuadSpriteAnimations : IDT_SpriteAnimations
+public class IDT_QuadSpriteAnimations : ZALNORIA_SpriteAnimations
 {
 	public Renderer m_GlowRenderer;
 

@@ -27,7 +27,7 @@ public class MiniBossDeathSequence : MonoBehaviour
 	private Transform m_FinalRotation;
 	
 	private GameObject m_Path;
-	private ZALNORIA_RNS m_PathRNS;
+	private IDT_RNS m_PathRNS;
 	
 	private float m_fStageTimer = 0;
 	
@@ -59,7 +59,7 @@ public class MiniBossDeathSequence : MonoBehaviour
 			m_Path = GameObject.FindWithTag("MiniBossLv1Path");
 			m_PathTransform = m_Path.transform;
 			m_FinalRotation = m_PathTransform.FindChild("NodeFinal");
-			m_PathRNS = m_Path.GetComponent<ZALNORIA_RNS>();
+			m_PathRNS = m_Path.GetComponent<IDT_RNS>();
 			
 			m_vWreckOrigin = m_CoTransform.position;
 			

@@ -18,7 +18,7 @@ public class NetConfig : TSingleton<NetConfig> {
       {
           UpdateConfig();
 
-          region = EtceteraWrapper.GetCountryCode();
+          region = IDEtceteraWrapper.GetCountryCode();
 
           DownloadConfig();
 

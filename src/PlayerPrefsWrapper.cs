@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using UnityEngine;
 
 
@@ -7,7 +8,7 @@ public static class PlayerPrefsWrapper
 {
     private static byte[] m_tByteKey = new byte[]{1,2,3,4,5,6};
 
-    public static int ParseInt(string strValue, int nDefaultValue)
+    public static int ParseInt(string strValue, int nDefaultValue = 0)
     {
         int nParsedValue;
         if (int.TryParse(strValue, out nParsedValue))
@@ -18,7 +19,7 @@ public static class PlayerPrefsWrapper
         return nDefaultValue;
     }
 
-    public static float ParseFloat(string strValue, float fDefaultValue)
+    public static float ParseFloat(string strValue, float fDefaultValue = 0.0f)
     {
         float fParsedValue;
         if (float.TryParse(strValue, out fParsedValue))

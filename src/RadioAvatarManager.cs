@@ -354,7 +354,7 @@ public class RadioAvatarManager : MonoBehaviour
 		Enabled = true;
 	}
 	
-	public void ShowAvatar(int avatarIndex, GameObject[] overrideOnShow, GameObject[] overrideOnHide)
+	public void ShowAvatar(int avatarIndex, GameObject[] overrideOnShow = null, GameObject[] overrideOnHide = null)
 	{
 		
 		if(!_Avatars[avatarIndex].CanBeShown())

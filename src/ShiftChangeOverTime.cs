@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ShiftChangeOverTime : MonoBehaviour
 {
-	public IDT_UniversalShifter _Shifter;
+	public ZALNORIA_UniversalShifter _Shifter;
 	public int _ShiftDataIndex;
 	public Vector2 _TargetShift;
 	public float _BlendTime;

@@ -8,7 +8,7 @@ public class SikaczRandom : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		IDT_SpriteAnimations anim = GetComponent<IDT_SpriteAnimations>();
+		ZALNORIA_SpriteAnimations anim = GetComponent<ZALNORIA_SpriteAnimations>();
 		
 		if(anim != null)
 			anim._Clips[0]._FrameTime = Random.Range( _MinTime, _MaxTime );

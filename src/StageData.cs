@@ -40,7 +40,7 @@ public class StageData
     protected bool              m_bExclamationMarkVisible = false;
 
     protected int               m_nStageNumber          = 1;
-    protected GameSettings.EStageType m_eStageType      = GameSettings.EStageType.SINGLE_PLAYER;
+    protected GameSettings.EStageType m_eStageType      = GameSettings.EStageType.NORMAL;
     protected string            m_sSelectedStageName    = "1";
 
     protected DialogSelectStage m_CODialogSelectStage   = null;

@@ -109,7 +109,7 @@ public class SystemManager : MonoBehaviour
 	// 
 	private void InitInApps()
 	{
-		gameObject.AddComponent<IDInAppManagerAndroid_GoogleIAB>();
+		gameObject.AddComponent<IDInAppManagerAndroid>();
 		if(!TSingleton<BillingManager>.IsSingletonCreated) gameObject.AddComponent<BillingManager>();
 		
 		if(TSingleton<IDInAppManager>.IsSingletonCreated)

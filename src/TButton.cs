@@ -215,7 +215,7 @@ public class TButton : TDialogComponent
         }
     }
 
-    public override void EvGamePadBtnDown(System.Action<TDialogComponent, int, Camera> performAction)
+    public override void EvGamePadBtnDown(System.Action<TDialogComponent, int, Camera> performAction = null)
     {
         if (Visible && IsActive && Enabled)
         {

@@ -21,10 +21,10 @@ public class TCard : MonoBehaviour
     public int _IconID = 0;
     public bool _Gold = false;
 
-    [@Header("Localization")]
+    [Header("Localization")]
     public string _DescriptionID;
 
-    [Range(0, 1), @Header("Probability")]
+    [Range(0, 1), Header("Probability")]
     public float _ProbNormal;
 
     [Range(0, 1)]
@@ -36,7 +36,7 @@ public class TCard : MonoBehaviour
     [Range(0, 1)]
     public float _ProbNightmare;
 
-    [@Header("Availability")]
+    [Header("Availability")]
     public Availability[] _StageAvailable;
 
     public bool IsMaxNumber

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameInput;
+using static GameInput;
 
 public class TDialog : MonoBehaviour
 {
@@ -317,7 +317,7 @@ public class TDialog : MonoBehaviour
 	{
 	}
 	
-	public void AddComponents(TDialogComponent[] newComponents)
+	public void AddComponents(params TDialogComponent[] newComponents)
 	{
 		for(int i = 0; i < newComponents.Length; i++)
 		{

@@ -59,6 +59,7 @@ public class TDialogComponent : MonoBehaviour
     public EReactionType _ReactionType;
     public PadData _PadData = null;
     public bool _LockInput = true;
+    protected const int INVALID_TOUCH = -1;
     protected int m_nTouchID = -1;
 
     public virtual bool IsSelected

@@ -335,7 +335,7 @@ static public class Util
 		catch (Exception e)
 		{
 			Debug.LogError(e);
-			EtceteraWrapper.ShowAlertWithTitleMessageAndButtons("Error!", "Could not save picture!", new string[] { "OK" });
+			IDEtceteraWrapper.ShowAlertWithTitleMessageAndButtons("Error!", "Could not save picture!", new string[] { "OK" });
 		}
 	}
 	
@@ -357,7 +357,7 @@ static public class Util
 		catch (Exception e)
 		{
 			Debug.LogError(e);
-			EtceteraWrapper.ShowAlertWithTitleMessageAndButtons("Error!", "Could not save picture!", new string[] { "OK" });
+			IDEtceteraWrapper.ShowAlertWithTitleMessageAndButtons("Error!", "Could not save picture!", new string[] { "OK" });
 		}
 	}
 	
@@ -374,7 +374,7 @@ static public class Util
 		catch (Exception e)
 		{
 			Debug.LogError(e);
-			EtceteraWrapper.ShowAlertWithTitleMessageAndButtons("Error!", "Could not save picture!", new string[] { "OK" });
+			IDEtceteraWrapper.ShowAlertWithTitleMessageAndButtons("Error!", "Could not save picture!", new string[] { "OK" });
 		}
 	}
 	

@@ -100,12 +100,12 @@ public class WaveLooper : MonoBehaviour
 	
 		Player.singleton._BezStrzelania=_BezStrzelania;	
 
-		DialogStageFriendsToBeat.EventDialogActivated += EvDialogActivated;
+		DialogMobileStageFriendsToBeat.EventDialogActivated += EvDialogActivated;
 		DialogSelectStage.EventDialogActivated += EvDialogActivated;
 	}
 
 	void OnDestroy(){
-		DialogStageFriendsToBeat.EventDialogActivated -= EvDialogActivated;
+		DialogMobileStageFriendsToBeat.EventDialogActivated -= EvDialogActivated;
 		DialogSelectStage.EventDialogActivated -= EvDialogActivated;
 	}
 

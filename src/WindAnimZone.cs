@@ -6,7 +6,7 @@ public class WindAnimZone : MonoBehaviour
 
     void Awake()
     {
-        if(_Type!=WindManager.eWindType.Custom && _Type!=WindManager.eWindType.Off)
+        if(_Type!=WindManager.eWindType.Custom && _Type!=WindManager.eWindType.None)
         {
             TSingleton<WindManager>.singleton.ApplyWind(transform.position, _Type);
             this.enabled=false;

@@ -6,7 +6,7 @@ public class WindZone : MonoBehaviour
 	
 	private void Awake()
 	{
-		if ( _Type != WindManager.eWindType.Custom && _Type != WindManager.eWindType.Disabled )
+		if ( _Type != WindManager.eWindType.Custom && _Type != WindManager.eWindType.None )
 		{
 			WindManager.singleton.ApplyWind( transform.position, _Type );
 			this.enabled = false;

@@ -37,7 +37,7 @@ public class ZALNORIA_Rope : MonoBehaviour {
 
 	public AnimationCurve Radius;
 
-	public ZALNORIA_RNS Spline; // RNS - rotation normal scale
+	public IDT_RNS Spline; // RNS - rotation normal scale
 
 	public Transform[] ExternalCtrls; // array of references to the control objects. Should be given as an UnityEditor link, not code.
 	private Vector3[] Ctrls;

@@ -11,12 +11,12 @@ using UnityEngine;
 [RequireComponent(typeof(MeshFilter))]
 public class ShiftData
 {
-    public ZALNORIA_Enums.EShiftChannels _Shift;
+    public IDT_Enums.EShiftChannels _Shift;
     public string _TextureChannel = "_MainTex";
     public Vector2 _ShiftSpeed;
     public int _MaterialIndex;
-    public ZALNORIA_Enums.EMaterialInstance _MaterialType;
-    public ZALNORIA_Enums.EUVChannel _UVChannel;
+    public IDT_Enums.EMaterialInstance _MaterialType;
+    public IDT_Enums.EUVChannel _UVChannel;
 
     [HideInInspector]
     public Material m_Material;
@@ -40,11 +40,11 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
         {
             foreach (ShiftData Data in _Shifts)
             {
-                if (Data._Shift == ZALNORIA_Enums.EShiftChannels.TEXTURE)
+                if (Data._Shift == IDT_Enums.EShiftChannels.TEXTURE)
                 {
                     // SHARED changes the material that every renderer using it sees; otherwise the
                     // renderer's own material copy is used and later destroyed in OnDestroy.
-                    if (Data._MaterialType == ZALNORIA_Enums.EMaterialInstance.SHARED)
+                    if (Data._MaterialType == IDT_Enums.EMaterialInstance.SHARED)
                         Data.m_Material = m_CoRenderer.sharedMaterials[Data._MaterialIndex];
                     else
                         Data.m_Material = m_CoRenderer.materials[Data._MaterialIndex];
@@ -65,7 +65,7 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
     {
         foreach (ShiftData Data in _Shifts)
         {
-            if (Data._Shift == ZALNORIA_Enums.EShiftChannels.TEXTURE)
+            if (Data._Shift == IDT_Enums.EShiftChannels.TEXTURE)
             {
                 Vector2 TexturePos = Data.m_Material.GetTextureOffset(Data._TextureChannel);
 
@@ -85,7 +85,7 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
             }
             else
             {
-                if (Data._UVChannel == ZALNORIA_Enums.EUVChannel.UV)
+                if (Data._UVChannel == IDT_Enums.EUVChannel.UV)
                 {
                     // Mesh.uv returns an array copy, so the shifted array must be assigned back
                     // for the change to take effect.
@@ -124,7 +124,7 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
             foreach (ShiftData Data in _Shifts)
             {
                 // Only PRIVATE texture entries own their material; shared ones are left alone.
-                if (Data._Shift == ZALNORIA_Enums.EShiftChannels.TEXTURE && Data._MaterialType == ZALNORIA_Enums.EMaterialInstance.PRIVATE)
+                if (Data._Shift == IDT_Enums.EShiftChannels.TEXTURE && Data._MaterialType == IDT_Enums.EMaterialInstance.PRIVATE)
                     DestroyImmediate(Data.m_Material);
             }
         }

@@ -31,7 +31,7 @@ namespace MineTra
             return indx;
         }
 
-        static public string FormatScore(int nScore, string strFormat, string strInsertSpecialCharacter, int[] tInsertIndexes)
+        static public string FormatScore(int nScore, string strFormat = null, string strInsertSpecialCharacter = null, int[] tInsertIndexes = null)
         {
             string strResult = nScore.ToString(strFormat);
 
