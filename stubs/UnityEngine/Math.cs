@@ -367,15 +367,21 @@ namespace UnityEngine
 		// Rotation whose forward is the given direction and whose up is as near world up as it can be
 		public static Quaternion LookRotation(Vector3 forward)
 		{
+			return LookRotation(forward, Vector3.up);
+		}
+
+		// Rotation whose forward is the given direction and whose up is as near the given up as it can be
+		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+		{
 			Vector3 vZ = forward.normalized;
 			if (vZ.sqrMagnitude == 0f)
 			{
 				return identity;
 			}
-			Vector3 vX = Vector3.Cross(Vector3.up, vZ);
+			Vector3 vX = Vector3.Cross(upwards, vZ);
 			if (vX.sqrMagnitude < 1e-12f)
 			{
-				// Looking straight up or down
+				// Looking along the up direction
 				return FromToRotation(Vector3.forward, vZ);
 			}
 			vX.Normalize();
@@ -879,31 +885,10 @@ namespace UnityEngine
 			return SmoothDamp(current, target, ref currentVelocity, smoothTime);
 		}
 
-		// The frame's time step for the calls that take none. Time is another file of the stand-in;
-		// it is found by name so that this file builds on its own.
-		private static Func<float> s_fnDeltaTime;
-
+		// The frame's time step for the calls that take none.
 		internal static float FrameDeltaTime()
 		{
-			if (s_fnDeltaTime == null)
-			{
-				Type tTime = typeof(Mathf).Assembly.GetType("UnityEngine.Time");
-				FieldInfo coField = tTime == null ? null : tTime.GetField("deltaTime", BindingFlags.Public | BindingFlags.Static);
-				PropertyInfo coProp = tTime == null ? null : tTime.GetProperty("deltaTime", BindingFlags.Public | BindingFlags.Static);
-				if (coField != null)
-				{
-					s_fnDeltaTime = () => (float)coField.GetValue(null);
-				}
-				else if (coProp != null)
-				{
-					s_fnDeltaTime = () => (float)coProp.GetValue(null);
-				}
-				else
-				{
-					s_fnDeltaTime = () => 0f;
-				}
-			}
-			return s_fnDeltaTime();
+			return Time.deltaTime;
 		}
 
 		// Gradient noise on a unit grid, 0..1, 0.5 on the grid points

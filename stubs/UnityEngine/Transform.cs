@@ -146,20 +146,6 @@ namespace UnityEngine
 
 		public Transform FindChild(string name) { return Find(name); }
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent)
-				if (t == parent)
-					return true;
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_vChildren.ToArray())
-				c.SetParent(null, true);
-		}
-
 		public Vector3 TransformPoint(Vector3 position)
 		{
 			Vector3 p = m_qLocalRotation * Vector3.Scale(m_vLocalScale, position) + m_vLocalPosition;
@@ -175,16 +161,6 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 
@@ -199,15 +175,12 @@ namespace UnityEngine
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
 
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+		public void Translate(float x, float y, float z) { position += TransformDirection(new Vector3(x, y, z)); }
 
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-			rotation = q * rotation;
-		}
 
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+
+		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
