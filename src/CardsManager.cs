@@ -632,7 +632,7 @@ public class CardsManager : TSingleton<CardsManager>
         }
 
         // Active depends on a plain, non-secure pref holding stage 3's status.
-        IsActive = PlayerPrefsWrapper.GetInt("Stage3Status", 0) == ((int)EStageStatus.PASSED);
+        IsActive = PlayerPrefsWrapper.GetInt("Stage3Status", 0) == ((int)StageData.EStageStatus.COMPLETED);
     }
 
     /// <summary>

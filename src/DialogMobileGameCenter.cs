@@ -811,10 +811,10 @@ public partial class DialogMobileGameCenter : TDialog
         }
 
         // Here because ipad needs to be activated and deactivated to refresh the gameobjects to its right position
-        if (_Components[(int)EDialogGC.SCROLLABLE_LIST].gameObject.activeSelf)
+        if (_Scroll.gameObject.activeSelf)
         {
-            _Components[(int)EDialogGC.SCROLLABLE_LIST].gameObject.SetActive(false);
-            _Components[(int)EDialogGC.SCROLLABLE_LIST].gameObject.SetActive(true);
+            _Scroll.gameObject.SetActive(false);
+            _Scroll.gameObject.SetActive(true);
         }
     }
 

@@ -32,7 +32,7 @@ public class IDCloudManagerAndroid: IDCloudManager {
 			IDGameCenterWrapper.EventPlatformLogInSuccess +=	new Action(EvPlayerAuthenticated);
 			IDGameCenterWrapper.EventPlatformLogInFailed +=		new Action<string>(EvPlayerAuthenticatedFailed);
 
-			IDCloudWrapperAndroid.EventNewDataFromCloud +=		new Action(EvNewDataFromCloud);
+			IDCloudWrapper.EventNewDataFromCloud +=		new Action(EvNewDataFromCloud);
 		}
 	}
 
@@ -64,7 +64,7 @@ public class IDCloudManagerAndroid: IDCloudManager {
 
 			DialogEquipShip.EventDialogIsVisible -=				new Action(EvSendCloud);
 
-			IDCloudWrapperAndroid.EventNewDataFromCloud -=		new Action(EvNewDataFromCloud);
+			IDCloudWrapper.EventNewDataFromCloud -=		new Action(EvNewDataFromCloud);
 		}
 		
 		base.OnDestroy();

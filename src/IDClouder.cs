@@ -114,7 +114,7 @@ public class IDCloudEditorBinding : MonoBehaviour
 	}
 }
 
-public class IDCloudWrapperEditor
+public class IDCloudWrapper
 {
 	private static bool m_bIsSendingData = false;
 	private static bool m_bIsLoadingData = false;
@@ -130,7 +130,9 @@ public class IDCloudWrapperEditor
 	// if it contains data we need to consume it, and destroy the string
 	private static string						m_strDataFromCloud = string.Empty;
 
-	static IDCloudWrapperEditor()
+	public static event Action EventNewDataFromCloud;
+
+	static IDCloudWrapper()
 	{
 		m_bCloudEnabled = PlayerPrefs.GetInt( "iCloudEnabled", 0 ) == 1;
 		
@@ -145,7 +147,7 @@ public class IDCloudWrapperEditor
 	//
 
 	/// <summary>
-	/// Gets a value indicating whether this <see cref="IDCloudWrapperEditor"/> has data for cloud.
+	/// Gets a value indicating whether this <see cref="IDCloudWrapper"/> has data for cloud.
 	/// </summary>
 	/// <value>
 	/// <c>true</c> if has data for cloud; otherwise, <c>false</c>.
@@ -162,7 +164,7 @@ public class IDCloudWrapperEditor
 	}
 
 	/// <summary>
-	/// Gets a value indicating whether this <see cref="IDCloudWrapperEditor"/> has data from cloud.
+	/// Gets a value indicating whether this <see cref="IDCloudWrapper"/> has data from cloud.
 	/// </summary>
 	/// <value>
 	/// <c>true</c> if has data from cloud; otherwise, <c>false</c>.
@@ -178,7 +180,7 @@ public class IDCloudWrapperEditor
 		}
 	}
 	/// <summary>
-	/// Gets or sets a value indicating whether this <see cref="IDCloudWrapperEditor"/> is used per application life time.
+	/// Gets or sets a value indicating whether this <see cref="IDCloudWrapper"/> is used per application life time.
 	/// </summary>
 	/// <value>
 	/// <c>true</c> if enabled; otherwise, <c>false</c>.
@@ -208,7 +210,7 @@ public class IDCloudWrapperEditor
 	}
 
 	/// <summary>
-	/// Gets a value indicating whether this <see cref="IDCloudWrapperEditor"/> can exchange/sync data;
+	/// Gets a value indicating whether this <see cref="IDCloudWrapper"/> can exchange/sync data;
 	/// the setter has no effect
 	/// </summary>
 	/// <value>
@@ -408,7 +410,7 @@ public class IDCloudWrapperEditor
 			}
 			catch( Exception refEx )
 			{
-				Debug.LogError( "IDCloudWrapperEditor -> ConsumeCloudData FAILED -> " + refEx.Message );
+				Debug.LogError( "IDCloudWrapper -> ConsumeCloudData FAILED -> " + refEx.Message );
 			}
 			m_strDataFromCloud = string.Empty;
 		}
@@ -453,12 +455,17 @@ public class IDCloudWrapperEditor
 	
 	private static void EvLoadingFromCloudSuccess( string strJSon )
 	{
-		if ( m_bIsLoadingData && ! string.IsNullOrEmpty( strJSon ) )
+		bool bNewData = m_bIsLoadingData && ! string.IsNullOrEmpty( strJSon );
+		if ( bNewData )
 		{
 			m_strDataFromCloud = strJSon;
 		}
 		
 		m_bIsLoadingData = false;
+		if ( bNewData && EventNewDataFromCloud != null )
+		{
+			EventNewDataFromCloud();
+		}
 	}
 	
 	private static void EvLoadingFromCloudFailed( string strError )
