@@ -188,6 +188,13 @@ namespace UnityEngine
 			}
 		}
 
+		public void Stop(string name)
+		{
+			AnimationState s = this[name];
+			s.enabled = false;
+			s.time = 0f;
+		}
+
 		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return m_vStates.ToArray().GetEnumerator(); }

@@ -61,6 +61,9 @@ namespace UnityEngine
 			time = 0f;
 		}
 
+		// The delay (in samples of 44.1 kHz) is not waited for.
+		public void Play(ulong delay) { Play(); }
+
 		public void Pause()
 		{
 			if (!m_bPlaying || m_bPaused)

@@ -202,7 +202,11 @@ namespace UnityEngine
 				Instance();
 				return sharedMaterial;
 			}
-			set { sharedMaterial = value; }
+			set
+			{
+				sharedMaterial = value;
+				m_bInstanced = true;
+			}
 		}
 
 		public Material[] materials
@@ -212,7 +216,11 @@ namespace UnityEngine
 				Instance();
 				return sharedMaterials;
 			}
-			set { sharedMaterials = value; }
+			set
+			{
+				sharedMaterials = value;
+				m_bInstanced = true;
+			}
 		}
 
 		void Instance()
@@ -305,26 +313,63 @@ namespace UnityEngine
 				}
 				return m_Mesh;
 			}
-			set { sharedMesh = value; }
+			set
+			{
+				m_Mesh = value;
+				m_bInstanced = true;
+			}
 		}
 	}
 
+	// Arrays are copied in and out, as the engine does.
 	public class Mesh : Object
 	{
 		Vector3[] m_vVertices = new Vector3[0];
+		Vector3[] m_vNormals = new Vector3[0];
+		Vector2[] m_vUV = new Vector2[0];
+		Vector2[] m_vUV1 = new Vector2[0];
+		Vector2[] m_vUV2 = new Vector2[0];
+		Color[] m_vColors = new Color[0];
 		int[][] m_vTriangles = { new int[0] };
 
-		public Vector3[] normals = new Vector3[0];
-		public Vector2[] uv = new Vector2[0];
-		public Vector2[] uv1 = new Vector2[0];
-		public Vector2[] uv2 = new Vector2[0];
-		public Color[] colors = new Color[0];
 		public Bounds bounds;
+
+		static T[] Copy<T>(T[] v) { return v != null ? (T[])v.Clone() : new T[0]; }
+
+		public Vector3[] normals
+		{
+			get { return Copy(m_vNormals); }
+			set { m_vNormals = Copy(value); }
+		}
+
+		public Vector2[] uv
+		{
+			get { return Copy(m_vUV); }
+			set { m_vUV = Copy(value); }
+		}
+
+		public Vector2[] uv1
+		{
+			get { return Copy(m_vUV1); }
+			set { m_vUV1 = Copy(value); }
+		}
+
+		public Vector2[] uv2
+		{
+			get { return Copy(m_vUV2); }
+			set { m_vUV2 = Copy(value); }
+		}
+
+		public Color[] colors
+		{
+			get { return Copy(m_vColors); }
+			set { m_vColors = Copy(value); }
+		}
 
 		public Vector3[] vertices
 		{
-			get { return (Vector3[])m_vVertices.Clone(); }
-			set { m_vVertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
+			get { return Copy(m_vVertices); }
+			set { m_vVertices = Copy(value); }
 		}
 
 		public int vertexCount { get { return m_vVertices.Length; } }
@@ -351,25 +396,23 @@ namespace UnityEngine
 					v.AddRange(t);
 				return v.ToArray();
 			}
-			set { m_vTriangles = new int[][] { value != null ? (int[])value.Clone() : new int[0] }; }
+			set { m_vTriangles = new int[][] { Copy(value) }; }
 		}
 
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh >= m_vTriangles.Length)
 				subMeshCount = submesh + 1;
-			m_vTriangles[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
+			m_vTriangles[submesh] = Copy(triangles);
 		}
 
 		public void Clear()
 		{
 			m_vVertices = new Vector3[0];
+			m_vNormals = new Vector3[0];
+			m_vUV = m_vUV1 = m_vUV2 = new Vector2[0];
+			m_vColors = new Color[0];
 			m_vTriangles = new int[][] { new int[0] };
-			normals = new Vector3[0];
-			uv = new Vector2[0];
-			uv1 = new Vector2[0];
-			uv2 = new Vector2[0];
-			colors = new Color[0];
 			bounds = new Bounds();
 		}
 
@@ -401,22 +444,23 @@ namespace UnityEngine
 			}
 			for (int i = 0; i < n.Length; i++)
 				n[i] = n[i].normalized;
-			normals = n;
+			m_vNormals = n;
 		}
 
 		public void Optimize() { }
 
 		internal Mesh Copy()
 		{
+			// The arrays are never changed in place, so the copy may share them.
 			Mesh m = new Mesh();
 			m.name = name;
-			m.m_vVertices = (Vector3[])m_vVertices.Clone();
-			m.m_vTriangles = Array.ConvertAll(m_vTriangles, t => (int[])t.Clone());
-			m.normals = (Vector3[])normals.Clone();
-			m.uv = (Vector2[])uv.Clone();
-			m.uv1 = (Vector2[])uv1.Clone();
-			m.uv2 = (Vector2[])uv2.Clone();
-			m.colors = (Color[])colors.Clone();
+			m.m_vVertices = m_vVertices;
+			m.m_vNormals = m_vNormals;
+			m.m_vUV = m_vUV;
+			m.m_vUV1 = m_vUV1;
+			m.m_vUV2 = m_vUV2;
+			m.m_vColors = m_vColors;
+			m.m_vTriangles = (int[][])m_vTriangles.Clone();
 			m.bounds = bounds;
 			return m;
 		}
@@ -536,6 +580,7 @@ namespace UnityEngine
 		internal int m_nHeight;
 
 		public float mipMapBias;
+		public FilterMode filterMode = FilterMode.Bilinear;
 
 		public virtual int width
 		{
