@@ -41,7 +41,6 @@ namespace UnityEngine
 		public string name;
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public float weight;
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -171,7 +170,6 @@ namespace UnityEngine
 			if (!state.Playing)
 				state.time = state.speed < 0f ? state.length : 0f;
 			state.enabled = true;
-			state.weight = 1f;
 			return true;
 		}
 

@@ -6,8 +6,10 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
+		// Samples per second.
+		internal const int Frequency = 44100;
+
 		public float length;
-		public int frequency = 44100;
 	}
 
 	public class AudioSource : Behaviour
@@ -48,8 +50,8 @@ namespace UnityEngine
 
 		public int timeSamples
 		{
-			get { return (int)(time * (clip != null ? clip.frequency : 44100)); }
-			set { time = (float)value / (clip != null ? clip.frequency : 44100); }
+			get { return (int)(time * AudioClip.Frequency); }
+			set { time = (float)value / AudioClip.Frequency; }
 		}
 
 		public void Play()

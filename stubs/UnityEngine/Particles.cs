@@ -22,6 +22,8 @@ namespace UnityEngine
 			public uint randomSeed;
 		}
 
+		const int MaxParticles = 1000;
+
 		readonly List<Particle> m_vParticles = new List<Particle>();
 		bool m_bPlaying = true;
 		bool m_bPaused;
@@ -36,7 +38,6 @@ namespace UnityEngine
 		public float startLifetime = 5f;
 		public float startSpeed = 5f;
 		public float startRotation;
-		public int maxParticles = 1000;
 
 		public bool isPlaying { get { return m_bPlaying && !m_bPaused; } }
 
@@ -84,7 +85,7 @@ namespace UnityEngine
 		public void Emit(int count)
 		{
 			Vector3 pos = simulationSpace == ParticleSystemSimulationSpace.World ? transform.position : Vector3.zero;
-			for (int i = 0; i < count && m_vParticles.Count < maxParticles; i++)
+			for (int i = 0; i < count && m_vParticles.Count < MaxParticles; i++)
 				m_vParticles.Add(new Particle
 				{
 					position = pos,

@@ -4,25 +4,16 @@ using System;
 
 namespace UnityEngine
 {
+	// The game reads nothing of a hit: the collider and distance are kept for Physics.Raycast.
 	public struct RaycastHit
 	{
 		internal Collider m_Collider;
-
-		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
-
-		public Collider collider { get { return m_Collider; } }
-
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
+		internal float m_fDistance;
 	}
 
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 
 		public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
 
@@ -34,22 +25,18 @@ namespace UnityEngine
 			Vector3 o = transform.InverseTransformPoint(ray.origin);
 			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
 			float t;
-			Vector3 n;
-			if (!LocalRaycast(o, d, out t, out n))
+			if (!LocalRaycast(o, d, out t))
 				return false;
-			Vector3 point = transform.TransformPoint(o + d * t);
-			float dist = Vector3.Distance(ray.origin, point);
+			float dist = Vector3.Distance(ray.origin, transform.TransformPoint(o + d * t));
 			if (dist > maxDistance)
 				return false;
 			hitInfo.m_Collider = this;
-			hitInfo.point = point;
-			hitInfo.distance = dist;
-			hitInfo.normal = (transform.TransformPoint(o + d * t + n) - point).normalized;
+			hitInfo.m_fDistance = dist;
 			return true;
 		}
 
-		// Local ray (origin o, direction d): parameter t of the first hit at t >= 0 and the local normal there.
-		internal abstract bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal);
+		// Local ray (origin o, direction d): parameter t >= 0 of the first hit (0 when o is inside).
+		internal abstract bool LocalRaycast(Vector3 o, Vector3 d, out float t);
 	}
 
 	public class BoxCollider : Collider
@@ -57,13 +44,10 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
-		internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal)
+		internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t)
 		{
 			float tMin = 0f, tMax = float.PositiveInfinity;
-			int axisMin = -1;
-			float signMin = 0f;
 			t = 0f;
-			normal = Vector3.zero;
 			for (int i = 0; i < 3; i++)
 			{
 				float lo = center[i] - Math.Abs(size[i]) * 0.5f, hi = center[i] + Math.Abs(size[i]) * 0.5f;
@@ -74,28 +58,12 @@ namespace UnityEngine
 					continue;
 				}
 				float t1 = (lo - o[i]) / d[i], t2 = (hi - o[i]) / d[i];
-				float sign = -1f;
-				if (t1 > t2)
-				{
-					float s = t1;
-					t1 = t2;
-					t2 = s;
-					sign = 1f;
-				}
-				if (t1 > tMin)
-				{
-					tMin = t1;
-					axisMin = i;
-					signMin = sign;
-				}
-				tMax = Math.Min(tMax, t2);
+				tMin = Math.Max(tMin, Math.Min(t1, t2));
+				tMax = Math.Min(tMax, Math.Max(t1, t2));
 				if (tMin > tMax)
 					return false;
 			}
 			t = tMin;
-			// A ray starting inside the box hits at its origin.
-			if (axisMin >= 0)
-				normal[axisMin] = signMin;
 			return true;
 		}
 	}
@@ -105,10 +73,9 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 
-		internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal)
+		internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t)
 		{
 			t = 0f;
-			normal = Vector3.zero;
 			Vector3 m = o - center;
 			float a = Vector3.Dot(d, d), b = Vector3.Dot(m, d), c = Vector3.Dot(m, m) - radius * radius;
 			if (a <= 0f)
@@ -120,8 +87,7 @@ namespace UnityEngine
 			float t0 = (-b - s) / a, t1 = (-b + s) / a;
 			if (t1 < 0f)
 				return false;
-			t = t0 >= 0f ? t0 : 0f;
-			normal = (o + d * t - center).normalized;
+			t = Math.Max(t0, 0f);
 			return true;
 		}
 	}
@@ -153,7 +119,7 @@ namespace UnityEngine
 			{
 				Collider c = (Collider)o;
 				RaycastHit hit;
-				if (c.enabled && c.Raycast(ray, out hit, maxDistance) && (!found || hit.distance < hitInfo.distance))
+				if (c.enabled && c.Raycast(ray, out hit, maxDistance) && (!found || hit.m_fDistance < hitInfo.m_fDistance))
 				{
 					hitInfo = hit;
 					found = true;

@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public enum RenderTextureFormat { ARGB32 = 0, RGB565 = 4, Default = 7 }
 
@@ -582,17 +582,9 @@ namespace UnityEngine
 		public float mipMapBias;
 		public FilterMode filterMode = FilterMode.Bilinear;
 
-		public virtual int width
-		{
-			get { return m_nWidth; }
-			set { m_nWidth = value; }
-		}
+		public int width { get { return m_nWidth; } }
 
-		public virtual int height
-		{
-			get { return m_nHeight; }
-			set { m_nHeight = value; }
-		}
+		public int height { get { return m_nHeight; } }
 	}
 
 	// Pixels are held (RGBA, rows from the bottom); nothing is uploaded.
@@ -646,8 +638,6 @@ namespace UnityEngine
 
 		// Nothing is rendered: the pixels read stay as they are.
 		public void ReadPixels(Rect source, int destX, int destY) { }
-
-		public void Apply() { }
 
 		public byte[] EncodeToPNG()
 		{
