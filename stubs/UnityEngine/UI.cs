@@ -1,14 +1,10 @@
-// Stand-in for the Unity engine's UI (UnityEngine.UI: Image, Text, Button, Slider, Toggle, Scrollbar, InputField)
-// and the canvas group; values are held, nothing is drawn.
+// Stand-in for the Unity engine's UI (UnityEngine.UI: Image, Text, Slider, Toggle, InputField) and the canvas
+// group; values are held, nothing is drawn.
 namespace UnityEngine
 {
 	public class CanvasGroup : Component
 	{
 		public float alpha = 1f;
-	}
-
-	public class Canvas : Behaviour
-	{
 	}
 }
 
@@ -28,10 +24,6 @@ namespace UnityEngine.UI
 		public string text = "";
 	}
 
-	public class Button : MonoBehaviour
-	{
-	}
-
 	public class Slider : MonoBehaviour
 	{
 		public float value;
@@ -40,10 +32,6 @@ namespace UnityEngine.UI
 	public class Toggle : MonoBehaviour
 	{
 		public bool isOn;
-	}
-
-	public class Scrollbar : MonoBehaviour
-	{
 	}
 
 	public class InputField : MonoBehaviour
