@@ -92,7 +92,7 @@ namespace UnityEngine
 		// Half extents of the view at the given distance in front of the camera.
 		void HalfSize(float distance, out float halfW, out float halfH)
 		{
-			halfH = orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			halfH = orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			halfW = halfH * aspect;
 		}
 
@@ -150,15 +150,23 @@ namespace UnityEngine
 			Vector3 n01 = camera.ViewportToWorldPoint(new Vector3(0f, 1f, n)), n11 = camera.ViewportToWorldPoint(new Vector3(1f, 1f, n));
 			Vector3 f00 = camera.ViewportToWorldPoint(new Vector3(0f, 0f, f)), f10 = camera.ViewportToWorldPoint(new Vector3(1f, 0f, f));
 			Vector3 f01 = camera.ViewportToWorldPoint(new Vector3(0f, 1f, f));
+			Vector3 fwd = camera.transform.forward;
 			return new Plane[]
 			{
-				new Plane(n00, n01, f00),
-				new Plane(n10, f10, n11),
-				new Plane(n00, f00, n10),
-				new Plane(n01, n11, f01),
-				new Plane(camera.transform.forward, n00),
-				new Plane(-camera.transform.forward, f00)
+				Through(n00, n01, f00),
+				Through(n10, f10, n11),
+				Through(n00, f00, n10),
+				Through(n01, n11, f01),
+				new Plane(fwd, -Vector3.Dot(fwd, n00)),
+				new Plane(-fwd, Vector3.Dot(fwd, f00))
 			};
+		}
+
+		// The plane through three points, normal Cross(b - a, c - a).
+		static Plane Through(Vector3 a, Vector3 b, Vector3 c)
+		{
+			Vector3 n = Vector3.Cross(b - a, c - a).normalized;
+			return new Plane(n, -Vector3.Dot(n, a));
 		}
 	}
 
@@ -249,10 +257,10 @@ namespace UnityEngine
 					return new Bounds(transform.position, Vector3.zero);
 				Bounds local = mf.sharedMesh.bounds;
 				Vector3 c = local.center, e = local.extents;
-				Bounds b = new Bounds(transform.TransformPoint(c), Vector3.zero);
+				Vector3[] corners = new Vector3[8];
 				for (int i = 0; i < 8; i++)
-					b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
-				return b;
+					corners[i] = transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z));
+				return Mesh.BoundsOf(corners);
 			}
 		}
 	}
@@ -418,15 +426,23 @@ namespace UnityEngine
 
 		public void RecalculateBounds()
 		{
-			if (m_vVertices.Length == 0)
+			bounds = BoundsOf(m_vVertices);
+		}
+
+		// The smallest box holding the points.
+		internal static Bounds BoundsOf(Vector3[] points)
+		{
+			Bounds b = new Bounds();
+			if (points.Length == 0)
+				return b;
+			Vector3 min = points[0], max = points[0];
+			foreach (Vector3 p in points)
 			{
-				bounds = new Bounds();
-				return;
+				min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
+				max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
 			}
-			Bounds b = new Bounds(m_vVertices[0], Vector3.zero);
-			foreach (Vector3 p in m_vVertices)
-				b.Encapsulate(p);
-			bounds = b;
+			b.SetMinMax(min, max);
+			return b;
 		}
 
 		// Face normals of the triangles, averaged at each vertex.
@@ -611,30 +627,27 @@ namespace UnityEngine
 		public Color GetPixel(int x, int y)
 		{
 			if (m_vPixels.Length == 0)
-				return Color.clear;
+				return new Color(0f, 0f, 0f, 0f);
 			x = Math.Clamp(x, 0, m_nWidth - 1);
 			y = Math.Clamp(y, 0, m_nHeight - 1);
-			return m_vPixels[y * m_nWidth + x];
+			return ToColor(m_vPixels[y * m_nWidth + x]);
 		}
 
 		public Color GetPixelBilinear(float u, float v)
 		{
 			if (m_vPixels.Length == 0)
-				return Color.clear;
+				return new Color(0f, 0f, 0f, 0f);
 			float x = u * m_nWidth - 0.5f, y = v * m_nHeight - 0.5f;
 			int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
 			float fx = x - x0, fy = y - y0;
-			Color a = Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
-			Color b = Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
-			return Lerp(a, b, fy);
+			Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
+			Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
+			return Color.Lerp(a, b, fy);
 		}
 
-		static Color Lerp(Color a, Color b, float t)
-		{
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
+		static Color ToColor(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 
-		public Color[] GetPixels() { return Array.ConvertAll(m_vPixels, c => (Color)c); }
+		public Color[] GetPixels() { return Array.ConvertAll(m_vPixels, ToColor); }
 
 		// Nothing is rendered: the pixels read stay as they are.
 		public void ReadPixels(Rect source, int destX, int destY) { }
