@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using IDFX;
-using IDTools;
 
 public class DialogSelectStage : TDialog
 {

@@ -1,4 +1,3 @@
-using TWCore;
 using UnityEngine;
 using MineTra;
 

@@ -1,4 +1,3 @@
-using TWCore;
 using UnityEngine;
 
 public class PanelPurchaseAvatarConfirm : MonoBehaviour

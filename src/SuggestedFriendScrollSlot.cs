@@ -1,5 +1,4 @@
 using UnityEngine;
-using TWCore;
 
 public class SuggestedFriendScrollSlot 
     : MonoBehaviour
