@@ -65,7 +65,8 @@ public class TSingleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 	}
 
-	private void Start()
+	// A subclass with its own Start calls base.Start() to keep SingletonStart.
+	protected virtual void Start()
 	{
 		if (!m_bSingletonStarted && ReferenceEquals(m_Instance, this))
 		{
