@@ -1,0 +1,236 @@
+// Stands in for the Prime31 Facebook plugin's Graph API client (Facebook.instance). Requests answer
+// on the next frame from memory: "me" is the local player, there are no friends, and the scores
+// the player posts are kept and read back.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+namespace Prime31
+{
+	public class Facebook
+	{
+		static Facebook s_Instance;
+		// Score the local player posted; -1 when none.
+		static long s_lScore = -1;
+
+		const string NOT_LOGGED_IN = "The session is not open";
+
+		public static Facebook instance
+		{
+			get
+			{
+				if (s_Instance == null)
+					s_Instance = new Facebook();
+				return s_Instance;
+			}
+		}
+
+		internal static void Clear()
+		{
+			s_lScore = -1;
+		}
+
+		public void checkSessionValidityOnServer(Action<bool> completionHandler)
+		{
+			PluginFrame.Post(() => completionHandler(FacebookAndroid.SessionOpen));
+		}
+
+		public void getMe(Action<string, FacebookMeResult> completionHandler)
+		{
+			PluginFrame.Post(() =>
+			{
+				if (!FacebookAndroid.SessionOpen)
+				{
+					completionHandler(NOT_LOGGED_IN, null);
+					return;
+				}
+				FacebookMeResult me = new FacebookMeResult();
+				me.id = PluginSettings.LocalPlayerId;
+				me.name = PluginSettings.LocalPlayerName;
+				completionHandler(null, me);
+			});
+		}
+
+		// The local player has no friends.
+		public void getFriends(Action<string, FacebookFriendsResult> completionHandler)
+		{
+			PluginFrame.Post(() =>
+			{
+				if (FacebookAndroid.SessionOpen)
+					completionHandler(null, new FacebookFriendsResult());
+				else
+					completionHandler(NOT_LOGGED_IN, null);
+			});
+		}
+
+		public void getSessionPermissionsOnServer(Action<string, List<string>> completionHandler)
+		{
+			PluginFrame.Post(() =>
+			{
+				if (FacebookAndroid.SessionOpen)
+					completionHandler(null, new List<string>(FacebookAndroid.Permissions));
+				else
+					completionHandler(NOT_LOGGED_IN, null);
+			});
+		}
+
+		public void graphRequest(string graphPath, Action<string, object> completionHandler)
+		{
+			graphRequest(graphPath, HTTPVerb.GET, null, completionHandler);
+		}
+
+		public void graphRequest(string graphPath, HTTPVerb httpMethod, Action<string, object> completionHandler)
+		{
+			graphRequest(graphPath, httpMethod, null, completionHandler);
+		}
+
+		public void graphRequest(string graphPath, HTTPVerb httpMethod, Dictionary<string, object> parameters, Action<string, object> completionHandler)
+		{
+			Dictionary<string, object> vParams = parameters != null ? new Dictionary<string, object>(parameters) : new Dictionary<string, object>();
+			PluginFrame.Post(() =>
+			{
+				string strError;
+				object result = Answer(graphPath ?? string.Empty, httpMethod, vParams, out strError);
+				completionHandler(strError, result);
+			});
+		}
+
+		// Answers the requests the game makes: users by id, and the local player's score.
+		static object Answer(string strPath, HTTPVerb verb, Dictionary<string, object> vParams, out string strError)
+		{
+			strError = null;
+			if (!FacebookAndroid.SessionOpen)
+			{
+				strError = NOT_LOGGED_IN;
+				return null;
+			}
+			string strLocal = PluginSettings.LocalPlayerId;
+			strPath = strPath.Trim('/');
+			if (strPath.Length == 0 && vParams.ContainsKey("ids"))
+			{
+				// Each known user under its id; only the local player is known.
+				GraphObject users = new GraphObject();
+				foreach (string strId in Convert.ToString(vParams["ids"], CultureInfo.InvariantCulture).Split(','))
+					if (strId.Trim() == strLocal)
+						users[strLocal] = LocalUser();
+				return users;
+			}
+			if (strPath == "me/scores" && verb == HTTPVerb.POST)
+			{
+				object score;
+				long lScore;
+				if (!vParams.TryGetValue("score", out score) || !long.TryParse(Convert.ToString(score, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out lScore))
+				{
+					strError = "A score is required";
+					return null;
+				}
+				s_lScore = lScore;
+				GraphObject ok = new GraphObject();
+				ok["success"] = true;
+				return ok;
+			}
+			if (verb == HTTPVerb.GET && (strPath == "me/scores" || strPath.EndsWith("/scores")))
+			{
+				// The app's scores: the local player's, if posted.
+				GraphList vData = new GraphList();
+				if (s_lScore >= 0)
+				{
+					GraphObject entry = new GraphObject();
+					entry["user"] = LocalUser();
+					entry["score"] = s_lScore;
+					vData.Add(entry);
+				}
+				GraphObject scores = new GraphObject();
+				scores["data"] = vData;
+				return scores;
+			}
+			strError = "Unsupported request: " + verb + " " + strPath;
+			return null;
+		}
+
+		static GraphObject LocalUser()
+		{
+			GraphObject user = new GraphObject();
+			user["id"] = PluginSettings.LocalPlayerId;
+			user["name"] = PluginSettings.LocalPlayerName;
+			return user;
+		}
+
+		// A Graph API answer: a dictionary whose text is its JSON.
+		class GraphObject : Dictionary<string, object>
+		{
+			public override string ToString()
+			{
+				StringBuilder sb = new StringBuilder();
+				Write(sb, this);
+				return sb.ToString();
+			}
+		}
+
+		class GraphList : List<object>
+		{
+			public override string ToString()
+			{
+				StringBuilder sb = new StringBuilder();
+				Write(sb, this);
+				return sb.ToString();
+			}
+		}
+
+		static void Write(StringBuilder sb, object value)
+		{
+			if (value == null)
+				sb.Append("null");
+			else if (value is string)
+				WriteString(sb, (string)value);
+			else if (value is bool)
+				sb.Append((bool)value ? "true" : "false");
+			else if (value is Dictionary<string, object>)
+			{
+				sb.Append('{');
+				bool bFirst = true;
+				foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)value)
+				{
+					if (!bFirst)
+						sb.Append(',');
+					bFirst = false;
+					WriteString(sb, kv.Key);
+					sb.Append(':');
+					Write(sb, kv.Value);
+				}
+				sb.Append('}');
+			}
+			else if (value is List<object>)
+			{
+				sb.Append('[');
+				bool bFirst = true;
+				foreach (object item in (List<object>)value)
+				{
+					if (!bFirst)
+						sb.Append(',');
+					bFirst = false;
+					Write(sb, item);
+				}
+				sb.Append(']');
+			}
+			else
+				sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
+		}
+
+		static void WriteString(StringBuilder sb, string s)
+		{
+			sb.Append('"');
+			foreach (char c in s)
+			{
+				if (c == '"' || c == '\\')
+					sb.Append('\\').Append(c);
+				else if (c < ' ')
+					sb.Append("\\u").Append(((int)c).ToString("x4"));
+				else
+					sb.Append(c);
+			}
+			sb.Append('"');
+		}
+	}
+}

@@ -1,0 +1,37 @@
+// Settings for the plugin stand-ins, set by the host or tests: who the local player is, how a
+// sign-in ends and whether ads are served.
+
+public enum PluginSignInResult
+{
+	Succeed,
+	Fail,
+	Cancel
+}
+
+public static class PluginSettings
+{
+	// Name of the local player on the game service and Facebook.
+	public static string LocalPlayerName = "Player";
+
+	// Id of the local player on the game service and Facebook.
+	public static string LocalPlayerId = "1000001";
+
+	// How a sign-in ends (game service and Facebook).
+	public static PluginSignInResult SignInResult = PluginSignInResult.Succeed;
+
+	// False: no ad is ready and loading one fails.
+	public static bool AdsAvailable = true;
+
+	// Back to the defaults; also forgets what the services keep in memory (sign-ins, scores,
+	// achievements, events, sessions).
+	public static void Reset()
+	{
+		LocalPlayerName = "Player";
+		LocalPlayerId = "1000001";
+		SignInResult = PluginSignInResult.Succeed;
+		AdsAvailable = true;
+		PluginFrame.Clear();
+		Prime31.PlayGameServices.Clear();
+		Prime31.FacebookAndroid.Clear();
+	}
+}
