@@ -6,8 +6,10 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
+		// Samples per second.
+		internal const int Frequency = 44100;
+
 		public float length;
-		public int frequency = 44100;
 	}
 
 	public class AudioSource : Behaviour
@@ -48,8 +50,8 @@ namespace UnityEngine
 
 		public int timeSamples
 		{
-			get { return (int)(time * (clip != null ? clip.frequency : 44100)); }
-			set { time = (float)value / (clip != null ? clip.frequency : 44100); }
+			get { return (int)(time * AudioClip.Frequency); }
+			set { time = (float)value / AudioClip.Frequency; }
 		}
 
 		public void Play()
@@ -60,6 +62,9 @@ namespace UnityEngine
 			m_bPaused = false;
 			time = 0f;
 		}
+
+		// The delay (in samples of 44.1 kHz) is not waited for.
+		public void Play(ulong delay) { Play(); }
 
 		public void Pause()
 		{

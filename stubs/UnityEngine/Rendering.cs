@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
 	public enum RenderTextureFormat { ARGB32 = 0, RGB565 = 4, Default = 7 }
 
@@ -92,7 +92,7 @@ namespace UnityEngine
 		// Half extents of the view at the given distance in front of the camera.
 		void HalfSize(float distance, out float halfW, out float halfH)
 		{
-			halfH = orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			halfH = orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			halfW = halfH * aspect;
 		}
 
@@ -150,15 +150,23 @@ namespace UnityEngine
 			Vector3 n01 = camera.ViewportToWorldPoint(new Vector3(0f, 1f, n)), n11 = camera.ViewportToWorldPoint(new Vector3(1f, 1f, n));
 			Vector3 f00 = camera.ViewportToWorldPoint(new Vector3(0f, 0f, f)), f10 = camera.ViewportToWorldPoint(new Vector3(1f, 0f, f));
 			Vector3 f01 = camera.ViewportToWorldPoint(new Vector3(0f, 1f, f));
+			Vector3 fwd = camera.transform.forward;
 			return new Plane[]
 			{
-				new Plane(n00, n01, f00),
-				new Plane(n10, f10, n11),
-				new Plane(n00, f00, n10),
-				new Plane(n01, n11, f01),
-				new Plane(camera.transform.forward, n00),
-				new Plane(-camera.transform.forward, f00)
+				Through(n00, n01, f00),
+				Through(n10, f10, n11),
+				Through(n00, f00, n10),
+				Through(n01, n11, f01),
+				new Plane(fwd, -Vector3.Dot(fwd, n00)),
+				new Plane(-fwd, Vector3.Dot(fwd, f00))
 			};
+		}
+
+		// The plane through three points, normal Cross(b - a, c - a).
+		static Plane Through(Vector3 a, Vector3 b, Vector3 c)
+		{
+			Vector3 n = Vector3.Cross(b - a, c - a).normalized;
+			return new Plane(n, -Vector3.Dot(n, a));
 		}
 	}
 
@@ -202,7 +210,11 @@ namespace UnityEngine
 				Instance();
 				return sharedMaterial;
 			}
-			set { sharedMaterial = value; }
+			set
+			{
+				sharedMaterial = value;
+				m_bInstanced = true;
+			}
 		}
 
 		public Material[] materials
@@ -212,7 +224,11 @@ namespace UnityEngine
 				Instance();
 				return sharedMaterials;
 			}
-			set { sharedMaterials = value; }
+			set
+			{
+				sharedMaterials = value;
+				m_bInstanced = true;
+			}
 		}
 
 		void Instance()
@@ -241,10 +257,10 @@ namespace UnityEngine
 					return new Bounds(transform.position, Vector3.zero);
 				Bounds local = mf.sharedMesh.bounds;
 				Vector3 c = local.center, e = local.extents;
-				Bounds b = new Bounds(transform.TransformPoint(c), Vector3.zero);
+				Vector3[] corners = new Vector3[8];
 				for (int i = 0; i < 8; i++)
-					b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
-				return b;
+					corners[i] = transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z));
+				return Mesh.BoundsOf(corners);
 			}
 		}
 	}
@@ -305,26 +321,63 @@ namespace UnityEngine
 				}
 				return m_Mesh;
 			}
-			set { sharedMesh = value; }
+			set
+			{
+				m_Mesh = value;
+				m_bInstanced = true;
+			}
 		}
 	}
 
+	// Arrays are copied in and out, as the engine does.
 	public class Mesh : Object
 	{
 		Vector3[] m_vVertices = new Vector3[0];
+		Vector3[] m_vNormals = new Vector3[0];
+		Vector2[] m_vUV = new Vector2[0];
+		Vector2[] m_vUV1 = new Vector2[0];
+		Vector2[] m_vUV2 = new Vector2[0];
+		Color[] m_vColors = new Color[0];
 		int[][] m_vTriangles = { new int[0] };
 
-		public Vector3[] normals = new Vector3[0];
-		public Vector2[] uv = new Vector2[0];
-		public Vector2[] uv1 = new Vector2[0];
-		public Vector2[] uv2 = new Vector2[0];
-		public Color[] colors = new Color[0];
 		public Bounds bounds;
+
+		static T[] Copy<T>(T[] v) { return v != null ? (T[])v.Clone() : new T[0]; }
+
+		public Vector3[] normals
+		{
+			get { return Copy(m_vNormals); }
+			set { m_vNormals = Copy(value); }
+		}
+
+		public Vector2[] uv
+		{
+			get { return Copy(m_vUV); }
+			set { m_vUV = Copy(value); }
+		}
+
+		public Vector2[] uv1
+		{
+			get { return Copy(m_vUV1); }
+			set { m_vUV1 = Copy(value); }
+		}
+
+		public Vector2[] uv2
+		{
+			get { return Copy(m_vUV2); }
+			set { m_vUV2 = Copy(value); }
+		}
+
+		public Color[] colors
+		{
+			get { return Copy(m_vColors); }
+			set { m_vColors = Copy(value); }
+		}
 
 		public Vector3[] vertices
 		{
-			get { return (Vector3[])m_vVertices.Clone(); }
-			set { m_vVertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
+			get { return Copy(m_vVertices); }
+			set { m_vVertices = Copy(value); }
 		}
 
 		public int vertexCount { get { return m_vVertices.Length; } }
@@ -351,39 +404,45 @@ namespace UnityEngine
 					v.AddRange(t);
 				return v.ToArray();
 			}
-			set { m_vTriangles = new int[][] { value != null ? (int[])value.Clone() : new int[0] }; }
+			set { m_vTriangles = new int[][] { Copy(value) }; }
 		}
 
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh >= m_vTriangles.Length)
 				subMeshCount = submesh + 1;
-			m_vTriangles[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
+			m_vTriangles[submesh] = Copy(triangles);
 		}
 
 		public void Clear()
 		{
 			m_vVertices = new Vector3[0];
+			m_vNormals = new Vector3[0];
+			m_vUV = m_vUV1 = m_vUV2 = new Vector2[0];
+			m_vColors = new Color[0];
 			m_vTriangles = new int[][] { new int[0] };
-			normals = new Vector3[0];
-			uv = new Vector2[0];
-			uv1 = new Vector2[0];
-			uv2 = new Vector2[0];
-			colors = new Color[0];
 			bounds = new Bounds();
 		}
 
 		public void RecalculateBounds()
 		{
-			if (m_vVertices.Length == 0)
+			bounds = BoundsOf(m_vVertices);
+		}
+
+		// The smallest box holding the points.
+		internal static Bounds BoundsOf(Vector3[] points)
+		{
+			Bounds b = new Bounds();
+			if (points.Length == 0)
+				return b;
+			Vector3 min = points[0], max = points[0];
+			foreach (Vector3 p in points)
 			{
-				bounds = new Bounds();
-				return;
+				min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
+				max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
 			}
-			Bounds b = new Bounds(m_vVertices[0], Vector3.zero);
-			foreach (Vector3 p in m_vVertices)
-				b.Encapsulate(p);
-			bounds = b;
+			b.SetMinMax(min, max);
+			return b;
 		}
 
 		// Face normals of the triangles, averaged at each vertex.
@@ -401,22 +460,23 @@ namespace UnityEngine
 			}
 			for (int i = 0; i < n.Length; i++)
 				n[i] = n[i].normalized;
-			normals = n;
+			m_vNormals = n;
 		}
 
 		public void Optimize() { }
 
 		internal Mesh Copy()
 		{
+			// The arrays are never changed in place, so the copy may share them.
 			Mesh m = new Mesh();
 			m.name = name;
-			m.m_vVertices = (Vector3[])m_vVertices.Clone();
-			m.m_vTriangles = Array.ConvertAll(m_vTriangles, t => (int[])t.Clone());
-			m.normals = (Vector3[])normals.Clone();
-			m.uv = (Vector2[])uv.Clone();
-			m.uv1 = (Vector2[])uv1.Clone();
-			m.uv2 = (Vector2[])uv2.Clone();
-			m.colors = (Color[])colors.Clone();
+			m.m_vVertices = m_vVertices;
+			m.m_vNormals = m_vNormals;
+			m.m_vUV = m_vUV;
+			m.m_vUV1 = m_vUV1;
+			m.m_vUV2 = m_vUV2;
+			m.m_vColors = m_vColors;
+			m.m_vTriangles = (int[][])m_vTriangles.Clone();
 			m.bounds = bounds;
 			return m;
 		}
@@ -536,18 +596,11 @@ namespace UnityEngine
 		internal int m_nHeight;
 
 		public float mipMapBias;
+		public FilterMode filterMode = FilterMode.Bilinear;
 
-		public virtual int width
-		{
-			get { return m_nWidth; }
-			set { m_nWidth = value; }
-		}
+		public int width { get { return m_nWidth; } }
 
-		public virtual int height
-		{
-			get { return m_nHeight; }
-			set { m_nHeight = value; }
-		}
+		public int height { get { return m_nHeight; } }
 	}
 
 	// Pixels are held (RGBA, rows from the bottom); nothing is uploaded.
@@ -574,35 +627,30 @@ namespace UnityEngine
 		public Color GetPixel(int x, int y)
 		{
 			if (m_vPixels.Length == 0)
-				return Color.clear;
+				return new Color(0f, 0f, 0f, 0f);
 			x = Math.Clamp(x, 0, m_nWidth - 1);
 			y = Math.Clamp(y, 0, m_nHeight - 1);
-			return m_vPixels[y * m_nWidth + x];
+			return ToColor(m_vPixels[y * m_nWidth + x]);
 		}
 
 		public Color GetPixelBilinear(float u, float v)
 		{
 			if (m_vPixels.Length == 0)
-				return Color.clear;
+				return new Color(0f, 0f, 0f, 0f);
 			float x = u * m_nWidth - 0.5f, y = v * m_nHeight - 0.5f;
 			int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
 			float fx = x - x0, fy = y - y0;
-			Color a = Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
-			Color b = Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
-			return Lerp(a, b, fy);
+			Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
+			Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
+			return Color.Lerp(a, b, fy);
 		}
 
-		static Color Lerp(Color a, Color b, float t)
-		{
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
+		static Color ToColor(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 
-		public Color[] GetPixels() { return Array.ConvertAll(m_vPixels, c => (Color)c); }
+		public Color[] GetPixels() { return Array.ConvertAll(m_vPixels, ToColor); }
 
 		// Nothing is rendered: the pixels read stay as they are.
 		public void ReadPixels(Rect source, int destX, int destY) { }
-
-		public void Apply() { }
 
 		public byte[] EncodeToPNG()
 		{
