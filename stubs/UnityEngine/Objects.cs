@@ -284,6 +284,15 @@ namespace UnityEngine
 
 		public static GameObject Find(string name) { return Scene.Find(name); }
 
+		// A primitive holds its renderer and an empty mesh: nothing is drawn.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
 		public static GameObject FindGameObjectWithTag(string tag)

@@ -177,6 +177,7 @@ namespace UnityEngine
 
 		public bool enabled = true;
 		public int sortingOrder;
+		public int sortingLayerID;
 
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
@@ -623,6 +624,9 @@ namespace UnityEngine
 			m_nHeight = Math.Max(height, 0);
 			m_vPixels = new Color32[m_nWidth * m_nHeight];
 		}
+
+		// Pixels are held as they are set: there is nothing to upload.
+		public void Apply() { }
 
 		public Color GetPixel(int x, int y)
 		{

@@ -159,7 +159,11 @@ namespace UnityEngine
 			return new Vector3(m_vLocalScale.x != 0f ? p.x / m_vLocalScale.x : 0f, m_vLocalScale.y != 0f ? p.y / m_vLocalScale.y : 0f, m_vLocalScale.z != 0f ? p.z / m_vLocalScale.z : 0f);
 		}
 
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+
+		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
 
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
