@@ -9,7 +9,8 @@ namespace MineTra
 	{
 		/// <summary>
 		/// Renders the cameras, in the given order (each over the previous, as on screen), into one
-		/// picture of the given size and returns it; null cameras are skipped.
+		/// picture of the given size and returns it (read back for saving, not uploaded for drawing);
+		/// null cameras are skipped.
 		/// </summary>
 		static public Texture2D GetScreenShot(Camera[] vCameras, int nWidth, int nHeight, int nDepthBuffer)
 		{
@@ -36,7 +37,6 @@ namespace MineTra
 			RenderTexture.active = coTarget;
 			Texture2D coTexture = new Texture2D(nWidth, nHeight, TextureFormat.ARGB32, false);
 			coTexture.ReadPixels(new Rect(0, 0, nWidth, nHeight), 0, 0);
-			coTexture.Apply();
 
 			RenderTexture.active = coOldActive;
 			RenderTexture.ReleaseTemporary(coTarget);
