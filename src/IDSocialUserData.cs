@@ -1,5 +1,4 @@
 using System;
-using System.Text.Json.Serialization;
 using UnityEngine;
 
 /// <summary>
@@ -21,15 +20,9 @@ public class IDSocialUserData
 	public long		_Value;
 	public bool		_IsFriend;
 
+	// The downloaded picture: not stored.
 	[NonSerialized]
-	private Texture2D m_Avatar;
-
-	[JsonIgnore]
-	public Texture2D Avatar
-	{
-		get { return m_Avatar; }
-		set { m_Avatar = value; }
-	}
+	public Texture2D Avatar;
 
 	public IDSocialUserData()
 	{

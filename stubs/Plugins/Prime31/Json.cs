@@ -202,6 +202,8 @@ namespace Prime31
 			Type type = obj.GetType();
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
+				if (f.IsNotSerialized)
+					continue;
 				sb.Append(first ? "" : ",");
 				first = false;
 				WriteString(sb, f.Name);
