@@ -5,7 +5,8 @@ using UnityEngine;
 /// The game's side of in-app purchases. It listens to the store's purchase events
 /// (IDInAppManager) and turns the bought products into what they grant: the remove-ads, stars
 /// multiplier and hangar upgrade flags, kept in secure prefs across runs, and the stars of a pack.
-/// Nothing is granted any other way. SystemManager adds it beside the store wrapper.
+/// Nothing is granted any other way. SystemManager adds it beside the store wrapper; it adds the
+/// support tool's restore (IDRefundator) beside itself.
 /// </summary>
 public class BillingManager : TSingleton<BillingManager>
 {
@@ -58,6 +59,10 @@ public class BillingManager : TSingleton<BillingManager>
 			IDInAppManager.EventPurchaseSuccesfull		+= EvPurchaseSuccesfull;
 			IDInAppManager.EventPurchaseFailed			+= EvPurchaseFailed;
 			IDInAppManager.EventPurchaseRevokeSuccess	+= EvPurchaseRevokeSuccess;
+
+			// The support tool's restore comes with the purchases
+			if (!IDRefundator.IsSingletonCreated)
+				gameObject.AddComponent<IDRefundator>();
 		}
 	}
 
