@@ -48,7 +48,7 @@ public class GiftsManager : TSingleton<GiftsManager>
 	// Gifts are switched on by the remote config
 	public bool Unlocked
 	{
-		get { return SimpleConfigManager.IsSingletonCreated && SimpleConfigManager.Container.GiftsEnabled && TimeToGetGift > 0.0f; }
+		get { return Config != null && Config.GiftsEnabled && TimeToGetGift > 0.0f; }
 	}
 
 	// The wait is over
@@ -203,9 +203,14 @@ public class GiftsManager : TSingleton<GiftsManager>
 
 	//--------------------------------------------------
 	// Time
+	private static SimpleConfigManager.ConfigContainer Config
+	{
+		get { return SimpleConfigManager.IsSingletonCreated ? SimpleConfigManager.Container : null; }
+	}
+
 	private float TimeToGetGift
 	{
-		get { return SimpleConfigManager.IsSingletonCreated ? SimpleConfigManager.Container.TimeToGetGift : 0.0f; }
+		get { return Config != null ? Config.TimeToGetGift : 0.0f; }
 	}
 
 	private double ServerNow

@@ -126,7 +126,10 @@ public class IDRefundator : TSingleton<IDRefundator>
 		}
 		if (strKey.StartsWith("MIS_"))
 		{
-			RaiseInt(strKey, PlayerPrefsWrapper.ParseInt(strValue));
+			// A mission completed in the refund is taken when not completed here (as a cloud sync)
+			int nMission = PlayerPrefsWrapper.ParseInt(strValue);
+			if ((nMission > 0 && PlayerPrefsWrapper.GetInt(strKey, 0) == 0) || nMission == 1)
+				PlayerPrefsWrapper.SetInt(strKey, nMission);
 			return;
 		}
 
