@@ -34,6 +34,9 @@ public class GiftsManager : TSingleton<GiftsManager>
 	// kept in the secure prefs
 	private double			m_dWaitStart			= double.NaN;
 
+	// Stars of the collected gift not yet handed out
+	private int				m_nStarsToHandOut		= 0;
+
 	// States last told, so each change is told once
 	private bool			m_bToldAvailable		= false;
 	private bool			m_bToldReady			= false;
@@ -68,7 +71,7 @@ public class GiftsManager : TSingleton<GiftsManager>
 		get { return PlayerPrefsWrapper.GetIntSecure(PREF_NUM_CONSUMED, 0); }
 	}
 
-	// Collects the gift: the wait starts again from now
+	// Collects the gift: its stars wait for GetStarsForAd and the wait starts again from now
 	public void ConsumeGift()
 	{
 		if (!IsGiftAvailable)
@@ -77,6 +80,7 @@ public class GiftsManager : TSingleton<GiftsManager>
 			return;
 		}
 
+		m_nStarsToHandOut = NUM_STARS_FOR_AD;
 		SetWaitStart(ServerNow);
 		PlayerPrefsWrapper.SetIntSecure(PREF_NUM_CONSUMED, NumConsumedGifts + 1);
 
@@ -87,10 +91,12 @@ public class GiftsManager : TSingleton<GiftsManager>
 			EventGiftConsumed();
 	}
 
-	// Stars a collected gift grants
+	// Hands out the stars of the gift just collected, once; 0 when no gift was collected
 	public int GetStarsForAd()
 	{
-		return NUM_STARS_FOR_AD;
+		int nStars = m_nStarsToHandOut;
+		m_nStarsToHandOut = 0;
+		return nStars;
 	}
 
 	// Time to the gift as h:mm:ss ("0:00:00" once available, "--:--:--" before the server's time)
