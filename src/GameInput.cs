@@ -298,6 +298,73 @@ public class GameInput : MonoBehaviour
         {
             UpdatedTouch(m_nPenTouchID);
         }
+
+        UpdateGamePad();
+    }
+
+    // The pads' buttons of the key map and their sticks: a pad button connects and activates the
+    // gamepad, a touch deactivates it.
+    private void UpdateGamePad()
+    {
+        if (m_bGamePadActive && (Input.touchCount > 0 || Input.GetMouseButtonDown(0)))
+        {
+            m_bGamePadActive = false;
+            if (EventGamePadDeactivated != null)
+            {
+                EventGamePadDeactivated();
+            }
+        }
+
+        foreach (var button in m_vGamePadButtonsDictionary)
+        {
+            if (Input.GetKeyDown(button.Key))
+            {
+                if (!m_bGamePadConnected)
+                {
+                    m_bGamePadConnected = true;
+                    m_nGamePadsNum = 1;
+                    if (EventGamePadConnected != null)
+                    {
+                        EventGamePadConnected();
+                    }
+                }
+                if (!m_bGamePadActive)
+                {
+                    m_bGamePadActive = true;
+                    if (EventGamePadActivated != null)
+                    {
+                        EventGamePadActivated();
+                    }
+                }
+                m_vGamePadButtonsPressedDictionary[button.Value] = true;
+                if (EventGamePadButtonPressed != null)
+                {
+                    EventGamePadButtonPressed(button.Value);
+                }
+            }
+            else if (Input.GetKeyUp(button.Key))
+            {
+                m_vGamePadButtonsPressedDictionary[button.Value] = false;
+                if (EventGamePadButtonReleased != null)
+                {
+                    EventGamePadButtonReleased(button.Value);
+                }
+            }
+        }
+
+        if (m_bGamePadActive)
+        {
+            float fH1 = Input.GetAxis("Horizontal"), fV1 = Input.GetAxis("Vertical");
+            float fH2 = Input.GetAxis("Horizontal2"), fV2 = Input.GetAxis("Vertical2");
+            if (EventGamePad1AxisUpdated != null)
+            {
+                EventGamePad1AxisUpdated(fH1, fV1, fH1 != 0f || fV1 != 0f);
+            }
+            if (EventGamePad2AxisUpdated != null)
+            {
+                EventGamePad2AxisUpdated(fH2, fV2, fH2 != 0f || fV2 != 0f);
+            }
+        }
     }
 
     private void OnTouchUp(int nTouchID, Vector3 vTouchPosition)
