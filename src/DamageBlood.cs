@@ -71,7 +71,7 @@ public class DamageBlood : MonoBehaviour
 		if (m_bGameOver)
 		{
 			if (m_ColorBlend < 1)
-				m_ColorBlend += (Time.time * _NearDeathBlinkFrequency) * 0.45f;
+				m_ColorBlend += (Time.deltaTime * _NearDeathBlinkFrequency) * 0.45f;
 			m_ColorBlend = Mathf.Min(m_ColorBlend, 1);
 		}
 		else if (m_bAlarm || nearestPlayerShield01 <= 0.25f)

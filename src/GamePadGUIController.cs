@@ -222,9 +222,9 @@ public class GamePadGUIController : MonoBehaviour
 					m_coDialog.EvGamePadGUIButtonSelected(m_BtnStartGame);
 				}
 			}
-			else if (_BtnStart != null && m_BtnStartGame.IsActive)
+			else if (_BtnStart != null && _BtnStart.IsActive)
 			{
-				m_coDialog.EvGamePadGUIButtonSelected(m_BtnStartGame);
+				m_coDialog.EvGamePadGUIButtonSelected(_BtnStart);
 			}
 		}
 		else if (m_ActiveComponent != null && m_ActiveComponent.IsActive)

@@ -1128,7 +1128,7 @@ public class IDAdsManager : TSingleton<IDAdsManager>
 
                                                 for (int i = 0; i < location._Adapters.Length; i++)
                                                 {
-                                                    if (location._Adapters[i].Adapter != null && location._Adapters[i].Adapter.IsInterstitialReady(ad_id))
+                                                    if (location._Adapters[i].Adapter != null && location._Adapters[i].Adapter.IsInterstitialReady(location._Adapters[i].GetAdID()))
                                                     {
                                                         adapter = location._Adapters[i].Adapter;
                                                         ad_id = location._Adapters[i].GetAdID();

@@ -74,6 +74,7 @@ public class ShipEquipment_Magnet : MonoBehaviour
 		CheckBonusInRange();
 		UpdateBonusInRange();
 		
+		m_fLifeTime -= Time.deltaTime;
 		if(m_fLifeTime <= 0.0f)
 			EvDeactivated();
 	}

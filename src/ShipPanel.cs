@@ -68,6 +68,8 @@ public class ShipPanel : MonoBehaviour
 		Stage.EventGameOver				+= EvGameOver;
 		Stage.EventGameCompleted		+= EvGameCompleted;
 		Stage.EventQuitGame				+= EvQuitGame;
+		Weapon_Laser.EventLaserStopped	+= EvLaserEnergyChanged;
+		DialogGamePanel.EventBtnLaserPressed += EvBtnLaserPressed;
 		DialogGamePanel.EventPauseFadeVisible += EvPauseFadeVisible;
 	}
 

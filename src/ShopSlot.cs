@@ -417,7 +417,7 @@ public class ShopSlot : MonoBehaviour
 				
 		SetBtnPlusText(LocalizationManager.singleton.GetText(m_bIsEquip ? m_CODialog._EquipTextID : m_CODialog._UpgradeTextID), GetUpgradePrice(m_nInitUpgradePoints + m_nExtraPoints).ToString(), m_CODialog._ColorBtnPlusTextCanUpgrade, m_CODialog._ColorBtnPlusTextUpgradeCanUpgrade, m_CODialog._MaterialBtnPlusStarCanUpgrade);
 		
-		SetSale(_EquipmentPrice.IsDiscountAvailable, GetUpgradePrice(m_nInitUpgradePoints) * 2, m_CODialog._ColorBtnPlusSale, m_CODialog._MaterialBtnPlusSale);
+		SetSale(_EquipmentPrice.IsDiscountAvailable, GetUpgradePrice(m_nInitUpgradePoints + m_nExtraPoints) * 2, m_CODialog._ColorBtnPlusSale, m_CODialog._MaterialBtnPlusSale);
 		
 		_BtnPlus.Enabled = true;
 		
@@ -460,7 +460,7 @@ public class ShopSlot : MonoBehaviour
 				
 		SetBtnPlusText(LocalizationManager.singleton.GetText(m_bIsEquip ? m_CODialog._EquipTextID : m_CODialog._UpgradeTextID), GetUpgradePrice(m_nInitUpgradePoints + m_nExtraPoints).ToString(), m_CODialog._ColorBtnPlusTextCanNotUpgrade, m_CODialog._ColorBtnPlusTextCanNotUpgrade, m_CODialog._MaterialBtnPlusStarCanNotUpgrade);
 			
-		SetSale(_EquipmentPrice.IsDiscountAvailable, GetUpgradePrice(m_nInitUpgradePoints) * 2, m_CODialog._ColorBtnPlusTextCanNotUpgrade, m_CODialog._MaterialBtnPlusStarCanNotUpgrade);
+		SetSale(_EquipmentPrice.IsDiscountAvailable, GetUpgradePrice(m_nInitUpgradePoints + m_nExtraPoints) * 2, m_CODialog._ColorBtnPlusTextCanNotUpgrade, m_CODialog._MaterialBtnPlusStarCanNotUpgrade);
 		
 		_BtnPlus.Enabled = false;
 		

@@ -430,7 +430,7 @@ public class Stage : MonoBehaviour
 	private void EvHideScene(string sDialogName)
 	{
 		TDialog summary = (TDialog)TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
-		summary.EvDialogEndHiding -= EvHideScene;
+		summary.EvDialogEndShowing -= EvHideScene;
 		if (m_PixelMissionEnd)
 			m_PixelMissionEnd.transform.parent = null;
 		GameCamera.singleton.EnableCameras(false, true, false);

@@ -71,7 +71,7 @@ public class StormFX : MonoBehaviour
 			GameObject gameObject = _ThunderSfx[Random.Range(0, _ThunderSfx.Length)];
 			float pitch = Random.Range(_ThunderSfxPitchMinMax.x, _ThunderSfxPitchMinMax.y);
 			float volume = Random.Range(_ThunderSfxVolumeMinMax.x, _ThunderSfxVolumeMinMax.y);
-			TSingleton<SfxManager>.singleton.PlayForced(gameObject, pitch, volume);
+			TSingleton<SfxManager>.singleton.PlayForced(gameObject, volume, pitch);
 		}
 	}
 

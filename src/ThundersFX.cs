@@ -233,7 +233,7 @@ public class ThundersFX : MonoBehaviour
             float pitch=Random.Range(_ThunderSfxPitchMinMax.x, _ThunderSfxPitchMinMax.y);
             float volume=Random.Range(_ThunderSfxVolumeMinMax.x, _ThunderSfxVolumeMinMax.y);
 
-            TSingleton<SfxManager>.singleton.PlayForced(sfx, pitch, volume);
+            TSingleton<SfxManager>.singleton.PlayForced(sfx, volume, pitch);
         }
 
         Flash(_FilterColor, _Brightness);

@@ -45,9 +45,10 @@ public class WindNode : MonoBehaviour
         }
 	}
 	
-	void OnDestroyed()
+	void OnDestroy()
 	{
-		EventDestroyed(this);
+		if (EventDestroyed!=null)
+			EventDestroyed(this);
 	}
 	
 	public void AddSpring(Vector3 vForward, float fStrength, float fDist, float fDelay)
