@@ -1,7 +1,6 @@
 // Stand-in for the smaller parts of the Unity engine that no other area covers: ScriptableObject,
-// MissingComponentException, ColorUtility, the Android
-// Java bridge (AndroidJavaObject, AndroidJavaClass: there is no Java, calls answer empty values) and the
-// UnityEngine.SocialPlatforms namespace.
+// MissingComponentException, ColorUtility, the Android Java bridge (AndroidJavaObject, AndroidJavaClass:
+// there is no Java, calls answer empty values) and the UnityEngine.SocialPlatforms namespace.
 using System;
 
 namespace UnityEngine
