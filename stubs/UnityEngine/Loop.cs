@@ -103,6 +103,7 @@ namespace UnityEngine
 			Scene.Clear();
 			Time.Reset();
 			PlayerPrefs.Unload();
+			Input.Clear();
 			s_strPendingLevel = null;
 			s_PendingOperation = null;
 			s_bQuit = false;
