@@ -26,43 +26,6 @@ namespace UnityEngine
 		static string Hex(float f) { return ((int)Math.Round(Mathf.Clamp01(f) * 255f)).ToString("X2"); }
 	}
 
-	public static class GeometryUtility
-	{
-		// The six planes of the camera's view (left, right, bottom, top, near, far), normals pointing inside.
-		public static Plane[] CalculateFrustumPlanes(Camera camera)
-		{
-			Transform t = camera.transform;
-			Vector3 p = t.position, f = t.forward, r = t.right, u = t.up;
-			Plane[] planes = new Plane[6];
-			if (camera.orthographic)
-			{
-				float halfH = camera.orthographicSize, halfW = halfH * camera.aspect;
-				planes[0] = Through(r, p - r * halfW);
-				planes[1] = Through(-r, p + r * halfW);
-				planes[2] = Through(u, p - u * halfH);
-				planes[3] = Through(-u, p + u * halfH);
-			}
-			else
-			{
-				float tanV = MathF.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad), tanH = tanV * camera.aspect;
-				planes[0] = Through(r + f * tanH, p);
-				planes[1] = Through(-r + f * tanH, p);
-				planes[2] = Through(u + f * tanV, p);
-				planes[3] = Through(-u + f * tanV, p);
-			}
-			planes[4] = Through(f, p + f * camera.nearClipPlane);
-			planes[5] = Through(-f, p + f * camera.farClipPlane);
-			return planes;
-		}
-
-		// The plane with that normal through the point.
-		static Plane Through(Vector3 normal, Vector3 point)
-		{
-			normal = normal.normalized;
-			return new Plane(normal, -Vector3.Dot(normal, point));
-		}
-	}
-
 	// A Java object seen from C#: there is no Java here, so a call answers an empty object, an empty string or the default value.
 	public class AndroidJavaObject : IDisposable
 	{
