@@ -390,7 +390,44 @@ namespace UnityEngine
 			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 				t = t.GetGenericArguments()[0];
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine"
-				|| t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+				|| IsEngineValueClass(t) || t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+		}
+
+		// Engine classes the serializer keeps by value.
+		static bool IsEngineValueClass(Type t) { return t == typeof(AnimationCurve) || t == typeof(Gradient); }
+
+		// A new component's serialized fields hold empty values, not null, as the engine's serializer leaves them:
+		// strings "", arrays and lists empty, serializable classes and curves new; object references stay null.
+		internal static void InitSerialized(object obj, int depth)
+		{
+			if (depth > 7)
+				return;
+			for (Type t = obj.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || !IsSerialized(f) || f.GetValue(obj) != null)
+						continue;
+					object value = EmptyValue(f.FieldType, depth);
+					if (value != null)
+						f.SetValue(obj, value);
+				}
+		}
+
+		static object EmptyValue(Type t, int depth)
+		{
+			if (t == typeof(string))
+				return "";
+			if (t.IsArray)
+				return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(t);
+			if (!t.IsClass || t.IsAbstract || typeof(Object).IsAssignableFrom(t) || !IsEngineValueClass(t) && !t.IsSerializable || typeof(Delegate).IsAssignableFrom(t))
+				return null;
+			if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				return null;
+			object value = Activator.CreateInstance(t, true);
+			InitSerialized(value, depth + 1);
+			return value;
 		}
 
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map)

@@ -176,6 +176,7 @@ namespace UnityEngine
 					if (t != null && GetComponent(t) == null)
 						AddComponent(t.IsAbstract ? typeof(BoxCollider) : t);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			Scene.InitSerialized(c, 0);
 			c.m_GameObject = this;
 			m_vComponents.Add(c);
 			if (activeInHierarchy)
