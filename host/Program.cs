@@ -1,0 +1,163 @@
+// The start: plays the engine's part and no more. It sets the stand-ins' settings (data folder, server
+// addresses, local player), starts the game-server stand-in on loopback, builds the first scene's objects,
+// runs the frame loop and builds each scene the game loads (Scenes.cs). The engine stand-in prints each
+// scene change ("Scene loaded: X") and the game's log.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		// Frames of a run when the command line names none: 3000 frames of 1/30 s, enough to reach the selector.
+		public const int DEFAULT_FRAMES = 3000;
+
+		// The game's server hosts (src: NetTransporter, NetConfig, SimpleConfigManager); all go to the one stand-in.
+		static readonly string[] SERVER_HOSTS = { "game-server.example", "game-reload-server.example", "server.example" };
+
+		static int m_nExceptions;
+
+		// Exceptions the game raised during the last run (the engine logs them and goes on).
+		public static int Exceptions { get { return m_nExceptions; } }
+
+		// The same folder on every start, so a second start finds the first one's progress.
+		public static string DefaultDataDir
+		{
+			get { return Path.Combine(Path.GetTempPath(), "arcade-shooter-host"); }
+		}
+
+		public static int Main(string[] args)
+		{
+			int nFrames = DEFAULT_FRAMES;
+			string strDataDir = DefaultDataDir;
+			for (int i = 0; i < args.Length; i++)
+			{
+				int n;
+				if (args[i] == "--data" && i + 1 < args.Length)
+				{
+					strDataDir = args[++i];
+				}
+				else if (int.TryParse(args[i], NumberStyles.None, CultureInfo.InvariantCulture, out n) && n > 0)
+				{
+					nFrames = n;
+				}
+				else
+				{
+					Console.Error.WriteLine("Usage: Host [frames] [--data <folder>]  (default " + DEFAULT_FRAMES + " frames, data in " + DefaultDataDir + ")");
+					return 2;
+				}
+			}
+
+			try
+			{
+				List<string> vScenes = Run(nFrames, strDataDir);
+				Console.WriteLine("Scenes: " + string.Join(" -> ", vScenes));
+				if (m_nExceptions > 0)
+				{
+					Console.WriteLine("Exceptions: " + m_nExceptions);
+					return 1;
+				}
+				return 0;
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("Unhandled exception: " + e);
+				return 1;
+			}
+		}
+
+		// One run of the game: the first scene, then nFrames frames. Returns the scenes loaded, in order.
+		// Progress is kept in strDataDir between runs.
+		public static List<string> Run(int nFrames, string strDataDir)
+		{
+			List<string> vScenes = new List<string>();
+			m_nExceptions = 0;
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+
+			TextWriter coConsole = Console.Out;
+			Console.SetOut(new LogWatch(coConsole));
+
+			EngineLoop.Reset();
+			PluginSettings.Reset();
+			EngineLoop.PersistentDataPath = strDataDir;
+			PluginSettings.LocalPlayerName = "Pilot";
+
+			GameServer.Server coServer = new GameServer.Server();
+			coServer.Start();
+			EngineLoop.AddressMap.Clear();
+			foreach (string strHost in SERVER_HOSTS)
+			{
+				EngineLoop.AddressMap[strHost] = coServer.BaseAddress;
+			}
+
+			EngineLoop.SceneBuilder = strScene =>
+			{
+				vScenes.Add(strScene);
+				Scenes.Build(strScene);
+			};
+
+			try
+			{
+				// The first scene of the build.
+				Application.LoadLevel(Scenes.FIRST_SCENE);
+				for (int i = 0; i < nFrames && !EngineLoop.QuitRequested; i++)
+				{
+					EngineLoop.Step();
+				}
+			}
+			finally
+			{
+				EngineLoop.Reset();
+				EngineLoop.SceneBuilder = null;
+				EngineLoop.AddressMap.Clear();
+				coServer.Stop();
+				Console.SetOut(coConsole);
+			}
+			return vScenes;
+		}
+
+		// Passes the console output on and counts the exceptions the engine logs.
+		class LogWatch : TextWriter
+		{
+			readonly TextWriter m_coOut;
+
+			public LogWatch(TextWriter coOut)
+			{
+				m_coOut = coOut;
+			}
+
+			public override Encoding Encoding
+			{
+				get { return m_coOut.Encoding; }
+			}
+
+			public override void Write(char c)
+			{
+				m_coOut.Write(c);
+			}
+
+			public override void Write(string strText)
+			{
+				m_coOut.Write(strText);
+			}
+
+			public override void WriteLine(string strLine)
+			{
+				if (strLine != null && strLine.StartsWith("Exception: ", StringComparison.Ordinal))
+				{
+					m_nExceptions++;
+				}
+				m_coOut.WriteLine(strLine);
+			}
+
+			public override void Flush()
+			{
+				m_coOut.Flush();
+			}
+		}
+	}
+}
