@@ -1,0 +1,251 @@
+// The scenes of the build, as the engine would load them from the scene files: each method makes one
+// scene's root objects with the game's own classes and sets the inspector fields the code reads.
+// The game's code does the rest.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+	static class Scenes
+	{
+		// The first scene of the build.
+		public const string FIRST_SCENE = "Loader";
+
+		// Address of the ads placements file on the game-server stand-in (an inspector value of IDAdsManager).
+		const string ADS_CONFIG_URL = "http://server.example/ads/config_android.json";
+
+		// Builds the scene of that name, then wakes its objects.
+		public static void Build(string strScene)
+		{
+			string strName = strScene.EndsWith("_16_9") ? strScene.Substring(0, strScene.Length - "_16_9".Length) : strScene;
+			if (strName == "Loader")
+			{
+				Loader();
+			}
+			else if (strName == "TitleScreen")
+			{
+				TitleScreen();
+			}
+			else if (strName == "SelectStage")
+			{
+				SelectStage();
+			}
+			else if (strName == "Stage_0")
+			{
+				Intro();
+			}
+			else if (strName.StartsWith("Stage_"))
+			{
+				StageScene(strName);
+			}
+			else
+			{
+				Debug.LogWarning("Host: no objects for scene " + strScene);
+			}
+			Kit.Wake();
+		}
+
+		// The first scene: the loader with its splash, and the managers that stay for the whole game.
+		static void Loader()
+		{
+			Prefabs.Make();
+
+			GameObject goLoader = Kit.Root("Loader");
+			Loader coLoader = goLoader.AddComponent<Loader>();
+			coLoader._FadeSplash = FadeDialog(goLoader, "Splash");
+
+			GameObject goSystem = Kit.Root("System");
+			Kit.Part<ScreenManager>(goSystem, "ScreenManager").gameObject.AddComponent<Camera>();
+			Quality(goSystem);
+			Localization(goSystem);
+			Kit.Part<GlobalGameData>(goSystem, "GlobalGameData");
+			Kit.Part<SystemManager>(goSystem, "SystemManager");
+
+			FadeScreen coFade = Kit.Part<FadeScreen>(goSystem, "FadeScreen");
+			coFade._Renderer = Kit.Part<MeshRenderer>(coFade.gameObject, "Quad");
+
+			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
+			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
+
+			DialogManager coDialogs = Kit.Part<DialogManager>(goSystem, "DialogManager");
+			coDialogs._DefaultAudioSource = coDialogs.gameObject.AddComponent<AudioSource>();
+			Kit.Leaves(coDialogs, coDialogs.gameObject);
+
+			GameInput coInput = Kit.Part<GameInput>(goSystem, "GameInput");
+			coInput._DialogManager = coDialogs;
+			coInput._GamePadeSensitivity = Kit.Linear();
+
+			LevelLoading(goSystem);
+			Music(goSystem);
+
+			SfxManager coSfx = Kit.Part<SfxManager>(goSystem, "SfxManager");
+			Kit.Leaves(coSfx, coSfx.gameObject);
+
+			IDAdsManager coAds = Kit.Part<IDAdsManager>(goSystem, "IDAdsManager");
+			coAds._AdsConfigURL_Android = ADS_CONFIG_URL;
+			coAds._OfflineAds = Kit.Child(coAds.gameObject, "OfflineAds");
+			coAds._OfflineAds.SetActive(false);
+
+			Kit.Part<NetConfig>(goSystem, "NetConfig");
+			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
+			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
+			Kit.Part<Hangar>(goSystem, "Hangar");
+			Upgrades(goSystem);
+			Kit.Part<CardsManager>(goSystem, "CardsManager")._AllCards = Prefabs.Cards;
+			Missions(goSystem);
+			Kit.Part<AchievementsManager>(goSystem, "AchievementsManager");
+			Kit.Part<QuestsManager>(goSystem, "QuestsManager");
+			Kit.Part<AvatarsManager>(goSystem, "AvatarsManager");
+			Kit.Part<PhoneMask>(goSystem, "PhoneMask");
+			Kit.Part<CoroutineManager>(goSystem, "CoroutineManager");
+			Kit.Part<AudioManager>(goSystem, "AudioManager");
+			Kit.Part<FXManager>(goSystem, "FXManager");
+			Kit.Part<GiftsManager>(goSystem, "GiftsManager");
+			Kit.Part<Tournament>(goSystem, "Tournament");
+			Kit.Part<Promocje>(goSystem, "Promocje");
+		}
+
+		// The title: splash, "tap to start" and the loading icon.
+		static void TitleScreen()
+		{
+			GameObject goTitle = Kit.Root("TitleScreen");
+			TitleScreen coTitle = goTitle.AddComponent<TitleScreen>();
+			coTitle._FadeSplash = FadeDialog(goTitle, "Splash");
+			coTitle._TapToStart = FadeDialog(goTitle, "TapToStart");
+			coTitle._TapToStart._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+			coTitle._LoadingIcon = Kit.Part<DialogScaleInOut>(goTitle, "LoadingIcon");
+			coTitle._LoadingIcon._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		}
+
+		static void SelectStage()
+		{
+			StageScene("SelectStage");
+		}
+
+		static void Intro()
+		{
+			StageScene("Stage_0");
+		}
+
+		static void StageScene(string strName)
+		{
+		}
+
+		// A dialog that fades in and out, with a text to fade.
+		static DialogFadeInOut FadeDialog(GameObject goParent, string strName)
+		{
+			DialogFadeInOut coDialog = Kit.Part<DialogFadeInOut>(goParent, strName);
+			coDialog._Animation = Kit.Linear();
+			coDialog._TextRenderers = new TextMesh[] { Kit.Part<TextMesh>(coDialog.gameObject, "Text") };
+			return coDialog;
+		}
+
+		// Quality levels of the inspector: one option a level, and the fallback materials for any device.
+		static void Quality(GameObject goSystem)
+		{
+			QualityManager coQuality = Kit.Part<QualityManager>(goSystem, "QualityManager");
+			Array vLevels = Enum.GetValues(typeof(CustomQualityLevel));
+			coQuality._QualityOptions = new QualityOption[vLevels.Length];
+			for (int i = 0; i < vLevels.Length; i++)
+			{
+				coQuality._QualityOptions[i] = new QualityOption();
+				coQuality._QualityOptions[i]._QualityLevel = (CustomQualityLevel)vLevels.GetValue(i);
+			}
+			PlatformCustomMaterials coMaterials = new PlatformCustomMaterials();
+			coMaterials._GraphicsDeviceName = "";
+			coMaterials._WaterMaterial = Kit.Asset<Material>("Water");
+			coQuality._AndroidCustomShaders = new PlatformCustomMaterials[] { coMaterials };
+		}
+
+		// The languages with their fonts; the text table itself is not part of the sources.
+		static void Localization(GameObject goSystem)
+		{
+			LocalizationManager coLocalization = Kit.Part<LocalizationManager>(goSystem, "LocalizationManager");
+			Array vLanguages = Enum.GetValues(typeof(LocalizationManager.ELanguageID));
+			coLocalization._LanguagesData = new LocalizationManager.LanguageData[vLanguages.Length];
+			for (int i = 0; i < vLanguages.Length; i++)
+			{
+				coLocalization._LanguagesData[i] = new LocalizationManager.LanguageData();
+				coLocalization._LanguagesData[i]._LanguageID = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
+				coLocalization._LanguagesData[i]._Font = Kit.Asset<Font>("Font");
+			}
+		}
+
+		// The loading screen between scenes: its camera, background fade and icons.
+		static void LevelLoading(GameObject goSystem)
+		{
+			LevelLoadingScreen coLoading = Kit.Part<LevelLoadingScreen>(goSystem, "LevelLoadingScreen");
+			GameObject go = coLoading.gameObject;
+			coLoading._LoadingCamera = Kit.Part<Camera>(go, "LoadingCamera");
+			coLoading._LoadingCamera.enabled = false;
+			coLoading._DialogStatistics = Kit.Child(go, "DialogStatistics");
+			coLoading._DialogStatistics.SetActive(false);
+			coLoading._LoadingStuff = Kit.Child(go, "LoadingStuff");
+			coLoading._BgrFade = FadeDialog(go, "BgrFade");
+
+			LoadingIcon coIcon = Kit.Part<LoadingIcon>(go, "LoadingIcon");
+			coIcon._Icon = Kit.Part<MeshRenderer>(coIcon.gameObject, "Icon");
+			coIcon._IconBkg = Kit.Part<MeshRenderer>(coIcon.gameObject, "IconBkg");
+			coIcon.scaleAnim = Kit.Linear();
+			coIcon.scaleAnimSpeed = 2f;
+			coIcon.scaleDownSpeed = 2f;
+			coLoading._LoadingIcon = coIcon;
+
+			ResizeAnim coMenuIcon = Kit.Part<ResizeAnim>(go, "LoadingMenuIcon");
+			coMenuIcon._ResizeAnimation = Kit.Linear();
+			coMenuIcon._AnimationTime = 0.3f;
+			coMenuIcon._MinSize = Vector3.zero;
+			coMenuIcon._MaxSize = Vector3.one;
+			coMenuIcon._PlayOnAwake = false;
+			coLoading._LoadingMenuIcon = coMenuIcon;
+		}
+
+		// Menu music and stage music: a song and two players each.
+		static void Music(GameObject goSystem)
+		{
+			MainMenuMusicManager coMenuMusic = Kit.Part<MainMenuMusicManager>(goSystem, "MainMenuMusicManager");
+			coMenuMusic._FadeInOutCurve = Kit.Linear();
+			coMenuMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("MenuSong") };
+			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot0");
+			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot1");
+
+			MusicManager coMusic = Kit.Part<MusicManager>(goSystem, "MusicManager");
+			coMusic._FadeInOutCurve = Kit.Linear();
+			coMusic._FadeInOnAwake = false;
+			coMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("StageSong"), Kit.Asset<AudioClip>("BossSong") };
+			Kit.Part<AudioSource>(coMusic.gameObject, "Slot0");
+			Kit.Part<AudioSource>(coMusic.gameObject, "Slot1");
+		}
+
+		// Production times of the ship's upgrades (seconds to activate, then per level band).
+		static void Upgrades(GameObject goSystem)
+		{
+			UpgradeManager coUpgrades = Kit.Part<UpgradeManager>(goSystem, "UpgradeManager");
+			GameObject go = coUpgrades.gameObject;
+			coUpgrades._ShieldProduction = UpgradeTime(go, "Shield");
+			coUpgrades._SingleShotProduction = UpgradeTime(go, "SingleShot");
+			coUpgrades._DoubleShotProduction = UpgradeTime(go, "DoubleShot");
+			coUpgrades._MagnetProduction = UpgradeTime(go, "Magnet");
+			coUpgrades._MissileProduction = UpgradeTime(go, "Missile");
+			coUpgrades._LaserProduction = UpgradeTime(go, "Laser");
+			coUpgrades._EnergyShieldProduction = UpgradeTime(go, "EnergyShield");
+			coUpgrades._MegaBombProduction = UpgradeTime(go, "MegaBomb");
+		}
+
+		static ShipEqipmentTime UpgradeTime(GameObject goParent, string strName)
+		{
+			ShipEqipmentTime coTime = Kit.Part<ShipEqipmentTime>(goParent, strName);
+			coTime._ActivationTime = 60;
+			coTime._LvlUpgradeTime = new int[] { 60, 600, 1800, 3600, 7200 };
+			return coTime;
+		}
+
+		static void Missions(GameObject goSystem)
+		{
+			MissionsManager coMissions = Kit.Part<MissionsManager>(goSystem, "MissionsManager");
+			coMissions._GameMissions = Prefabs.StageMissions;
+			coMissions._BonusMissions = Prefabs.BonusMissions;
+		}
+	}
+}
