@@ -95,12 +95,20 @@ namespace Host
 		// set by the scene builder. Serializable values inside the component are filled the same way.
 		public static void Leaves(object coTarget, GameObject goOwner)
 		{
-			Leaves(coTarget, goOwner, 0);
+			Fill(coTarget, goOwner, 0, -1);
 		}
 
-		static void Leaves(object coTarget, GameObject goOwner, int nDepth)
+		// As Leaves, and the empty references to the game's own components too: each gets a part of its own
+		// (filled the same way, nDepth levels down), or the component of that type on the owner or above it
+		// (a part's dialog or button). Managers (singletons) are found at run time and stay empty.
+		public static void Parts(object coTarget, GameObject goOwner, int nDepth)
 		{
-			if (coTarget == null || nDepth > 3)
+			Fill(coTarget, goOwner, 0, nDepth);
+		}
+
+		static void Fill(object coTarget, GameObject goOwner, int nLevel, int nDepth)
+		{
+			if (coTarget == null || nLevel > 3)
 			{
 				return;
 			}
@@ -119,6 +127,10 @@ namespace Host
 						if ((coValue as UnityEngine.Object) == null)
 						{
 							UnityEngine.Object coLeaf = MakeLeaf(tField, coField.Name, goOwner);
+							if (coLeaf == null && nDepth > 0)
+							{
+								coLeaf = MakePart(tField, coField.Name, goOwner, nDepth);
+							}
 							if (coLeaf != null)
 							{
 								coField.SetValue(coTarget, coLeaf);
@@ -129,15 +141,51 @@ namespace Host
 					{
 						foreach (object coElement in (Array)coValue)
 						{
-							Leaves(coElement, goOwner, nDepth + 1);
+							Fill(coElement, goOwner, nLevel + 1, nDepth);
 						}
 					}
 					else if (coValue != null && tField.IsClass && tField.IsSerializable && tField.Assembly != typeof(UnityEngine.Object).Assembly && tField.Assembly != typeof(object).Assembly)
 					{
-						Leaves(coValue, goOwner, nDepth + 1);
+						Fill(coValue, goOwner, nLevel + 1, nDepth);
 					}
 				}
 			}
+		}
+
+		// A game component for the field: the one on the owner or above it, else a new part, itself filled.
+		static UnityEngine.Object MakePart(Type tField, string strField, GameObject goOwner, int nDepth)
+		{
+			if (!typeof(MonoBehaviour).IsAssignableFrom(tField) || IsSingleton(tField))
+			{
+				return null;
+			}
+			for (Transform t = goOwner.transform; t != null; t = t.parent)
+			{
+				Component coFound = t.gameObject.GetComponent(tField);
+				if (coFound != null)
+				{
+					return coFound;
+				}
+			}
+			if (tField.IsAbstract)
+			{
+				return null;
+			}
+			Component coPart = Child(goOwner, strField.TrimStart('_')).AddComponent(tField);
+			Fill(coPart, coPart.gameObject, 0, nDepth - 1);
+			return coPart;
+		}
+
+		static bool IsSingleton(Type tType)
+		{
+			for (Type t = tType; t != null; t = t.BaseType)
+			{
+				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(TSingleton<>))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		static UnityEngine.Object MakeLeaf(Type tField, string strField, GameObject goOwner)

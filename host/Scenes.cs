@@ -118,18 +118,103 @@ namespace Host
 			coTitle._LoadingIcon._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
 		}
 
+		// The selector: a stage scene (the first stage's) whose selector shows first.
 		static void SelectStage()
 		{
 			StageScene("SelectStage");
 		}
 
+		// The first-run intro: stage 0 with its intro stage, the intro's timeline and the intro ship.
 		static void Intro()
 		{
-			StageScene("Stage_0");
+			StageParts coStage = StageScene("Stage_0");
+			GameObject goIntro = Kit.Root("Intro");
+			Intro coIntro = goIntro.AddComponent<Intro>();
+			coIntro._FadeAnimator = goIntro.AddComponent<Animator>();
+			coIntro._Activate = Kit.Child(goIntro, "Activate");
+			coIntro._Activate.SetActive(false);
 		}
 
-		static void StageScene(string strName)
+		// What a stage scene holds, for the scenes that add to it.
+		class StageParts
 		{
+			public Stage Stage;
+			public GameCamera Camera;
+			public GameObject GUI;
+		}
+
+		// A stage: the stage with its camera rig and waves, the game panel and the selector with its dialogs.
+		static StageParts StageScene(string strName)
+		{
+			StageParts coParts = new StageParts();
+			coParts.Camera = GameCameraRig();
+
+			GameObject goStage = Kit.Root("Stage");
+			coParts.Stage = strName == "Stage_0" ? goStage.AddComponent<StageIntro>() : goStage.AddComponent<Stage>();
+			coParts.Stage._GameCamera = coParts.Camera.transform;
+			Kit.Leaves(coParts.Stage, goStage);
+			coParts.Stage.LevelEnder = null;
+
+			Kit.Root("Wave");
+
+			coParts.GUI = Kit.Root("GUI");
+			GamePanel(coParts.GUI);
+			Selector(coParts.GUI);
+			return coParts;
+		}
+
+		// The game camera with its main, bullets and fonts cameras.
+		static GameCamera GameCameraRig()
+		{
+			GameObject goRig = Kit.Root("GameCamera");
+			GameCamera coCamera = goRig.AddComponent<GameCamera>();
+			coCamera._Pivot = Kit.Child(goRig, "Pivot").transform;
+			coCamera._MainCamera = Kit.Part<Camera>(coCamera._Pivot.gameObject, "MainCamera");
+			coCamera._MainCamera.tag = "MainCamera";
+			coCamera._MainCamera.transform.localPosition = new Vector3(0f, 14f, -3f);
+			coCamera._MainCamera.transform.localRotation = Quaternion.Euler(70f, 0f, 0f);
+			coCamera._BulletsCamera = Kit.Part<Camera>(coCamera._MainCamera.gameObject, "BulletsCamera");
+			coCamera._CubeFontsCamera = Kit.Part<Camera>(coCamera._MainCamera.gameObject, "CubeFontsCamera");
+			coCamera._ScrollSpeedChange = Kit.Linear();
+			return coCamera;
+		}
+
+		// The panel shown while playing (score, power-up buttons, pause).
+		static void GamePanel(GameObject goGUI)
+		{
+			DialogGamePanel coPanel = Dialog<DialogGamePanel>(goGUI, "DialogGamePanel");
+			coPanel._PowerUpBtnsSet = new DialogGamePanel.PowerUpBtnsSet[] { new DialogGamePanel.PowerUpBtnsSet() };
+			Kit.Parts(coPanel, coPanel.gameObject, 2);
+		}
+
+		// The stage selector with its stages and dialogs.
+		static void Selector(GameObject goGUI)
+		{
+			DialogSelectStage coSelect = Dialog<DialogSelectStage>(goGUI, "DialogSelectStage");
+			coSelect._Stages = new NormalStageData[GlobalGameData.TOTAL_NUM_STAGES];
+			for (int i = 0; i < coSelect._Stages.Length; i++)
+			{
+				coSelect._Stages[i] = new NormalStageData();
+				coSelect._Stages[i]._Root = Kit.Child(coSelect.gameObject, "Stage" + (i + 1)).transform;
+				coSelect._Stages[i]._Root.localPosition = new Vector3(i * 2f, 0f, 0f);
+			}
+			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
+			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
+			coSelect._TournamentStages = new TournamentStageData[0];
+			Kit.Parts(coSelect, coSelect.gameObject, 2);
+
+			Dialog<DialogNews>(goGUI, "DialogNews");
+			Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+		}
+
+		// A dialog of the scene: its object stays active (the dialog manager finds it), its content fades.
+		static T Dialog<T>(GameObject goParent, string strName) where T : TDialog
+		{
+			T coDialog = Kit.Part<T>(goParent, strName);
+			DialogFadeInOut coInOut = Kit.Part<DialogFadeInOut>(coDialog.gameObject, "Content");
+			coInOut._Animation = Kit.Linear();
+			coDialog._DialogInOut = coInOut;
+			return coDialog;
 		}
 
 		// A dialog that fades in and out, with a text to fade.
