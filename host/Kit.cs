@@ -11,7 +11,16 @@ namespace Host
 	static class Kit
 	{
 		static readonly List<GameObject> m_vRoots = new List<GameObject>();
+		static readonly List<Cue> m_vCues = new List<Cue>();
 		static GameObject m_goPrefabs;
+
+		// A step of a scene's animation clips (their events) or physics that the engine plays.
+		class Cue
+		{
+			public float m_fTime;
+			public Func<bool> m_Ready;
+			public Action m_Action;
+		}
 
 		// A root object of the scene being built; it wakes in Wake().
 		public static GameObject Root(string strName)
@@ -53,6 +62,31 @@ namespace Host
 				if (go)
 				{
 					go.SetActive(true);
+				}
+			}
+		}
+
+		// After fSeconds of the scene, once bReady says so (null: at once), the engine plays that step.
+		public static void At(float fSeconds, Func<bool> bReady, Action coAction)
+		{
+			m_vCues.Add(new Cue { m_fTime = Time.timeSinceLevelLoad + fSeconds, m_Ready = bReady, m_Action = coAction });
+		}
+
+		// Forgets the steps of the scene that goes.
+		public static void ClearCues()
+		{
+			m_vCues.Clear();
+		}
+
+		// Plays the steps that are due; called after each frame.
+		public static void Tick()
+		{
+			foreach (Cue coCue in m_vCues.ToArray())
+			{
+				if (Time.timeSinceLevelLoad >= coCue.m_fTime && (coCue.m_Ready == null || coCue.m_Ready()))
+				{
+					m_vCues.Remove(coCue);
+					coCue.m_Action();
 				}
 			}
 		}

@@ -49,6 +49,55 @@ namespace Host
 				StageMissions[i] = MissionSet("Stage" + (i + 1));
 			}
 			BonusMissions = new MissionsManager.LevelMissionsContainer[] { MissionSet("Bonus1"), MissionSet("Bonus2") };
+
+			// Ships 1-3 for the stages; ship 4 is the intro's (TitleScreen selects it for the first run).
+			for (int i = 1; i <= 4; i++)
+			{
+				Ship("PlayerShips/PlayerShip" + i, i == 4 ? typeof(PlayerIntro) : typeof(Player));
+			}
+		}
+
+		// A player's ship: the ship with its model, collider, hit flash and a slot for each weapon.
+		static void Ship(string strPath, Type tPlayer)
+		{
+			GameObject goShip = Kit.ResourcePrefab(strPath);
+			goShip.tag = "Player";
+			goShip.transform.localPosition = new Vector3(0f, 5f, 0f);
+			goShip.AddComponent<Animation>();
+			goShip.AddComponent<FlashHit>();
+			Player coPlayer = (Player)goShip.AddComponent(tPlayer);
+			coPlayer._BaseShield = 100f;
+			coPlayer._BaseSpeed = 10f;
+			coPlayer.ShipModel = Kit.Part<MeshRenderer>(goShip, "Model").transform;
+			coPlayer.AnimHelper = Kit.Child(goShip, "AnimHelper").transform;
+			coPlayer._ShipCollider = goShip.AddComponent<SphereCollider>();
+			coPlayer._DamageRenderer = coPlayer.ShipModel.GetComponent<MeshRenderer>();
+			coPlayer.EngineFx = Kit.Part<ParticleSystem>(goShip, "EngineFx");
+			coPlayer.KillPrefab = Kit.Prefab("ShipExplosion");
+			coPlayer.MalfunctionFX = Kit.Child(goShip, "MalfunctionFX");
+			coPlayer.MalfunctionFX.SetActive(false);
+
+			Array vTypes = Enum.GetValues(typeof(eWeaponType));
+			coPlayer.WeaponSlots = new Player.PlayerWeaponSlot[vTypes.Length];
+			for (int i = 0; i < vTypes.Length; i++)
+			{
+				eWeaponType eType = (eWeaponType)vTypes.GetValue(i);
+				coPlayer.WeaponSlots[i] = new Player.PlayerWeaponSlot();
+				coPlayer.WeaponSlots[i]._Pivot = Kit.Child(goShip, "Pivot" + eType).transform;
+				coPlayer.WeaponSlots[i]._WeaponPrefab = Weapon(eType);
+			}
+		}
+
+		static readonly Type[] WEAPON_TYPES = { typeof(Weapon_SingleShot), typeof(Weapon_DoubleShot), typeof(Weapon_Missile), typeof(Weapon_Laser), typeof(Weapon_MegaBomb) };
+
+		// A weapon of the ship, of the class its type names.
+		static WeaponPlayer Weapon(eWeaponType eType)
+		{
+			GameObject goWeapon = Kit.Prefab("Weapon" + eType);
+			WeaponPlayer coWeapon = (WeaponPlayer)goWeapon.AddComponent(WEAPON_TYPES[(int)eType]);
+			coWeapon.type = eType;
+			Kit.Leaves(coWeapon, goWeapon);
+			return coWeapon;
 		}
 
 		static MissionsManager.LevelMissionsContainer MissionSet(string strStage)

@@ -107,6 +107,7 @@ namespace Host
 				for (int i = 0; i < nFrames && !EngineLoop.QuitRequested; i++)
 				{
 					EngineLoop.Step();
+					Kit.Tick();
 				}
 			}
 			finally

@@ -17,6 +17,7 @@ namespace Host
 		// Builds the scene of that name, then wakes its objects.
 		public static void Build(string strScene)
 		{
+			Kit.ClearCues();
 			string strName = strScene.EndsWith("_16_9") ? strScene.Substring(0, strScene.Length - "_16_9".Length) : strScene;
 			if (strName == "Loader")
 			{
@@ -130,9 +131,35 @@ namespace Host
 			StageParts coStage = StageScene("Stage_0");
 			GameObject goIntro = Kit.Root("Intro");
 			Intro coIntro = goIntro.AddComponent<Intro>();
-			coIntro._FadeAnimator = goIntro.AddComponent<Animator>();
+			coIntro._FadeAnimator = coStage.Stage.gameObject.AddComponent<Animator>();
 			coIntro._Activate = Kit.Child(goIntro, "Activate");
 			coIntro._Activate.SetActive(false);
+			goIntro.AddComponent<Animator>();
+
+			// The boss's laser that ends the intro flight.
+			GameObject goLaser = Kit.Root("BossLaser");
+			ConstantLaserDamage coLaser = goLaser.AddComponent<ConstantLaserDamage>();
+			coLaser._Damage = 2000f;
+			goLaser.AddComponent<BoxCollider>().isTrigger = true;
+
+			// The intro's clips: their events start the flight, bring the ship in and end the flight; the
+			// laser touches the ship until it is down; the fade-out clip's event ends the intro.
+			Kit.At(1f, null, () => goIntro.SendMessage("onIntroStarted"));
+			Kit.At(4f, null, () => goIntro.SendMessage("onIntroFlyInto"));
+			Kit.At(8f, null, () => goIntro.SendMessage("onIntroFinished"));
+			Kit.At(20f, null, () => LaserTouchesShip(coLaser));
+			Kit.At(0f, () => coIntro._Activate.activeSelf, () => Kit.At(2f, null, () => coStage.Stage.SendMessage("FinishIntro")));
+		}
+
+		// One frame of the laser's trigger touching the ship, again each frame while the ship flies.
+		static void LaserTouchesShip(ConstantLaserDamage coLaser)
+		{
+			if (!coLaser || !Player.singleton || !Player.singleton.gameObject.activeInHierarchy)
+			{
+				return;
+			}
+			coLaser.SendMessage("OnTriggerStay", Player.singleton._ShipCollider);
+			Kit.At(0f, null, () => LaserTouchesShip(coLaser));
 		}
 
 		// What a stage scene holds, for the scenes that add to it.
