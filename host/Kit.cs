@@ -61,9 +61,55 @@ namespace Host
 			{
 				if (go)
 				{
+					Dress(go);
+				}
+			}
+			foreach (GameObject go in vRoots)
+			{
+				if (go)
+				{
 					go.SetActive(true);
 				}
 			}
+		}
+
+		// What every renderer and text of a scene file has: a material (with a texture) and a font.
+		public static void Dress(GameObject go)
+		{
+			foreach (TextMesh coText in go.GetComponentsInChildren<TextMesh>(true))
+			{
+				if (coText.font == null)
+				{
+					coText.font = m_coFont ?? (m_coFont = NewFont());
+				}
+				if (coText.GetComponent<Renderer>() == null)
+				{
+					coText.gameObject.AddComponent<MeshRenderer>();
+				}
+			}
+			foreach (Renderer coRenderer in go.GetComponentsInChildren<Renderer>(true))
+			{
+				if (coRenderer.sharedMaterial == null)
+				{
+					coRenderer.sharedMaterial = NewMaterial(coRenderer.name);
+				}
+			}
+		}
+
+		static Font m_coFont;
+
+		static Font NewFont()
+		{
+			Font coFont = Asset<Font>("Font");
+			coFont.material = NewMaterial("Font");
+			return coFont;
+		}
+
+		public static Material NewMaterial(string strName)
+		{
+			Material coMaterial = Asset<Material>(strName);
+			coMaterial.mainTexture = Asset<Texture2D>(strName);
+			return coMaterial;
 		}
 
 		// After fSeconds of the scene, once bReady says so (null: at once), the engine plays that step.
@@ -103,12 +149,29 @@ namespace Host
 			return Child(m_goPrefabs, strName);
 		}
 
+		// Gives the prefabs made so far their materials and fonts.
+		public static void DressPrefabs()
+		{
+			if (m_goPrefabs)
+			{
+				Dress(m_goPrefabs);
+			}
+		}
+
 		// A prefab that Resources.Load finds under that path.
 		public static GameObject ResourcePrefab(string strPath)
 		{
 			GameObject go = Prefab(System.IO.Path.GetFileName(strPath));
 			EngineLoop.Assets[strPath] = go;
 			return go;
+		}
+
+		// An animation clip of half a second, as a scene's animations hold one.
+		public static AnimationClip Clip(string strName)
+		{
+			AnimationClip coClip = Asset<AnimationClip>(strName);
+			coClip.length = 0.5f;
+			return coClip;
 		}
 
 		public static AnimationCurve Linear()
@@ -129,18 +192,19 @@ namespace Host
 		// set by the scene builder. Serializable values inside the component are filled the same way.
 		public static void Leaves(object coTarget, GameObject goOwner)
 		{
-			Fill(coTarget, goOwner, 0, -1);
+			Fill(coTarget, goOwner, 0, -1, 0);
 		}
 
 		// As Leaves, and the empty references to the game's own components too: each gets a part of its own
 		// (filled the same way, nDepth levels down), or the component of that type on the owner or above it
-		// (a part's dialog or button). Managers (singletons) are found at run time and stay empty.
-		public static void Parts(object coTarget, GameObject goOwner, int nDepth)
+		// (a part's dialog or button). Managers (singletons) are found at run time and stay empty. Empty lists
+		// of parts or of serializable entries get nItems each (rows of a table: stages, missions, difficulties).
+		public static void Parts(object coTarget, GameObject goOwner, int nDepth, int nItems)
 		{
-			Fill(coTarget, goOwner, 0, nDepth);
+			Fill(coTarget, goOwner, 0, nDepth, nItems);
 		}
 
-		static void Fill(object coTarget, GameObject goOwner, int nLevel, int nDepth)
+		static void Fill(object coTarget, GameObject goOwner, int nLevel, int nDepth, int nItems)
 		{
 			if (coTarget == null || nLevel > 3)
 			{
@@ -150,7 +214,7 @@ namespace Host
 			{
 				foreach (FieldInfo coField in tType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (coField.IsInitOnly || coField.IsNotSerialized || !coField.IsPublic && !Attribute.IsDefined(coField, typeof(SerializeField)))
+					if (coField.IsInitOnly || coField.IsStatic || coField.IsNotSerialized || !coField.IsPublic && !Attribute.IsDefined(coField, typeof(SerializeField)))
 					{
 						continue;
 					}
@@ -160,34 +224,112 @@ namespace Host
 					{
 						if ((coValue as UnityEngine.Object) == null)
 						{
-							UnityEngine.Object coLeaf = MakeLeaf(tField, coField.Name, goOwner);
-							if (coLeaf == null && nDepth > 0)
+							UnityEngine.Object coItem = MakeItem(tField, coField.Name, goOwner, nLevel, nDepth, nItems) as UnityEngine.Object;
+							if (coItem != null)
 							{
-								coLeaf = MakePart(tField, coField.Name, goOwner, nDepth);
-							}
-							if (coLeaf != null)
-							{
-								coField.SetValue(coTarget, coLeaf);
+								coField.SetValue(coTarget, coItem);
 							}
 						}
 					}
-					else if (coValue is Array && tField.GetElementType().IsClass && tField.GetElementType().IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(tField.GetElementType()))
+					else if (tField.IsArray)
 					{
-						foreach (object coElement in (Array)coValue)
+						Type tElement = tField.GetElementType();
+						Array vItems = coValue as Array;
+						if ((vItems == null || vItems.Length == 0) && nItems > 0 && CanMake(tElement, nDepth))
 						{
-							Fill(coElement, goOwner, nLevel + 1, nDepth);
+							vItems = Array.CreateInstance(tElement, nItems);
+							for (int i = 0; i < nItems; i++)
+							{
+								vItems.SetValue(MakeItem(tElement, coField.Name + i, goOwner, nLevel, nDepth, nItems), i);
+							}
+							coField.SetValue(coTarget, vItems);
+						}
+						else if (vItems == null)
+						{
+							coField.SetValue(coTarget, Array.CreateInstance(tElement, 0));
+						}
+						else if (IsEntry(tElement))
+						{
+							foreach (object coElement in vItems)
+							{
+								Fill(coElement, goOwner, nLevel + 1, nDepth, nItems);
+							}
 						}
 					}
-					else if (coValue != null && tField.IsClass && tField.IsSerializable && tField.Assembly != typeof(UnityEngine.Object).Assembly && tField.Assembly != typeof(object).Assembly)
+					else if (tField == typeof(string))
 					{
-						Fill(coValue, goOwner, nLevel + 1, nDepth);
+						if (coValue == null)
+						{
+							coField.SetValue(coTarget, "");
+						}
+					}
+					else if (tField == typeof(AnimationCurve))
+					{
+						if (coValue == null)
+						{
+							coField.SetValue(coTarget, Linear());
+						}
+					}
+					else if (IsEntry(tField))
+					{
+						if (coValue == null)
+						{
+							coValue = MakeItem(tField, coField.Name, goOwner, nLevel, nDepth, nItems);
+							coField.SetValue(coTarget, coValue);
+						}
+						else
+						{
+							Fill(coValue, goOwner, nLevel + 1, nDepth, nItems);
+						}
 					}
 				}
 			}
 		}
 
+		// A serializable entry of the game's own (a row of settings inside a component).
+		static bool IsEntry(Type tType)
+		{
+			return tType.IsClass && !tType.IsAbstract && tType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(tType) && !typeof(Delegate).IsAssignableFrom(tType)
+				&& tType.Assembly != typeof(UnityEngine.Object).Assembly && tType.Assembly != typeof(object).Assembly
+				&& tType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+		}
+
+		static bool CanMake(Type tType, int nDepth)
+		{
+			if (IsEntry(tType))
+			{
+				return true;
+			}
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(tType))
+			{
+				return false;
+			}
+			if (tType.Assembly == typeof(UnityEngine.Object).Assembly)
+			{
+				return true;
+			}
+			return nDepth > 0 && typeof(MonoBehaviour).IsAssignableFrom(tType) && !tType.IsAbstract && !IsSingleton(tType);
+		}
+
+		// A value for a field or a list item: an entry (filled), an engine part or asset, or a game part.
+		static object MakeItem(Type tType, string strName, GameObject goOwner, int nLevel, int nDepth, int nItems)
+		{
+			if (IsEntry(tType))
+			{
+				object coEntry = Activator.CreateInstance(tType, true);
+				Fill(coEntry, goOwner, nLevel + 1, nDepth, nItems);
+				return coEntry;
+			}
+			UnityEngine.Object coLeaf = MakeLeaf(tType, strName, goOwner);
+			if (coLeaf == null && nDepth > 0)
+			{
+				coLeaf = MakePart(tType, strName, goOwner, nDepth, nItems);
+			}
+			return coLeaf;
+		}
+
 		// A game component for the field: the one on the owner or above it, else a new part, itself filled.
-		static UnityEngine.Object MakePart(Type tField, string strField, GameObject goOwner, int nDepth)
+		static UnityEngine.Object MakePart(Type tField, string strField, GameObject goOwner, int nDepth, int nItems)
 		{
 			if (!typeof(MonoBehaviour).IsAssignableFrom(tField) || IsSingleton(tField))
 			{
@@ -205,9 +347,20 @@ namespace Host
 			{
 				return null;
 			}
-			Component coPart = Child(goOwner, strField.TrimStart('_')).AddComponent(tField);
-			Fill(coPart, coPart.gameObject, 0, nDepth - 1);
+			GameObject goPart = Child(goOwner, strField.TrimStart('_'));
+			if (NeedsAnimation(tField))
+			{
+				goPart.AddComponent<Animation>().clip = Clip(strField.TrimStart('_'));
+			}
+			Component coPart = goPart.AddComponent(tField);
+			Fill(coPart, goPart, 0, nDepth - 1, nItems);
 			return coPart;
+		}
+
+		// Components that play the animation on their own object (the legacy `animation` shortcut).
+		public static bool NeedsAnimation(Type tType)
+		{
+			return typeof(AnimControl).IsAssignableFrom(tType);
 		}
 
 		static bool IsSingleton(Type tType)
@@ -244,7 +397,12 @@ namespace Host
 				{
 					return null;
 				}
-				return Child(goOwner, strName).AddComponent(tPart);
+				Component coPart = Child(goOwner, strName).AddComponent(tPart);
+				if (coPart is Animation)
+				{
+					((Animation)coPart).clip = Clip(strName);
+				}
+				return coPart;
 			}
 			Type tAsset = tField == typeof(Texture) ? typeof(Texture2D) : tField;
 			if (tAsset.IsAbstract || tAsset == typeof(UnityEngine.Object) || tAsset.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)

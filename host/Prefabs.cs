@@ -55,6 +55,7 @@ namespace Host
 			{
 				Ship("PlayerShips/PlayerShip" + i, i == 4 ? typeof(PlayerIntro) : typeof(Player));
 			}
+			Kit.DressPrefabs();
 		}
 
 		// A player's ship: the ship with its model, collider, hit flash and a slot for each weapon.
@@ -72,6 +73,11 @@ namespace Host
 			coPlayer.AnimHelper = Kit.Child(goShip, "AnimHelper").transform;
 			coPlayer._ShipCollider = goShip.AddComponent<SphereCollider>();
 			coPlayer._DamageRenderer = coPlayer.ShipModel.GetComponent<MeshRenderer>();
+			coPlayer._DamageMaterials = new Material[4];
+			for (int i = 0; i < coPlayer._DamageMaterials.Length; i++)
+			{
+				coPlayer._DamageMaterials[i] = Kit.NewMaterial("ShipDamage" + i);
+			}
 			coPlayer.EngineFx = Kit.Part<ParticleSystem>(goShip, "EngineFx");
 			coPlayer.KillPrefab = Kit.Prefab("ShipExplosion");
 			coPlayer.MalfunctionFX = Kit.Child(goShip, "MalfunctionFX");
@@ -96,7 +102,8 @@ namespace Host
 			GameObject goWeapon = Kit.Prefab("Weapon" + eType);
 			WeaponPlayer coWeapon = (WeaponPlayer)goWeapon.AddComponent(WEAPON_TYPES[(int)eType]);
 			coWeapon.type = eType;
-			Kit.Leaves(coWeapon, goWeapon);
+			// Five levels of the weapon (its upgrade bands).
+			Kit.Parts(coWeapon, goWeapon, 0, 5);
 			return coWeapon;
 		}
 

@@ -37,7 +37,7 @@ namespace Host
 			}
 			else if (strName.StartsWith("Stage_"))
 			{
-				StageScene(strName);
+				StageScene(strName, true);
 			}
 			else
 			{
@@ -67,15 +67,8 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
-
-			DialogManager coDialogs = Kit.Part<DialogManager>(goSystem, "DialogManager");
-			coDialogs._DefaultAudioSource = coDialogs.gameObject.AddComponent<AudioSource>();
-			Kit.Leaves(coDialogs, coDialogs.gameObject);
-
-			GameInput coInput = Kit.Part<GameInput>(goSystem, "GameInput");
-			coInput._DialogManager = coDialogs;
-			coInput._GamePadeSensitivity = Kit.Linear();
 
 			LevelLoading(goSystem);
 			Music(goSystem);
@@ -122,13 +115,13 @@ namespace Host
 		// The selector: a stage scene (the first stage's) whose selector shows first.
 		static void SelectStage()
 		{
-			StageScene("SelectStage");
+			StageScene("SelectStage", true);
 		}
 
 		// The first-run intro: stage 0 with its intro stage, the intro's timeline and the intro ship.
 		static void Intro()
 		{
-			StageParts coStage = StageScene("Stage_0");
+			StageParts coStage = StageScene("Stage_0", false);
 			GameObject goIntro = Kit.Root("Intro");
 			Intro coIntro = goIntro.AddComponent<Intro>();
 			coIntro._FadeAnimator = coStage.Stage.gameObject.AddComponent<Animator>();
@@ -140,7 +133,7 @@ namespace Host
 			GameObject goLaser = Kit.Root("BossLaser");
 			ConstantLaserDamage coLaser = goLaser.AddComponent<ConstantLaserDamage>();
 			coLaser._Damage = 2000f;
-			goLaser.AddComponent<BoxCollider>().isTrigger = true;
+			goLaser.AddComponent<BoxCollider>();
 
 			// The intro's clips: their events start the flight, bring the ship in and end the flight; the
 			// laser touches the ship until it is down; the fade-out clip's event ends the intro.
@@ -170,8 +163,9 @@ namespace Host
 			public GameObject GUI;
 		}
 
-		// A stage: the stage with its camera rig and waves, the game panel and the selector with its dialogs.
-		static StageParts StageScene(string strName)
+		// A stage: the stage with its camera rig and waves, the game panel and (but in the intro) the selector,
+		// under the scene's dialog manager.
+		static StageParts StageScene(string strName, bool bSelector)
 		{
 			StageParts coParts = new StageParts();
 			coParts.Camera = GameCameraRig();
@@ -184,9 +178,36 @@ namespace Host
 
 			Kit.Root("Wave");
 
+			// The stage's own managers: camera effects, bullet pools, wind.
+			GameObject goManagers = Kit.Root("StageManagers");
+			CameraFX coFX = Kit.Part<CameraFX>(goManagers, "CameraFX");
+			Array vShakes = Enum.GetValues(typeof(CameraFX.ShakeType));
+			coFX.shakeDefinitions = new CameraFX.CameraFX_ShakeDef[vShakes.Length];
+			for (int i = 0; i < vShakes.Length; i++)
+			{
+				coFX.shakeDefinitions[i] = new CameraFX.CameraFX_ShakeDef();
+				coFX.shakeDefinitions[i].type = (CameraFX.ShakeType)vShakes.GetValue(i);
+				coFX.shakeDefinitions[i].time = 0.2f * i;
+				coFX.shakeDefinitions[i].amplitude = 0.1f * i;
+				coFX.shakeDefinitions[i].speed = 30f;
+			}
+			Kit.Part<PoolManager>(goManagers, "PoolManager");
+			WindManager coWind = Kit.Part<WindManager>(goManagers, "WindManager");
+			Kit.Leaves(coWind, coWind.gameObject);
+
 			coParts.GUI = Kit.Root("GUI");
+			DialogManager coDialogs = coParts.GUI.AddComponent<DialogManager>();
+			coDialogs._DefaultAudioSource = coParts.GUI.AddComponent<AudioSource>();
+			Kit.Leaves(coDialogs, coParts.GUI);
+			GameInput coInput = coParts.GUI.AddComponent<GameInput>();
+			coInput._DialogManager = coDialogs;
+			coInput._GamePadeSensitivity = Kit.Linear();
+
 			GamePanel(coParts.GUI);
-			Selector(coParts.GUI);
+			if (bSelector)
+			{
+				Selector(coParts.GUI);
+			}
 			return coParts;
 		}
 
@@ -198,6 +219,7 @@ namespace Host
 			coCamera._Pivot = Kit.Child(goRig, "Pivot").transform;
 			coCamera._MainCamera = Kit.Part<Camera>(coCamera._Pivot.gameObject, "MainCamera");
 			coCamera._MainCamera.tag = "MainCamera";
+			coCamera._MainCamera.gameObject.AddComponent<AudioListener>();
 			coCamera._MainCamera.transform.localPosition = new Vector3(0f, 14f, -3f);
 			coCamera._MainCamera.transform.localRotation = Quaternion.Euler(70f, 0f, 0f);
 			coCamera._BulletsCamera = Kit.Part<Camera>(coCamera._MainCamera.gameObject, "BulletsCamera");
@@ -211,7 +233,9 @@ namespace Host
 		{
 			DialogGamePanel coPanel = Dialog<DialogGamePanel>(goGUI, "DialogGamePanel");
 			coPanel._PowerUpBtnsSet = new DialogGamePanel.PowerUpBtnsSet[] { new DialogGamePanel.PowerUpBtnsSet() };
-			Kit.Parts(coPanel, coPanel.gameObject, 2);
+			coPanel._PhotoFlash = FadeDialog(coPanel.gameObject, "PhotoFlash");
+			coPanel._PhotoFlash.gameObject.AddComponent<MeshRenderer>();
+			Kit.Parts(coPanel, coPanel.gameObject, 3, 4);
 		}
 
 		// The stage selector with its stages and dialogs.
@@ -228,20 +252,35 @@ namespace Host
 			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
 			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
 			coSelect._TournamentStages = new TournamentStageData[0];
-			Kit.Parts(coSelect, coSelect.gameObject, 2);
+			coSelect.m_PollSectorText = LocalizedText(coSelect.gameObject, "PollSector");
+			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
+			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
+			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
 
-			Dialog<DialogNews>(goGUI, "DialogNews");
-			Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
+			Kit.Parts(coNews, coNews.gameObject, 3, 4);
+			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}
 
-		// A dialog of the scene: its object stays active (the dialog manager finds it), its content fades.
+		// A dialog of the scene, under the dialog manager: it fades in and out with its whole object.
 		static T Dialog<T>(GameObject goParent, string strName) where T : TDialog
 		{
-			T coDialog = Kit.Part<T>(goParent, strName);
-			DialogFadeInOut coInOut = Kit.Part<DialogFadeInOut>(coDialog.gameObject, "Content");
+			GameObject go = Kit.Child(goParent, strName);
+			DialogFadeInOut coInOut = go.AddComponent<DialogFadeInOut>();
 			coInOut._Animation = Kit.Linear();
+			T coDialog = go.AddComponent<T>();
 			coDialog._DialogInOut = coInOut;
 			return coDialog;
+		}
+
+		// A text whose words come from the localization table.
+		static TextMesh LocalizedText(GameObject goParent, string strName)
+		{
+			TextMesh coText = Kit.Part<TextMesh>(goParent, strName);
+			coText.gameObject.AddComponent<LocalizationTextMesh>()._TextID = "ID_" + strName.ToUpperInvariant();
+			return coText;
 		}
 
 		// A dialog that fades in and out, with a text to fade.
