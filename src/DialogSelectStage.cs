@@ -1457,7 +1457,8 @@ public class DialogSelectStage : TDialog
 			else
 				m_strTextNotAvailable = LocalizationManager.singleton.GetText("ID_M_090");
 			
-			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+			if( m_nSelectedStageIndex >= 0 )
+				GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
 			m_nSelectedStageIndex = nStage;
 			GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
 			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1477,7 +1478,8 @@ public class DialogSelectStage : TDialog
 				PopUpJustUnlockedVisible = false;
 			}
 
-            GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+            if( m_nSelectedStageIndex >= 0 )
+                GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
             m_nSelectedStageIndex = nStage;
             GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
             GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1512,7 +1514,8 @@ public class DialogSelectStage : TDialog
 			else
 				m_strTextNotAvailable = LocalizationManager.singleton.GetText("ID_M_090");
 			
-			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+			if( m_nSelectedStageIndex >= 0 )
+				GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
 			m_nSelectedStageIndex = nStage;
 			GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
 			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1530,7 +1533,8 @@ public class DialogSelectStage : TDialog
             if (_BonusStages[nStage].ExclamationMarkVisible)
                 _BonusStages[nStage].ExclamationMarkVisible = false;
 
-            GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+            if( m_nSelectedStageIndex >= 0 )
+                GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
             m_nSelectedStageIndex = nStage;
             GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
             GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1549,7 +1553,8 @@ public class DialogSelectStage : TDialog
 	{
         _BtnTournamentLeaderboards.Visible = true;
         _BtnLeaderboards.Visible = false;
-        GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+        if( m_nSelectedStageIndex >= 0 )
+            GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
         GameSettings.SelectedStageType = GameSettings.EStageType.TOURNAMENT;
         GameSettings.SelectedStage = Tournament.singleton.LevelID();
         m_nSelectedStageIndex = 0; // zawsze 0
