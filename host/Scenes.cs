@@ -252,6 +252,11 @@ namespace Host
 			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
 			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
 			coSelect._TournamentStages = new TournamentStageData[0];
+			coSelect._FxStageJustUnlocked = Kit.Prefab("FxStageJustUnlocked");
+			coSelect._FxStageJustUnlocked.AddComponent<FxNoEmitDestroy>();
+			coSelect._FxStageUnlocked = Kit.Prefab("FxStageUnlocked");
+			coSelect._FxTutorialPressBtn = Kit.Prefab("FxTutorialPressBtn");
+			coSelect._FxPressBtnAds = Kit.Prefab("FxPressBtnAds");
 			coSelect.m_PollSectorText = LocalizedText(coSelect.gameObject, "PollSector");
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
