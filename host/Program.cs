@@ -13,16 +13,29 @@ namespace Host
 {
 	public static class Program
 	{
-		// Frames of a run when the command line names none: 3000 frames of 1/30 s, enough to reach the selector.
-		public const int DEFAULT_FRAMES = 3000;
+		// Frames of a run when the command line names none: 1500 frames of 1/30 s (50 s), enough to reach the
+		// selector, also through the intro of a first run.
+		public const int DEFAULT_FRAMES = 1500;
 
 		// The game's server hosts (src: NetTransporter, NetConfig, SimpleConfigManager); all go to the one stand-in.
 		static readonly string[] SERVER_HOSTS = { "game-server.example", "game-reload-server.example", "server.example" };
 
 		static int m_nExceptions;
+		static List<string> m_vServices = new List<string>();
+		static bool m_bSelectorVisible;
+		static int m_nServerRequests;
 
 		// Exceptions the game raised during the last run (the engine logs them and goes on).
 		public static int Exceptions { get { return m_nExceptions; } }
+
+		// The components of SystemManager's object at the end of the last run (the services it started).
+		public static List<string> Services { get { return m_vServices; } }
+
+		// Whether the stage selector was shown at the end of the last run.
+		public static bool SelectorVisible { get { return m_bSelectorVisible; } }
+
+		// Requests the game-server stand-in answered during the last run.
+		public static int ServerRequests { get { return m_nServerRequests; } }
 
 		// The same folder on every start, so a second start finds the first one's progress.
 		public static string DefaultDataDir
@@ -56,6 +69,8 @@ namespace Host
 			{
 				List<string> vScenes = Run(nFrames, strDataDir);
 				Console.WriteLine("Scenes: " + string.Join(" -> ", vScenes));
+				Console.WriteLine("Services: " + string.Join(", ", m_vServices));
+				Console.WriteLine("Selector: " + (m_bSelectorVisible ? "shown" : "not shown") + "; server requests: " + m_nServerRequests);
 				if (m_nExceptions > 0)
 				{
 					Console.WriteLine("Exceptions: " + m_nExceptions);
@@ -76,6 +91,9 @@ namespace Host
 		{
 			List<string> vScenes = new List<string>();
 			m_nExceptions = 0;
+			m_vServices = new List<string>();
+			m_bSelectorVisible = false;
+			m_nServerRequests = 0;
 			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
 			TextWriter coConsole = Console.Out;
@@ -109,6 +127,7 @@ namespace Host
 					EngineLoop.Step();
 					Kit.Tick();
 				}
+				Look(coServer);
 			}
 			finally
 			{
@@ -119,6 +138,26 @@ namespace Host
 				Console.SetOut(coConsole);
 			}
 			return vScenes;
+		}
+
+		// What the run reached: SystemManager's services, the selector, the server's work.
+		static void Look(GameServer.Server coServer)
+		{
+			m_vServices = new List<string>();
+			SystemManager coSystem = UnityEngine.Object.FindObjectOfType<SystemManager>();
+			if (coSystem != null)
+			{
+				foreach (MonoBehaviour coService in coSystem.GetComponents<MonoBehaviour>())
+				{
+					if (coService != coSystem)
+					{
+						m_vServices.Add(coService.GetType().Name);
+					}
+				}
+			}
+			DialogSelectStage coSelector = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
+			m_bSelectorVisible = coSelector != null && coSelector.Visible;
+			m_nServerRequests = coServer.Requests.Count;
 		}
 
 		// Passes the console output on and counts the exceptions the engine logs.

@@ -178,7 +178,7 @@ namespace Host
 
 			Kit.Root("Wave");
 
-			// The stage's own managers: camera effects, bullet pools, wind.
+			// The stage's own managers: camera effects, bullet pools, music, wind.
 			GameObject goManagers = Kit.Root("StageManagers");
 			CameraFX coFX = Kit.Part<CameraFX>(goManagers, "CameraFX");
 			Array vShakes = Enum.GetValues(typeof(CameraFX.ShakeType));
@@ -192,6 +192,14 @@ namespace Host
 				coFX.shakeDefinitions[i].speed = 30f;
 			}
 			Kit.Part<PoolManager>(goManagers, "PoolManager");
+
+			// The stage's music: its song, the boss's song and two players; it starts with the game.
+			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");
+			coMusic._FadeInOutCurve = Kit.Linear();
+			coMusic._FadeInOnAwake = false;
+			coMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("StageSong"), Kit.Asset<AudioClip>("BossSong") };
+			Kit.Part<AudioSource>(coMusic.gameObject, "Slot0");
+			Kit.Part<AudioSource>(coMusic.gameObject, "Slot1");
 			WindManager coWind = Kit.Part<WindManager>(goManagers, "WindManager");
 			Kit.Leaves(coWind, coWind.gameObject);
 
@@ -357,7 +365,7 @@ namespace Host
 			coLoading._LoadingMenuIcon = coMenuIcon;
 		}
 
-		// Menu music and stage music: a song and two players each.
+		// The menu music: a song and two players.
 		static void Music(GameObject goSystem)
 		{
 			MainMenuMusicManager coMenuMusic = Kit.Part<MainMenuMusicManager>(goSystem, "MainMenuMusicManager");
@@ -366,12 +374,6 @@ namespace Host
 			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot0");
 			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot1");
 
-			MusicManager coMusic = Kit.Part<MusicManager>(goSystem, "MusicManager");
-			coMusic._FadeInOutCurve = Kit.Linear();
-			coMusic._FadeInOnAwake = false;
-			coMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("StageSong"), Kit.Asset<AudioClip>("BossSong") };
-			Kit.Part<AudioSource>(coMusic.gameObject, "Slot0");
-			Kit.Part<AudioSource>(coMusic.gameObject, "Slot1");
 		}
 
 		// Production times of the ship's upgrades (seconds to activate, then per level band).
