@@ -22,6 +22,15 @@ namespace Host
 			public Action m_Action;
 		}
 
+		// Forgets what an earlier run left (its objects are gone with the engine's reset).
+		public static void Reset()
+		{
+			m_vRoots.Clear();
+			m_vCues.Clear();
+			m_goPrefabs = null;
+			m_coFont = null;
+		}
+
 		// A root object of the scene being built; it wakes in Wake().
 		public static GameObject Root(string strName)
 		{
@@ -42,14 +51,6 @@ namespace Host
 		public static T Part<T>(GameObject goParent, string strName) where T : Component
 		{
 			return Child(goParent, strName).AddComponent<T>();
-		}
-
-		// A child object that starts hidden (a dialog or effect the code shows later).
-		public static T HiddenPart<T>(GameObject goParent, string strName) where T : Component
-		{
-			GameObject go = Child(goParent, strName);
-			go.SetActive(false);
-			return go.AddComponent<T>();
 		}
 
 		// The scene is loaded: its roots become active, in the order they were made.

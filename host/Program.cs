@@ -101,6 +101,7 @@ namespace Host
 
 			EngineLoop.Reset();
 			PluginSettings.Reset();
+			Kit.Reset();
 			EngineLoop.PersistentDataPath = strDataDir;
 			PluginSettings.LocalPlayerName = "Pilot";
 
