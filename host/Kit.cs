@@ -58,6 +58,7 @@ namespace Host
 		{
 			List<GameObject> vRoots = new List<GameObject>(m_vRoots);
 			m_vRoots.Clear();
+			DressPrefabs();
 			foreach (GameObject go in vRoots)
 			{
 				if (go)
@@ -309,7 +310,8 @@ namespace Host
 			{
 				return true;
 			}
-			return nDepth > 0 && typeof(MonoBehaviour).IsAssignableFrom(tType) && !tType.IsAbstract && !IsSingleton(tType);
+			return typeof(ScriptableObject).IsAssignableFrom(tType) && !tType.IsAbstract
+				|| nDepth > 0 && typeof(MonoBehaviour).IsAssignableFrom(tType) && !tType.IsAbstract && !IsSingleton(tType);
 		}
 
 		// A value for a field or a list item: an entry (filled), an engine part or asset, or a game part.
@@ -322,6 +324,13 @@ namespace Host
 				return coEntry;
 			}
 			UnityEngine.Object coLeaf = MakeLeaf(tType, strName, goOwner);
+			if (coLeaf == null && typeof(ScriptableObject).IsAssignableFrom(tType) && !tType.IsAbstract)
+			{
+				// A data asset of the game's own (a colour, a table) with its default values.
+				coLeaf = (UnityEngine.Object)Activator.CreateInstance(tType, true);
+				coLeaf.name = strName.TrimStart('_');
+				Fill(coLeaf, goOwner, nLevel + 1, -1, 0);
+			}
 			if (coLeaf == null && nDepth > 0)
 			{
 				coLeaf = MakePart(tType, strName, goOwner, nDepth, nItems);

@@ -2,6 +2,7 @@
 // scene's root objects with the game's own classes and sets the inspector fields the code reads.
 // The game's code does the rest.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
@@ -272,18 +273,75 @@ namespace Host
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
-			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
-			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
-			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+
+			// The dialogs the selector and the stage open by name, hidden until then.
+			foreach (KeyValuePair<string, Type> coEntry in MENU_DIALOGS)
+			{
+				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
+				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				SlotPrefabs(coDialog);
+				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
+			}
 		}
+
+		// The prefabs of the rows the social dialogs copy for each friend.
+		static void SlotPrefabs(TDialog coDialog)
+		{
+			if (coDialog is DialogMobileStageFriendsToBeat)
+			{
+				((DialogMobileStageFriendsToBeat)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlot");
+			}
+			else if (coDialog is DialogMobileGameCenter)
+			{
+				((DialogMobileGameCenter)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+			}
+			else if (coDialog is DialogMobileAddFriend)
+			{
+				GameObject goSlot = SlotPrefab(typeof(SuggestedFriendScrollSlot), "SuggestedFriendSlot");
+				goSlot.AddComponent<IDScrollableItem>();
+				((DialogMobileAddFriend)coDialog)._ScrollSuggestedFriend = goSlot;
+			}
+		}
+
+		static GameObject SlotPrefab(Type tSlot, string strName)
+		{
+			GameObject goSlot = Kit.Prefab(strName);
+			Kit.Parts(goSlot.AddComponent(tSlot), goSlot, 2, 4);
+			return goSlot;
+		}
+
+		// Names the code opens the dialogs by (DialogManager.ShowDialog / GetDialog), with their classes.
+		static readonly KeyValuePair<string, Type>[] MENU_DIALOGS =
+		{
+			new KeyValuePair<string, Type>("DialogUpgradeShop", typeof(DialogUpgradeShop)),
+			new KeyValuePair<string, Type>("DialogEquipShip", typeof(DialogEquipShip)),
+			new KeyValuePair<string, Type>("DialogGameOver", typeof(DialogGameOver)),
+			new KeyValuePair<string, Type>("DialogMobileGameCenter", typeof(DialogMobileGameCenter)),
+			new KeyValuePair<string, Type>("DialogMobileIAP", typeof(DialogMobileIAP)),
+			new KeyValuePair<string, Type>("DialogGifts", typeof(DialogGifts)),
+			new KeyValuePair<string, Type>("DialogCredits", typeof(DialogCredits)),
+			new KeyValuePair<string, Type>("DialogHelp", typeof(DialogHelp)),
+			new KeyValuePair<string, Type>("DialogLanguage", typeof(DialogLanguage)),
+			new KeyValuePair<string, Type>("DialogMobileStageFriendsToBeat", typeof(DialogMobileStageFriendsToBeat)),
+			new KeyValuePair<string, Type>("DialogMobileTournamentFriendsToBeat", typeof(DialogMobileTournamentFriendsToBeat)),
+			new KeyValuePair<string, Type>("DialogTournamentGC", typeof(DialogMobileTournamentGC)),
+			new KeyValuePair<string, Type>("DialogMobileAddFriend", typeof(DialogMobileAddFriend)),
+			new KeyValuePair<string, Type>("DialogMobileSelectAvatar", typeof(DialogMobileSelectAvatar)),
+			new KeyValuePair<string, Type>("DialogMobileRetrieveIDId", typeof(DialogMobileRetrieveIDId))
+		};
 
 		// A dialog of the scene, under the dialog manager: it fades in and out with its whole object.
 		static T Dialog<T>(GameObject goParent, string strName) where T : TDialog
 		{
+			return (T)Dialog(goParent, strName, typeof(T));
+		}
+
+		static TDialog Dialog(GameObject goParent, string strName, Type tDialog)
+		{
 			GameObject go = Kit.Child(goParent, strName);
 			DialogFadeInOut coInOut = go.AddComponent<DialogFadeInOut>();
 			coInOut._Animation = Kit.Linear();
-			T coDialog = go.AddComponent<T>();
+			TDialog coDialog = (TDialog)go.AddComponent(tDialog);
 			coDialog._DialogInOut = coInOut;
 			return coDialog;
 		}
