@@ -13,6 +13,7 @@ namespace Host
 		static readonly List<GameObject> m_vRoots = new List<GameObject>();
 		static readonly List<Cue> m_vCues = new List<Cue>();
 		static GameObject m_goPrefabs;
+		static Font m_coFont;
 
 		// A step of a scene's animation clips (their events) or physics that the engine plays.
 		class Cue
@@ -97,8 +98,6 @@ namespace Host
 				}
 			}
 		}
-
-		static Font m_coFont;
 
 		static Font NewFont()
 		{
