@@ -32,6 +32,10 @@ namespace Host
 			{
 				SelectStage();
 			}
+			else if (strName == "MainMenu")
+			{
+				MainMenu();
+			}
 			else if (strName == "Stage_0")
 			{
 				Intro();
@@ -111,6 +115,36 @@ namespace Host
 			coTitle._TapToStart._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
 			coTitle._LoadingIcon = Kit.Part<DialogScaleInOut>(goTitle, "LoadingIcon");
 			coTitle._LoadingIcon._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		}
+
+		// The main menu (the selector's back button): the start menu and the options with their dialogs.
+		static void MainMenu()
+		{
+			GameObject goGUI = DialogRoot();
+			DialogStartMenu coStart = Dialog<DialogStartMenu>(goGUI, "DialogStartMenu");
+			Kit.Parts(coStart, coStart.gameObject, 3, 4);
+			HiddenDialogs(goGUI, OPTION_DIALOGS);
+		}
+
+		static readonly KeyValuePair<string, Type>[] OPTION_DIALOGS =
+		{
+			new KeyValuePair<string, Type>("DialogOptions", typeof(DialogOptions)),
+			new KeyValuePair<string, Type>("DialogLanguage", typeof(DialogLanguage)),
+			new KeyValuePair<string, Type>("DialogHelp", typeof(DialogHelp)),
+			new KeyValuePair<string, Type>("DialogCredits", typeof(DialogCredits))
+		};
+
+		// The scene's dialog manager, with the input that feeds it; the dialogs go under it.
+		static GameObject DialogRoot()
+		{
+			GameObject goGUI = Kit.Root("GUI");
+			DialogManager coDialogs = goGUI.AddComponent<DialogManager>();
+			coDialogs._DefaultAudioSource = goGUI.AddComponent<AudioSource>();
+			Kit.Leaves(coDialogs, goGUI);
+			GameInput coInput = goGUI.AddComponent<GameInput>();
+			coInput._DialogManager = coDialogs;
+			coInput._GamePadeSensitivity = Kit.Linear();
+			return goGUI;
 		}
 
 		// The selector: a stage scene (the first stage's) whose selector shows first.
@@ -204,15 +238,10 @@ namespace Host
 			WindManager coWind = Kit.Part<WindManager>(goManagers, "WindManager");
 			Kit.Leaves(coWind, coWind.gameObject);
 
-			coParts.GUI = Kit.Root("GUI");
-			DialogManager coDialogs = coParts.GUI.AddComponent<DialogManager>();
-			coDialogs._DefaultAudioSource = coParts.GUI.AddComponent<AudioSource>();
-			Kit.Leaves(coDialogs, coParts.GUI);
-			GameInput coInput = coParts.GUI.AddComponent<GameInput>();
-			coInput._DialogManager = coDialogs;
-			coInput._GamePadeSensitivity = Kit.Linear();
+			coParts.GUI = DialogRoot();
 
 			GamePanel(coParts.GUI);
+			HiddenDialogs(coParts.GUI, STAGE_DIALOGS);
 			if (bSelector)
 			{
 				Selector(coParts.GUI);
@@ -274,8 +303,13 @@ namespace Host
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
 
-			// The dialogs the selector and the stage open by name, hidden until then.
-			foreach (KeyValuePair<string, Type> coEntry in MENU_DIALOGS)
+			HiddenDialogs(goGUI, MENU_DIALOGS);
+		}
+
+		// Dialogs the code opens by name, hidden until then.
+		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs)
+		{
+			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
 				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
@@ -310,18 +344,22 @@ namespace Host
 			return goSlot;
 		}
 
-		// Names the code opens the dialogs by (DialogManager.ShowDialog / GetDialog), with their classes.
+		// Names the code opens the dialogs by (DialogManager.ShowDialog / GetDialog), with their classes:
+		// the dialogs of every stage (pause, summary, game over) and those of the selector.
+		static readonly KeyValuePair<string, Type>[] STAGE_DIALOGS =
+		{
+			new KeyValuePair<string, Type>("DialogQuitGame", typeof(DialogQuitStage)),
+			new KeyValuePair<string, Type>("DialogSummaryStage", typeof(DialogStageSummary)),
+			new KeyValuePair<string, Type>("DialogGameOver", typeof(DialogGameOver))
+		};
+
 		static readonly KeyValuePair<string, Type>[] MENU_DIALOGS =
 		{
 			new KeyValuePair<string, Type>("DialogUpgradeShop", typeof(DialogUpgradeShop)),
 			new KeyValuePair<string, Type>("DialogEquipShip", typeof(DialogEquipShip)),
-			new KeyValuePair<string, Type>("DialogGameOver", typeof(DialogGameOver)),
 			new KeyValuePair<string, Type>("DialogMobileGameCenter", typeof(DialogMobileGameCenter)),
 			new KeyValuePair<string, Type>("DialogMobileIAP", typeof(DialogMobileIAP)),
 			new KeyValuePair<string, Type>("DialogGifts", typeof(DialogGifts)),
-			new KeyValuePair<string, Type>("DialogCredits", typeof(DialogCredits)),
-			new KeyValuePair<string, Type>("DialogHelp", typeof(DialogHelp)),
-			new KeyValuePair<string, Type>("DialogLanguage", typeof(DialogLanguage)),
 			new KeyValuePair<string, Type>("DialogMobileStageFriendsToBeat", typeof(DialogMobileStageFriendsToBeat)),
 			new KeyValuePair<string, Type>("DialogMobileTournamentFriendsToBeat", typeof(DialogMobileTournamentFriendsToBeat)),
 			new KeyValuePair<string, Type>("DialogTournamentGC", typeof(DialogMobileTournamentGC)),
