@@ -99,7 +99,14 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		public static Object[] FindObjectsOfType(Type type) { return Scene.FindObjects(type).ToArray(); }
+		// The array is of the asked type, as the engine's is (callers cast it).
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> v = Scene.FindObjects(type);
+			Object[] found = (Object[])Array.CreateInstance(type, v.Count);
+			v.CopyTo(found);
+			return found;
+		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object { return Scene.FindObjects(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
 	}
