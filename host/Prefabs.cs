@@ -1,6 +1,7 @@
 // The prefabs and assets the scenes name (missions, cards, upgrade times, the player's ships), made once
 // a run outside the scene, as the engine keeps them in the build's asset files.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -94,6 +95,17 @@ namespace Host
 			}
 		}
 
+		// The bullet of each weapon: shots, missiles and the laser beam.
+		static readonly Type[] BULLET_TYPES = { typeof(BulletSimple), typeof(BulletSimple), typeof(BulletMissile), typeof(BulletLaser), typeof(BulletSimple) };
+
+		static Bullet BulletPrefab(eWeaponType eType)
+		{
+			GameObject goBullet = Kit.Prefab("Bullet" + eType);
+			Bullet coBullet = (Bullet)goBullet.AddComponent(BULLET_TYPES[(int)eType]);
+			Kit.Parts(coBullet, goBullet, 1, 4);
+			return coBullet;
+		}
+
 		static readonly Type[] WEAPON_TYPES = { typeof(Weapon_SingleShot), typeof(Weapon_DoubleShot), typeof(Weapon_Missile), typeof(Weapon_Laser), typeof(Weapon_MegaBomb) };
 
 		// A weapon of the ship, of the class its type names.
@@ -102,8 +114,15 @@ namespace Host
 			GameObject goWeapon = Kit.Prefab("Weapon" + eType);
 			WeaponPlayer coWeapon = (WeaponPlayer)goWeapon.AddComponent(WEAPON_TYPES[(int)eType]);
 			coWeapon.type = eType;
-			// Five levels of the weapon (its upgrade bands).
+			// Five levels of the weapon (its upgrade bands), each firing the weapon's bullet.
+			Bullet coBullet = BulletPrefab(eType);
 			Kit.Parts(coWeapon, goWeapon, 0, 5);
+			FieldInfo coLevels = coWeapon.GetType().GetField("_WeaponLevels");
+			foreach (WeaponPlayer.WeaponLevel coLevel in (Array)coLevels.GetValue(coWeapon))
+			{
+				coLevel._Prefab = coBullet;
+				coLevel._PrefabLowQuality = coBullet;
+			}
 			return coWeapon;
 		}
 
