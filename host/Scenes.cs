@@ -327,7 +327,14 @@ namespace Host
 			}
 			else if (coDialog is DialogMobileGameCenter)
 			{
-				((DialogMobileGameCenter)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+				// The board's rows scroll; the invite row shows the player's id in its "IDId" text.
+				DialogMobileGameCenter coBoard = (DialogMobileGameCenter)coDialog;
+				coBoard._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+				coBoard._FriendPrefab.AddComponent<IDScrollableItem>();
+				coBoard._PanelSocialAndroid = Kit.Part<PanelMobileSocialsAndroid>(coBoard.gameObject, "PanelSocialAndroid");
+				Kit.Parts(coBoard._PanelSocialAndroid, coBoard._PanelSocialAndroid.gameObject, 2, 4);
+				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>();
+				Kit.Part<TextMesh>(coBoard._PanelSocialAndroid._BtnInvite.gameObject, "IDId");
 			}
 			else if (coDialog is DialogMobileAddFriend)
 			{

@@ -16,10 +16,11 @@ public class OnlineJobsTests : IDisposable
 	GameServer.Server m_Server;
 
 	// A fresh game on an empty data folder, its server up (or not), the first scene loaded.
-	void Start(bool bServer = true)
+	void Start(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
 	{
 		TestGame.NewRun();
 		PluginSettings.Reset();
+		PluginSettings.SignInResult = eSignIn;
 		Host.Kit.Reset();
 		PluginSettings.LocalPlayerName = "Pilot";
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
@@ -82,6 +83,47 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
 	}
 
+	// Started and played on to the stage selector (a first run goes through the intro).
+	void StartToSelector(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
+	{
+		Start(bServer, eSignIn);
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+	}
+
+	// A dialog of the scene by its class.
+	static T Dialog<T>() where T : TDialog
+	{
+		T co = UnityEngine.Object.FindObjectOfType<T>();
+		Assert.NotNull(co);
+		return co;
+	}
+
+	// The dialog of that class once it is shown (null before).
+	static T Shown<T>() where T : TDialog
+	{
+		T co = UnityEngine.Object.FindObjectOfType<T>();
+		return co != null && co.Visible ? co : null;
+	}
+
+	// The player taps the dialog's button of that name: what the engine's touch path ends in.
+	static void Press(TDialog coDialog, string strButton)
+	{
+		TDialogComponent coButton = null;
+		foreach (TDialogComponent co in coDialog.GetComponentsInChildren<TDialogComponent>(true))
+		{
+			if (co.name == strButton)
+			{
+				coButton = co;
+			}
+		}
+		if (coButton == null)
+		{
+			coButton = Host.Kit.Part<TDialogComponent>(coDialog.gameObject, strButton);
+		}
+		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+
 	// ---------------------------------------------------------------- issue 9: the game's server
 
 	[Fact]
@@ -109,5 +151,87 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => m_Server.Data.GetCounter("counter:poll_level6") == 2), "counter incremented");
 		HerokuStatistics.singleton.CountersGet();
 		Assert.True(Until(() => PlayerPrefsWrapper.GetString("poll_level6", "") == "2"), "counter read back into prefs");
+	}
+
+	// ---------------------------------------------------------------- J25 platform game service
+
+	// The rows a social dialog shows: each friend's id and score text.
+	static List<GUIFriend> Rows(TDialog coDialog)
+	{
+		List<GUIFriend> vRows = new List<GUIFriend>();
+		foreach (GUIFriend co in UnityEngine.Object.FindObjectsOfType<GUIFriend>())
+		{
+			if (co.gameObject.activeInHierarchy && !string.IsNullOrEmpty(co.FriendID))
+			{
+				vRows.Add(co);
+			}
+		}
+		return vRows;
+	}
+
+	[Fact]
+	public void J25_SignInOutAndTheFriendsBoard()
+	{
+		StartToSelector();
+		IDGameCenterWrapper coPlatform = TSingleton<IDGameCenterWrapper>.singleton;
+		Assert.True(coPlatform.PlatformIsLoggedIn);
+		string strMe = Service.PlayerId;
+		Assert.Equal("PILOT", Service.PlayerAlias.ToUpper());
+
+		// A stage's high score (as a stage end keeps it); the summary reports the sum to both boards.
+		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 4321);
+		coPlatform.ReportScore(GlobalGameData.GlobalHiScore, "GlobalHS", true);
+		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
+		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321), "game board");
+
+		// The selector's social button opens the friends' board: the player's row with the score.
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0), "board shown");
+		GUIFriend coRow = Rows(coBoard)[0];
+		Assert.Equal(strMe, coRow.FriendID);
+		Assert.Equal("000 004 321", coRow._FriendScore.text);
+
+		// Sign out from the board's switch: the platform and the game's account are out.
+		Press(coBoard, "BtnLogOutG+");
+		Assert.True(Until(() => !Service.IsLoggedIn, 60), "logged out");
+		Assert.False(coPlatform.PlatformIsLoggedIn);
+
+		// Sign in again: the server knows the platform id, so the same account comes back.
+		Press(coBoard, "BtnLogInG+");
+		Assert.True(Until(() => Service.IsLoggedIn, 300), "logged in again");
+		Assert.Equal(strMe, Service.PlayerId);
+	}
+
+	// A failed or cancelled sign-in leaves the game without its account; the social button then leads to the
+	// log-in dialog, whose button signs in and goes on to the board.
+	[Theory]
+	[InlineData(PluginSignInResult.Fail)]
+	[InlineData(PluginSignInResult.Cancel)]
+	public void J25_SignInFailedOrCancelled_LogInDialogSignsInLater(PluginSignInResult eResult)
+	{
+		StartToSelector(true, eResult);
+		Frames(30);
+		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+		Assert.False(Service.IsLoggedIn);
+		Assert.DoesNotContain("POST /create_idid", m_Server.Requests);
+
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileRetrieveIDId coLogIn = null;
+		Assert.True(Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible), "log-in dialog");
+
+		PluginSettings.SignInResult = PluginSignInResult.Succeed;
+		Press(coLogIn, "BtnLogInToGC");
+		Assert.True(Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null), "signed in, board shown");
+	}
+
+	// With the server down the platform signs in but the game's own log-in ends failed, not hanging.
+	[Fact]
+	public void J25_ServerDown_AccountLogInEndsFailed()
+	{
+		StartToSelector(false);
+		Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+		Assert.False(Service.IsLoggedIn);
+		Assert.False(Service.IsLoggingIn);
 	}
 }
