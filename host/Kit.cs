@@ -337,14 +337,15 @@ namespace Host
 			return coLeaf;
 		}
 
-		// A game component for the field: the one on the owner or above it, else a new part, itself filled.
+		// A game component for the field: the one on the owner or above it (but for panels), else a new part, itself filled.
 		static UnityEngine.Object MakePart(Type tField, string strField, GameObject goOwner, int nDepth, int nItems)
 		{
 			if (!typeof(MonoBehaviour).IsAssignableFrom(tField) || IsSingleton(tField))
 			{
 				return null;
 			}
-			for (Transform t = goOwner.transform; t != null; t = t.parent)
+			// A fade or animation panel field is a panel of its own, not the dialog's own in/out.
+			for (Transform t = goOwner.transform; t != null && !typeof(DialogInOut).IsAssignableFrom(tField); t = t.parent)
 			{
 				Component coFound = t.gameObject.GetComponent(tField);
 				if (coFound != null)

@@ -56,6 +56,11 @@ namespace Host
 			{
 				Ship("PlayerShips/PlayerShip" + i, i == 4 ? typeof(PlayerIntro) : typeof(Player));
 			}
+			// The players' avatars (AvatarsManager), by number; the national ones from 40 on.
+			for (int i = 0; i <= 51; i++)
+			{
+				Kit.ResourcePrefab("Avatars/Prefabs/IDService_Avatar_" + i.ToString("D2"));
+			}
 			Kit.DressPrefabs();
 		}
 

@@ -312,11 +312,19 @@ namespace Host
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				// Dialogs that hide themselves in their own Start are left to do so (hidden first, their Start
+				// would wait for the first showing and hide it).
+				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 			}
 		}
+
+		static readonly Type[] SELF_HIDING =
+		{
+			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
+			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC)
+		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
 		static void SlotPrefabs(TDialog coDialog)
@@ -340,6 +348,8 @@ namespace Host
 			{
 				GameObject goSlot = SlotPrefab(typeof(SuggestedFriendScrollSlot), "SuggestedFriendSlot");
 				goSlot.AddComponent<IDScrollableItem>();
+				// The dialog tells a row's add button from its own by this name.
+				goSlot.GetComponent<SuggestedFriendScrollSlot>()._BtnAdd.name = "Btn_Add";
 				((DialogMobileAddFriend)coDialog)._ScrollSuggestedFriend = goSlot;
 			}
 		}

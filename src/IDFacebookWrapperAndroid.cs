@@ -130,7 +130,7 @@ public class IDFacebookWrapperAndroid : IDFacebookWrapper
 	            FireEventLoginFailed(IDFBError.EErrorCode.NO_INTERNET_CONNECTION);
 	        }
 		}
-        else
+        else if (IsLoggedIn)
         {
             FireEventLoginSuccess();
         }

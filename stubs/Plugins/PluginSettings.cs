@@ -1,5 +1,6 @@
 // Settings for the plugin stand-ins, set by the host or tests: who the local player is, how a
-// sign-in ends and whether ads are served.
+// sign-in ends, the local player's Facebook friends and whether ads are served.
+using System.Collections.Generic;
 
 public enum PluginSignInResult
 {
@@ -19,6 +20,9 @@ public static class PluginSettings
 	// How a sign-in ends (game service and Facebook).
 	public static PluginSignInResult SignInResult = PluginSignInResult.Succeed;
 
+	// The local player's Facebook friends: id -> name.
+	public static Dictionary<string, string> FacebookFriends = new Dictionary<string, string>();
+
 	// False: no ad is ready and loading one fails.
 	public static bool AdsAvailable = true;
 
@@ -30,6 +34,7 @@ public static class PluginSettings
 		LocalPlayerId = "1000001";
 		SignInResult = PluginSignInResult.Succeed;
 		AdsAvailable = true;
+		FacebookFriends = new Dictionary<string, string>();
 		PluginFrame.Clear();
 		Prime31.PlayGameServices.Clear();
 		Prime31.FacebookAndroid.Clear();

@@ -21,6 +21,8 @@ public class OnlineJobsTests : IDisposable
 		TestGame.NewRun();
 		PluginSettings.Reset();
 		PluginSettings.SignInResult = eSignIn;
+		// A new process on a device: the game's static state starts anew.
+		TestGame.Restart(typeof(SaveGame), typeof(QualityManager));
 		Host.Kit.Reset();
 		PluginSettings.LocalPlayerName = "Pilot";
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
@@ -88,6 +90,7 @@ public class OnlineJobsTests : IDisposable
 	{
 		Start(bServer, eSignIn);
 		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		Frames(30);
 	}
 
 	// A dialog of the scene by its class.
@@ -120,6 +123,11 @@ public class OnlineJobsTests : IDisposable
 		{
 			coButton = Host.Kit.Part<TDialogComponent>(coDialog.gameObject, strButton);
 		}
+		Press(coDialog, coButton);
+	}
+
+	static void Press(TDialog coDialog, TDialogComponent coButton)
+	{
 		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 			.Invoke(coDialog, new object[] { coButton, 0, null });
 	}
@@ -233,5 +241,102 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 		Assert.False(Service.IsLoggedIn);
 		Assert.False(Service.IsLoggingIn);
+	}
+
+	// ---------------------------------------------------------------- J26 Facebook
+
+	// Another player with an account on the server (as their own game made it), optionally linked to
+	// a Facebook id, with a best score on the game's global board. Returns the idid.
+	string OtherPlayer(string strPlatformId, string strAlias, int nAvatar, string strFacebookId, int nScore)
+	{
+		string strReply = m_Server.Data.CreateIdid(Json.encode(new Hashtable { { "user_guid", strPlatformId }, { "user_data", new IDServiceFriendData(string.Empty, strAlias, nAvatar).Pack() } }));
+		string strId = Json.decode<JsonObject>(strReply)["idid"].ToString();
+		if (strFacebookId != null)
+		{
+			m_Server.Data.RegisterFb(Json.encode(new Hashtable { { "user_fb", strFacebookId }, { "user_idid", strId } }));
+		}
+		if (nScore > 0)
+		{
+			m_Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", nScore }, { "uid", strId }, { "lid", IDServiceGameCenter.LID_GLOBAL_HS } }));
+		}
+		return strId;
+	}
+
+	// The suggested friends the add-friend dialog lists.
+	static List<SuggestedFriendScrollSlot> Suggested()
+	{
+		List<SuggestedFriendScrollSlot> vSlots = new List<SuggestedFriendScrollSlot>();
+		foreach (SuggestedFriendScrollSlot co in UnityEngine.Object.FindObjectsOfType<SuggestedFriendScrollSlot>())
+		{
+			if (co.gameObject.activeInHierarchy)
+			{
+				vSlots.Add(co);
+			}
+		}
+		return vSlots;
+	}
+
+	// From the board to the add-friend dialog, the friends' search done.
+	static DialogMobileAddFriend OpenAddFriend()
+	{
+		DialogMobileGameCenter coBoard = null;
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null), "board");
+		Press(coBoard, "BtnInvite");
+		DialogMobileAddFriend coAdd = null;
+		Assert.True(Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends), "add-friend dialog");
+		Frames(5);
+		return coAdd;
+	}
+
+	[Fact]
+	public void J26_FacebookLogIn_FriendsWithAliasesAvatarsAndScores()
+	{
+		StartToSelector();
+		PluginSettings.FacebookFriends["2000002"] = "Bob Smith";
+		PluginSettings.FacebookFriends["2000003"] = "Carol Jones";
+		string strBob = OtherPlayer("g-bob", "Bob", 3, "2000002", 700);
+		OtherPlayer("g-carol", "Carol", 2, null, 0);
+
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+		Assert.Empty(Suggested());
+
+		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
+		Press(coAdd, "Btn_Facebook");
+		Assert.True(Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn), "Facebook session");
+		Assert.True(Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId), "account linked");
+		Assert.True(Until(() => Suggested().Count == 1), "friend suggested");
+		SuggestedFriendScrollSlot coSlot = Suggested()[0];
+		Assert.Equal("BOB SMITH", coSlot._NotAddedFacebookAlias.text);
+		Assert.Equal("BOB", coSlot._NotAddedFacebookPlatformAlias.text);
+		Assert.Equal(2, TSingleton<IDFacebookWrapper>.singleton.NumFriends);
+
+		// Add him and go back: the board lists him with his score and avatar.
+		Press(coAdd, coSlot._BtnAdd);
+		Press(coAdd, "BtnBack");
+		Assert.True(Service.ContainAppFriend(strBob));
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2), "board with the friend");
+		GUIFriend coRow = Rows(coBoard).Find(co => co.FriendID == strBob);
+		Assert.Equal("000 000 700", coRow._FriendScore.text);
+		Assert.Equal("BOB", coRow._FriendName.text);
+		Assert.StartsWith("IDService_Avatar_03", coRow.GetAvatar().name);
+	}
+
+	// A cancelled Facebook log-in (tapped twice: the second tap waits for the first) links nothing and
+	// offers the button again.
+	[Fact]
+	public void J26_FacebookCancelled_NothingLinkedButtonBack()
+	{
+		StartToSelector();
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+		PluginSettings.SignInResult = PluginSignInResult.Cancel;
+		Press(coAdd, "Btn_Facebook");
+		Press(coAdd, "Btn_Facebook");
+		Assert.True(Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
+		Frames(30);
+		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
+		Assert.DoesNotContain("POST /registerfb_idid", m_Server.Requests);
+		Assert.Empty(Suggested());
 	}
 }

@@ -20,7 +20,8 @@ public static class TestGame
 	public static void Restart(params Type[] staticClasses)
 	{
 		EngineLoop.Reset();
+		// Reflection does not run a type initializer twice; its code is called directly.
 		foreach (Type t in staticClasses)
-			t.TypeInitializer.Invoke(null, null);
+			unsafe { ((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())(); }
 	}
 }

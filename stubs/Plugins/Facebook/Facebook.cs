@@ -1,5 +1,5 @@
 // Stands in for the Prime31 Facebook plugin's Graph API client (Facebook.instance). Requests answer
-// on the next frame from memory: "me" is the local player, there are no friends, and the scores
+// on the next frame from memory: "me" is the local player, friends are PluginSettings', and the scores
 // the player posts are kept and read back.
 using System;
 using System.Collections.Generic;
@@ -52,13 +52,18 @@ namespace Prime31
 			});
 		}
 
-		// The local player has no friends.
+		// The local player's friends are those of PluginSettings.
 		public void getFriends(Action<string, FacebookFriendsResult> completionHandler)
 		{
 			PluginFrame.Post(() =>
 			{
 				if (FacebookAndroid.SessionOpen)
-					completionHandler(null, new FacebookFriendsResult());
+				{
+					FacebookFriendsResult friends = new FacebookFriendsResult();
+					foreach (KeyValuePair<string, string> kv in PluginSettings.FacebookFriends)
+						friends.data.Add(new FacebookFriend { id = kv.Key, name = kv.Value });
+					completionHandler(null, friends);
+				}
 				else
 					completionHandler(NOT_LOGGED_IN, null);
 			});
