@@ -47,7 +47,7 @@ public class IDServiceFriendData
     
     #region properties
 
-    public string Id { get { return m_strId; } }
+    public string Id { get { return m_strId; } private set { m_strId = value; } }
     public string Alias { get { return PlatformAlias; } }
 
     /// <summary>

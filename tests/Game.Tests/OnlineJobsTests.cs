@@ -19,6 +19,19 @@ public class OnlineJobsTests : IDisposable
 	void Start(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
 	{
 		TestGame.NewRun();
+		Begin(bServer, eSignIn);
+	}
+
+	// The game quits and starts again on the same data, against the same server.
+	void Restart()
+	{
+		Begin(false, PluginSignInResult.Succeed);
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		Frames(30);
+	}
+
+	void Begin(bool bServer, PluginSignInResult eSignIn)
+	{
 		PluginSettings.Reset();
 		PluginSettings.SignInResult = eSignIn;
 		// A new process on a device: the game's static state starts anew.
@@ -28,9 +41,9 @@ public class OnlineJobsTests : IDisposable
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		NetConfig.GlobalPush = NetConfig.Wrecks = NetConfig.News = NetConfig.Statistics = false;
 		NetConfig.Scores = NetConfig.Counters = NetConfig.Tournaments = NetConfig.IDLeaderboards = false;
-		EngineLoop.AddressMap.Clear();
 		if (bServer)
 		{
+			EngineLoop.AddressMap.Clear();
 			m_Server = new GameServer.Server();
 			m_Server.Start();
 			foreach (string strHost in SERVER_HOSTS)
@@ -338,5 +351,68 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
 		Assert.DoesNotContain("POST /registerfb_idid", m_Server.Requests);
 		Assert.Empty(Suggested());
+	}
+
+	// ---------------------------------------------------------------- J27 the game's own account and friends
+
+	// The player types a friend code on the add-friend dialog's keyboard.
+	static void TypeFriendCode(DialogMobileAddFriend coAdd, string strCode)
+	{
+		Press(coAdd, "BtnAlias");
+		TouchScreenKeyboard.last.text = strCode;
+		Frames(2);
+		TouchScreenKeyboard.last.done = true;
+		Frames(2);
+	}
+
+	[Fact]
+	public void J27_FriendCodeAddKeptAndRemoved()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+
+		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
+		TypeFriendCode(coAdd, Service.GetIDWithChecksum(strCarol));
+		Assert.True(Until(() => coAdd._TxtFriendNameSuccess.text == "Carol"), "code found");
+		Press(coAdd, "BtnAdd");
+		Assert.True(Service.ContainAppFriend(strCarol));
+
+		// The friends list is kept: after a restart she is there with her id, alias and avatar.
+		Restart();
+		Assert.True(Until(() => Service.IsLoggedIn, 300));
+		IDServiceFriendData coCarol = Service.GetAppFriend(strCarol);
+		Assert.NotNull(coCarol);
+		Assert.Equal(strCarol, coCarol.Id);
+		Assert.Equal("Carol", coCarol.Alias);
+		Assert.Equal(2, coCarol.AvatarId);
+
+		// Removed (the row's delete button), she is gone after another restart too.
+		Service.RemoveAppFriend(strCarol);
+		Restart();
+		Assert.True(Until(() => Service.IsLoggedIn, 300));
+		Assert.False(Service.ContainAppFriend(strCarol));
+	}
+
+	// A mistyped code (bad checksum) is refused before the server is asked; an unknown one is not found.
+	[Fact]
+	public void J27_WrongOrUnknownCode_NotAdded()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+		string strCode = Service.GetIDWithChecksum(strCarol);
+		string strWrong = ((strCode[0] - '0' + 1) % 10).ToString() + strCode.Substring(1);
+		TypeFriendCode(coAdd, strWrong);
+		Frames(30);
+		Assert.True(coAdd._TxtFriendNotFound.activeSelf);
+		Assert.DoesNotContain("POST /find_user_by_idid", m_Server.Requests);
+
+		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
+		Assert.True(Until(() => m_Server.Requests.Contains("POST /find_user_by_idid")));
+		Frames(30);
+		Press(coAdd, "BtnAdd");
+		Assert.False(Service.ContainAppFriend("77"));
+		Assert.Single(Service.GetAppFriends());
 	}
 }

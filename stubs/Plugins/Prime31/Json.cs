@@ -70,7 +70,7 @@ namespace Prime31
 		}
 
 		// Turns a decoded value into the asked type: plain classes get their public fields and
-		// settable properties filled, generic lists and dictionaries their items.
+		// properties with a setter (a private one too) filled, generic lists and dictionaries their items.
 		static object ConvertTo(object value, Type type)
 		{
 			if (value == null)
@@ -127,7 +127,7 @@ namespace Prime31
 					continue;
 				}
 				PropertyInfo p = type.GetProperty(kv.Key, BindingFlags.Public | BindingFlags.Instance);
-				if (p != null && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0)
+				if (p != null && p.GetSetMethod(true) != null && p.GetIndexParameters().Length == 0)
 					p.SetValue(result, ConvertTo(kv.Value, p.PropertyType));
 			}
 			return result;
