@@ -87,6 +87,8 @@ namespace Host
 			coAds._OfflineAds.SetActive(false);
 
 			Kit.Part<NetConfig>(goSystem, "NetConfig");
+			// Kept from the start (its Awake keeps it), so the first log-in fetches the friends' statistics.
+			Kit.Part<HerokuStatistics>(goSystem, "HerokuStatistics");
 			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
 			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
 			Kit.Part<Hangar>(goSystem, "Hangar");

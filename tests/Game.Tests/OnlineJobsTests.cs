@@ -415,4 +415,23 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(Service.ContainAppFriend("77"));
 		Assert.Single(Service.GetAppFriends());
 	}
+
+	// A friend's stars collected (from the stats each stage run sends) grow; 1% of the growth since the
+	// last log-in is the player's to harvest.
+	[Fact]
+	public void J27_FriendsStarsGrow_HarvestFound()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"1000\"}" } }));
+		Service.AddAppFriend(strCarol, "Carol", 2);
+
+		Restart();
+		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strCarol, -1) == 1000, 300), "friend's stars read");
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0));
+
+		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"500\"}" } }));
+		Restart();
+		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
+	}
 }
