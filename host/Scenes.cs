@@ -291,7 +291,10 @@ namespace Host
 			}
 			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
 			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
-			coSelect._TournamentStages = new TournamentStageData[0];
+			// The tournament stage: open to a player with at least one friend.
+			coSelect._TournamentStages = new TournamentStageData[] { new TournamentStageData() };
+			coSelect._TournamentStages[0]._Root = Kit.Child(coSelect.gameObject, "TournamentStage1").transform;
+			coSelect._TournamentStages[0]._NumFriendsToUnlock = 2;
 			coSelect._FxStageJustUnlocked = Kit.Prefab("FxStageJustUnlocked");
 			coSelect._FxStageJustUnlocked.AddComponent<FxNoEmitDestroy>();
 			coSelect._FxStageUnlocked = Kit.Prefab("FxStageUnlocked");

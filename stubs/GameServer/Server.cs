@@ -62,6 +62,8 @@ namespace GameServer
 			// DialogRefund, and what the missing IDRefundator fetches
 			m_vDestinations["set_refund"] = s.SetRefund;
 			m_vDestinations["get_refund"] = s.GetRefund;
+			// Tournament: the current tournament
+			m_vDestinations["get_tournament"] = s.GetTournament;
 		}
 
 		// The stored data and the settings (config flags, country, version data, files).

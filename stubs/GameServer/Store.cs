@@ -31,6 +31,13 @@ namespace GameServer
 		public string NewsData = "No news.";
 		// Time get_nowUTC answers; null means the clock.
 		public DateTime? FixedUtcNow;
+		// The current tournament (get_tournament): its leaderboard, level and times in seconds from now
+		// (start, end, next); no leaderboard means none.
+		public string TournamentBoard = "";
+		public int TournamentLevel = 1;
+		public int TournamentStart = -60;
+		public int TournamentEnd = 3600;
+		public int TournamentNext = 7200;
 
 		private readonly object m_Lock = new object();
 		private readonly Dictionary<string, string> m_vFiles = new Dictionary<string, string>();
@@ -115,6 +122,19 @@ namespace GameServer
 		{
 			DateTime now = FixedUtcNow ?? DateTime.UtcNow;
 			return now.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+
+		// get_tournament: {"Platform"} -> {"id","level","start","end","next","now"} (unix seconds), or "not found"
+		public string GetTournament(string strData)
+		{
+			if (string.IsNullOrEmpty(TournamentBoard))
+				return "not found";
+			long lNow = ((DateTimeOffset)DateTime.SpecifyKind(FixedUtcNow ?? DateTime.UtcNow, DateTimeKind.Utc)).ToUnixTimeSeconds();
+			return "{\"id\":" + Json.Quote(TournamentBoard) + ",\"level\":" + TournamentLevel.ToString(CultureInfo.InvariantCulture)
+				+ ",\"start\":" + (lNow + TournamentStart).ToString(CultureInfo.InvariantCulture)
+				+ ",\"end\":" + (lNow + TournamentEnd).ToString(CultureInfo.InvariantCulture)
+				+ ",\"next\":" + (lNow + TournamentNext).ToString(CultureInfo.InvariantCulture)
+				+ ",\"now\":" + lNow.ToString(CultureInfo.InvariantCulture) + "}";
 		}
 		#endregion
 

@@ -434,4 +434,61 @@ public class OnlineJobsTests : IDisposable
 		Restart();
 		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
 	}
+
+	// ---------------------------------------------------------------- J28 tournaments
+
+	static Tournament Cup
+	{
+		get { return TSingleton<Tournament>.singleton; }
+	}
+
+	[Fact]
+	public void J28_TournamentOpensRunsAndRanks()
+	{
+		Start();
+		m_Server.Data.TournamentBoard = "Cup_T1";
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
+		Frames(30);
+		Assert.True(Cup.IsReady);
+		Assert.Equal("Cup_T1", Cup.LeaderboardID());
+		TimeSpan tLeft = Cup.getTimeSpan();
+		Assert.InRange(tLeft.TotalSeconds, 3500, 3600);
+		Frames(60);
+		Assert.True(Cup.getTimeSpan() < tLeft, "the timer counts down");
+
+		// The stage opens once the player has a friend.
+		TournamentStageData coStage = Dialog<DialogSelectStage>()._TournamentStages[0];
+		Assert.False(coStage.Unlocked);
+		Service.AddAppFriend(OtherPlayer("g-carol", "Carol", 2, null, 0), "Carol", 2);
+		coStage.CheckUnlocked();
+		Assert.True(coStage.Unlocked);
+		Assert.True(coStage.IsTournamentActive);
+
+		// A tournament score goes to the global and the regional board.
+		Service.ReportTournamentScore(900, 0);
+		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900));
+	}
+
+	// Before its start and after its end a tournament is not active.
+	[Theory]
+	[InlineData(600, 3600, false)]
+	[InlineData(-7200, -60, false)]
+	[InlineData(-60, 3600, true)]
+	public void J28_TournamentPhases(int nStart, int nEnd, bool bActive)
+	{
+		Start();
+		m_Server.Data.TournamentBoard = "Cup_T1";
+		m_Server.Data.TournamentStart = nStart;
+		m_Server.Data.TournamentEnd = nEnd;
+		m_Server.Data.TournamentNext = nEnd + 600;
+		Assert.True(Until(() => Cup != null && Cup.IsReady, 300));
+		StartToSelectorWait();
+		Assert.Equal(bActive, Dialog<DialogSelectStage>()._TournamentStages[0].IsTournamentActive);
+	}
+
+	static void StartToSelectorWait()
+	{
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
+		Frames(30);
+	}
 }
