@@ -322,6 +322,15 @@ namespace Host
 				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
+				if (coDialog is DialogMobileSelectAvatar)
+				{
+					// The avatar buttons, by number.
+					ButtonMobileSelectAvatar[] vAvatars = ((DialogMobileSelectAvatar)coDialog)._Avatars;
+					for (int i = 0; i < vAvatars.Length; i++)
+					{
+						vAvatars[i]._AvatarID = i;
+					}
+				}
 			}
 		}
 

@@ -194,7 +194,7 @@ public class DialogMobileSelectAvatar : TDialog
 	void EvEndFadingToLeaderboards()
 	{
 		FadeScreen.EventEndShowing -= EvEndFadingToLeaderboards;
-		HideDialog();
+		HideDialogNow();
 		if(!m_bUpdatingAvatar) {
 			EvUpdatingAvatarCompleted(true);
 		}

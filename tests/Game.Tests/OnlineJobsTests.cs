@@ -491,4 +491,55 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
 		Frames(30);
 	}
+
+	// ---------------------------------------------------------------- J29 avatars
+
+	// From the board to the avatar dialog.
+	DialogMobileSelectAvatar OpenAvatars(out DialogMobileGameCenter coBoard)
+	{
+		DialogMobileGameCenter co = null;
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Assert.True(Until(() => (co = Shown<DialogMobileGameCenter>()) != null), "board");
+		coBoard = co;
+		Press(co, "BtnSelectAvatar");
+		DialogMobileSelectAvatar coAvatars = null;
+		Assert.True(Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null), "avatar dialog");
+		return coAvatars;
+	}
+
+	// The player taps an avatar.
+	static void Tap(ButtonMobileSelectAvatar coAvatar)
+	{
+		typeof(ButtonMobileSelectAvatar).GetMethod("FireEventAvatarPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(coAvatar, null);
+	}
+
+	[Fact]
+	public void J29_ChooseAvatar_SentAndShown()
+	{
+		StartToSelector();
+		DialogMobileGameCenter coBoard;
+		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+		Tap(coAvatars._Avatars[3]);
+		Press(coAvatars, "BtnSelect");
+		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0), "back on the board");
+		Assert.Equal(3, Service.PlayerAvatarId);
+		Assert.Contains("\"av\":\"3\"", m_Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
+		Assert.StartsWith("IDService_Avatar_03", Rows(coBoard)[0].GetAvatar().name);
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("UpdateAvatar", 0));
+	}
+
+	// Cancel keeps the avatar the player had; nothing is sent.
+	[Fact]
+	public void J29_Cancel_KeepsTheOldAvatar()
+	{
+		StartToSelector();
+		int nOld = Service.PlayerAvatarId;
+		DialogMobileGameCenter coBoard;
+		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+		Tap(coAvatars._Avatars[(nOld + 1) % 4]);
+		Press(coAvatars, "BtnCancel");
+		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null), "back on the board");
+		Assert.Equal(nOld, Service.PlayerAvatarId);
+		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
+	}
 }
