@@ -35,7 +35,7 @@ public class OnlineJobsTests : IDisposable
 		PluginSettings.Reset();
 		PluginSettings.SignInResult = eSignIn;
 		// A new process on a device: the game's static state starts anew.
-		TestGame.Restart(typeof(SaveGame), typeof(QualityManager));
+		TestGame.Restart(typeof(SaveGame), typeof(QualityManager), typeof(IDCloudWrapper));
 		Host.Kit.Reset();
 		PluginSettings.LocalPlayerName = "Pilot";
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
@@ -541,5 +541,79 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null), "back on the board");
 		Assert.Equal(nOld, Service.PlayerAvatarId);
 		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
+	}
+
+	// ---------------------------------------------------------------- J30 cloud save
+
+	// The local cloud store (IDClouder.cs) keeps its file in the project's "#DebugStuff" folder; a send or
+	// load there ends, at random, in success or failure, so the game tries again at its next occasion.
+	static string CloudFile()
+	{
+		string strDir = System.IO.Path.Combine(Application.persistentDataPath, "project");
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(strDir, "#DebugStuff"));
+		EngineLoop.DataPath = strDir;
+		return System.IO.Path.Combine(strDir, "#DebugStuff", "CloudData.txt");
+	}
+
+	[Fact]
+	public void J30_ProgressSentAndTheBetterValuesMerged()
+	{
+		string strDataPath = EngineLoop.DataPath;
+		try
+		{
+			StartToSelector();
+			string strFile = CloudFile();
+			Assert.True(IDCloudWrapper.CloudEnabled, "cloud on with the platform sign-in");
+
+			// Send: stage 2 completed here.
+			PlayerPrefs.SetInt("Stage2Status", 3);
+			for (int i = 0; i < 20 && !(System.IO.File.Exists(strFile) && System.IO.File.ReadAllText(strFile).Contains("Stage2Status")); i++)
+			{
+				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+				Frames(100);
+			}
+			Dictionary<string, object> vSent = Json.decode<Dictionary<string, object>>(System.IO.File.ReadAllText(strFile));
+			Assert.Equal("3", vSent["Stage2Status"]);
+
+			// What comes back (another device): stage 3 completed there, stage 2 only unlocked. The better one stays.
+			System.IO.File.WriteAllText(strFile, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}");
+			for (int i = 0; i < 20 && !IDCloudWrapper.HasDataFromCloud; i++)
+			{
+				IDCloudWrapper.Load();
+				Frames(100);
+			}
+			TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
+			Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
+			Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
+			Assert.False(IDCloudWrapper.HasDataFromCloud);
+		}
+		finally
+		{
+			EngineLoop.DataPath = strDataPath;
+		}
+	}
+
+	// Without the platform sign-in the cloud stays off: nothing is sent.
+	[Fact]
+	public void J30_SignedOut_NothingSent()
+	{
+		string strDataPath = EngineLoop.DataPath;
+		try
+		{
+			StartToSelector(true, PluginSignInResult.Fail);
+			string strFile = CloudFile();
+			Assert.False(IDCloudWrapper.CloudEnabled);
+			PlayerPrefs.SetInt("Stage2Status", 3);
+			for (int i = 0; i < 5; i++)
+			{
+				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+				Frames(100);
+			}
+			Assert.False(System.IO.File.Exists(strFile));
+		}
+		finally
+		{
+			EngineLoop.DataPath = strDataPath;
+		}
 	}
 }
