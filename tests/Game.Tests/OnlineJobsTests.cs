@@ -616,4 +616,48 @@ public class OnlineJobsTests : IDisposable
 			EngineLoop.DataPath = strDataPath;
 		}
 	}
+
+	// ---------------------------------------------------------------- J31 online config, news and version
+
+	const string CONFIG = "{\"_AndroidGiftsEnabled\":true,\"_TimeToGetGift\":5,\"_AndroidAskForReviewEnabled\":true,\"_NumUpgradesForSpecialOffer\":[3],\"_NumStarsMultiplierSpecialOffer\":[2]}";
+
+	[Fact]
+	public void J31_ConfigNewsAndVersionNotice()
+	{
+		Start();
+		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
+		m_Server.Data.VersionGame = "2.5";
+		m_Server.Data.VersionNews = "1.1";
+		m_Server.Data.NewsData = "Big update";
+		StartToSelectorWait();
+
+		Assert.True(SimpleConfigManager.Container.GiftsEnabled);
+		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
+		Assert.True(SimpleConfigManager.Container.AskForReviewEnabled);
+		Assert.True(NetConfig.News && NetConfig.Tournaments);
+		SystemVersion coVersion = TSingleton<SystemVersion>.singleton;
+		Assert.True(coVersion.IsNewVersionInAppStore);
+		Assert.True(coVersion.ShowDialogNewGameVersion);
+		Assert.Equal("Big update", coVersion.DownloadedNewsVersionData);
+	}
+
+	// A config the code refuses (no gift time) is not kept; a good one is kept and used at the next start
+	// with the server down; without the server there is no version notice.
+	[Fact]
+	public void J31_ConfigKeptForAnOfflineStart_BadConfigIgnored()
+	{
+		Start();
+		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG.Replace("\"_TimeToGetGift\":5", "\"_TimeToGetGift\":0"));
+		StartToSelectorWait();
+		Assert.False(PlayerPrefsWrapper.HasKeySecure("Cfg_Container"));
+
+		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
+		Restart();
+		Assert.True(Until(() => PlayerPrefsWrapper.HasKeySecure("Cfg_Container"), 100));
+
+		m_Server.Stop();
+		Restart();
+		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
+		Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
+	}
 }
