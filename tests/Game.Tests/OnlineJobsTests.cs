@@ -660,4 +660,85 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
 		Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
 	}
+
+	// ---------------------------------------------------------------- J32 native helpers
+
+	// What the game's log says while the action runs (the plugin stand-ins log their native calls).
+	static string LogOf(Action coAction)
+	{
+		System.IO.TextWriter coOut = Console.Out;
+		System.IO.StringWriter coLog = new System.IO.StringWriter();
+		Console.SetOut(coLog);
+		try
+		{
+			coAction();
+		}
+		finally
+		{
+			Console.SetOut(coOut);
+		}
+		return coLog.ToString();
+	}
+
+	[Fact]
+	public void J32_PushSignUpShareAndAlert()
+	{
+		StartToSelector();
+		DialogMobileGameCenter coBoard;
+		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+
+		// Share the friend code from the avatar dialog: the native share sheet opens.
+		string strLog = LogOf(() => { Press(coAvatars, "BtnShare_Android"); Frames(2); });
+		Assert.Contains("EtceteraAndroid: share", strLog);
+		Press(coAvatars, "BtnCancel");
+		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null));
+
+		// Push sign-up from the board: the info pop-up, "yes", then the registration.
+		Press(coBoard, "BtnActivatePush");
+		Assert.True(coBoard._PushInfoPopup.Visible);
+		strLog = LogOf(() => { Press(coBoard, "BtnNotificationYes"); Frames(120); });
+		Assert.Contains("PushNotifications: registered", strLog);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("PushAllowed", 0));
+		Assert.False(coBoard._PushInfoPopup.Visible);
+
+		// Signed out after a cancel in this game: the log-in switch shows an alert, answered on the next frame.
+		Press(coBoard, "BtnLogOutG+");
+		TSingleton<IDGameCenterWrapper>.singleton.PlatformCurrentGameWasCancelPressed = true;
+		strLog = LogOf(() => { Press(coBoard, "BtnLogInG+"); Frames(5); });
+		Assert.Contains("EtceteraAndroid: alert", strLog);
+		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+	}
+
+	// "No" on the push pop-up registers nothing; a permission the game asks for comes back granted, one
+	// it does not handle is refused.
+	[Fact]
+	public void J32_PushDeclined_PermissionAsked()
+	{
+		StartToSelector();
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null));
+		Press(coBoard, "BtnActivatePush");
+		string strLog = LogOf(() => { Press(coBoard, "BtnNotificationNo"); Frames(120); });
+		Assert.DoesNotContain("PushNotifications: registered", strLog);
+		Assert.False(coBoard._PushInfoPopup.Visible);
+		Assert.False(PlayerPrefsWrapper.HasKey("PushAllowed"));
+
+		List<string> vChanged = new List<string>();
+		Action<string, bool> coChanged = (strPermission, bGranted) => vChanged.Add(strPermission + "=" + bGranted);
+		IDPermissionsManager.EventPermissionChanged += coChanged;
+		try
+		{
+			IDPermissionsManager.RequestPermission(IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE, "Photos", "To save screenshots");
+			IDPermissionsManager.RequestPermission("android.permission.CAMERA", "Camera", "Not used");
+			Frames(3);
+		}
+		finally
+		{
+			IDPermissionsManager.EventPermissionChanged -= coChanged;
+		}
+		Assert.Equal(new[] { IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE + "=True" }, vChanged);
+		Assert.True(IDPermissionsManager.CheckSelfPermission(IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE));
+		Assert.False(IDPermissionsManager.CheckSelfPermission("android.permission.CAMERA"));
+	}
 }
