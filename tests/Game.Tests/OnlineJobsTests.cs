@@ -741,4 +741,104 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(IDPermissionsManager.CheckSelfPermission(IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE));
 		Assert.False(IDPermissionsManager.CheckSelfPermission("android.permission.CAMERA"));
 	}
+
+	// ---------------------------------------------------------------- J33 support tool
+
+	// A child at that path under the root (made when missing).
+	static GameObject Path(GameObject goRoot, string strPath)
+	{
+		Transform t = goRoot.transform;
+		foreach (string strName in strPath.Split('/'))
+		{
+			Transform tChild = t.Find(strName);
+			if (tChild == null)
+			{
+				tChild = new GameObject(strName).transform;
+				tChild.parent = t;
+			}
+			t = tChild;
+		}
+		return t.gameObject;
+	}
+
+	static readonly string[] REFUND_UPGRADES = { "UpgradeShield", "UpgradeSingleShot", "UpgradeDoubleShot", "UpgradeMagnet", "UpgradeMissiles", "UpgradeEShield", "UpgradeLaser", "UpgradeMBomb" };
+
+	// The support tool's scene: its panel of settings, as the tool's scene file lays it out.
+	static DialogRefund SupportTool()
+	{
+		GameObject go = new GameObject("DialogRefund");
+		go.SetActive(false);
+		DialogRefund coTool = go.AddComponent<DialogRefund>();
+		foreach (string strUpgrade in REFUND_UPGRADES)
+		{
+			Path(go, "PanelSettings/Upgrades/" + strUpgrade).AddComponent<UnityEngine.UI.Slider>();
+			Path(go, "PanelSettings/Upgrades/" + strUpgrade + "/Value").AddComponent<UnityEngine.UI.Text>();
+		}
+		Path(go, "PanelSettings/Stars/NumStars").AddComponent<UnityEngine.UI.Text>();
+		Path(go, "PanelSettings/Cards/BtnSelectedCard/Text").AddComponent<UnityEngine.UI.Text>();
+		Path(go, "PanelSettings/Heroku/InputField").AddComponent<UnityEngine.UI.InputField>();
+		Path(go, "PanelSettings/Heroku/Status").AddComponent<UnityEngine.UI.Text>();
+		coTool._Stages = new GameObject[9];
+		for (int i = 0; i < coTool._Stages.Length; i++)
+		{
+			coTool._Stages[i] = Path(go, "Stages/Stage" + (i + 1));
+			Path(coTool._Stages[i], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
+			Path(coTool._Stages[i], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
+		}
+		coTool._BonusStages = new GameObject[] { Path(go, "Stages/Bonus1") };
+		Path(coTool._BonusStages[0], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
+		Path(coTool._BonusStages[0], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
+		coTool._PanelMissions = Path(go, "PanelMissions").AddComponent<DialogRefundMissions>();
+		coTool._AllCards = new DialogRefund.CardData[0];
+		go.SetActive(true);
+		return coTool;
+	}
+
+	// The player's id as the game's credits show it (the one support is given).
+	static string RefundId()
+	{
+		return (string)typeof(IDRefundator).GetProperty("PlayerUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+	}
+
+	[Fact]
+	public void J33_SupportSendsProgress_GameAppliesItOnce()
+	{
+		// The support tool, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
+		TestGame.NewRun();
+		m_Server = new GameServer.Server();
+		m_Server.Start();
+		EngineLoop.AddressMap.Clear();
+		foreach (string strHost in SERVER_HOSTS)
+		{
+			EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
+		}
+		DialogRefund coTool = SupportTool();
+		UnityEngine.UI.Slider coShield = Path(coTool.gameObject, "PanelSettings/Upgrades/UpgradeShield").GetComponent<UnityEngine.UI.Slider>();
+		coShield.value = 3;
+		coTool.EvUpgradeShieldChanged(coShield);
+		coTool.EvBtnStageStatusPressed(2);
+		coTool.EvBtnPlus5000StarsPressed();
+		Path(coTool.gameObject, "PanelSettings/Heroku/InputField").GetComponent<UnityEngine.UI.InputField>().text = RefundId();
+		coTool.EvInputFieldChanged();
+		coTool.EvBtnSendPressed();
+		Assert.True(Until(() => Path(coTool.gameObject, "PanelSettings/Heroku/Status").GetComponent<UnityEngine.UI.Text>().text == "Status: Success.", 100), "sent");
+
+		// The player's game starts: the refund is fetched and applied.
+		TestGame.NewRun();
+		Begin(false, PluginSignInResult.Succeed);
+		StartToSelectorWait();
+		Assert.Equal(3, SaveGame.UpgradeLevelShield);
+		Assert.Equal((int)StageData.EStageStatus.UNLOCKED, PlayerPrefs.GetInt("Stage2Status", 0));
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Assert.True(nStars >= 5000, "stars given: " + nStars);
+
+		// Once: a resume asks again, and nothing more is given.
+		EngineLoop.Step();
+		foreach (IDRefundator co in UnityEngine.Object.FindObjectsOfType<IDRefundator>())
+		{
+			co.SendMessage("OnApplicationPause", false);
+		}
+		Frames(60);
+		Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+	}
 }
