@@ -462,14 +462,45 @@ public class DialogUpgradeShop : TDialog
 		RefreshSlots();
 	}
 
-	void EvShieldCompleted()		{ EvUpgradeCompleted("Shield"); }
-	void EvSingleShotCompleted()	{ EvUpgradeCompleted("SingleShot"); }
-	void EvDoubleShotCompleted()	{ EvUpgradeCompleted("DoubleShot"); }
-	void EvMagnetCompleted()		{ EvUpgradeCompleted("Magnet"); }
-	void EvMissileCompleted()		{ EvUpgradeCompleted("Missile"); }
-	void EvLaserCompleted()			{ EvUpgradeCompleted("Laser"); }
-	void EvEnergyShieldCompleted()	{ EvUpgradeCompleted("EnergyShield"); }
-	void EvMegaBombCompleted()		{ EvUpgradeCompleted("MegaBomb"); }
+	void EvShieldCompleted()
+	{
+		EvUpgradeCompleted("Shield");
+	}
+
+	void EvSingleShotCompleted()
+	{
+		EvUpgradeCompleted("SingleShot");
+	}
+
+	void EvDoubleShotCompleted()
+	{
+		EvUpgradeCompleted("DoubleShot");
+	}
+
+	void EvMagnetCompleted()
+	{
+		EvUpgradeCompleted("Magnet");
+	}
+
+	void EvMissileCompleted()
+	{
+		EvUpgradeCompleted("Missile");
+	}
+
+	void EvLaserCompleted()
+	{
+		EvUpgradeCompleted("Laser");
+	}
+
+	void EvEnergyShieldCompleted()
+	{
+		EvUpgradeCompleted("EnergyShield");
+	}
+
+	void EvMegaBombCompleted()
+	{
+		EvUpgradeCompleted("MegaBomb");
+	}
 
 	// The item names are UpgradeManager's; -1 is an item not bought yet.
 	static int GetUpgradeLevel(string strUpgradeName)
