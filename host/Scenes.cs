@@ -303,7 +303,30 @@ namespace Host
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
 
+			UpgradeShop(goGUI);
 			HiddenDialogs(goGUI, MENU_DIALOGS);
+		}
+
+		// The ship's items in the upgrade shop, the names UpgradeManager and SaveGame know them by.
+		static readonly string[] UPGRADES = { "Shield", "SingleShot", "DoubleShot", "Magnet", "Missile", "Laser", "EnergyShield", "MegaBomb" };
+
+		// The upgrade shop: a slot for each item with its price list (stars to equip it, then per level band).
+		static void UpgradeShop(GameObject goGUI)
+		{
+			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+			coShop._Slots = new ShopSlot[UPGRADES.Length];
+			for (int i = 0; i < UPGRADES.Length; i++)
+			{
+				ShopSlot coSlot = Kit.Part<ShopSlot>(coShop.gameObject, "Slot" + UPGRADES[i]);
+				coSlot._UpgradeName = UPGRADES[i];
+				coSlot._EquipmentPrice = coSlot.gameObject.AddComponent<ShipEqipmentPrice>();
+				coSlot._EquipmentPrice._ActivationPrice = 100;
+				coSlot._EquipmentPrice._LvlUpgradePrice = new int[] { 50, 150, 400, 1000, 2500 };
+				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
+				coShop._Slots[i] = coSlot;
+			}
+			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}
 
 		// Dialogs the code opens by name, hidden until then.
@@ -355,7 +378,6 @@ namespace Host
 
 		static readonly KeyValuePair<string, Type>[] MENU_DIALOGS =
 		{
-			new KeyValuePair<string, Type>("DialogUpgradeShop", typeof(DialogUpgradeShop)),
 			new KeyValuePair<string, Type>("DialogEquipShip", typeof(DialogEquipShip)),
 			new KeyValuePair<string, Type>("DialogMobileGameCenter", typeof(DialogMobileGameCenter)),
 			new KeyValuePair<string, Type>("DialogMobileIAP", typeof(DialogMobileIAP)),
