@@ -307,6 +307,9 @@ namespace Host
 			HiddenDialogs(goGUI, MENU_DIALOGS);
 		}
 
+		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
+		const int UPGRADE_BAND = 10;
+
 		// The ship's items in the upgrade shop, the names UpgradeManager and SaveGame know them by.
 		static readonly string[] UPGRADES = { "Shield", "SingleShot", "DoubleShot", "Magnet", "Missile", "Laser", "EnergyShield", "MegaBomb" };
 
@@ -323,6 +326,12 @@ namespace Host
 				coSlot._EquipmentPrice = coSlot.gameObject.AddComponent<ShipEqipmentPrice>();
 				coSlot._EquipmentPrice._ActivationPrice = 100;
 				coSlot._EquipmentPrice._LvlUpgradePrice = new int[] { 50, 150, 400, 1000, 2500 };
+				// The level bar: a quad for each upgrade of a level band.
+				coSlot._LvlUpgradeQuad = new Renderer[UPGRADE_BAND];
+				for (int q = 0; q < UPGRADE_BAND; q++)
+				{
+					coSlot._LvlUpgradeQuad[q] = Kit.Part<MeshRenderer>(coSlot.gameObject, "Quad" + q);
+				}
 				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
 				coShop._Slots[i] = coSlot;
 			}
