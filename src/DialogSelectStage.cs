@@ -189,7 +189,7 @@ public class DialogSelectStage : TDialog
 	
 	private bool m_bStartMission = false;
 
-    private int m_nSelectedStageIndex = -1;
+    private int m_nSelectedStageIndex = 0;
 	
 	private int m_nTotalMedals = 0;
 	
@@ -1457,8 +1457,7 @@ public class DialogSelectStage : TDialog
 			else
 				m_strTextNotAvailable = LocalizationManager.singleton.GetText("ID_M_090");
 			
-			if( m_nSelectedStageIndex >= 0 )
-				GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
 			m_nSelectedStageIndex = nStage;
 			GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
 			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1478,8 +1477,7 @@ public class DialogSelectStage : TDialog
 				PopUpJustUnlockedVisible = false;
 			}
 
-            if( m_nSelectedStageIndex >= 0 )
-                GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+            GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
             m_nSelectedStageIndex = nStage;
             GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
             GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1514,8 +1512,7 @@ public class DialogSelectStage : TDialog
 			else
 				m_strTextNotAvailable = LocalizationManager.singleton.GetText("ID_M_090");
 			
-			if( m_nSelectedStageIndex >= 0 )
-				GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
 			m_nSelectedStageIndex = nStage;
 			GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
 			GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1533,8 +1530,7 @@ public class DialogSelectStage : TDialog
             if (_BonusStages[nStage].ExclamationMarkVisible)
                 _BonusStages[nStage].ExclamationMarkVisible = false;
 
-            if( m_nSelectedStageIndex >= 0 )
-                GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+            GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
             m_nSelectedStageIndex = nStage;
             GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
             GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = true;
@@ -1553,8 +1549,7 @@ public class DialogSelectStage : TDialog
 	{
         _BtnTournamentLeaderboards.Visible = true;
         _BtnLeaderboards.Visible = false;
-        if( m_nSelectedStageIndex >= 0 )
-            GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
+        GetStage( m_nSelectedStageIndex, GameSettings.SelectedStageType ).Selected = false;
         GameSettings.SelectedStageType = GameSettings.EStageType.TOURNAMENT;
         GameSettings.SelectedStage = Tournament.singleton.LevelID();
         m_nSelectedStageIndex = 0; // zawsze 0
