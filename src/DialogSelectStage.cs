@@ -189,7 +189,7 @@ public class DialogSelectStage : TDialog
 	
 	private bool m_bStartMission = false;
 
-    private int m_nSelectedStageIndex = -1;
+    private int m_nSelectedStageIndex = 0;
 	
 	private int m_nTotalMedals = 0;
 	

@@ -1,0 +1,536 @@
+// The scenes of the build, as the engine would load them from the scene files: each method makes one
+// scene's root objects with the game's own classes and sets the inspector fields the code reads.
+// The game's code does the rest.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+	static class Scenes
+	{
+		// The first scene of the build.
+		public const string FIRST_SCENE = "Loader";
+
+		// Address of the ads placements file on the game-server stand-in (an inspector value of IDAdsManager).
+		const string ADS_CONFIG_URL = "http://server.example/ads/config_android.json";
+
+		// Builds the scene of that name, then wakes its objects.
+		public static void Build(string strScene)
+		{
+			Kit.ClearCues();
+			string strName = strScene.EndsWith("_16_9") ? strScene.Substring(0, strScene.Length - "_16_9".Length) : strScene;
+			if (strName == "Loader")
+			{
+				Loader();
+			}
+			else if (strName == "TitleScreen")
+			{
+				TitleScreen();
+			}
+			else if (strName == "SelectStage")
+			{
+				SelectStage();
+			}
+			else if (strName == "MainMenu")
+			{
+				MainMenu();
+			}
+			else if (strName == "Stage_0")
+			{
+				Intro();
+			}
+			else if (strName.StartsWith("Stage_"))
+			{
+				StageScene(strName, true);
+			}
+			else
+			{
+				Debug.LogWarning("Host: no objects for scene " + strScene);
+			}
+			Kit.Wake();
+		}
+
+		// The first scene: the loader with its splash, and the managers that stay for the whole game.
+		static void Loader()
+		{
+			Prefabs.Make();
+
+			GameObject goLoader = Kit.Root("Loader");
+			Loader coLoader = goLoader.AddComponent<Loader>();
+			coLoader._FadeSplash = FadeDialog(goLoader, "Splash");
+
+			GameObject goSystem = Kit.Root("System");
+			Kit.Part<ScreenManager>(goSystem, "ScreenManager").gameObject.AddComponent<Camera>();
+			Quality(goSystem);
+			Localization(goSystem);
+			Kit.Part<GlobalGameData>(goSystem, "GlobalGameData");
+			Kit.Part<SystemManager>(goSystem, "SystemManager");
+
+			FadeScreen coFade = Kit.Part<FadeScreen>(goSystem, "FadeScreen");
+			coFade._Renderer = Kit.Part<MeshRenderer>(coFade.gameObject, "Quad");
+
+			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
+			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera.gameObject.AddComponent<AudioListener>();
+			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
+
+			LevelLoading(goSystem);
+			Music(goSystem);
+
+			SfxManager coSfx = Kit.Part<SfxManager>(goSystem, "SfxManager");
+			Kit.Leaves(coSfx, coSfx.gameObject);
+
+			IDAdsManager coAds = Kit.Part<IDAdsManager>(goSystem, "IDAdsManager");
+			coAds._AdsConfigURL_Android = ADS_CONFIG_URL;
+			coAds._OfflineAds = Kit.Child(coAds.gameObject, "OfflineAds");
+			coAds._OfflineAds.SetActive(false);
+
+			Kit.Part<NetConfig>(goSystem, "NetConfig");
+			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
+			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
+			Kit.Part<Hangar>(goSystem, "Hangar");
+			Upgrades(goSystem);
+			Kit.Part<CardsManager>(goSystem, "CardsManager")._AllCards = Prefabs.Cards;
+			Missions(goSystem);
+			Kit.Part<AchievementsManager>(goSystem, "AchievementsManager");
+			Kit.Part<QuestsManager>(goSystem, "QuestsManager");
+			Kit.Part<AvatarsManager>(goSystem, "AvatarsManager");
+			Kit.Part<PhoneMask>(goSystem, "PhoneMask");
+			Kit.Part<CoroutineManager>(goSystem, "CoroutineManager");
+			Kit.Part<AudioManager>(goSystem, "AudioManager");
+			Kit.Part<FXManager>(goSystem, "FXManager");
+			Kit.Part<GiftsManager>(goSystem, "GiftsManager");
+			Kit.Part<Tournament>(goSystem, "Tournament");
+			Kit.Part<Promocje>(goSystem, "Promocje");
+		}
+
+		// The title: splash, "tap to start" and the loading icon.
+		static void TitleScreen()
+		{
+			GameObject goTitle = Kit.Root("TitleScreen");
+			TitleScreen coTitle = goTitle.AddComponent<TitleScreen>();
+			coTitle._FadeSplash = FadeDialog(goTitle, "Splash");
+			coTitle._TapToStart = FadeDialog(goTitle, "TapToStart");
+			coTitle._TapToStart._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+			coTitle._LoadingIcon = Kit.Part<DialogScaleInOut>(goTitle, "LoadingIcon");
+			coTitle._LoadingIcon._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		}
+
+		// The main menu (the selector's back button): the start menu and the options with their dialogs.
+		static void MainMenu()
+		{
+			GameObject goGUI = DialogRoot();
+			DialogStartMenu coStart = Dialog<DialogStartMenu>(goGUI, "DialogStartMenu");
+			Kit.Parts(coStart, coStart.gameObject, 3, 4);
+			HiddenDialogs(goGUI, OPTION_DIALOGS);
+		}
+
+		static readonly KeyValuePair<string, Type>[] OPTION_DIALOGS =
+		{
+			new KeyValuePair<string, Type>("DialogOptions", typeof(DialogOptions)),
+			new KeyValuePair<string, Type>("DialogLanguage", typeof(DialogLanguage)),
+			new KeyValuePair<string, Type>("DialogHelp", typeof(DialogHelp)),
+			new KeyValuePair<string, Type>("DialogCredits", typeof(DialogCredits))
+		};
+
+		// The scene's dialog manager, with the input that feeds it; the dialogs go under it.
+		static GameObject DialogRoot()
+		{
+			GameObject goGUI = Kit.Root("GUI");
+			DialogManager coDialogs = goGUI.AddComponent<DialogManager>();
+			coDialogs._DefaultAudioSource = goGUI.AddComponent<AudioSource>();
+			Kit.Leaves(coDialogs, goGUI);
+			GameInput coInput = goGUI.AddComponent<GameInput>();
+			coInput._DialogManager = coDialogs;
+			coInput._GamePadeSensitivity = Kit.Linear();
+			return goGUI;
+		}
+
+		// The selector: a stage scene (the first stage's) whose selector shows first.
+		static void SelectStage()
+		{
+			StageScene("SelectStage", true);
+		}
+
+		// The first-run intro: stage 0 with its intro stage, the intro's timeline and the intro ship.
+		static void Intro()
+		{
+			StageParts coStage = StageScene("Stage_0", false);
+			GameObject goIntro = Kit.Root("Intro");
+			Intro coIntro = goIntro.AddComponent<Intro>();
+			coIntro._FadeAnimator = coStage.Stage.gameObject.AddComponent<Animator>();
+			coIntro._Activate = Kit.Child(goIntro, "Activate");
+			coIntro._Activate.SetActive(false);
+			goIntro.AddComponent<Animator>();
+
+			// The boss's laser that ends the intro flight.
+			GameObject goLaser = Kit.Root("BossLaser");
+			ConstantLaserDamage coLaser = goLaser.AddComponent<ConstantLaserDamage>();
+			coLaser._Damage = 2000f;
+			goLaser.AddComponent<BoxCollider>();
+
+			// The intro's clips: their events start the flight, bring the ship in and end the flight; the
+			// laser touches the ship until it is down; the fade-out clip's event ends the intro.
+			Kit.At(1f, null, () => goIntro.SendMessage("onIntroStarted"));
+			Kit.At(4f, null, () => goIntro.SendMessage("onIntroFlyInto"));
+			Kit.At(8f, null, () => goIntro.SendMessage("onIntroFinished"));
+			Kit.At(20f, null, () => LaserTouchesShip(coLaser));
+			Kit.At(0f, () => coIntro._Activate.activeSelf, () => Kit.At(2f, null, () => coStage.Stage.SendMessage("FinishIntro")));
+		}
+
+		// One frame of the laser's trigger touching the ship, again each frame while the ship flies.
+		static void LaserTouchesShip(ConstantLaserDamage coLaser)
+		{
+			if (!coLaser || !Player.singleton || !Player.singleton.gameObject.activeInHierarchy)
+			{
+				return;
+			}
+			coLaser.SendMessage("OnTriggerStay", Player.singleton._ShipCollider);
+			Kit.At(0f, null, () => LaserTouchesShip(coLaser));
+		}
+
+		// What a stage scene holds, for the scenes that add to it.
+		class StageParts
+		{
+			public Stage Stage;
+			public GameCamera Camera;
+			public GameObject GUI;
+		}
+
+		// A stage: the stage with its camera rig and waves, the game panel and (but in the intro) the selector,
+		// under the scene's dialog manager.
+		static StageParts StageScene(string strName, bool bSelector)
+		{
+			StageParts coParts = new StageParts();
+			coParts.Camera = GameCameraRig();
+
+			GameObject goStage = Kit.Root("Stage");
+			coParts.Stage = strName == "Stage_0" ? goStage.AddComponent<StageIntro>() : goStage.AddComponent<Stage>();
+			coParts.Stage._GameCamera = coParts.Camera.transform;
+			Kit.Leaves(coParts.Stage, goStage);
+			coParts.Stage.LevelEnder = null;
+
+			Kit.Root("Wave");
+
+			// The stage's own managers: camera effects, bullet pools, music, wind.
+			GameObject goManagers = Kit.Root("StageManagers");
+			CameraFX coFX = Kit.Part<CameraFX>(goManagers, "CameraFX");
+			Array vShakes = Enum.GetValues(typeof(CameraFX.ShakeType));
+			coFX.shakeDefinitions = new CameraFX.CameraFX_ShakeDef[vShakes.Length];
+			for (int i = 0; i < vShakes.Length; i++)
+			{
+				coFX.shakeDefinitions[i] = new CameraFX.CameraFX_ShakeDef();
+				coFX.shakeDefinitions[i].type = (CameraFX.ShakeType)vShakes.GetValue(i);
+				coFX.shakeDefinitions[i].time = 0.2f * i;
+				coFX.shakeDefinitions[i].amplitude = 0.1f * i;
+				coFX.shakeDefinitions[i].speed = 30f;
+			}
+			Kit.Part<PoolManager>(goManagers, "PoolManager");
+
+			// The stage's music: its song, the boss's song and two players; it starts with the game.
+			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");
+			coMusic._FadeInOutCurve = Kit.Linear();
+			coMusic._FadeInOnAwake = false;
+			coMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("StageSong"), Kit.Asset<AudioClip>("BossSong") };
+			Kit.Part<AudioSource>(coMusic.gameObject, "Slot0");
+			Kit.Part<AudioSource>(coMusic.gameObject, "Slot1");
+			WindManager coWind = Kit.Part<WindManager>(goManagers, "WindManager");
+			Kit.Leaves(coWind, coWind.gameObject);
+
+			coParts.GUI = DialogRoot();
+
+			GamePanel(coParts.GUI);
+			HiddenDialogs(coParts.GUI, STAGE_DIALOGS);
+			if (bSelector)
+			{
+				Selector(coParts.GUI);
+			}
+			return coParts;
+		}
+
+		// The game camera with its main, bullets and fonts cameras.
+		static GameCamera GameCameraRig()
+		{
+			GameObject goRig = Kit.Root("GameCamera");
+			GameCamera coCamera = goRig.AddComponent<GameCamera>();
+			coCamera._Pivot = Kit.Child(goRig, "Pivot").transform;
+			coCamera._MainCamera = Kit.Part<Camera>(coCamera._Pivot.gameObject, "MainCamera");
+			coCamera._MainCamera.tag = "MainCamera";
+			coCamera._MainCamera.gameObject.AddComponent<AudioListener>();
+			coCamera._MainCamera.transform.localPosition = new Vector3(0f, 14f, -3f);
+			coCamera._MainCamera.transform.localRotation = Quaternion.Euler(70f, 0f, 0f);
+			coCamera._BulletsCamera = Kit.Part<Camera>(coCamera._MainCamera.gameObject, "BulletsCamera");
+			coCamera._CubeFontsCamera = Kit.Part<Camera>(coCamera._MainCamera.gameObject, "CubeFontsCamera");
+			coCamera._ScrollSpeedChange = Kit.Linear();
+			return coCamera;
+		}
+
+		// The panel shown while playing (score, power-up buttons, pause).
+		static void GamePanel(GameObject goGUI)
+		{
+			DialogGamePanel coPanel = Dialog<DialogGamePanel>(goGUI, "DialogGamePanel");
+			coPanel._PowerUpBtnsSet = new DialogGamePanel.PowerUpBtnsSet[] { new DialogGamePanel.PowerUpBtnsSet() };
+			coPanel._PhotoFlash = FadeDialog(coPanel.gameObject, "PhotoFlash");
+			coPanel._PhotoFlash.gameObject.AddComponent<MeshRenderer>();
+			Kit.Parts(coPanel, coPanel.gameObject, 3, 4);
+		}
+
+		// The stage selector with its stages and dialogs.
+		static void Selector(GameObject goGUI)
+		{
+			DialogSelectStage coSelect = Dialog<DialogSelectStage>(goGUI, "DialogSelectStage");
+			coSelect._Stages = new NormalStageData[GlobalGameData.TOTAL_NUM_STAGES];
+			for (int i = 0; i < coSelect._Stages.Length; i++)
+			{
+				coSelect._Stages[i] = new NormalStageData();
+				coSelect._Stages[i]._Root = Kit.Child(coSelect.gameObject, "Stage" + (i + 1)).transform;
+				coSelect._Stages[i]._Root.localPosition = new Vector3(i * 2f, 0f, 0f);
+			}
+			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
+			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
+			coSelect._TournamentStages = new TournamentStageData[0];
+			coSelect._FxStageJustUnlocked = Kit.Prefab("FxStageJustUnlocked");
+			coSelect._FxStageJustUnlocked.AddComponent<FxNoEmitDestroy>();
+			coSelect._FxStageUnlocked = Kit.Prefab("FxStageUnlocked");
+			coSelect._FxTutorialPressBtn = Kit.Prefab("FxTutorialPressBtn");
+			coSelect._FxPressBtnAds = Kit.Prefab("FxPressBtnAds");
+			coSelect.m_PollSectorText = LocalizedText(coSelect.gameObject, "PollSector");
+			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
+			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
+			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+
+			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
+			Kit.Parts(coNews, coNews.gameObject, 3, 4);
+
+			UpgradeShop(goGUI);
+			HiddenDialogs(goGUI, MENU_DIALOGS);
+		}
+
+		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
+		const int UPGRADE_BAND = 10;
+
+		// The ship's items in the upgrade shop, the names UpgradeManager and SaveGame know them by.
+		static readonly string[] UPGRADES = { "Shield", "SingleShot", "DoubleShot", "Magnet", "Missile", "Laser", "EnergyShield", "MegaBomb" };
+
+		// The upgrade shop: a slot for each item with its price list (stars to equip it, then per level band).
+		static void UpgradeShop(GameObject goGUI)
+		{
+			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+			coShop._Slots = new ShopSlot[UPGRADES.Length];
+			for (int i = 0; i < UPGRADES.Length; i++)
+			{
+				ShopSlot coSlot = Kit.Part<ShopSlot>(coShop.gameObject, "Slot" + UPGRADES[i]);
+				coSlot._UpgradeName = UPGRADES[i];
+				coSlot._EquipmentPrice = coSlot.gameObject.AddComponent<ShipEqipmentPrice>();
+				coSlot._EquipmentPrice._ActivationPrice = 100;
+				coSlot._EquipmentPrice._LvlUpgradePrice = new int[] { 50, 150, 400, 1000, 2500 };
+				// The level bar: a quad for each upgrade of a level band.
+				coSlot._LvlUpgradeQuad = new Renderer[UPGRADE_BAND];
+				for (int q = 0; q < UPGRADE_BAND; q++)
+				{
+					coSlot._LvlUpgradeQuad[q] = Kit.Part<MeshRenderer>(coSlot.gameObject, "Quad" + q);
+				}
+				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
+				coShop._Slots[i] = coSlot;
+			}
+			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+		}
+
+		// Dialogs the code opens by name, hidden until then.
+		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs)
+		{
+			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
+			{
+				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
+				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				SlotPrefabs(coDialog);
+				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
+			}
+		}
+
+		// The prefabs of the rows the social dialogs copy for each friend.
+		static void SlotPrefabs(TDialog coDialog)
+		{
+			if (coDialog is DialogMobileStageFriendsToBeat)
+			{
+				((DialogMobileStageFriendsToBeat)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlot");
+			}
+			else if (coDialog is DialogMobileGameCenter)
+			{
+				((DialogMobileGameCenter)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+			}
+			else if (coDialog is DialogMobileAddFriend)
+			{
+				GameObject goSlot = SlotPrefab(typeof(SuggestedFriendScrollSlot), "SuggestedFriendSlot");
+				goSlot.AddComponent<IDScrollableItem>();
+				((DialogMobileAddFriend)coDialog)._ScrollSuggestedFriend = goSlot;
+			}
+		}
+
+		static GameObject SlotPrefab(Type tSlot, string strName)
+		{
+			GameObject goSlot = Kit.Prefab(strName);
+			Kit.Parts(goSlot.AddComponent(tSlot), goSlot, 2, 4);
+			return goSlot;
+		}
+
+		// Names the code opens the dialogs by (DialogManager.ShowDialog / GetDialog), with their classes:
+		// the dialogs of every stage (pause, summary, game over) and those of the selector.
+		static readonly KeyValuePair<string, Type>[] STAGE_DIALOGS =
+		{
+			new KeyValuePair<string, Type>("DialogQuitGame", typeof(DialogQuitStage)),
+			new KeyValuePair<string, Type>("DialogSummaryStage", typeof(DialogStageSummary)),
+			new KeyValuePair<string, Type>("DialogGameOver", typeof(DialogGameOver))
+		};
+
+		static readonly KeyValuePair<string, Type>[] MENU_DIALOGS =
+		{
+			new KeyValuePair<string, Type>("DialogEquipShip", typeof(DialogEquipShip)),
+			new KeyValuePair<string, Type>("DialogMobileGameCenter", typeof(DialogMobileGameCenter)),
+			new KeyValuePair<string, Type>("DialogMobileIAP", typeof(DialogMobileIAP)),
+			new KeyValuePair<string, Type>("DialogGifts", typeof(DialogGifts)),
+			new KeyValuePair<string, Type>("DialogMobileStageFriendsToBeat", typeof(DialogMobileStageFriendsToBeat)),
+			new KeyValuePair<string, Type>("DialogMobileTournamentFriendsToBeat", typeof(DialogMobileTournamentFriendsToBeat)),
+			new KeyValuePair<string, Type>("DialogTournamentGC", typeof(DialogMobileTournamentGC)),
+			new KeyValuePair<string, Type>("DialogMobileAddFriend", typeof(DialogMobileAddFriend)),
+			new KeyValuePair<string, Type>("DialogMobileSelectAvatar", typeof(DialogMobileSelectAvatar)),
+			new KeyValuePair<string, Type>("DialogMobileRetrieveIDId", typeof(DialogMobileRetrieveIDId))
+		};
+
+		// A dialog of the scene, under the dialog manager: it fades in and out with its whole object.
+		static T Dialog<T>(GameObject goParent, string strName) where T : TDialog
+		{
+			return (T)Dialog(goParent, strName, typeof(T));
+		}
+
+		static TDialog Dialog(GameObject goParent, string strName, Type tDialog)
+		{
+			GameObject go = Kit.Child(goParent, strName);
+			DialogFadeInOut coInOut = go.AddComponent<DialogFadeInOut>();
+			coInOut._Animation = Kit.Linear();
+			TDialog coDialog = (TDialog)go.AddComponent(tDialog);
+			coDialog._DialogInOut = coInOut;
+			return coDialog;
+		}
+
+		// A text whose words come from the localization table.
+		static TextMesh LocalizedText(GameObject goParent, string strName)
+		{
+			TextMesh coText = Kit.Part<TextMesh>(goParent, strName);
+			coText.gameObject.AddComponent<LocalizationTextMesh>()._TextID = "ID_" + strName.ToUpperInvariant();
+			return coText;
+		}
+
+		// A dialog that fades in and out, with a text to fade.
+		static DialogFadeInOut FadeDialog(GameObject goParent, string strName)
+		{
+			DialogFadeInOut coDialog = Kit.Part<DialogFadeInOut>(goParent, strName);
+			coDialog._Animation = Kit.Linear();
+			coDialog._TextRenderers = new TextMesh[] { Kit.Part<TextMesh>(coDialog.gameObject, "Text") };
+			return coDialog;
+		}
+
+		// Quality levels of the inspector: one option a level, and the fallback materials for any device.
+		static void Quality(GameObject goSystem)
+		{
+			QualityManager coQuality = Kit.Part<QualityManager>(goSystem, "QualityManager");
+			Array vLevels = Enum.GetValues(typeof(CustomQualityLevel));
+			coQuality._QualityOptions = new QualityOption[vLevels.Length];
+			for (int i = 0; i < vLevels.Length; i++)
+			{
+				coQuality._QualityOptions[i] = new QualityOption();
+				coQuality._QualityOptions[i]._QualityLevel = (CustomQualityLevel)vLevels.GetValue(i);
+			}
+			PlatformCustomMaterials coMaterials = new PlatformCustomMaterials();
+			coMaterials._GraphicsDeviceName = "";
+			coMaterials._WaterMaterial = Kit.Asset<Material>("Water");
+			coQuality._AndroidCustomShaders = new PlatformCustomMaterials[] { coMaterials };
+		}
+
+		// The languages with their fonts; the text table itself is not part of the sources.
+		static void Localization(GameObject goSystem)
+		{
+			LocalizationManager coLocalization = Kit.Part<LocalizationManager>(goSystem, "LocalizationManager");
+			Array vLanguages = Enum.GetValues(typeof(LocalizationManager.ELanguageID));
+			coLocalization._LanguagesData = new LocalizationManager.LanguageData[vLanguages.Length];
+			for (int i = 0; i < vLanguages.Length; i++)
+			{
+				coLocalization._LanguagesData[i] = new LocalizationManager.LanguageData();
+				coLocalization._LanguagesData[i]._LanguageID = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
+				coLocalization._LanguagesData[i]._Font = Kit.Asset<Font>("Font");
+			}
+		}
+
+		// The loading screen between scenes: its camera, background fade and icons.
+		static void LevelLoading(GameObject goSystem)
+		{
+			LevelLoadingScreen coLoading = Kit.Part<LevelLoadingScreen>(goSystem, "LevelLoadingScreen");
+			GameObject go = coLoading.gameObject;
+			coLoading._LoadingCamera = Kit.Part<Camera>(go, "LoadingCamera");
+			coLoading._LoadingCamera.enabled = false;
+			coLoading._DialogStatistics = Kit.Child(go, "DialogStatistics");
+			coLoading._DialogStatistics.SetActive(false);
+			coLoading._LoadingStuff = Kit.Child(go, "LoadingStuff");
+			coLoading._BgrFade = FadeDialog(go, "BgrFade");
+
+			LoadingIcon coIcon = Kit.Part<LoadingIcon>(go, "LoadingIcon");
+			coIcon._Icon = Kit.Part<MeshRenderer>(coIcon.gameObject, "Icon");
+			coIcon._IconBkg = Kit.Part<MeshRenderer>(coIcon.gameObject, "IconBkg");
+			coIcon.scaleAnim = Kit.Linear();
+			coIcon.scaleAnimSpeed = 2f;
+			coIcon.scaleDownSpeed = 2f;
+			coLoading._LoadingIcon = coIcon;
+
+			ResizeAnim coMenuIcon = Kit.Part<ResizeAnim>(go, "LoadingMenuIcon");
+			coMenuIcon._ResizeAnimation = Kit.Linear();
+			coMenuIcon._AnimationTime = 0.3f;
+			coMenuIcon._MinSize = Vector3.zero;
+			coMenuIcon._MaxSize = Vector3.one;
+			coMenuIcon._PlayOnAwake = false;
+			coLoading._LoadingMenuIcon = coMenuIcon;
+		}
+
+		// The menu music: a song and two players.
+		static void Music(GameObject goSystem)
+		{
+			MainMenuMusicManager coMenuMusic = Kit.Part<MainMenuMusicManager>(goSystem, "MainMenuMusicManager");
+			coMenuMusic._FadeInOutCurve = Kit.Linear();
+			coMenuMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("MenuSong") };
+			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot0");
+			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot1");
+
+		}
+
+		// Production times of the ship's upgrades (seconds to activate, then per level band).
+		static void Upgrades(GameObject goSystem)
+		{
+			UpgradeManager coUpgrades = Kit.Part<UpgradeManager>(goSystem, "UpgradeManager");
+			GameObject go = coUpgrades.gameObject;
+			coUpgrades._ShieldProduction = UpgradeTime(go, "Shield");
+			coUpgrades._SingleShotProduction = UpgradeTime(go, "SingleShot");
+			coUpgrades._DoubleShotProduction = UpgradeTime(go, "DoubleShot");
+			coUpgrades._MagnetProduction = UpgradeTime(go, "Magnet");
+			coUpgrades._MissileProduction = UpgradeTime(go, "Missile");
+			coUpgrades._LaserProduction = UpgradeTime(go, "Laser");
+			coUpgrades._EnergyShieldProduction = UpgradeTime(go, "EnergyShield");
+			coUpgrades._MegaBombProduction = UpgradeTime(go, "MegaBomb");
+		}
+
+		static ShipEqipmentTime UpgradeTime(GameObject goParent, string strName)
+		{
+			ShipEqipmentTime coTime = Kit.Part<ShipEqipmentTime>(goParent, strName);
+			coTime._ActivationTime = 60;
+			coTime._LvlUpgradeTime = new int[] { 60, 600, 1800, 3600, 7200 };
+			return coTime;
+		}
+
+		static void Missions(GameObject goSystem)
+		{
+			MissionsManager coMissions = Kit.Part<MissionsManager>(goSystem, "MissionsManager");
+			coMissions._GameMissions = Prefabs.StageMissions;
+			coMissions._BonusMissions = Prefabs.BonusMissions;
+		}
+	}
+}
