@@ -135,6 +135,35 @@ namespace Host
 		};
 
 		// The scene's dialog manager, with the input that feeds it; the dialogs go under it.
+		// The stage's pick-ups: one prefab a kind, each with its bonus class and a collider.
+		static void BonusManagerOf(GameObject goManagers)
+		{
+			BonusManager coBonuses = Kit.Part<BonusManager>(goManagers, "BonusManager");
+			coBonuses.WeaponMissilePrefab = BonusPrefab<BonusMissile>("BonusMissile", eBonusType.WeaponMissile);
+			coBonuses.WeaponLaserPrefab = BonusPrefab<BonusLaser>("BonusLaser", eBonusType.WeaponLaser);
+			coBonuses.WeaponMegaBombPrefab = BonusPrefab<BonusMegaBomb>("BonusMegaBomb", eBonusType.MegaBomb);
+			coBonuses.ShieldPrefab = BonusPrefab<BonusShield>("BonusShield", eBonusType.Shield);
+			coBonuses.LifePrefab = BonusPrefab<BonusLife>("BonusLife", eBonusType.Shield);
+			coBonuses.MagnetPrefab = BonusPrefab<BonusMagnet>("BonusMagnet", eBonusType.Magnet);
+			coBonuses.EnergyShieldPrefab = BonusPrefab<BonusEnergyShield>("BonusEnergyShield", eBonusType.EnergyShield);
+			coBonuses.WeaponSingleShootPrefab = BonusPrefab<BonusSingleShot>("BonusSingleShot", eBonusType.WeaponSingleShoot);
+			coBonuses.WeaponDoubleShotPrefab = BonusPrefab<BonusSingleShot>("BonusDoubleShot", eBonusType.WeaponDoubleShoot);
+			coBonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
+			coBonuses.Star2Prefab = coBonuses.StarPrefab;
+			coBonuses.StarNoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.Card = BonusPrefab<BonusCard>("BonusCard", eBonusType.Card);
+			coBonuses.PointsPopupPrefab = Kit.Prefab("PointsPopup");
+		}
+
+		static GameObject BonusPrefab<T>(string strName, eBonusType eType) where T : Bonus
+		{
+			GameObject go = Kit.Prefab(strName);
+			go.AddComponent<SphereCollider>();
+			go.AddComponent<T>().Type = eType;
+			return go;
+		}
+
 		static GameObject DialogRoot()
 		{
 			GameObject goGUI = Kit.Root("GUI");
@@ -227,6 +256,7 @@ namespace Host
 				coFX.shakeDefinitions[i].speed = 30f;
 			}
 			Kit.Part<PoolManager>(goManagers, "PoolManager");
+			BonusManagerOf(goManagers);
 
 			// The stage's music: its song, the boss's song and two players; it starts with the game.
 			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");

@@ -104,6 +104,7 @@ namespace UnityEngine
 			Time.Reset();
 			PlayerPrefs.Unload();
 			Input.Clear();
+			Random.Reseed(0);
 			s_strPendingLevel = null;
 			s_PendingOperation = null;
 			s_bQuit = false;

@@ -1208,7 +1208,13 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static readonly System.Random s_Rnd = new System.Random();
+		private static System.Random s_Rnd = new System.Random();
+
+		// A new run starts the same sequence again, so that runs repeat.
+		internal static void Reseed(int seed)
+		{
+			s_Rnd = new System.Random(seed);
+		}
 
 		// 0..1, both ends included
 		public static float value
