@@ -32,4 +32,33 @@ public class SlipTests
 			ShipEquipment_Magnet.EventMagnetDeactivated -= onDeactivated;
 		}
 	}
+
+	[Fact]
+	public void J04_ThunderPlaysAtItsVolumeAndPitch()
+	{
+		TestGame.NewRun();
+		GameObject thunder = new GameObject("SfxThunder");
+		thunder.AddComponent<AudioSource>();
+		GameObject manager = new GameObject("SfxManager");
+		manager.SetActive(false);
+		SfxManager sfx = manager.AddComponent<SfxManager>();
+		sfx._SfxPrefabs = new[] { new SfxManager.SfxData { _PrefabSfx = thunder } };
+		manager.SetActive(true);
+		GameObject sky = new GameObject("Storm");
+		sky.SetActive(false);
+		StormFX storm = sky.AddComponent<StormFX>();
+		storm._ThunderSfx = new[] { thunder };
+		storm._ThunderSfxDelayMinMax = Vector2.zero;
+		storm._ThunderSfxPitchMinMax = new Vector2(1.5f, 1.5f);
+		storm._ThunderSfxVolumeMinMax = new Vector2(0.25f, 0.25f);
+		sky.SetActive(true);
+		EngineLoop.RunSeconds(0.5f);
+
+		storm.Thunder();
+		EngineLoop.Step();
+
+		AudioSource played = manager.GetComponentInChildren<AudioSource>();
+		Assert.Equal(0.25f * GameSettings.SfxVolume, played.volume, 3);
+		Assert.Equal(1.5f, played.pitch, 3);
+	}
 }
