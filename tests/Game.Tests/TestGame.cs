@@ -21,6 +21,13 @@ public static class TestGame
 	{
 		EngineLoop.Reset();
 		foreach (Type t in staticClasses)
-			t.TypeInitializer.Invoke(null, null);
+			RunStaticConstructor(t);
+	}
+
+	// Runs the type's static constructor again (reflection's Invoke leaves one already run alone).
+	public static unsafe void RunStaticConstructor(Type t)
+	{
+		if (t.TypeInitializer != null)
+			((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())();
 	}
 }

@@ -1,0 +1,96 @@
+// A run of the game as the host starts it (its scenes, the game-server stand-in), for the tests of
+// plugins, dialogs, gameplay and services.
+using System;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+sealed class GameRun : IDisposable
+{
+	public readonly GameServer.Server Server = new GameServer.Server();
+
+	// A new run on an empty data folder (bNewData false: a restart on the same data).
+	public GameRun(bool bNewData = true, Action<GameServer.Store> coServerData = null)
+	{
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		if (bNewData)
+			TestGame.NewRun();
+		TestGame.Restart();
+		ResetStatics();
+		SaveGame.IsIntroPlayed = true;
+		PluginSettings.Reset();
+		Host.Kit.Reset();
+		Server.Start();
+		if (coServerData != null)
+			coServerData(Server.Data);
+		EngineLoop.AddressMap.Clear();
+		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+			EngineLoop.AddressMap[strHost] = Server.BaseAddress;
+		EngineLoop.SceneBuilder = strScene => Host.Scenes.Build(strScene);
+		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+	}
+
+	// A new process: the game's static state is as the program starts it (static initializers run
+	// again, no handler left on a static event).
+	static void ResetStatics()
+	{
+		foreach (Type t in typeof(SaveGame).Assembly.GetTypes())
+		{
+			if (t.ContainsGenericParameters)
+				continue;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsLiteral && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType))
+					f.SetValue(null, null);
+			}
+			TestGame.RunStaticConstructor(t);
+		}
+	}
+
+	public void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			EngineLoop.Step();
+			Host.Kit.Tick();
+		}
+	}
+
+	// Frames until the condition holds (at most nMax).
+	public bool Until(Func<bool> bDone, int nMax = 3000)
+	{
+		for (int i = 0; i < nMax; i++)
+		{
+			if (bDone())
+				return true;
+			Frames(1);
+		}
+		return bDone();
+	}
+
+	// The stage selector is up.
+	public DialogSelectStage Selector()
+	{
+		DialogSelectStage coSelect = null;
+		Assert.True(Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible));
+		return coSelect;
+	}
+
+	// Raises a plugin's static event as the plugin would (the test plays the service's part).
+	public static void Raise(Type tOwner, string strEvent, params object[] vArgs)
+	{
+		FieldInfo coField = tOwner.GetField(strEvent, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+		Delegate coHandlers = (Delegate)coField.GetValue(null);
+		if (coHandlers != null)
+			coHandlers.DynamicInvoke(vArgs);
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		EngineLoop.SceneBuilder = null;
+		EngineLoop.AddressMap.Clear();
+		Server.Stop();
+	}
+}

@@ -1,0 +1,135 @@
+// Issue 8: purchases through the store's events, and the timed gift on the server's clock.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+	// The store reports a paid purchase (GooglePurchase) the way the billing plugin does.
+	static void StorePaid(string strProduct, string strEvent = "purchaseSucceededEvent")
+	{
+		GooglePurchase coPurchase = new GooglePurchase();
+		coPurchase.productId = strProduct;
+		GameRun.Raise(typeof(GoogleIABManager), strEvent, coPurchase);
+	}
+
+	[Fact]
+	public void StorePurchaseGrantsTheProductOnceAndSurvivesARestart()
+	{
+		// (a new run clears the static events: the test listens after it starts)
+		List<bool> vRemoveAds = new List<bool>();
+		List<int> vPacks = new List<int>();
+		int nStars;
+		{
+			using (GameRun run = new GameRun())
+			{
+				BillingManager.EventRemoveAdsPurchased += b => vRemoveAds.Add(b);
+				BillingManager.EventStarsPack1Purchased += (b, n) => vPacks.Add(n);
+				run.Selector();
+				Assert.True(IDInAppManager.singleton.IsShopReady());
+				nStars = SaveGame.CurrentNumCollectedStars;
+
+				StorePaid("removeads");
+				StorePaid("removeads");	// told again (a restore): nothing new
+				Assert.True(BillingManager.IAPRemoveAds);
+				Assert.False(IDAdsManager.AdsEnabled);
+				Assert.Equal(new[] { true, false }, vRemoveAds);
+
+				// A pack is consumable: the purchase is consumed first, and the consume grants it.
+				StorePaid("stars.pack1");
+				run.Frames(2);
+				Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+				StorePaid("stars.pack1", "consumePurchaseSucceededEvent");
+				Assert.Equal(nStars + 5000, SaveGame.CurrentNumCollectedStars);
+				Assert.Equal(new[] { 5000 }, vPacks);
+				Assert.False(BillingManager.IAPStarsMultiplier);
+				Assert.False(BillingManager.IAPHangarUpgrade);
+				nStars = SaveGame.CurrentNumCollectedStars;
+				run.Frames(5);
+			}
+			using (GameRun run = new GameRun(false))
+			{
+				BillingManager.EventRemoveAdsPurchased += b => vRemoveAds.Add(b);
+				BillingManager.EventStarsPack1Purchased += (b, n) => vPacks.Add(n);
+				run.Selector();
+				Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+				Assert.True(BillingManager.IAPRemoveAds);
+				Assert.False(IDAdsManager.AdsEnabled);
+				Assert.Equal(new[] { true, false }, vRemoveAds);
+				Assert.Equal(new[] { 5000 }, vPacks);
+			}
+		}
+	}
+
+	[Fact]
+	public void WithNoPaymentAPurchaseThroughTheStoreGrantsNothing()
+	{
+		List<string> vFailed = new List<string>();
+		List<int> vPacks = new List<int>();
+		{
+			using (GameRun run = new GameRun())
+			{
+				IDInAppManager.EventPurchaseFailed += (p, e) => vFailed.Add(p);
+				BillingManager.EventStarsPack1Purchased += (b, n) => vPacks.Add(n);
+				run.Selector();
+				int nStars = SaveGame.CurrentNumCollectedStars;
+
+				IDInAppManager.singleton.PurchaseProduct("removeads");
+				IDInAppManager.singleton.PurchaseProduct("stars.pack1");
+				run.Frames(3);
+
+				Assert.Equal(new[] { "removeads", "stars.pack1" }, vFailed);
+				Assert.Equal(new[] { 0 }, vPacks);
+				Assert.False(BillingManager.IAPRemoveAds);
+				Assert.True(IDAdsManager.AdsEnabled);
+				Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+			}
+		}
+	}
+
+	[Fact]
+	public void GiftBecomesCollectableWhenItsTimeHasPassedAndGrantsItsStarsOnce()
+	{
+		Action<GameServer.Store> coConfig = d => d.SetFile(GameServer.Server.ConfigFilePath,
+			"{\"_AndroidGiftsEnabled\":true,\"_TimeToGetGift\":60,\"_AndroidAskForReviewEnabled\":false,\"_NumUpgradesForSpecialOffer\":[],\"_NumStarsMultiplierSpecialOffer\":[]}");
+		using (GameRun run = new GameRun(true, coConfig))
+		{
+			run.Selector();
+			GiftsManager coGifts = TSingleton<GiftsManager>.singleton;
+			Assert.True(run.Until(() => coGifts.DownloadedServerTime));
+			Assert.True(coGifts.Unlocked);
+			Assert.False(coGifts.IsGiftAvailable);
+			coGifts.ConsumeGift();	// too soon: nothing collected
+			Assert.Equal(0, coGifts.GetStarsForAd());
+			Assert.Equal(0, coGifts.NumConsumedGifts);
+
+			run.Frames(61 * 30);
+			Assert.True(coGifts.IsGiftAvailable);
+			Assert.True(coGifts.IsReadyToCollectGift);
+
+			// The shop's collect button: the ad plays, then the gift's stars are added.
+			int nStars = SaveGame.CurrentNumCollectedStars;
+			DialogManager.singleton.ShowDialog("DialogMobileIAP");
+			run.Frames(30);
+			TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
+			PressButton(coShop, "BtnCollectGift");
+			Assert.True(run.Until(() => SaveGame.CurrentNumCollectedStars != nStars, 600));
+			run.Frames(60);
+
+			Assert.Equal(nStars + 200, SaveGame.CurrentNumCollectedStars);
+			Assert.Equal(1, coGifts.NumConsumedGifts);
+			Assert.False(coGifts.IsGiftAvailable);
+			Assert.Equal(0, coGifts.GetStarsForAd());
+		}
+	}
+
+	// A press of the dialog's button by its name, as the dialog's touch handling calls it.
+	internal static void PressButton(TDialog coDialog, string strButton)
+	{
+		TDialogComponent coButton = Array.Find(coDialog._Components, c => c != null && c.name == strButton);
+		Assert.NotNull(coButton);
+		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+}
