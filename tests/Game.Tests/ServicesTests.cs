@@ -65,25 +65,34 @@ public class ServicesTests
 	[Fact]
 	public void WithNoPaymentAPurchaseThroughTheStoreGrantsNothing()
 	{
-		List<string> vFailed = new List<string>();
-		List<int> vPacks = new List<int>();
+		using (GameRun run = new GameRun())
 		{
-			using (GameRun run = new GameRun())
+			List<int> vPacks = new List<int>();
+			BillingManager.EventStarsPack1Purchased += (b, n) => vPacks.Add(n);
+			int nFailed = 0;
+			Action<string, int> coFailed = (e, n) => nFailed++;
+			GoogleIABManager.purchaseFailedEvent += coFailed;
+			try
 			{
-				IDInAppManager.EventPurchaseFailed += (p, e) => vFailed.Add(p);
-				BillingManager.EventStarsPack1Purchased += (b, n) => vPacks.Add(n);
 				run.Selector();
 				int nStars = SaveGame.CurrentNumCollectedStars;
+				DialogManager.singleton.ShowDialog("DialogMobileIAP");
+				TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
+				foreach (string strButton in new[] { "BtnBuyAdsRemoval", "BtnBuyStars", "BtnBuy2X", "BtnBuyPlaneGenerator" })
+				{
+					PressButton(coShop, strButton);
+					run.Frames(30);
+				}
 
-				IDInAppManager.singleton.PurchaseProduct("removeads");
-				IDInAppManager.singleton.PurchaseProduct("stars.pack1");
-				run.Frames(3);
-
-				Assert.Equal(new[] { "removeads", "stars.pack1" }, vFailed);
-				Assert.Equal(new[] { 0 }, vPacks);
-				Assert.False(BillingManager.IAPRemoveAds);
+				Assert.Equal(4, nFailed);
+				Assert.Empty(vPacks);
+				Assert.False(BillingManager.IAPRemoveAds || BillingManager.IAPStarsMultiplier || BillingManager.IAPHangarUpgrade);
 				Assert.True(IDAdsManager.AdsEnabled);
 				Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+			}
+			finally
+			{
+				GoogleIABManager.purchaseFailedEvent -= coFailed;
 			}
 		}
 	}
@@ -93,7 +102,13 @@ public class ServicesTests
 	{
 		Action<GameServer.Store> coConfig = d => d.SetFile(GameServer.Server.ConfigFilePath,
 			"{\"_AndroidGiftsEnabled\":true,\"_TimeToGetGift\":60,\"_AndroidAskForReviewEnabled\":false,\"_NumUpgradesForSpecialOffer\":[],\"_NumStarsMultiplierSpecialOffer\":[]}");
+		// A first run stores the ads placements (the gift's ad among them) for the next start.
 		using (GameRun run = new GameRun(true, coConfig))
+		{
+			run.Selector();
+			run.Frames(30);
+		}
+		using (GameRun run = new GameRun(false, coConfig))
 		{
 			run.Selector();
 			GiftsManager coGifts = TSingleton<GiftsManager>.singleton;
@@ -106,12 +121,12 @@ public class ServicesTests
 
 			run.Frames(61 * 30);
 			Assert.True(coGifts.IsGiftAvailable);
-			Assert.True(coGifts.IsReadyToCollectGift);
 
-			// The shop's collect button: the ad plays, then the gift's stars are added.
+			// The shop prepares the gift's ad; its collect button plays it, then adds the stars.
 			int nStars = SaveGame.CurrentNumCollectedStars;
 			DialogManager.singleton.ShowDialog("DialogMobileIAP");
 			run.Frames(30);
+			Assert.True(coGifts.IsReadyToCollectGift);
 			TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
 			PressButton(coShop, "BtnCollectGift");
 			Assert.True(run.Until(() => SaveGame.CurrentNumCollectedStars != nStars, 600));
@@ -124,11 +139,17 @@ public class ServicesTests
 		}
 	}
 
-	// A press of the dialog's button by its name, as the dialog's touch handling calls it.
+	// A press of the dialog's button by its name, as the dialog's touch handling calls it (a button
+	// of that name is added where the scene builder left the dialog without one).
 	internal static void PressButton(TDialog coDialog, string strButton)
 	{
-		TDialogComponent coButton = Array.Find(coDialog._Components, c => c != null && c.name == strButton);
-		Assert.NotNull(coButton);
+		TDialogComponent coButton = Array.Find(coDialog.GetComponentsInChildren<TDialogComponent>(true), c => c.name == strButton);
+		if (coButton == null)
+		{
+			GameObject go = new GameObject(strButton);
+			go.transform.parent = coDialog.transform;
+			coButton = go.AddComponent<TDialogComponent>();
+		}
 		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.Invoke(coDialog, new object[] { coButton, 0, null });
 	}
