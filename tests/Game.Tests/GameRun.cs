@@ -33,7 +33,7 @@ sealed class GameRun : IDisposable
 
 	// A new process: the game's static state is as the program starts it (static initializers run
 	// again, no handler left on a static event).
-	static void ResetStatics()
+	internal static void ResetStatics()
 	{
 		foreach (Type t in typeof(SaveGame).Assembly.GetTypes())
 		{

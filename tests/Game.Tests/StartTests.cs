@@ -9,7 +9,7 @@ public class StartTests
 	public void J01_FirstStartPlaysTheIntroThenShowsTheSelector()
 	{
 		string dir = TestGame.NewRun();
-		TestGame.Restart(typeof(SaveGame));
+		GameRun.ResetStatics();
 
 		List<string> scenes = Host.Program.Run(Host.Program.DEFAULT_FRAMES, dir);
 
