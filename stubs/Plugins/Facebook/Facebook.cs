@@ -110,7 +110,7 @@ namespace Prime31
 			if (strPath.Length == 0 && vParams.ContainsKey("ids"))
 			{
 				// Each known user under its id; only the local player is known.
-				GraphObject users = new GraphObject();
+				JsonObject users = new JsonObject();
 				foreach (string strId in Convert.ToString(vParams["ids"], CultureInfo.InvariantCulture).Split(','))
 					if (strId.Trim() == strLocal)
 						users[strLocal] = LocalUser();
@@ -126,22 +126,22 @@ namespace Prime31
 					return null;
 				}
 				s_lScore = lScore;
-				GraphObject ok = new GraphObject();
+				JsonObject ok = new JsonObject();
 				ok["success"] = true;
 				return ok;
 			}
 			if (verb == HTTPVerb.GET && (strPath == "me/scores" || strPath.EndsWith("/scores")))
 			{
 				// The app's scores: the local player's, if posted.
-				GraphList vData = new GraphList();
+				JsonArray vData = new JsonArray();
 				if (s_lScore >= 0)
 				{
-					GraphObject entry = new GraphObject();
+					JsonObject entry = new JsonObject();
 					entry["user"] = LocalUser();
 					entry["score"] = s_lScore;
 					vData.Add(entry);
 				}
-				GraphObject scores = new GraphObject();
+				JsonObject scores = new JsonObject();
 				scores["data"] = vData;
 				return scores;
 			}
@@ -149,88 +149,12 @@ namespace Prime31
 			return null;
 		}
 
-		static GraphObject LocalUser()
+		static JsonObject LocalUser()
 		{
-			GraphObject user = new GraphObject();
+			JsonObject user = new JsonObject();
 			user["id"] = PluginSettings.LocalPlayerId;
 			user["name"] = PluginSettings.LocalPlayerName;
 			return user;
-		}
-
-		// A Graph API answer: a dictionary whose text is its JSON.
-		class GraphObject : Dictionary<string, object>
-		{
-			public override string ToString()
-			{
-				StringBuilder sb = new StringBuilder();
-				Write(sb, this);
-				return sb.ToString();
-			}
-		}
-
-		class GraphList : List<object>
-		{
-			public override string ToString()
-			{
-				StringBuilder sb = new StringBuilder();
-				Write(sb, this);
-				return sb.ToString();
-			}
-		}
-
-		static void Write(StringBuilder sb, object value)
-		{
-			if (value == null)
-				sb.Append("null");
-			else if (value is string)
-				WriteString(sb, (string)value);
-			else if (value is bool)
-				sb.Append((bool)value ? "true" : "false");
-			else if (value is Dictionary<string, object>)
-			{
-				sb.Append('{');
-				bool bFirst = true;
-				foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)value)
-				{
-					if (!bFirst)
-						sb.Append(',');
-					bFirst = false;
-					WriteString(sb, kv.Key);
-					sb.Append(':');
-					Write(sb, kv.Value);
-				}
-				sb.Append('}');
-			}
-			else if (value is List<object>)
-			{
-				sb.Append('[');
-				bool bFirst = true;
-				foreach (object item in (List<object>)value)
-				{
-					if (!bFirst)
-						sb.Append(',');
-					bFirst = false;
-					Write(sb, item);
-				}
-				sb.Append(']');
-			}
-			else
-				sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
-		}
-
-		static void WriteString(StringBuilder sb, string s)
-		{
-			sb.Append('"');
-			foreach (char c in s)
-			{
-				if (c == '"' || c == '\\')
-					sb.Append('\\').Append(c);
-				else if (c < ' ')
-					sb.Append("\\u").Append(((int)c).ToString("x4"));
-				else
-					sb.Append(c);
-			}
-			sb.Append('"');
 		}
 	}
 }
