@@ -61,4 +61,20 @@ public class SlipTests
 		Assert.Equal(0.25f * GameSettings.SfxVolume, played.volume, 3);
 		Assert.Equal(1.5f, played.pitch, 3);
 	}
+
+	[Fact]
+	public void J15_StageLetsGoOfTheSummaryOnceItCoversTheScene()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Selector();
+			TDialog summary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
+			Stage.singleton.EvGameOver();
+			Assert.Contains(summary.EvDialogEndShowing.GetInvocationList(), d => d.Target == Stage.singleton);
+
+			summary.EvDialogEndShowing("DialogSummaryStage");
+
+			Assert.True(summary.EvDialogEndShowing == null || System.Array.TrueForAll(summary.EvDialogEndShowing.GetInvocationList(), d => d.Target != Stage.singleton));
+		}
+	}
 }
