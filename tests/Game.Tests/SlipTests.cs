@@ -77,4 +77,25 @@ public class SlipTests
 			Assert.True(summary.EvDialogEndShowing == null || System.Array.TrueForAll(summary.EvDialogEndShowing.GetInvocationList(), d => d.Target != Stage.singleton));
 		}
 	}
+
+	[Fact]
+	public void J15_BloodFadesInAfterGameOverStepByStep()
+	{
+		TestGame.NewRun();
+		EngineLoop.RunSeconds(10f);
+		GameObject go = new GameObject("DamageBlood");
+		go.SetActive(false);
+		DamageBlood blood = go.AddComponent<DamageBlood>();
+		blood._DamageVignette = go.AddComponent<MeshRenderer>();
+		blood._VignetteColor = Color.black;
+		blood._BloodColor = Color.red;
+		go.SetActive(true);
+		blood.Damage();
+		GameRun.Raise(typeof(Stage), "EventGameOver");
+
+		EngineLoop.Step();
+		Assert.InRange(blood._DamageVignette.material.color.r, 0.001f, 0.1f);
+		EngineLoop.RunSeconds(3f);
+		Assert.Equal(1f, blood._DamageVignette.material.color.r, 3);
+	}
 }
