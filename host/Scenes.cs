@@ -72,6 +72,7 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera.transform.position = new Vector3(0f, 0f, -10f);	// in front of the dialogs
 			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
 
@@ -329,6 +330,8 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			// The dialog's buttons, as its "Set Components" lists them in the scene.
+			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
