@@ -1,0 +1,143 @@
+// The prefabs and assets the scenes name (missions, cards, upgrade times, the player's ships), made once
+// a run outside the scene, as the engine keeps them in the build's asset files.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	static class Prefabs
+	{
+		// The cards in the order of their ids CCard1..CCard24 (the order DialogRefund.ECards names them).
+		static readonly Type[] CARD_TYPES =
+		{
+			typeof(CardHangarExtraSpace), typeof(CardHangarExtraSpace), typeof(CardHangarExtraSpace),
+			typeof(CardHangarSpeedUpProduction), typeof(CardHangarSpeedUpProduction), typeof(CardHangarSpeedUpProduction),
+			typeof(CardUpgradeSpeedUp), typeof(CardUpgradeSpeedUp), typeof(CardUpgradeSpeedUp),
+			typeof(CardExtraFirerate), typeof(CardExtraFirerate), typeof(CardExtraFirerate),
+			typeof(CardMissileExtraForce), typeof(CardLaserExtraForce), typeof(CardMegabombExtraForce),
+			typeof(CardEShieldExtraTime), typeof(CardShipExtraRescueRange), typeof(CardUpgradeLowerPrice),
+			typeof(CardHealthRegenSpeed), typeof(CardExtraShield), typeof(CardExtraLaser),
+			typeof(CardExtraMegabomb), typeof(CardShipExtraSpeed), typeof(CardShipExtraTexture)
+		};
+
+		// Four missions a stage (StageData keeps four a difficulty).
+		static readonly Type[] MISSION_TYPES =
+		{
+			typeof(MissionCollectStarsPercent), typeof(MissionDestroyObjectsPercent), typeof(MissionSaveAllHumans), typeof(MissionTakeNoDamage)
+		};
+
+		public static TCard[] Cards;
+		public static MissionsManager.LevelMissionsContainer[] StageMissions;
+		public static MissionsManager.LevelMissionsContainer[] BonusMissions;
+
+		public static void Make()
+		{
+			EngineLoop.Assets.Clear();
+
+			Cards = new TCard[CARD_TYPES.Length];
+			for (int i = 0; i < CARD_TYPES.Length; i++)
+			{
+				TCard coCard = (TCard)Kit.Prefab("Card" + (i + 1)).AddComponent(CARD_TYPES[i]);
+				coCard._CardID = "CCard" + (i + 1);
+				coCard._CardNumber = i + 1;
+				Cards[i] = coCard;
+			}
+
+			StageMissions = new MissionsManager.LevelMissionsContainer[10];
+			for (int i = 0; i < StageMissions.Length; i++)
+			{
+				StageMissions[i] = MissionSet("Stage" + (i + 1));
+			}
+			BonusMissions = new MissionsManager.LevelMissionsContainer[] { MissionSet("Bonus1"), MissionSet("Bonus2") };
+
+			// Ships 1-3 for the stages; ship 4 is the intro's (TitleScreen selects it for the first run).
+			for (int i = 1; i <= 4; i++)
+			{
+				Ship("PlayerShips/PlayerShip" + i, i == 4 ? typeof(PlayerIntro) : typeof(Player));
+			}
+			Kit.DressPrefabs();
+		}
+
+		// A player's ship: the ship with its model, collider, hit flash and a slot for each weapon.
+		static void Ship(string strPath, Type tPlayer)
+		{
+			GameObject goShip = Kit.ResourcePrefab(strPath);
+			goShip.tag = "Player";
+			goShip.transform.localPosition = new Vector3(0f, 5f, 0f);
+			goShip.AddComponent<Animation>();
+			goShip.AddComponent<FlashHit>();
+			Player coPlayer = (Player)goShip.AddComponent(tPlayer);
+			coPlayer._BaseShield = 100f;
+			coPlayer._BaseSpeed = 10f;
+			coPlayer.ShipModel = Kit.Part<MeshRenderer>(goShip, "Model").transform;
+			coPlayer.AnimHelper = Kit.Child(goShip, "AnimHelper").transform;
+			coPlayer._ShipCollider = goShip.AddComponent<SphereCollider>();
+			coPlayer._DamageRenderer = coPlayer.ShipModel.GetComponent<MeshRenderer>();
+			coPlayer._DamageMaterials = new Material[4];
+			for (int i = 0; i < coPlayer._DamageMaterials.Length; i++)
+			{
+				coPlayer._DamageMaterials[i] = Kit.NewMaterial("ShipDamage" + i);
+			}
+			coPlayer.EngineFx = Kit.Part<ParticleSystem>(goShip, "EngineFx");
+			coPlayer.KillPrefab = Kit.Prefab("ShipExplosion");
+			coPlayer.MalfunctionFX = Kit.Child(goShip, "MalfunctionFX");
+			coPlayer.MalfunctionFX.SetActive(false);
+
+			Array vTypes = Enum.GetValues(typeof(eWeaponType));
+			coPlayer.WeaponSlots = new Player.PlayerWeaponSlot[vTypes.Length];
+			for (int i = 0; i < vTypes.Length; i++)
+			{
+				eWeaponType eType = (eWeaponType)vTypes.GetValue(i);
+				coPlayer.WeaponSlots[i] = new Player.PlayerWeaponSlot();
+				coPlayer.WeaponSlots[i]._Pivot = Kit.Child(goShip, "Pivot" + eType).transform;
+				coPlayer.WeaponSlots[i]._WeaponPrefab = Weapon(eType);
+			}
+		}
+
+		// The bullet of each weapon: shots, missiles and the laser beam.
+		static readonly Type[] BULLET_TYPES = { typeof(BulletSimple), typeof(BulletSimple), typeof(BulletMissile), typeof(BulletLaser), typeof(BulletSimple) };
+
+		static Bullet BulletPrefab(eWeaponType eType)
+		{
+			GameObject goBullet = Kit.Prefab("Bullet" + eType);
+			Bullet coBullet = (Bullet)goBullet.AddComponent(BULLET_TYPES[(int)eType]);
+			Kit.Parts(coBullet, goBullet, 1, 4);
+			return coBullet;
+		}
+
+		static readonly Type[] WEAPON_TYPES = { typeof(Weapon_SingleShot), typeof(Weapon_DoubleShot), typeof(Weapon_Missile), typeof(Weapon_Laser), typeof(Weapon_MegaBomb) };
+
+		// A weapon of the ship, of the class its type names.
+		static WeaponPlayer Weapon(eWeaponType eType)
+		{
+			GameObject goWeapon = Kit.Prefab("Weapon" + eType);
+			WeaponPlayer coWeapon = (WeaponPlayer)goWeapon.AddComponent(WEAPON_TYPES[(int)eType]);
+			coWeapon.type = eType;
+			// Five levels of the weapon (its upgrade bands), each firing the weapon's bullet.
+			Bullet coBullet = BulletPrefab(eType);
+			Kit.Parts(coWeapon, goWeapon, 0, 5);
+			FieldInfo coLevels = coWeapon.GetType().GetField("_WeaponLevels");
+			foreach (WeaponPlayer.WeaponLevel coLevel in (Array)coLevels.GetValue(coWeapon))
+			{
+				coLevel._Prefab = coBullet;
+				coLevel._PrefabLowQuality = coBullet;
+			}
+			return coWeapon;
+		}
+
+		static MissionsManager.LevelMissionsContainer MissionSet(string strStage)
+		{
+			MissionsManager.LevelMissionsContainer coSet = new MissionsManager.LevelMissionsContainer();
+			coSet._Missions = new TMission[MISSION_TYPES.Length];
+			for (int i = 0; i < MISSION_TYPES.Length; i++)
+			{
+				TMission coMission = (TMission)Kit.Prefab(strStage + "_Mission" + i).AddComponent(MISSION_TYPES[i]);
+				coMission._TextDescriptionID = "MISSION_" + MISSION_TYPES[i].Name;
+				coMission._MaterialIconMissionCompleted = Kit.Asset<Material>("MissionCompleted");
+				coSet._Missions[i] = coMission;
+			}
+			return coSet;
+		}
+	}
+}
