@@ -344,7 +344,8 @@ namespace Host
 			{
 				return null;
 			}
-			for (Transform t = goOwner.transform; t != null; t = t.parent)
+			// A panel's in-out is its own, not the dialog's that holds it.
+			for (Transform t = goOwner.transform; t != null && !typeof(DialogInOut).IsAssignableFrom(tField); t = t.parent)
 			{
 				Component coFound = t.gameObject.GetComponent(tField);
 				if (coFound != null)

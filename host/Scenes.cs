@@ -306,13 +306,17 @@ namespace Host
 			HiddenDialogs(goGUI, MENU_DIALOGS);
 		}
 
+		// Dialogs whose own Start hides them (HideDialogNow).
+		static readonly Type[] SELF_HIDING = { typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId), typeof(DialogMobileSelectAvatar) };
+
 		// Dialogs the code opens by name, hidden until then.
 		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs)
 		{
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				// A dialog that hides itself in its Start keeps its in-out shown until then, so that Start runs.
+				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 			}

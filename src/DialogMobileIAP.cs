@@ -153,6 +153,7 @@ public class DialogMobileIAP : TDialog
 		BillingManager.EventStarsPack1Purchased			-= EvStarsPack1Purchased;
 
 		FadeScreen.EventEndShowing -= EvEndFadingToShowAd;
+		FadeScreen.EventEndShowing -= EvEndFadingToUpgradeShop;
 		IDAdsManager.EventVideoDidFinish -= EvVideoAdCompleted;
 
 		base.OnDestroy();

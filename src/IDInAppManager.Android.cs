@@ -7,6 +7,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 {
 	private bool							m_bBillingSupported = false;
 	private bool							m_bSomethingWasRestored = false;
+	private string							m_strPurchasingProductID = string.Empty;	// the store's failure names no product
 	
 	protected override void Awake()
 	{
@@ -57,6 +58,7 @@ public class IDInAppManagerAndroid : IDInAppManager
 	{
 		if ( IsShopReady() )
 		{
+			m_strPurchasingProductID = strProductID;
 			GoogleIAB.purchaseProduct( strProductID );
 		}
 	}
@@ -222,6 +224,8 @@ public class IDInAppManagerAndroid : IDInAppManager
 		{
 			EtceteraAndroid.showToast( "Item already owned. Try to restore purchases in options menu.", true );
 		}
+
+		FireEventPurchaseFailed( m_strPurchasingProductID, error );
 	}
 	
 	private void EvConsumePurchaseSucceeded( GooglePurchase purchase )

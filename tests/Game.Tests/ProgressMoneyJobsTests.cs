@@ -1,0 +1,218 @@
+// Jobs J20-J24: cards, achievements, quests, in-app purchases and ads, through the scenes the host builds.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class ProgressMoneyJobsTests
+{
+	// A run of the game from the host's first scene, on a fresh data folder, with the game-server stand-in.
+	sealed class Play : IDisposable
+	{
+		public GameServer.Server Server = new GameServer.Server();
+
+		public Play(bool bIntroPlayed = true)
+		{
+			TestGame.NewRun();
+			TestGame.Restart(typeof(SaveGame), typeof(GameInput));
+			SaveGame.IsIntroPlayed = bIntroPlayed;
+			SaveGame.ShowTutorial = (int)TutorialMode.Normal;	// a player past the tutorial
+			PluginSettings.Reset();
+			Host.Kit.Reset();
+			Server.Start();
+			EngineLoop.AddressMap.Clear();
+			foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+				EngineLoop.AddressMap[strHost] = Server.BaseAddress;
+			EngineLoop.SceneBuilder = strScene => Host.Scenes.Build(strScene);
+			Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		}
+
+		public void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				EngineLoop.Step();
+				Host.Kit.Tick();
+			}
+		}
+
+		// Frames until the condition holds (at most nMax).
+		public bool Until(Func<bool> bDone, int nMax = 3000)
+		{
+			for (int i = 0; i < nMax; i++)
+			{
+				if (bDone())
+					return true;
+				Frames(1);
+			}
+			return bDone();
+		}
+
+		// The stage selector is up.
+		public DialogSelectStage Selector()
+		{
+			DialogSelectStage coSelect = null;
+			Assert.True(Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible));
+			Frames(5);	// the scene's first frames (its objects' Start)
+			return coSelect;
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			EngineLoop.SceneBuilder = null;
+			EngineLoop.AddressMap.Clear();
+			Server.Stop();
+		}
+	}
+
+	// A tap on the dialog's button of that name (the scene's button: a box the touch ray meets).
+	static void Tap(TDialog coDialog, string strButton)
+	{
+		TDialogComponent coButton = null;
+		foreach (TDialogComponent coPart in coDialog.GetComponentsInChildren<TDialogComponent>(true))
+		{
+			if (coPart.name == strButton)
+				coButton = coPart;
+		}
+		if (coButton == null)
+		{
+			GameObject go = new GameObject(strButton);
+			go.transform.parent = coDialog.transform;
+			coButton = go.AddComponent<TDialogComponent>();
+		}
+		if (Array.IndexOf(coDialog._Components, coButton) < 0)
+			coDialog.AddComponents(coButton);
+		if (coButton._Collider == null)
+			coButton._Collider = coButton.gameObject.AddComponent<BoxCollider>();
+		// The button alone under the touch (the scene's layout keeps buttons apart); a camera looks at it and
+		// the touch is in the middle of the screen.
+		coButton.transform.position = new Vector3(5000f, 5000f, 0f);
+		Camera coCamera = new GameObject("TapCamera").AddComponent<Camera>();
+		coCamera.transform.position = coButton.transform.position - new Vector3(0f, 0f, 10f);
+		Vector3 vTouch = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+		coDialog.EvMouseButtonDown(0, vTouch, coCamera);
+		coDialog.EvMouseButtonUp(0, vTouch, coCamera);
+		UnityEngine.Object.Destroy(coCamera.gameObject);
+	}
+
+	// The store (Google Play billing) answers: only a test raises its events.
+	static void StoreAnswers(string strEvent, params object[] vArgs)
+	{
+		FieldInfo coField = typeof(GoogleIABManager).GetField(strEvent, BindingFlags.Static | BindingFlags.NonPublic);
+		Delegate coHandlers = (Delegate)coField.GetValue(null);
+		if (coHandlers != null)
+			coHandlers.DynamicInvoke(vArgs);
+	}
+
+	static GooglePurchase Purchase(string strProduct)
+	{
+		GooglePurchase coPurchase = new GooglePurchase();
+		coPurchase.productId = strProduct;
+		return coPurchase;
+	}
+
+	static T Dialog<T>(string strName) where T : TDialog
+	{
+		return (T)TSingleton<DialogManager>.singleton.GetDialog(strName);
+	}
+
+	//--------------------------------------------------
+	// J23 in-app purchases
+	[Fact]
+	public void J23_ShopListsPricesAndGrantsOnlyWhatTheStorePaysFor()
+	{
+		using (Play play = new Play())
+		{
+			play.Selector();
+			DialogMobileIAP coShop = Dialog<DialogMobileIAP>("DialogMobileIAP");
+			TSingleton<DialogManager>.singleton.ShowDialog("DialogMobileIAP");
+			play.Frames(30);
+			Assert.True(coShop.Visible);
+
+			// The product list and the store's prices are on the slots.
+			Assert.Equal(4, IDInAppManager.singleton.GetAllInAppsID().Length);
+			Assert.False(string.IsNullOrEmpty(coShop._SlotAdsRemoval._TxtPrice.text));
+			Assert.Equal(IDInAppManager.singleton.GetInAppPrice("removeads"), coShop._SlotAdsRemoval._TxtPrice.text);
+			Assert.Equal(IDInAppManager.singleton.GetInAppPrice("stars.pack1"), coShop._SlotBuyStars._TxtPrice.text);
+
+			// Remove-ads: billing answers unpaid, so nothing is granted and the slot stays buyable.
+			Tap(coShop, "BtnBuyAdsRemoval");
+			play.Frames(30);
+			Assert.False(BillingManager.IAPRemoveAds);
+			Assert.True(coShop._SlotAdsRemoval._RootActive.activeSelf);
+
+			// The store pays for it: ads go, the slot shows as owned.
+			StoreAnswers("purchaseSucceededEvent", Purchase("removeads"));
+			Assert.True(BillingManager.IAPRemoveAds);
+			Assert.False(IDAdsManager.AdsEnabled);
+			Assert.False(coShop._SlotAdsRemoval._RootActive.activeSelf);
+			Assert.True(coShop._SlotAdsRemoval._RootNotActive.activeSelf);
+		}
+	}
+
+	// Opens the shop from the selector's scene and lets it come in.
+	static DialogMobileIAP OpenShop(Play play)
+	{
+		play.Selector();
+		TSingleton<DialogManager>.singleton.ShowDialog("DialogMobileIAP");
+		play.Frames(30);
+		return Dialog<DialogMobileIAP>("DialogMobileIAP");
+	}
+
+	[Fact]
+	public void StarsPackRefusedGivesNothingAndLeavesToTheUpgradeShopPaidAndConsumedGivesItsStars()
+	{
+		using (Play play = new Play())
+		{
+			DialogMobileIAP coShop = OpenShop(play);
+			int nStars = SaveGame.CurrentNumCollectedStars;
+
+			// Refused (the billing stand-in): the shop hears it and fades to the upgrade shop.
+			Tap(coShop, "BtnBuyStars");
+			for (int i = 0; i < 300 && coShop.Visible; i++) { play.Frames(1); }
+			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+			Assert.False(coShop.Visible);
+			Assert.True(Dialog<DialogUpgradeShop>("DialogUpgradeShop").Visible);
+
+			// Paid: a consumable is granted only once the store has consumed it.
+			StoreAnswers("purchaseSucceededEvent", Purchase("stars.pack1"));
+			play.Frames(2);
+			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+			StoreAnswers("consumePurchaseSucceededEvent", Purchase("stars.pack1"));
+			Assert.Equal(nStars + 5000, SaveGame.CurrentNumCollectedStars);
+		}
+	}
+
+	[Fact]
+	public void RestoreGrantsOwnedProductsOnceAndAProductOffTheListNothing()
+	{
+		using (Play play = new Play())
+		{
+			DialogMobileIAP coShop = OpenShop(play);
+			Tap(coShop, "BtnRestorePurchases");
+			play.Frames(30);
+			Assert.False(BillingManager.IAPHangarUpgrade);	// the stand-in owns nothing
+
+			int nUpgrades = 0;
+			Action<bool> coHeard = bNew => { if (bNew) nUpgrades++; };
+			BillingManager.EventHangarUpgradePurchased += coHeard;
+			try
+			{
+				// The store's inventory lists what the player owns (and a product the game does not sell).
+				List<GooglePurchase> vOwned = new List<GooglePurchase> { Purchase("hangar.upgrade"), Purchase("gold.bars") };
+				StoreAnswers("queryInventorySucceededEvent", vOwned, new List<GoogleSkuInfo>());
+				StoreAnswers("queryInventorySucceededEvent", vOwned, new List<GoogleSkuInfo>());
+			}
+			finally
+			{
+				BillingManager.EventHangarUpgradePurchased -= coHeard;
+			}
+			Assert.True(BillingManager.IAPHangarUpgrade);
+			Assert.Equal(1, nUpgrades);
+			Assert.False(coShop._SlotPlaneGenerator._RootActive.activeSelf);
+			Assert.False(BillingManager.IAPStarsMultiplier || BillingManager.IAPRemoveAds);
+		}
+	}
+}
