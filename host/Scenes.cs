@@ -307,9 +307,6 @@ namespace Host
 			HiddenDialogs(goGUI, MENU_DIALOGS);
 		}
 
-		// Dialogs whose own Start hides them (HideDialogNow).
-		static readonly Type[] SELF_HIDING = { typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId), typeof(DialogMobileSelectAvatar) };
-
 		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
 		const int UPGRADE_BAND = 10;
 
@@ -347,12 +344,19 @@ namespace Host
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				// A dialog that hides itself in its Start keeps its in-out shown until then, so that Start runs.
+				// Dialogs that hide themselves in their own Start are left to do so (hidden first, their Start
+				// would wait for the first showing and hide it).
 				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 			}
 		}
+
+		static readonly Type[] SELF_HIDING =
+		{
+			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
+			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC)
+		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
 		static void SlotPrefabs(TDialog coDialog)

@@ -12,9 +12,10 @@ public class ProgressMoneyJobsTests
 	{
 		public GameServer.Server Server = new GameServer.Server();
 
-		public Play(bool bIntroPlayed = true)
+		public Play(bool bIntroPlayed = true, bool bSameData = false)
 		{
-			TestGame.NewRun();
+			if (!bSameData)
+				TestGame.NewRun();
 			TestGame.Restart(typeof(SaveGame), typeof(GameInput));
 			SaveGame.IsIntroPlayed = bIntroPlayed;
 			SaveGame.ShowTutorial = (int)TutorialMode.Normal;	// a player past the tutorial
@@ -213,6 +214,88 @@ public class ProgressMoneyJobsTests
 			Assert.Equal(1, nUpgrades);
 			Assert.False(coShop._SlotPlaneGenerator._RootActive.activeSelf);
 			Assert.False(BillingManager.IAPStarsMultiplier || BillingManager.IAPRemoveAds);
+		}
+	}
+
+	//--------------------------------------------------
+	// J21 achievements
+	static List<string> UnlockedOnService()
+	{
+		List<string> vUnlocked = new List<string>();
+		Prime31.GPGManager.unlockAchievementSucceededEvent += (strId, bNew) => vUnlocked.Add(strId);
+		return vUnlocked;
+	}
+
+	static void ShowUpgradeShop(Play play)
+	{
+		TSingleton<DialogManager>.singleton.ShowDialog("DialogUpgradeShop");
+		play.Frames(30);
+		TSingleton<DialogManager>.singleton.HideDialog("DialogUpgradeShop");
+		play.Frames(30);
+	}
+
+	[Fact]
+	public void J21_AchievementEarnedSignedOutIsSentWhenThePlayerOpensAchievements()
+	{
+		using (Play play = new Play())
+		{
+			PluginSettings.SignInResult = PluginSignInResult.Fail;
+			List<string> vUnlocked = UnlockedOnService();
+			play.Selector();
+			Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+
+			// 20000 stars in the bank when the upgrade shop opens: "SFA_11", kept while signed out.
+			SaveGame.CurrentNumCollectedStars = 19999;
+			ShowUpgradeShop(play);
+			Assert.False(TSingleton<IDGameCenterWrapper>.singleton.IsAchievementCompleted("SFA_11"));
+			SaveGame.CurrentNumCollectedStars = 20000;
+			ShowUpgradeShop(play);
+			Assert.True(TSingleton<IDGameCenterWrapper>.singleton.IsAchievementCompleted("SFA_11"));
+			Assert.Empty(vUnlocked);
+
+			// The player opens the achievements: sign-in, then the kept achievement goes to the service.
+			PluginSettings.SignInResult = PluginSignInResult.Succeed;
+			OpenAchievements(play);
+			Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+			Assert.Equal(new[] { "CgkIqLeu8pkYEAIQGg" }, vUnlocked.ToArray());
+		}
+	}
+
+	// The platform board's achievements button.
+	static void OpenAchievements(Play play)
+	{
+		DialogMobileGameCenter coBoard = Dialog<DialogMobileGameCenter>("DialogMobileGameCenter");
+		coBoard.ShowDialog();
+		play.Frames(30);
+		Tap(coBoard, "BtnAchievements");
+		play.Frames(60);
+	}
+
+	[Fact]
+	public void AchievementKeptOfflineSurvivesARestartAndGoesToTheServiceOnce()
+	{
+		using (Play play = new Play())
+		{
+			PluginSettings.SignInResult = PluginSignInResult.Fail;
+			play.Selector();
+			SaveGame.CurrentNumCollectedStars = 25000;
+			ShowUpgradeShop(play);
+			Application.Quit();
+		}
+
+		// A new start on the same data (no sign-in at the start after a refused one).
+		using (Play play = new Play(true, true))
+		{
+			List<string> vUnlocked = UnlockedOnService();
+			play.Selector();
+			Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+			Assert.True(TSingleton<IDGameCenterWrapper>.singleton.IsAchievementCompleted("SFA_11"));
+			ShowUpgradeShop(play);
+			Assert.Empty(vUnlocked);	// earned before: not earned again
+
+			OpenAchievements(play);
+			OpenAchievements(play);
+			Assert.Equal(new[] { "CgkIqLeu8pkYEAIQGg" }, vUnlocked.ToArray());
 		}
 	}
 }
