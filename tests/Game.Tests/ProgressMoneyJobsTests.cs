@@ -298,4 +298,46 @@ public class ProgressMoneyJobsTests
 			Assert.Equal(new[] { "CgkIqLeu8pkYEAIQGg" }, vUnlocked.ToArray());
 		}
 	}
+
+	//--------------------------------------------------
+	// J22 quests and events
+	// The game service tells that the player completed a quest (only a test plays the service's part here).
+	static void ServiceCompletesQuest(string strId, string strName, string strReward)
+	{
+		Prime31.GPGQuest coQuest = new Prime31.GPGQuest();
+		coQuest.questId = strId;
+		coQuest.name = strName;
+		coQuest.currentMilestone = new Prime31.GPGQuestMilestone();
+		coQuest.currentMilestone.rewardData = strReward;
+		FieldInfo coField = typeof(Prime31.GPGManager).GetField("questCompletedEvent", BindingFlags.Static | BindingFlags.NonPublic);
+		((Action<Prime31.GPGQuest>)coField.GetValue(null))(coQuest);
+	}
+
+	[Fact]
+	public void J22_QuestsCompletedOnTheServiceGiveTheirRewardsOnceWhenTheSelectorShows()
+	{
+		using (Play play = new Play())
+		{
+			play.Selector();
+			int nStars = SaveGame.CurrentNumCollectedStars;
+			ServiceCompletesQuest("quest.stars", "Stars", "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}");
+			ServiceCompletesQuest("quest.stars", "Stars", "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}");
+			ServiceCompletesQuest("quest.card", "Card", "{\"reward\":\"RandomCard\",\"type\":\"\",\"value\":1,\"time\":0}");
+			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+
+			// Back at the selector: the rewards are handed out, each quest once.
+			TSingleton<DialogManager>.singleton.ShowDialog("DialogSelectStage");
+			play.Frames(10);
+			Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
+			int nCards = 0;
+			for (int i = 1; i <= CardsManager.NUM_CARDS; i++)
+				nCards += CardsManager.singleton.GetCollectedCards(i)._NumCollected;
+			Assert.Equal(1, nCards);
+
+			TSingleton<DialogManager>.singleton.ShowDialog("DialogSelectStage");
+			ServiceCompletesQuest("quest.stars", "Stars", "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}");
+			TSingleton<DialogManager>.singleton.ShowDialog("DialogSelectStage");
+			Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
+		}
+	}
 }
