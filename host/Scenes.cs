@@ -377,11 +377,24 @@ namespace Host
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				// Dialogs that hide themselves in their own Start are left to do so (hidden first, their Start
+				// would wait for the first showing and hide it).
+				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
+				if (coDialog is DialogMobileIAP)
+				{
+					// The thanks panel inside the shop fades on its own (not with the shop).
+					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
+				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 			}
 		}
+
+		static readonly Type[] SELF_HIDING =
+		{
+			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
+			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC)
+		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
 		static void SlotPrefabs(TDialog coDialog)
