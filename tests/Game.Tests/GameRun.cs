@@ -16,11 +16,9 @@ sealed class GameRun : IDisposable
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		if (bNewData)
 			TestGame.NewRun();
-		TestGame.Restart();
-		ResetStatics();
+		else
+			TestGame.Restart();
 		SaveGame.IsIntroPlayed = true;
-		PluginSettings.Reset();
-		Host.Kit.Reset();
 		Server.Start();
 		if (coServerData != null)
 			coServerData(Server.Data);
@@ -29,23 +27,6 @@ sealed class GameRun : IDisposable
 			EngineLoop.AddressMap[strHost] = Server.BaseAddress;
 		EngineLoop.SceneBuilder = strScene => Host.Scenes.Build(strScene);
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
-	}
-
-	// A new process: the game's static state is as the program starts it (static initializers run
-	// again, no handler left on a static event).
-	internal static void ResetStatics()
-	{
-		foreach (Type t in typeof(SaveGame).Assembly.GetTypes())
-		{
-			if (t.ContainsGenericParameters)
-				continue;
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!f.IsLiteral && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType))
-					f.SetValue(null, null);
-			}
-			TestGame.RunStaticConstructor(t);
-		}
 	}
 
 	public void Frames(int n)

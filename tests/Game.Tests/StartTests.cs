@@ -9,7 +9,6 @@ public class StartTests
 	public void J01_FirstStartPlaysTheIntroThenShowsTheSelector()
 	{
 		string dir = TestGame.NewRun();
-		GameRun.ResetStatics();
 
 		List<string> scenes = Host.Program.Run(Host.Program.DEFAULT_FRAMES, dir);
 

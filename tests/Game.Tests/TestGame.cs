@@ -1,6 +1,7 @@
 // Helpers of the tests: a clean engine with its own data folder, and a restart of the game.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,17 +12,28 @@ public static class TestGame
 	// A new run on an empty data folder.
 	public static string NewRun()
 	{
-		EngineLoop.Reset();
 		EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Restart();
 		return EngineLoop.PersistentDataPath;
 	}
 
-	// The game quits and starts again on the same data: objects gone, prefs read from disk, static state loaded anew.
+	// The game quits and starts again on the same data, as a new process: objects gone, prefs read from disk,
+	// every static of the game as the program starts it (static initializers run again, no handler left on a
+	// static event), the stand-ins' settings back to their defaults. The classes named are among them.
 	public static void Restart(params Type[] staticClasses)
 	{
 		EngineLoop.Reset();
-		foreach (Type t in staticClasses)
+		foreach (Type t in typeof(SaveGame).Assembly.GetTypes())
+		{
+			if (t.ContainsGenericParameters)
+				continue;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType))
+					f.SetValue(null, null);
 			RunStaticConstructor(t);
+		}
+		PluginSettings.Reset();
+		Host.Kit.Reset();
 	}
 
 	// Runs the type's static constructor again (reflection's Invoke leaves one already run alone).
