@@ -18,8 +18,9 @@ public static class TestGame
 	}
 
 	// The game quits and starts again on the same data, as a new process: objects gone, prefs read from disk,
-	// every static of the game as the program starts it (static initializers run again, no handler left on a
-	// static event), the stand-ins' settings back to their defaults. The classes named are among them.
+	// every static of the game as the program starts it (fields back to their defaults, static initializers
+	// run again, so no handler is left on a static event), the stand-ins' settings back to their defaults.
+	// The classes named are among them.
 	public static void Restart(params Type[] staticClasses)
 	{
 		EngineLoop.Reset();
@@ -28,8 +29,8 @@ public static class TestGame
 			if (t.ContainsGenericParameters)
 				continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!f.IsLiteral && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType))
-					f.SetValue(null, null);
+				if (!f.IsLiteral && !f.IsInitOnly)
+					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			RunStaticConstructor(t);
 		}
 		PluginSettings.Reset();
