@@ -72,6 +72,7 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera.transform.position = new Vector3(0f, 0f, -10f);	// in front of the dialogs
 			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
 
@@ -137,6 +138,35 @@ namespace Host
 		};
 
 		// The scene's dialog manager, with the input that feeds it; the dialogs go under it.
+		// The stage's pick-ups: one prefab a kind, each with its bonus class and a collider.
+		static void BonusManagerOf(GameObject goManagers)
+		{
+			BonusManager coBonuses = Kit.Part<BonusManager>(goManagers, "BonusManager");
+			coBonuses.WeaponMissilePrefab = BonusPrefab<BonusMissile>("BonusMissile", eBonusType.WeaponMissile);
+			coBonuses.WeaponLaserPrefab = BonusPrefab<BonusLaser>("BonusLaser", eBonusType.WeaponLaser);
+			coBonuses.WeaponMegaBombPrefab = BonusPrefab<BonusMegaBomb>("BonusMegaBomb", eBonusType.MegaBomb);
+			coBonuses.ShieldPrefab = BonusPrefab<BonusShield>("BonusShield", eBonusType.Shield);
+			coBonuses.LifePrefab = BonusPrefab<BonusLife>("BonusLife", eBonusType.Shield);
+			coBonuses.MagnetPrefab = BonusPrefab<BonusMagnet>("BonusMagnet", eBonusType.Magnet);
+			coBonuses.EnergyShieldPrefab = BonusPrefab<BonusEnergyShield>("BonusEnergyShield", eBonusType.EnergyShield);
+			coBonuses.WeaponSingleShootPrefab = BonusPrefab<BonusSingleShot>("BonusSingleShot", eBonusType.WeaponSingleShoot);
+			coBonuses.WeaponDoubleShotPrefab = BonusPrefab<BonusSingleShot>("BonusDoubleShot", eBonusType.WeaponDoubleShoot);
+			coBonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
+			coBonuses.Star2Prefab = coBonuses.StarPrefab;
+			coBonuses.StarNoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.Card = BonusPrefab<BonusCard>("BonusCard", eBonusType.Card);
+			coBonuses.PointsPopupPrefab = Kit.Prefab("PointsPopup");
+		}
+
+		static GameObject BonusPrefab<T>(string strName, eBonusType eType) where T : Bonus
+		{
+			GameObject go = Kit.Prefab(strName);
+			go.AddComponent<SphereCollider>();
+			go.AddComponent<T>().Type = eType;
+			return go;
+		}
+
 		static GameObject DialogRoot()
 		{
 			GameObject goGUI = Kit.Root("GUI");
@@ -229,6 +259,7 @@ namespace Host
 				coFX.shakeDefinitions[i].speed = 30f;
 			}
 			Kit.Part<PoolManager>(goManagers, "PoolManager");
+			BonusManagerOf(goManagers);
 
 			// The stage's music: its song, the boss's song and two players; it starts with the game.
 			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");
@@ -304,11 +335,45 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			// The dialog's buttons, as its "Set Components" lists them in the scene.
+			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
 
+			UpgradeShop(goGUI);
 			HiddenDialogs(goGUI, MENU_DIALOGS);
+		}
+
+		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
+		const int UPGRADE_BAND = 10;
+
+		// The ship's items in the upgrade shop, the names UpgradeManager and SaveGame know them by.
+		static readonly string[] UPGRADES = { "Shield", "SingleShot", "DoubleShot", "Magnet", "Missile", "Laser", "EnergyShield", "MegaBomb" };
+
+		// The upgrade shop: a slot for each item with its price list (stars to equip it, then per level band).
+		static void UpgradeShop(GameObject goGUI)
+		{
+			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+			coShop._Slots = new ShopSlot[UPGRADES.Length];
+			for (int i = 0; i < UPGRADES.Length; i++)
+			{
+				ShopSlot coSlot = Kit.Part<ShopSlot>(coShop.gameObject, "Slot" + UPGRADES[i]);
+				coSlot._UpgradeName = UPGRADES[i];
+				coSlot._EquipmentPrice = coSlot.gameObject.AddComponent<ShipEqipmentPrice>();
+				coSlot._EquipmentPrice._ActivationPrice = 100;
+				coSlot._EquipmentPrice._LvlUpgradePrice = new int[] { 50, 150, 400, 1000, 2500 };
+				// The level bar: a quad for each upgrade of a level band.
+				coSlot._LvlUpgradeQuad = new Renderer[UPGRADE_BAND];
+				for (int q = 0; q < UPGRADE_BAND; q++)
+				{
+					coSlot._LvlUpgradeQuad[q] = Kit.Part<MeshRenderer>(coSlot.gameObject, "Quad" + q);
+				}
+				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
+				coShop._Slots[i] = coSlot;
+			}
+			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}
 
 		// Dialogs the code opens by name, hidden until then.
@@ -321,6 +386,11 @@ namespace Host
 				// would wait for the first showing and hide it).
 				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
+				if (coDialog is DialogMobileIAP)
+				{
+					// The thanks panel inside the shop fades on its own (not with the shop).
+					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
+				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 				if (coDialog is DialogMobileSelectAvatar)
 				{
@@ -386,7 +456,6 @@ namespace Host
 
 		static readonly KeyValuePair<string, Type>[] MENU_DIALOGS =
 		{
-			new KeyValuePair<string, Type>("DialogUpgradeShop", typeof(DialogUpgradeShop)),
 			new KeyValuePair<string, Type>("DialogEquipShip", typeof(DialogEquipShip)),
 			new KeyValuePair<string, Type>("DialogMobileGameCenter", typeof(DialogMobileGameCenter)),
 			new KeyValuePair<string, Type>("DialogMobileIAP", typeof(DialogMobileIAP)),

@@ -32,11 +32,9 @@ public class OnlineJobsTests : IDisposable
 
 	void Begin(bool bServer, PluginSignInResult eSignIn)
 	{
-		PluginSettings.Reset();
+		// A new process on a device: the game's static state and the stand-ins' settings start anew.
+		TestGame.Restart();
 		PluginSettings.SignInResult = eSignIn;
-		// A new process on a device: the game's static state starts anew.
-		TestGame.Restart(typeof(SaveGame), typeof(QualityManager), typeof(IDCloudWrapper));
-		Host.Kit.Reset();
 		PluginSettings.LocalPlayerName = "Pilot";
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		NetConfig.GlobalPush = NetConfig.Wrecks = NetConfig.News = NetConfig.Statistics = false;
