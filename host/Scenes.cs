@@ -335,6 +335,14 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			// The difficulty pages' "next" buttons play their own animation.
+			foreach (TDifficultyMover.PageData coPage in coSelect._PopUpStageDetails._DifficultyMover._Pages)
+			{
+				if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)
+				{
+					coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("BtnNextDifficulty");
+				}
+			}
 			// The dialog's buttons, as its "Set Components" lists them in the scene.
 			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
