@@ -433,6 +433,44 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
 	}
 
+	// After a stage the friends to beat are listed by score; a real friend's stars to harvest show on the
+	// row and its button moves them to the player.
+	[Fact]
+	public void J27_FriendsToBeatAfterAStage_HarvestTaken()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		Service.AddAppFriend(strCarol, "Carol", 2);
+		// Carol adds the player too (her game leaves it in the server's cache): a real friend.
+		m_Server.Data.PushToCache(Json.encode(new Hashtable { { "fields", Json.encode(new List<string> { Service.PlayerId + ":FRIEND" }) }, { "values", Json.encode(new List<string> { "Friend." + strCarol }) }, { "expire", 8640000 } }));
+		TSingleton<FriendsManager>.singleton.RetrieveRealFriends();
+		Assert.True(Until(() => Service.GetAppFriend(strCarol).IsRealFriend), "real friend");
+		PlayerPrefsWrapper.SetInt("harvest_" + strCarol, 5);
+		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 500);
+		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
+		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, Service.PlayerId) == 500));
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		// A player past the upgrade shop's tutorial (no harvesting before it).
+		SaveGame.ShowTutorial = (int)TutorialMode.Normal;
+
+		// The summary's next dialog.
+		DialogManager.singleton.ShowDialog("DialogMobileStageFriendsToBeat");
+		DialogMobileStageFriendsToBeat coToBeat = null;
+		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null && Rows(coToBeat).Count == 2, 300), "friends listed");
+		List<GUIFriend> vRows = Rows(coToBeat);
+		vRows.Sort((a, b) => a._FriendIndex.text.CompareTo(b._FriendIndex.text));
+		Assert.Equal(strCarol, vRows[0].FriendID);
+		Assert.Equal(Service.PlayerId, vRows[1].FriendID);
+		GUIFriend coCarol = vRows[0];
+		Assert.True(Until(() => coCarol.HasStarsToHarvest, 300), "stars to harvest shown");
+
+		Press(coToBeat, coCarol._HarvestButton);
+		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
+		Press(coToBeat, coCarol._HarvestButton);
+		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
+	}
+
 	// ---------------------------------------------------------------- J28 tournaments
 
 	static Tournament Cup
