@@ -90,6 +90,8 @@ namespace Host
 			Kit.Part<NetConfig>(goSystem, "NetConfig");
 			// Kept from the start (its Awake keeps it), so the first log-in fetches the friends' statistics.
 			Kit.Part<HerokuStatistics>(goSystem, "HerokuStatistics");
+			// The platform player for the statistics and the tournament boards (its Awake keeps it).
+			Kit.Part<IDSocial>(goSystem, "IDSocial");
 			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
 			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
 			Kit.Part<Hangar>(goSystem, "Hangar");

@@ -505,6 +505,33 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900));
 	}
 
+	// The tournaments button of the selector shows the boards: friends and the world, best first.
+	[Fact]
+	public void J28_TournamentRanking()
+	{
+		Start();
+		m_Server.Data.TournamentBoard = "Cup_T1";
+		StartToSelectorWait();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 0);
+		Service.AddAppFriend(strCarol, "Carol", 2);
+		m_Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", 1200 }, { "uid", strCarol }, { "lid", "Cup_T1:GLOB" } }));
+		Service.ReportTournamentScore(900, 0);
+		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900));
+
+		Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
+		DialogMobileTournamentGC coBoards = null;
+		List<IDGameCenterWrapper.GCFriend> vFriends = null;
+		System.Reflection.FieldInfo fFriends = typeof(DialogMobileTournamentGC).GetField("m_vFriendsLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		Assert.True(Until(() => (coBoards = Shown<DialogMobileTournamentGC>()) != null && (vFriends = (List<IDGameCenterWrapper.GCFriend>)fFriends.GetValue(coBoards)).Count == 2, 300), "friends' ranking");
+		Assert.Equal(strCarol, vFriends[0]._Id);
+		Assert.Equal(1200, vFriends[0]._Value);
+		Assert.Equal(Service.PlayerId, vFriends[1]._Id);
+		Assert.Equal(2, vFriends[1]._Rank);
+		List<IDGameCenterWrapper.GCFriend> vWorld = (List<IDGameCenterWrapper.GCFriend>)typeof(DialogMobileTournamentGC).GetField("m_vWorldLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(coBoards);
+		Assert.Equal(2, vWorld.Count);
+		Assert.Equal("Carol", vWorld[0]._Alias);
+	}
+
 	// Before its start and after its end a tournament is not active.
 	[Theory]
 	[InlineData(600, 3600, false)]
