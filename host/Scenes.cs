@@ -377,10 +377,19 @@ namespace Host
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				// Dialogs that hide themselves in their own Start are left to do so (hidden first, their Start
-				// would wait for the first showing and hide it).
+				// Dialogs that hide themselves in their own Awake or Start are left to do so (hidden first, their
+				// Start would wait for the first showing and hide it).
 				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
+				string[] vButtons;
+				if (BUTTONS.TryGetValue(coEntry.Value, out vButtons))
+				{
+					coDialog._Components = Array.ConvertAll(vButtons, strButton => (TDialogComponent)Kit.Part<TButton>(coDialog.gameObject, strButton));
+					foreach (TDialogComponent coButton in coDialog._Components)
+					{
+						Kit.Parts(coButton, coButton.gameObject, 1, 0);
+					}
+				}
 				if (coDialog is DialogMobileIAP)
 				{
 					// The thanks panel inside the shop fades on its own (not with the shop).
@@ -390,10 +399,18 @@ namespace Host
 			}
 		}
 
+		// The buttons a dialog's ButtonPressed knows by name, as its scene names them.
+		static readonly Dictionary<Type, string[]> BUTTONS = new Dictionary<Type, string[]>
+		{
+			{ typeof(DialogQuitStage), new[] { "BtnResume", "BtnRestart", "BtnMainMenu", "BtnQuit" } },
+			{ typeof(DialogStageSummary), new[] { "BtnNext" } }
+		};
+
 		static readonly Type[] SELF_HIDING =
 		{
 			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
-			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC)
+			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC), typeof(DialogNews), typeof(DialogOptions), typeof(DialogQuitStage),
+			typeof(DialogStageSummary), typeof(DialogUpgradeShop)
 		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
