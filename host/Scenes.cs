@@ -88,6 +88,8 @@ namespace Host
 			coAds._OfflineAds.SetActive(false);
 
 			Kit.Part<NetConfig>(goSystem, "NetConfig");
+			// Kept from the start (its Awake keeps it), so the first log-in fetches the friends' statistics.
+			Kit.Part<HerokuStatistics>(goSystem, "HerokuStatistics");
 			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
 			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
 			Kit.Part<Hangar>(goSystem, "Hangar");
@@ -320,7 +322,10 @@ namespace Host
 			}
 			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
 			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
-			coSelect._TournamentStages = new TournamentStageData[0];
+			// The tournament stage: open to a player with at least one friend.
+			coSelect._TournamentStages = new TournamentStageData[] { new TournamentStageData() };
+			coSelect._TournamentStages[0]._Root = Kit.Child(coSelect.gameObject, "TournamentStage1").transform;
+			coSelect._TournamentStages[0]._NumFriendsToUnlock = 2;
 			coSelect._FxStageJustUnlocked = Kit.Prefab("FxStageJustUnlocked");
 			coSelect._FxStageJustUnlocked.AddComponent<FxNoEmitDestroy>();
 			coSelect._FxStageUnlocked = Kit.Prefab("FxStageUnlocked");
@@ -330,6 +335,14 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			// The difficulty pages' "next" buttons play their own animation.
+			foreach (TDifficultyMover.PageData coPage in coSelect._PopUpStageDetails._DifficultyMover._Pages)
+			{
+				if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)
+				{
+					coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("BtnNextDifficulty");
+				}
+			}
 			// The dialog's buttons, as its "Set Components" lists them in the scene.
 			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
@@ -396,6 +409,15 @@ namespace Host
 					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
 				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
+				if (coDialog is DialogMobileSelectAvatar)
+				{
+					// The avatar buttons, by number.
+					ButtonMobileSelectAvatar[] vAvatars = ((DialogMobileSelectAvatar)coDialog)._Avatars;
+					for (int i = 0; i < vAvatars.Length; i++)
+					{
+						vAvatars[i]._AvatarID = i;
+					}
+				}
 			}
 		}
 
@@ -422,12 +444,21 @@ namespace Host
 			}
 			else if (coDialog is DialogMobileGameCenter)
 			{
-				((DialogMobileGameCenter)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+				// The board's rows scroll; the invite row shows the player's id in its "IDId" text.
+				DialogMobileGameCenter coBoard = (DialogMobileGameCenter)coDialog;
+				coBoard._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+				coBoard._FriendPrefab.AddComponent<IDScrollableItem>();
+				coBoard._PanelSocialAndroid = Kit.Part<PanelMobileSocialsAndroid>(coBoard.gameObject, "PanelSocialAndroid");
+				Kit.Parts(coBoard._PanelSocialAndroid, coBoard._PanelSocialAndroid.gameObject, 2, 4);
+				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>();
+				Kit.Part<TextMesh>(coBoard._PanelSocialAndroid._BtnInvite.gameObject, "IDId");
 			}
 			else if (coDialog is DialogMobileAddFriend)
 			{
 				GameObject goSlot = SlotPrefab(typeof(SuggestedFriendScrollSlot), "SuggestedFriendSlot");
 				goSlot.AddComponent<IDScrollableItem>();
+				// The dialog tells a row's add button from its own by this name.
+				goSlot.GetComponent<SuggestedFriendScrollSlot>()._BtnAdd.name = "Btn_Add";
 				((DialogMobileAddFriend)coDialog)._ScrollSuggestedFriend = goSlot;
 			}
 		}
