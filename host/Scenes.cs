@@ -329,13 +329,40 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			for (int i = 0; i < coSelect._Stages.Length; i++)
+			{
+				// Medals won so far that a stage asks for; stages 6 and 7 open by the community poll
+				// (the stages DialogSelectStage.TryUnlockStages names) and hold its progress ring.
+				NormalStageData coStage = coSelect._Stages[i];
+				coStage._MedalsToUnlock = i * 2;
+				if (i + 1 == POLL_STAGE_FIRST || i + 1 == POLL_STAGE_FIRST + 1)
+				{
+					coStage._NumVotesToUnlock = POLL_VOTES;
+				}
+				else
+				{
+					UnityEngine.Object.Destroy(coStage._ProgressRoot);
+					coStage._ProgressRoot = null;
+					coStage._MarkerProgress = null;
+				}
+			}
+			coSelect._BonusStages[0]._MedalsToUnlock = 8;
+			// The start button by the name the dialog knows it; it acts when the finger lifts (the touch
+			// takes a plane, a touch that slides off hands it back).
+			coSelect._BtnStartStage.name = "BtnGO";
+			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
 
 			UpgradeShop(goGUI);
 			HiddenDialogs(goGUI, MENU_DIALOGS);
+			EquipShip(goGUI.GetComponentInChildren<DialogEquipShip>(true));
 		}
+
+		// The stages the community poll opens, and the votes each asks for.
+		const int POLL_STAGE_FIRST = 6;
+		const int POLL_VOTES = 500;
 
 		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
 		const int UPGRADE_BAND = 10;
@@ -366,6 +393,32 @@ namespace Host
 				coShop._Slots[i] = coSlot;
 			}
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+		}
+
+		// The equipment dialog's slots: their plus buttons by the names the dialog knows them, and a price
+		// text under each price sign.
+		static void EquipShip(DialogEquipShip coEquip)
+		{
+			// The dialog hides itself when it wakes; its fade leaves it alone after that.
+			coEquip._DialogInOut._HideOnAction = DialogInOut.EHideType.DONT_HIDE;
+			EquipSlot(coEquip._LaserSlot, "plus_laser", new int[] { 10, 15, 20, 30, 40 });
+			EquipSlot(coEquip._EnergyShieldSlot, "plus_energy_shield", new int[] { 10, 15, 20, 30, 40 });
+			EquipSlot(coEquip._MegabombSlot, "plus_mega_bomb", new int[] { 20, 30, 50 });
+		}
+
+		// A slot with the stars each further charge costs (one price a charge, GlobalGameData's maximum).
+		static void EquipSlot(DialogEquipShip.EquipmentSlot coSlot, string strButton, int[] vPrices)
+		{
+			coSlot._BtnPlus.name = strButton;
+			// The button shows and hides its own object (no fade of its own; not the dialog's).
+			coSlot._BtnPlus._ComponentInOut = null;
+			coSlot._Price._ActivationPrice = vPrices[0];
+			coSlot._Price._LvlUpgradePrice = vPrices;
+			coSlot._Price._InterpolateValues = false;
+			Kit.Part<TextMesh>(coSlot._PriceActiveRoot, "Price");
+			Kit.Part<TextMesh>(coSlot._PriceDisabledRoot, "Price");
+			Kit.Dress(coSlot._PriceActiveRoot);
+			Kit.Dress(coSlot._PriceDisabledRoot);
 		}
 
 		// Dialogs the code opens by name, hidden until then.
@@ -489,8 +542,45 @@ namespace Host
 			{
 				coLocalization._LanguagesData[i] = new LocalizationManager.LanguageData();
 				coLocalization._LanguagesData[i]._LanguageID = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
-				coLocalization._LanguagesData[i]._Font = Kit.Asset<Font>("Font");
+				// Each language's font with its material (the font texture's).
+				Font coFont = Kit.Asset<Font>("Font" + vLanguages.GetValue(i));
+				coFont.material = Kit.NewMaterial(coFont.name);
+				coLocalization._LanguagesData[i]._Font = coFont;
 			}
+			coLocalization._Text = TextTable(vLanguages);
+		}
+
+		// The ids the code and the scenes ask the text table for.
+		static readonly string[] TEXT_IDS =
+		{
+			"ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_GM_082",
+			"ID_IDSERVICE_FIND_FRIEND", "ID_IDSERVICE_YOUR_ID", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_BODY_A",
+			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
+			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_PERM_CANCEL",
+			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
+			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
+			"ID_STATS_UNITS_DESTROYED", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
+			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
+		};
+
+		// The text table: a heading row (id, then the languages), then a row an id with its words in each
+		// language (the table's own words are not part of the sources: the id marked with its language).
+		static LocalizationManager.Row[] TextTable(Array vLanguages)
+		{
+			LocalizationManager.Row[] vRows = new LocalizationManager.Row[TEXT_IDS.Length + 1];
+			for (int r = 0; r < vRows.Length; r++)
+			{
+				vRows[r] = new LocalizationManager.Row();
+				vRows[r]._Columns = new string[vLanguages.Length + 1];
+				vRows[r]._Columns[0] = r == 0 ? "ID" : TEXT_IDS[r - 1];
+				for (int l = 0; l < vLanguages.Length; l++)
+				{
+					string strLanguage = vLanguages.GetValue(l).ToString();
+					vRows[r]._Columns[l + 1] = r == 0 ? strLanguage : TEXT_IDS[r - 1] + " (" + strLanguage + ")";
+				}
+			}
+			return vRows;
 		}
 
 		// The loading screen between scenes: its camera, background fade and icons.
