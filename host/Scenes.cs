@@ -123,7 +123,35 @@ namespace Host
 			GameObject goGUI = DialogRoot();
 			DialogStartMenu coStart = Dialog<DialogStartMenu>(goGUI, "DialogStartMenu");
 			Kit.Parts(coStart, coStart.gameObject, 3, 4);
-			HiddenDialogs(goGUI, OPTION_DIALOGS);
+			LocalizedText(coStart.gameObject, "M_014");
+			HiddenDialogs(goGUI, OPTION_DIALOGS, Options);
+		}
+
+		// The options' two volume sliders, and a button a language in the language dialog.
+		static void Options(TDialog coDialog)
+		{
+			if (coDialog is DialogOptions)
+			{
+				DialogOptions coOptions = (DialogOptions)coDialog;
+				coOptions._SliderSfx = Kit.Part<SliderHorizontal>(coOptions.gameObject, "SliderSfx");
+				coOptions._SliderMusic = Kit.Part<SliderHorizontal>(coOptions.gameObject, "SliderMusic");
+			}
+			else if (coDialog is DialogLanguage)
+			{
+				DialogLanguage coLanguage = (DialogLanguage)coDialog;
+				// The dialog hides itself when it starts.
+				coLanguage._DialogInOut._HideOnAction = DialogInOut.EHideType.DONT_HIDE;
+				Array vLanguages = Enum.GetValues(typeof(LocalizationManager.ELanguageID));
+				coLanguage._Languages = new DialogLanguage.LanguageData[vLanguages.Length - 1];
+				for (int i = 1; i < vLanguages.Length; i++)
+				{
+					DialogLanguage.LanguageData coEntry = new DialogLanguage.LanguageData();
+					coEntry._Language = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
+					coEntry._Button = Kit.Part<TextMesh>(coLanguage.gameObject, "Btn" + coEntry._Language);
+					coEntry._Button.gameObject.AddComponent<TButton>();
+					coLanguage._Languages[i - 1] = coEntry;
+				}
+			}
 		}
 
 		static readonly KeyValuePair<string, Type>[] OPTION_DIALOGS =
@@ -422,13 +450,17 @@ namespace Host
 		}
 
 		// Dialogs the code opens by name, hidden until then.
-		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs)
+		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs, Action<TDialog> coParts = null)
 		{
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
 				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
+				if (coParts != null)
+				{
+					coParts(coDialog);
+				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 			}
 		}

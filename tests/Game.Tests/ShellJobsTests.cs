@@ -117,4 +117,75 @@ public class ShellJobsTests
 		RunUntil(() => coNews.Visible);
 		Assert.Equal(1, GameSettings.SelectedStage);
 	}
+
+	// ---- J03 --------------------------------------------------------------------------------------
+
+	// From the selector to the main menu and its options.
+	static DialogOptions ToOptions(out TextMesh coText)
+	{
+		DialogSelectStage coSelector = ToSelector(100);
+		Press(coSelector, "BtnOptions");
+		RunUntil(() => Application.loadedLevelName == "MainMenu");
+		DialogStartMenu coStart = UnityEngine.Object.FindObjectOfType<DialogStartMenu>();
+		RunUntil(() => coStart.Visible);
+		coText = coStart.GetComponentInChildren<LocalizationTextMesh>().GetComponent<TextMesh>();
+		Press(coStart, "BtnOptions");
+		DialogOptions coOptions = Dialog<DialogOptions>("DialogOptions");
+		RunUntil(() => coOptions.Visible && !FadeScreen.singleton.Visible);
+		return coOptions;
+	}
+
+	// Leaves a dialog by its back button and waits for the options.
+	static void BackToOptions(TDialog coDialog, DialogOptions coOptions)
+	{
+		Press(coDialog, "BtnBack");
+		RunUntil(() => coOptions.Visible && !coDialog.Visible && !FadeScreen.singleton.Visible);
+	}
+
+	[Fact]
+	public void J03_Settings()
+	{
+		TextMesh coText;
+		DialogOptions coOptions = ToOptions(out coText);
+		Assert.Equal("ID_M_014 (ENGLISH)", coText.text);
+
+		// Volumes on the sliders, the control type on its button.
+		coOptions._SliderSfx.Value = 0.25f;
+		coOptions._SliderMusic.Value = 0.5f;
+		Assert.Equal(0.25f, GameSettings.SfxVolume);
+		Assert.Equal(0.5f, GameSettings.MusicVolume);
+		GameSettings.EControlType eControl = GameSettings.ControlType;
+		Press(coOptions, "BtnControlType");
+		Assert.NotEqual(eControl, GameSettings.ControlType);
+
+		// The language: the texts and their font switch; a second button before the fade ends is not taken.
+		Press(coOptions, "BtnLanguage");
+		Press(coOptions, "BtnHelp");
+		DialogLanguage coLanguage = Dialog<DialogLanguage>("DialogLanguage");
+		RunUntil(() => coLanguage.Visible && !FadeScreen.singleton.Visible);
+		Assert.False(Dialog<DialogHelp>("DialogHelp").Visible);
+		Press(coLanguage, "BtnRUSSIAN");
+		RunUntil(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible);
+		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
+		Assert.Equal(LocalizationManager.singleton.GetFontData(LocalizationManager.ELanguageID.RUSSIAN)._Font, coText.font);
+
+		// Help and credits, each back to the options.
+		Press(coOptions, "BtnHelp");
+		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp");
+		RunUntil(() => coHelp.Visible);
+		BackToOptions(coHelp, coOptions);
+		Press(coOptions, "BtnCredits");
+		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
+		RunUntil(() => coCredits.Visible);
+		BackToOptions(coCredits, coOptions);
+
+		// Back saves the settings: they hold after a restart.
+		Press(coOptions, "BtnBack");
+		RunUntil(() => coText.gameObject.activeInHierarchy);
+		TestGame.Restart(typeof(GameSettings));
+		Assert.Equal(0.25f, GameSettings.SfxVolume);
+		Assert.Equal(0.5f, GameSettings.MusicVolume);
+		Assert.NotEqual(eControl, GameSettings.ControlType);
+		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
+	}
 }
