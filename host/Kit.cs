@@ -351,6 +351,12 @@ namespace Host
 				{
 					return coFound;
 				}
+				if (strField == "_ComponentInOut")
+				{
+					// A button's or slider's own fade is on its own object, or it has none (it shows and
+					// hides its object); never the dialog's.
+					return null;
+				}
 			}
 			if (tField.IsAbstract)
 			{

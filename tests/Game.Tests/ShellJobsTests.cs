@@ -10,6 +10,9 @@ public class ShellJobsTests
 {
 	// ---- helpers ----------------------------------------------------------------------------------
 
+	// The game-server stand-in the runs of these tests reach (ads placements, config).
+	static GameServer.Server s_Server;
+
 	// A player who has played the intro and stage 1 is open; the game starts from its first scene and runs
 	// until the stage selector shows. tune sees each scene right after it is built (before any Start).
 	static DialogSelectStage ToSelector(int nStars, Action<string> tune = null, bool bNewData = true)
@@ -22,9 +25,18 @@ public class ShellJobsTests
 			PlayerPrefsWrapper.SetIntSecure("PlayerXP", nStars);
 			PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
 		}
-		TestGame.Restart(typeof(SaveGame), typeof(GameSettings));
+		TestGame.Restart();
+		GameRun.ResetStatics();
 		PluginSettings.Reset();
 		Kit.Reset();
+		if (s_Server == null)
+		{
+			s_Server = new GameServer.Server();
+			s_Server.Start();
+		}
+		EngineLoop.AddressMap.Clear();
+		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+			EngineLoop.AddressMap[strHost] = s_Server.BaseAddress;
 		EngineLoop.SceneBuilder = strScene =>
 		{
 			Scenes.Build(strScene);
@@ -187,5 +199,79 @@ public class ShellJobsTests
 		Assert.Equal(0.5f, GameSettings.MusicVolume);
 		Assert.NotEqual(eControl, GameSettings.ControlType);
 		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
+	}
+
+	// ---- J06 --------------------------------------------------------------------------------------
+
+	// A touch on the start button of stage 1 (takes a plane), until the equipment dialog shows.
+	static void StartStage1(DialogSelectStage coSelector)
+	{
+		Press(coSelector, "btnstage_1");
+		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
+		EngineLoop.Run(10);
+		Touch(coSelector, coSelector._BtnStartStage);
+		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
+		RunUntil(() => coEquip.Visible);
+	}
+
+	[Fact]
+	public void J06_HangarPlanes()
+	{
+		DialogSelectStage coSelector = ToSelector(100);
+		Hangar coHangar = Hangar.singleton;
+		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
+		StartStage1(coSelector);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+
+		// Back at the selector the plane is being built, not back at once.
+		coSelector = ToSelector(100, null, false);
+		coHangar = Hangar.singleton;
+		EngineLoop.Run(30);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+		Assert.True(coHangar.GetTimeLeft() > 60f);
+
+		// Speeding it up costs stars by the time left; with too few stars nothing happens.
+		int nCost = coHangar.SpeedUpCost;
+		Assert.True(nCost > 100);
+		Press(coSelector, "BtnSpeedUpHangar");
+		Assert.Equal(100, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+		SaveGame.CurrentNumCollectedStars = nCost + 5;
+		Press(coSelector, "BtnSpeedUpHangar");
+		Assert.InRange(SaveGame.CurrentNumCollectedStars, 5, 6);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
+
+		// A plane for a rewarded video, offered when the hangar runs low (two planes left): the offer,
+		// then the video watched to its end brings one plane.
+		PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 2);
+		coSelector = ToSelector(100, null, false);
+		coHangar = Hangar.singleton;
+		Assert.Equal(2, coHangar.NumPlanesInHangar);
+		Press(coSelector, "BtnAdsForShip");
+		Press(coSelector, "BtnAdsShow");
+		RunUntil(() => coHangar.NumPlanesInHangar == 3, 120);
+		EngineLoop.Run(30);
+		Assert.Equal(3, coHangar.NumPlanesInHangar);
+	}
+
+	[Fact]
+	public void Rule_HangarTimingAcrossARestart()
+	{
+		DialogSelectStage coSelector = ToSelector(100);
+		StartStage1(coSelector);
+		StartStage1(ToSelector(100, null, false));
+		Hangar coHangar = Hangar.singleton;
+		int nPlanes = coHangar.NumPlanesInHangar;
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 2, nPlanes);
+
+		// The game goes to the background for one plane's time and a little more (the clock of the
+		// device moves on), then is quit; the next start counts the time away.
+		coHangar.SendMessage("OnApplicationPause", true);
+		float fOnePlane = coHangar.GetTimeLeft() + 10f;
+		Util.SaveTime("HangarExitTime", Util.LoadTime("HangarExitTime").AddSeconds(-fOnePlane));
+		coSelector = ToSelector(100, null, false);
+		coHangar = Hangar.singleton;
+		Assert.Equal(nPlanes + 1, coHangar.NumPlanesInHangar);
+		Assert.InRange(coHangar.GetTimeLeft(), 1f, coHangar.TotalTimeProduction - 5f);
 	}
 }
