@@ -432,6 +432,12 @@ namespace Host
 			EquipSlot(coEquip._LaserSlot, "plus_laser", new int[] { 10, 15, 20, 30, 40 });
 			EquipSlot(coEquip._EnergyShieldSlot, "plus_energy_shield", new int[] { 10, 15, 20, 30, 40 });
 			EquipSlot(coEquip._MegabombSlot, "plus_mega_bomb", new int[] { 20, 30, 50 });
+			// The button that closes the dialog and starts the stage; the dialog's buttons.
+			TButton coClose = Kit.Part<TButton>(coEquip.gameObject, "BtnClose");
+			coClose._Collider = coClose.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coClose, coClose.gameObject, 1, 4);
+			coClose._ComponentInOut = null;
+			coEquip._Components = new TDialogComponent[] { coEquip._LaserSlot._BtnPlus, coEquip._EnergyShieldSlot._BtnPlus, coEquip._MegabombSlot._BtnPlus, coClose };
 		}
 
 		// A slot with the stars each further charge costs (one price a charge, GlobalGameData's maximum).

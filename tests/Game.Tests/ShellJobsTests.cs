@@ -222,6 +222,10 @@ public class ShellJobsTests
 		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
 		StartStage1(coSelector);
 		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+		// With the hangar's clock running (as the selector runs it when it shows), the plane is being built.
+		coHangar.EnableCounter = true;
+		EngineLoop.Run(30);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
 
 		// Back at the selector the plane is being built, not back at once.
 		coSelector = ToSelector(100, null, false);
@@ -273,5 +277,42 @@ public class ShellJobsTests
 		coHangar = Hangar.singleton;
 		Assert.Equal(nPlanes + 1, coHangar.NumPlanesInHangar);
 		Assert.InRange(coHangar.GetTimeLeft(), 1f, coHangar.TotalTimeProduction - 5f);
+	}
+
+	// ---- J07 --------------------------------------------------------------------------------------
+
+	[Fact]
+	public void J07_EquipTheShip()
+	{
+		// A player with the laser bought in the shop (the energy shield not), 15 stars.
+		ToSelector(15);
+		PlayerPrefsWrapper.SetIntSecure("ULaser", 0);
+		DialogSelectStage coSelector = ToSelector(15, null, false);
+		StartStage1(coSelector);
+		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
+		Assert.True(coEquip._LaserSlot._BtnPlus.Enabled);
+		Assert.False(coEquip._EnergyShieldSlot._BtnPlus.Visible);
+		Assert.True(coEquip._EnergyShieldSlot._IconLocked.activeSelf);
+
+		// One laser charge for 10 stars; the next costs 15: shown as too dear, and a press takes nothing.
+		Press(coEquip, "plus_laser");
+		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.CollectedNumLaser);
+		Assert.False(coEquip._LaserSlot._BtnPlus.Enabled);
+		Assert.True(coEquip._LaserSlot._PriceDisabledRoot.activeSelf);
+		Assert.Equal("15\u00b1", coEquip._LaserSlot._PriceDisabledRoot.GetComponentInChildren<TextMesh>().text);
+		Press(coEquip, "plus_laser");
+		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.CollectedNumLaser);
+
+		// Start: the dialog goes and the stage begins with the charge.
+		bool bStarted = false;
+		Action coStarted = () => bStarted = true;
+		DialogEquipShip.EventStartStagePressed += coStarted;
+		Press(coEquip, "BtnClose");
+		DialogEquipShip.EventStartStagePressed -= coStarted;
+		Assert.True(bStarted);
+		RunUntil(() => !coEquip.Visible);
+		Assert.Equal(1, SaveGame.CollectedNumLaser);
 	}
 }
