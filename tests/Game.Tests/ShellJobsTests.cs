@@ -315,4 +315,61 @@ public class ShellJobsTests
 		RunUntil(() => !coEquip.Visible);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 	}
+
+	// ---- J08 --------------------------------------------------------------------------------------
+
+	static DialogUpgradeShop ToShop(int nStars)
+	{
+		DialogSelectStage coSelector = ToSelector(nStars);
+		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
+		Press(coSelector, "BtnSHOP");
+		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
+		RunUntil(() => coShop.Visible && !FadeScreen.singleton.Visible);
+		return coShop;
+	}
+
+	static ShopSlot Slot(DialogUpgradeShop coShop, string strName)
+	{
+		return Array.Find(coShop._Slots, s => s._UpgradeName == strName);
+	}
+
+	[Fact]
+	public void J08_UpgradeShop()
+	{
+		DialogUpgradeShop coShop = ToShop(1000);
+		ShopSlot coLaser = Slot(coShop, "Laser");
+		UpgradeManager coUpgrades = UpgradeManager.singleton;
+		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
+
+		// Buying the laser (100 stars) starts its production (60 s); a second press meanwhile does nothing.
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
+		Assert.True(coUpgrades.IsUpgradeCounterEnabled("Laser"));
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
+		EngineLoop.RunSeconds(30f);
+		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
+		EngineLoop.RunSeconds(31f);
+		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
+		Assert.Equal(0, SaveGame.UpgradeLevelLaserEnergy);
+
+		// The next level, finished now: the rest of the production paid in stars.
+		int nPrice = coLaser.GetUpgradePrice(0);
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(900 - nPrice, SaveGame.CurrentNumCollectedStars);
+		int nNow = coUpgrades.GetCostUpgradeNow("Laser");
+		Assert.True(nNow > 0);
+		Press(coShop, coLaser._BtnPlusNow);
+		Assert.Equal(900 - nPrice - nNow, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.UpgradeLevelLaserEnergy);
+		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
+
+		// A sale (a quest's reward): every upgrade at half price.
+		int nFull = coLaser.GetUpgradePrice(1);
+		Promocje.singleton.DiscountAll = true;
+		Assert.Equal(nFull / 2, coLaser.GetUpgradePrice(1));
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(nStars - nFull / 2, SaveGame.CurrentNumCollectedStars);
+	}
 }
