@@ -372,4 +372,121 @@ public class ShellJobsTests
 		Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(nStars - nFull / 2, SaveGame.CurrentNumCollectedStars);
 	}
+
+	// ---- rules ------------------------------------------------------------------------------------
+
+	// A saved player (the intro played, 100 stars) with more saved state, started anew.
+	static DialogSelectStage ToSelectorWith(Action coSaved)
+	{
+		TestGame.NewRun();
+		PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);
+		PlayerPrefsWrapper.SetInt("Stage1Status", 1);
+		PlayerPrefsWrapper.SetIntSecure("PlayerXP", 100);
+		PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
+		coSaved();
+		return ToSelector(100, null, false);
+	}
+
+	static void Medals(int nStage, params int[] vMissions)
+	{
+		foreach (int nMission in vMissions)
+			PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(nStage, nMission, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 1);
+	}
+
+	[Fact]
+	public void Rule_StageUnlocking()
+	{
+		// Stage 1 flown but not completed (only the stars medal): stage 2 stays locked.
+		DialogSelectStage coSelector = ToSelectorWith(() => Medals(1, 0));
+		Assert.True(coSelector._Stages[0].Unlocked);
+		Assert.False(coSelector._Stages[0].Completed);
+		Assert.False(coSelector._Stages[1].Unlocked);
+
+		// Stage 1 completed with one medal: stage 2 asks for two.
+		coSelector = ToSelectorWith(() => Medals(1, 1));
+		Assert.True(coSelector._Stages[0].Completed);
+		Assert.False(coSelector._Stages[1].Unlocked);
+
+		// Two medals: stage 2 opens, and only stage 2.
+		coSelector = ToSelectorWith(() => Medals(1, 1, 2));
+		Assert.True(coSelector._Stages[1].Unlocked);
+		Assert.False(coSelector._Stages[2].Unlocked);
+
+		// Stage 6 opens by the community poll: stage 5 completed and its medals won, the votes counted.
+		Action coToStage5 = () =>
+		{
+			for (int i = 1; i <= 5; i++)
+			{
+				PlayerPrefsWrapper.SetInt("Stage" + i + "Status", 2);
+				Medals(i, 0, 1);
+			}
+		};
+		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "499"); });
+		Assert.True(coSelector._Stages[4].Unlocked);
+		Assert.False(coSelector._Stages[5].Unlocked);
+		Assert.True(coSelector._Stages[5]._ProgressRoot.activeSelf);
+		Assert.Equal("99%", coSelector._Stages[5]._ProgressPercent.text);
+		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "500"); });
+		Assert.True(coSelector._Stages[5].Unlocked);
+	}
+
+	[Fact]
+	public void Rule_UpgradePricesAndProductionTimes()
+	{
+		DialogUpgradeShop coShop = ToShop(1000);
+		ShopSlot coLaser = Slot(coShop, "Laser");
+		UpgradeManager coUpgrades = UpgradeManager.singleton;
+
+		// Prices: the item itself, then levels between the band prices (50, 150, 400, 1000, 2500), capped.
+		Assert.Equal(100, coLaser.GetUpgradePrice(-1));
+		Assert.Equal(60, coLaser.GetUpgradePrice(0));
+		Assert.Equal(150, coLaser.GetUpgradePrice(9));
+		Assert.Equal(175, coLaser.GetUpgradePrice(10));
+		Assert.Equal(2500, coLaser.GetUpgradePrice(100));
+
+		// Times: the item 60 s; level 1 between the band times (60, 600, ...); finishing now costs the
+		// hangar's stars a minute of what is left.
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(60f, coUpgrades.GetProductionTimeLeft("Laser"));
+		Assert.Equal(10, coUpgrades.GetCostUpgradeNow("Laser"));
+		Press(coShop, coLaser._BtnPlusNow);
+		Assert.Equal(890, SaveGame.CurrentNumCollectedStars);
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(830, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(114f, coUpgrades.GetProductionTimeLeft("Laser"));
+		Assert.Equal(19, coUpgrades.GetCostUpgradeNow("Laser"));
+	}
+
+	[Fact]
+	public void Rule_TooFewStarsRefusedNothingSpent()
+	{
+		DialogUpgradeShop coShop = ToShop(105);
+		ShopSlot coLaser = Slot(coShop, "Laser");
+		ShopSlot coShield = Slot(coShop, "EnergyShield");
+		int nRefused = 0;
+		Action coRefused = () => nRefused++;
+		DialogUpgradeShop.EventNotEnaughtStars += coRefused;
+		try
+		{
+			// The laser for 100 of 105 stars; the energy shield (100) then refused.
+			Press(coShop, coLaser._BtnPlus);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			Press(coShop, coShield._BtnPlus);
+			Assert.Equal(1, nRefused);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			Assert.False(UpgradeManager.singleton.IsUpgradeCounterEnabled("EnergyShield"));
+			Assert.Equal(-1, SaveGame.UpgradeLevelEnergyShield);
+
+			// Finishing the laser now costs 10: refused, the production goes on.
+			Press(coShop, coLaser._BtnPlusNow);
+			Assert.Equal(2, nRefused);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Laser"));
+			Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
+		}
+		finally
+		{
+			DialogUpgradeShop.EventNotEnaughtStars -= coRefused;
+		}
+	}
 }
