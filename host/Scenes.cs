@@ -290,7 +290,7 @@ namespace Host
 			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");
 			coMusic._FadeInOutCurve = Kit.Linear();
 			coMusic._FadeInOnAwake = false;
-			coMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("StageSong"), Kit.Asset<AudioClip>("BossSong") };
+			coMusic._Songs = new AudioClip[] { Song("StageSong", 180f), Song("BossSong", 120f) };
 			Kit.Part<AudioSource>(coMusic.gameObject, "Slot0");
 			Kit.Part<AudioSource>(coMusic.gameObject, "Slot1");
 			WindManager coWind = Kit.Part<WindManager>(goManagers, "WindManager");
@@ -650,12 +650,20 @@ namespace Host
 			coLoading._LoadingMenuIcon = coMenuIcon;
 		}
 
+		// A song of the given length in seconds.
+		static AudioClip Song(string strName, float fSeconds)
+		{
+			AudioClip coSong = Kit.Asset<AudioClip>(strName);
+			coSong.length = fSeconds;
+			return coSong;
+		}
+
 		// The menu music: a song and two players.
 		static void Music(GameObject goSystem)
 		{
 			MainMenuMusicManager coMenuMusic = Kit.Part<MainMenuMusicManager>(goSystem, "MainMenuMusicManager");
 			coMenuMusic._FadeInOutCurve = Kit.Linear();
-			coMenuMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("MenuSong") };
+			coMenuMusic._Songs = new AudioClip[] { Song("MenuSong", 150f) };
 			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot0");
 			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot1");
 

@@ -489,4 +489,59 @@ public class ShellJobsTests
 			DialogUpgradeShop.EventNotEnaughtStars -= coRefused;
 		}
 	}
+
+	// ---- J04 --------------------------------------------------------------------------------------
+
+	// The song a music manager's players play now (null: silence).
+	static string Playing(Component coMusic)
+	{
+		foreach (AudioSource coSource in coMusic.GetComponentsInChildren<AudioSource>(true))
+		{
+			if (coSource.isPlaying && coSource.clip != null && coSource.volume > 0f)
+				return coSource.clip.name;
+		}
+		return null;
+	}
+
+	[Fact]
+	public void J04_MusicFollowsTheGame()
+	{
+		// The menu song at the selector; the stage's music silent.
+		DialogSelectStage coSelector = ToSelector(100);
+		MainMenuMusicManager coMenu = MainMenuMusicManager.singleton;
+		MusicManager coStage = MusicManager.singleton;
+		Assert.Equal("MenuSong", Playing(coMenu));
+		Assert.Null(Playing(coStage));
+
+		// The stage starts: its song plays, the menu song goes.
+		StartStage1(coSelector);
+		Press(Dialog<DialogEquipShip>("DialogEquipShip"), "BtnClose");
+		RunUntil(() => Playing(coStage) == "StageSong" && Playing(coMenu) == null);
+
+		// The music volume setting reaches the players at once.
+		GameSettings.MusicVolume = 0.3f;
+		EngineLoop.Run(60);
+		foreach (AudioSource coSource in coStage.GetComponentsInChildren<AudioSource>(true))
+			Assert.True(coSource.volume <= 0.3f + 0.001f);
+
+		// A boss that changes the music comes in: its song after a while; once killed, the stage's song.
+		GameObject goBoss = new GameObject("Boss");
+		goBoss.SetActive(false);
+		Boss coBoss = goBoss.AddComponent<Boss>();
+		GameRun.Raise(typeof(Boss), "EventBossEnteredStage", coBoss);
+		RunUntil(() => Playing(coStage) == "BossSong", 300);
+		GameRun.Raise(typeof(Boss), "EventBossKilled", coBoss);
+		RunUntil(() => Playing(coStage) == "StageSong");
+
+		// The game loses the focus (paused by the system): all sound pauses, and goes on with the focus.
+		coStage.SendMessage("OnApplicationFocus", false);
+		Assert.True(AudioListener.pause);
+		coStage.SendMessage("OnApplicationFocus", true);
+		Assert.False(AudioListener.pause);
+
+		// Game over: the stage's music stops.
+		GameRun.Raise(typeof(Stage), "EventGameOver");
+		EngineLoop.Run(5);
+		Assert.Null(Playing(coStage));
+	}
 }
