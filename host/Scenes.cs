@@ -80,6 +80,12 @@ namespace Host
 
 			SfxManager coSfx = Kit.Part<SfxManager>(goSystem, "SfxManager");
 			Kit.Leaves(coSfx, coSfx.gameObject);
+			// The sounds of the end of a stage, each a prefab with its player.
+			coSfx._SfxGameOver = SfxPrefab("SfxGameOver");
+			coSfx._SfxGameCompleted = SfxPrefab("SfxGameCompleted");
+			coSfx._SfxPrefabs = new SfxManager.SfxData[] { new SfxManager.SfxData(), new SfxManager.SfxData() };
+			coSfx._SfxPrefabs[0]._PrefabSfx = coSfx._SfxGameOver;
+			coSfx._SfxPrefabs[1]._PrefabSfx = coSfx._SfxGameCompleted;
 
 			IDAdsManager coAds = Kit.Part<IDAdsManager>(goSystem, "IDAdsManager");
 			coAds._AdsConfigURL_Android = ADS_CONFIG_URL;
@@ -648,6 +654,16 @@ namespace Host
 			coMenuIcon._MaxSize = Vector3.one;
 			coMenuIcon._PlayOnAwake = false;
 			coLoading._LoadingMenuIcon = coMenuIcon;
+		}
+
+		// A sound prefab: a player with its clip, silent until played.
+		static GameObject SfxPrefab(string strName)
+		{
+			GameObject go = Kit.Prefab(strName);
+			AudioSource coSource = go.AddComponent<AudioSource>();
+			coSource.playOnAwake = false;
+			coSource.clip = Song(strName, 2f);
+			return go;
 		}
 
 		// A song of the given length in seconds.

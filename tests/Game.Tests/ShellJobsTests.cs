@@ -539,9 +539,13 @@ public class ShellJobsTests
 		coStage.SendMessage("OnApplicationFocus", true);
 		Assert.False(AudioListener.pause);
 
-		// Game over: the stage's music stops.
+		// Game over: the stage's music stops, the game-over sound plays at the sound volume.
+		GameSettings.SfxVolume = 0.5f;
 		GameRun.Raise(typeof(Stage), "EventGameOver");
 		EngineLoop.Run(5);
 		Assert.Null(Playing(coStage));
+		AudioSource coSound = Array.Find(SfxManager.singleton.GetComponentsInChildren<AudioSource>(), a => a.isPlaying);
+		Assert.Equal("SfxGameOver", coSound.clip.name);
+		Assert.Equal(0.5f, coSound.volume);
 	}
 }
