@@ -72,6 +72,7 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera.transform.position = new Vector3(0f, 0f, -10f);	// in front of the dialogs
 			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
 
@@ -145,8 +146,6 @@ namespace Host
 			else if (coDialog is DialogLanguage)
 			{
 				DialogLanguage coLanguage = (DialogLanguage)coDialog;
-				// The dialog hides itself when it starts.
-				coLanguage._DialogInOut._HideOnAction = DialogInOut.EHideType.DONT_HIDE;
 				Array vLanguages = Enum.GetValues(typeof(LocalizationManager.ELanguageID));
 				coLanguage._Languages = new DialogLanguage.LanguageData[vLanguages.Length - 1];
 				for (int i = 1; i < vLanguages.Length; i++)
@@ -385,6 +384,21 @@ namespace Host
 			// takes a plane, a touch that slides off hands it back).
 			coSelect._BtnStartStage.name = "BtnGO";
 			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
+			// The hangar's speed-up button shows and hides its own object (not the dialog's fade).
+			coSelect._BtnSpeedUpHangar._ComponentInOut = null;
+			// The difficulty pages' next buttons pulse with their own animation.
+			foreach (TDifficultyMover coMover in coSelect.GetComponentsInChildren<TDifficultyMover>(true))
+			{
+				foreach (TDifficultyMover.PageData coPage in coMover._Pages)
+				{
+					if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)
+					{
+						coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("NextDifficulty");
+					}
+				}
+			}
+			// The dialog's buttons, as its "Set Components" lists them in the scene.
+			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
@@ -433,8 +447,6 @@ namespace Host
 		// text under each price sign.
 		static void EquipShip(DialogEquipShip coEquip)
 		{
-			// The dialog hides itself when it wakes; its fade leaves it alone after that.
-			coEquip._DialogInOut._HideOnAction = DialogInOut.EHideType.DONT_HIDE;
 			EquipSlot(coEquip._LaserSlot, "plus_laser", new int[] { 10, 15, 20, 30, 40 });
 			EquipSlot(coEquip._EnergyShieldSlot, "plus_energy_shield", new int[] { 10, 15, 20, 30, 40 });
 			EquipSlot(coEquip._MegabombSlot, "plus_mega_bomb", new int[] { 20, 30, 50 });
@@ -467,15 +479,28 @@ namespace Host
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				// Dialogs that hide themselves in their own Awake or Start are left to do so (hidden first, their Start
+				// would wait for the first showing and hide it).
+				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
 				if (coParts != null)
 				{
 					coParts(coDialog);
 				}
+				if (coDialog is DialogMobileIAP)
+				{
+					// The thanks panel inside the shop fades on its own (not with the shop).
+					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
+				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 			}
 		}
+
+		static readonly Type[] SELF_HIDING =
+		{
+			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
+			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC), typeof(DialogLanguage), typeof(DialogEquipShip)
+		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
 		static void SlotPrefabs(TDialog coDialog)

@@ -75,17 +75,18 @@ public class ServicesTests
 			try
 			{
 				run.Selector();
+				run.Frames(5);	// the scene's first frames: the shop's Start hides it
 				int nStars = SaveGame.CurrentNumCollectedStars;
 				DialogManager.singleton.ShowDialog("DialogMobileIAP");
 				TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
-				foreach (string strButton in new[] { "BtnBuyAdsRemoval", "BtnBuyStars", "BtnBuy2X", "BtnBuyPlaneGenerator" })
+				foreach (string strButton in new[] { "BtnBuyAdsRemoval", "BtnBuy2X", "BtnBuyPlaneGenerator", "BtnBuyStars" })
 				{
 					PressButton(coShop, strButton);
 					run.Frames(30);
 				}
 
 				Assert.Equal(4, nFailed);
-				Assert.Empty(vPacks);
+				Assert.Equal(new[] { 0 }, vPacks);	// the refused pack is answered with no stars (the shop then leaves)
 				Assert.False(BillingManager.IAPRemoveAds || BillingManager.IAPStarsMultiplier || BillingManager.IAPHangarUpgrade);
 				Assert.True(IDAdsManager.AdsEnabled);
 				Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);

@@ -26,11 +26,13 @@ public class ShellJobsTests
 			PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
 		}
 		TestGame.Restart();
-		GameRun.ResetStatics();
 		PluginSettings.Reset();
 		Kit.Reset();
-		if (s_Server == null)
+		if (bNewData || s_Server == null)
 		{
+			// A new player: a server that knows nothing of the runs before.
+			if (s_Server != null)
+				s_Server.Stop();
 			s_Server = new GameServer.Server();
 			s_Server.Start();
 		}
@@ -379,6 +381,9 @@ public class ShellJobsTests
 	static DialogSelectStage ToSelectorWith(Action coSaved)
 	{
 		TestGame.NewRun();
+		if (s_Server != null)
+			s_Server.Stop();
+		s_Server = null;
 		PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);
 		PlayerPrefsWrapper.SetInt("Stage1Status", 1);
 		PlayerPrefsWrapper.SetIntSecure("PlayerXP", 100);
