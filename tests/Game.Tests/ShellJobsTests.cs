@@ -102,13 +102,6 @@ public class ShellJobsTests
 		Assert.True(bDone());
 	}
 
-	// The selector's start button as the scene names it.
-	static void NameStartButton(string strScene)
-	{
-		if (strScene == "SelectStage")
-			UnityEngine.Object.FindObjectOfType<DialogSelectStage>()._BtnStartStage.name = "BtnGO";
-	}
-
 	// ---- J05 --------------------------------------------------------------------------------------
 
 	[Fact]
