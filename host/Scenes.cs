@@ -81,6 +81,12 @@ namespace Host
 
 			SfxManager coSfx = Kit.Part<SfxManager>(goSystem, "SfxManager");
 			Kit.Leaves(coSfx, coSfx.gameObject);
+			// The sounds of the end of a stage, each a prefab with its player.
+			coSfx._SfxGameOver = SfxPrefab("SfxGameOver");
+			coSfx._SfxGameCompleted = SfxPrefab("SfxGameCompleted");
+			coSfx._SfxPrefabs = new SfxManager.SfxData[] { new SfxManager.SfxData(), new SfxManager.SfxData() };
+			coSfx._SfxPrefabs[0]._PrefabSfx = coSfx._SfxGameOver;
+			coSfx._SfxPrefabs[1]._PrefabSfx = coSfx._SfxGameCompleted;
 
 			IDAdsManager coAds = Kit.Part<IDAdsManager>(goSystem, "IDAdsManager");
 			coAds._AdsConfigURL_Android = ADS_CONFIG_URL;
@@ -128,7 +134,33 @@ namespace Host
 			GameObject goGUI = DialogRoot();
 			DialogStartMenu coStart = Dialog<DialogStartMenu>(goGUI, "DialogStartMenu");
 			Kit.Parts(coStart, coStart.gameObject, 3, 4);
-			HiddenDialogs(goGUI, OPTION_DIALOGS);
+			LocalizedText(coStart.gameObject, "M_014");
+			HiddenDialogs(goGUI, OPTION_DIALOGS, Options);
+		}
+
+		// The options' two volume sliders, and a button a language in the language dialog.
+		static void Options(TDialog coDialog)
+		{
+			if (coDialog is DialogOptions)
+			{
+				DialogOptions coOptions = (DialogOptions)coDialog;
+				coOptions._SliderSfx = Kit.Part<SliderHorizontal>(coOptions.gameObject, "SliderSfx");
+				coOptions._SliderMusic = Kit.Part<SliderHorizontal>(coOptions.gameObject, "SliderMusic");
+			}
+			else if (coDialog is DialogLanguage)
+			{
+				DialogLanguage coLanguage = (DialogLanguage)coDialog;
+				Array vLanguages = Enum.GetValues(typeof(LocalizationManager.ELanguageID));
+				coLanguage._Languages = new DialogLanguage.LanguageData[vLanguages.Length - 1];
+				for (int i = 1; i < vLanguages.Length; i++)
+				{
+					DialogLanguage.LanguageData coEntry = new DialogLanguage.LanguageData();
+					coEntry._Language = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
+					coEntry._Button = Kit.Part<TextMesh>(coLanguage.gameObject, "Btn" + coEntry._Language);
+					coEntry._Button.gameObject.AddComponent<TButton>();
+					coLanguage._Languages[i - 1] = coEntry;
+				}
+			}
 		}
 
 		static readonly KeyValuePair<string, Type>[] OPTION_DIALOGS =
@@ -267,7 +299,7 @@ namespace Host
 			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");
 			coMusic._FadeInOutCurve = Kit.Linear();
 			coMusic._FadeInOnAwake = false;
-			coMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("StageSong"), Kit.Asset<AudioClip>("BossSong") };
+			coMusic._Songs = new AudioClip[] { Song("StageSong", 180f), Song("BossSong", 120f) };
 			Kit.Part<AudioSource>(coMusic.gameObject, "Slot0");
 			Kit.Part<AudioSource>(coMusic.gameObject, "Slot1");
 			WindManager coWind = Kit.Part<WindManager>(goManagers, "WindManager");
@@ -337,12 +369,39 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
-			// The difficulty pages' "next" buttons play their own animation.
-			foreach (TDifficultyMover.PageData coPage in coSelect._PopUpStageDetails._DifficultyMover._Pages)
+			for (int i = 0; i < coSelect._Stages.Length; i++)
 			{
-				if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)
+				// Medals won so far that a stage asks for; stages 6 and 7 open by the community poll
+				// (the stages DialogSelectStage.TryUnlockStages names) and hold its progress ring.
+				NormalStageData coStage = coSelect._Stages[i];
+				coStage._MedalsToUnlock = i * 2;
+				if (i + 1 == POLL_STAGE_FIRST || i + 1 == POLL_STAGE_FIRST + 1)
 				{
-					coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("BtnNextDifficulty");
+					coStage._NumVotesToUnlock = POLL_VOTES;
+				}
+				else
+				{
+					UnityEngine.Object.Destroy(coStage._ProgressRoot);
+					coStage._ProgressRoot = null;
+					coStage._MarkerProgress = null;
+				}
+			}
+			coSelect._BonusStages[0]._MedalsToUnlock = 8;
+			// The start button by the name the dialog knows it; it acts when the finger lifts (the touch
+			// takes a plane, a touch that slides off hands it back).
+			coSelect._BtnStartStage.name = "BtnGO";
+			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
+			// The hangar's speed-up button shows and hides its own object (not the dialog's fade).
+			coSelect._BtnSpeedUpHangar._ComponentInOut = null;
+			// The difficulty pages' next buttons pulse with their own animation.
+			foreach (TDifficultyMover coMover in coSelect.GetComponentsInChildren<TDifficultyMover>(true))
+			{
+				foreach (TDifficultyMover.PageData coPage in coMover._Pages)
+				{
+					if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)
+					{
+						coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("NextDifficulty");
+					}
 				}
 			}
 			// The dialog's buttons, as its "Set Components" lists them in the scene.
@@ -353,7 +412,12 @@ namespace Host
 
 			UpgradeShop(goGUI);
 			HiddenDialogs(goGUI, MENU_DIALOGS);
+			EquipShip(goGUI.GetComponentInChildren<DialogEquipShip>(true));
 		}
+
+		// The stages the community poll opens, and the votes each asks for.
+		const int POLL_STAGE_FIRST = 6;
+		const int POLL_VOTES = 500;
 
 		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
 		const int UPGRADE_BAND = 10;
@@ -386,8 +450,38 @@ namespace Host
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}
 
+		// The equipment dialog's slots: their plus buttons by the names the dialog knows them, and a price
+		// text under each price sign.
+		static void EquipShip(DialogEquipShip coEquip)
+		{
+			EquipSlot(coEquip._LaserSlot, "plus_laser", new int[] { 10, 15, 20, 30, 40 });
+			EquipSlot(coEquip._EnergyShieldSlot, "plus_energy_shield", new int[] { 10, 15, 20, 30, 40 });
+			EquipSlot(coEquip._MegabombSlot, "plus_mega_bomb", new int[] { 20, 30, 50 });
+			// The button that closes the dialog and starts the stage; the dialog's buttons.
+			TButton coClose = Kit.Part<TButton>(coEquip.gameObject, "BtnClose");
+			coClose._Collider = coClose.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coClose, coClose.gameObject, 1, 4);
+			coClose._ComponentInOut = null;
+			coEquip._Components = new TDialogComponent[] { coEquip._LaserSlot._BtnPlus, coEquip._EnergyShieldSlot._BtnPlus, coEquip._MegabombSlot._BtnPlus, coClose };
+		}
+
+		// A slot with the stars each further charge costs (one price a charge, GlobalGameData's maximum).
+		static void EquipSlot(DialogEquipShip.EquipmentSlot coSlot, string strButton, int[] vPrices)
+		{
+			coSlot._BtnPlus.name = strButton;
+			// The button shows and hides its own object (no fade of its own; not the dialog's).
+			coSlot._BtnPlus._ComponentInOut = null;
+			coSlot._Price._ActivationPrice = vPrices[0];
+			coSlot._Price._LvlUpgradePrice = vPrices;
+			coSlot._Price._InterpolateValues = false;
+			Kit.Part<TextMesh>(coSlot._PriceActiveRoot, "Price");
+			Kit.Part<TextMesh>(coSlot._PriceDisabledRoot, "Price");
+			Kit.Dress(coSlot._PriceActiveRoot);
+			Kit.Dress(coSlot._PriceDisabledRoot);
+		}
+
 		// Dialogs the code opens by name, hidden until then.
-		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs)
+		static void HiddenDialogs(GameObject goGUI, KeyValuePair<string, Type>[] vDialogs, Action<TDialog> coParts = null)
 		{
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
@@ -404,6 +498,10 @@ namespace Host
 					{
 						Kit.Parts(coButton, coButton.gameObject, 1, 0);
 					}
+				}
+				if (coParts != null)
+				{
+					coParts(coDialog);
 				}
 				if (coDialog is DialogMobileIAP)
 				{
@@ -434,7 +532,7 @@ namespace Host
 		{
 			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
 			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC), typeof(DialogNews), typeof(DialogOptions), typeof(DialogQuitStage),
-			typeof(DialogStageSummary), typeof(DialogUpgradeShop)
+			typeof(DialogStageSummary), typeof(DialogUpgradeShop), typeof(DialogLanguage), typeof(DialogEquipShip)
 		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
@@ -555,8 +653,45 @@ namespace Host
 			{
 				coLocalization._LanguagesData[i] = new LocalizationManager.LanguageData();
 				coLocalization._LanguagesData[i]._LanguageID = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
-				coLocalization._LanguagesData[i]._Font = Kit.Asset<Font>("Font");
+				// Each language's font with its material (the font texture's).
+				Font coFont = Kit.Asset<Font>("Font" + vLanguages.GetValue(i));
+				coFont.material = Kit.NewMaterial(coFont.name);
+				coLocalization._LanguagesData[i]._Font = coFont;
 			}
+			coLocalization._Text = TextTable(vLanguages);
+		}
+
+		// The ids the code and the scenes ask the text table for.
+		static readonly string[] TEXT_IDS =
+		{
+			"ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_GM_082",
+			"ID_IDSERVICE_FIND_FRIEND", "ID_IDSERVICE_YOUR_ID", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_BODY_A",
+			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
+			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_PERM_CANCEL",
+			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
+			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
+			"ID_STATS_UNITS_DESTROYED", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
+			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
+		};
+
+		// The text table: a heading row (id, then the languages), then a row an id with its words in each
+		// language (the table's own words are not part of the sources: the id marked with its language).
+		static LocalizationManager.Row[] TextTable(Array vLanguages)
+		{
+			LocalizationManager.Row[] vRows = new LocalizationManager.Row[TEXT_IDS.Length + 1];
+			for (int r = 0; r < vRows.Length; r++)
+			{
+				vRows[r] = new LocalizationManager.Row();
+				vRows[r]._Columns = new string[vLanguages.Length + 1];
+				vRows[r]._Columns[0] = r == 0 ? "ID" : TEXT_IDS[r - 1];
+				for (int l = 0; l < vLanguages.Length; l++)
+				{
+					string strLanguage = vLanguages.GetValue(l).ToString();
+					vRows[r]._Columns[l + 1] = r == 0 ? strLanguage : TEXT_IDS[r - 1] + " (" + strLanguage + ")";
+				}
+			}
+			return vRows;
 		}
 
 		// The loading screen between scenes: its camera, background fade and icons.
@@ -588,12 +723,30 @@ namespace Host
 			coLoading._LoadingMenuIcon = coMenuIcon;
 		}
 
+		// A sound prefab: a player with its clip, silent until played.
+		static GameObject SfxPrefab(string strName)
+		{
+			GameObject go = Kit.Prefab(strName);
+			AudioSource coSource = go.AddComponent<AudioSource>();
+			coSource.playOnAwake = false;
+			coSource.clip = Song(strName, 2f);
+			return go;
+		}
+
+		// A song of the given length in seconds.
+		static AudioClip Song(string strName, float fSeconds)
+		{
+			AudioClip coSong = Kit.Asset<AudioClip>(strName);
+			coSong.length = fSeconds;
+			return coSong;
+		}
+
 		// The menu music: a song and two players.
 		static void Music(GameObject goSystem)
 		{
 			MainMenuMusicManager coMenuMusic = Kit.Part<MainMenuMusicManager>(goSystem, "MainMenuMusicManager");
 			coMenuMusic._FadeInOutCurve = Kit.Linear();
-			coMenuMusic._Songs = new AudioClip[] { Kit.Asset<AudioClip>("MenuSong") };
+			coMenuMusic._Songs = new AudioClip[] { Song("MenuSong", 150f) };
 			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot0");
 			Kit.Part<AudioSource>(coMenuMusic.gameObject, "Slot1");
 

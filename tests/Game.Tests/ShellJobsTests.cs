@@ -10,6 +10,9 @@ public class ShellJobsTests
 {
 	// ---- helpers ----------------------------------------------------------------------------------
 
+	// The game-server stand-in the runs of these tests reach (ads placements, config).
+	static GameServer.Server s_Server;
+
 	// A player who has played the intro and stage 1 is open; the game starts from its first scene and runs
 	// until the stage selector shows. tune sees each scene right after it is built (before any Start).
 	static DialogSelectStage ToSelector(int nStars, Action<string> tune = null, bool bNewData = true)
@@ -22,9 +25,20 @@ public class ShellJobsTests
 			PlayerPrefsWrapper.SetIntSecure("PlayerXP", nStars);
 			PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
 		}
-		TestGame.Restart(typeof(SaveGame), typeof(GameSettings));
+		TestGame.Restart();
 		PluginSettings.Reset();
 		Kit.Reset();
+		if (bNewData || s_Server == null)
+		{
+			// A new player: a server that knows nothing of the runs before.
+			if (s_Server != null)
+				s_Server.Stop();
+			s_Server = new GameServer.Server();
+			s_Server.Start();
+		}
+		EngineLoop.AddressMap.Clear();
+		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+			EngineLoop.AddressMap[strHost] = s_Server.BaseAddress;
 		EngineLoop.SceneBuilder = strScene =>
 		{
 			Scenes.Build(strScene);
@@ -88,13 +102,6 @@ public class ShellJobsTests
 		Assert.True(bDone());
 	}
 
-	// The selector's start button as the scene names it.
-	static void NameStartButton(string strScene)
-	{
-		if (strScene == "SelectStage")
-			UnityEngine.Object.FindObjectOfType<DialogSelectStage>()._BtnStartStage.name = "BtnGO";
-	}
-
 	// ---- J05 --------------------------------------------------------------------------------------
 
 	[Fact]
@@ -116,5 +123,427 @@ public class ShellJobsTests
 		DialogNews coNews = Dialog<DialogNews>("DialogNews");
 		RunUntil(() => coNews.Visible);
 		Assert.Equal(1, GameSettings.SelectedStage);
+	}
+
+	// ---- J03 --------------------------------------------------------------------------------------
+
+	// From the selector to the main menu and its options.
+	static DialogOptions ToOptions(out TextMesh coText)
+	{
+		DialogSelectStage coSelector = ToSelector(100);
+		Press(coSelector, "BtnOptions");
+		RunUntil(() => Application.loadedLevelName == "MainMenu");
+		DialogStartMenu coStart = UnityEngine.Object.FindObjectOfType<DialogStartMenu>();
+		RunUntil(() => coStart.Visible);
+		coText = coStart.GetComponentInChildren<LocalizationTextMesh>().GetComponent<TextMesh>();
+		Press(coStart, "BtnOptions");
+		DialogOptions coOptions = Dialog<DialogOptions>("DialogOptions");
+		RunUntil(() => coOptions.Visible && !FadeScreen.singleton.Visible);
+		return coOptions;
+	}
+
+	// Leaves a dialog by its back button and waits for the options.
+	static void BackToOptions(TDialog coDialog, DialogOptions coOptions)
+	{
+		Press(coDialog, "BtnBack");
+		RunUntil(() => coOptions.Visible && !coDialog.Visible && !FadeScreen.singleton.Visible);
+	}
+
+	[Fact]
+	public void J03_Settings()
+	{
+		TextMesh coText;
+		DialogOptions coOptions = ToOptions(out coText);
+		Assert.Equal("ID_M_014 (ENGLISH)", coText.text);
+
+		// Volumes on the sliders, the control type on its button.
+		coOptions._SliderSfx.Value = 0.25f;
+		coOptions._SliderMusic.Value = 0.5f;
+		Assert.Equal(0.25f, GameSettings.SfxVolume);
+		Assert.Equal(0.5f, GameSettings.MusicVolume);
+		GameSettings.EControlType eControl = GameSettings.ControlType;
+		Press(coOptions, "BtnControlType");
+		Assert.NotEqual(eControl, GameSettings.ControlType);
+
+		// The language: the texts and their font switch; a second button before the fade ends is not taken.
+		Press(coOptions, "BtnLanguage");
+		Press(coOptions, "BtnHelp");
+		DialogLanguage coLanguage = Dialog<DialogLanguage>("DialogLanguage");
+		RunUntil(() => coLanguage.Visible && !FadeScreen.singleton.Visible);
+		Assert.False(Dialog<DialogHelp>("DialogHelp").Visible);
+		Press(coLanguage, "BtnRUSSIAN");
+		RunUntil(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible);
+		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
+		Assert.Equal(LocalizationManager.singleton.GetFontData(LocalizationManager.ELanguageID.RUSSIAN)._Font, coText.font);
+
+		// Help and credits, each back to the options.
+		Press(coOptions, "BtnHelp");
+		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp");
+		RunUntil(() => coHelp.Visible);
+		BackToOptions(coHelp, coOptions);
+		Press(coOptions, "BtnCredits");
+		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
+		RunUntil(() => coCredits.Visible);
+		BackToOptions(coCredits, coOptions);
+
+		// Back saves the settings: they hold after a restart.
+		Press(coOptions, "BtnBack");
+		RunUntil(() => coText.gameObject.activeInHierarchy);
+		TestGame.Restart(typeof(GameSettings));
+		Assert.Equal(0.25f, GameSettings.SfxVolume);
+		Assert.Equal(0.5f, GameSettings.MusicVolume);
+		Assert.NotEqual(eControl, GameSettings.ControlType);
+		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
+	}
+
+	// ---- J06 --------------------------------------------------------------------------------------
+
+	// A touch on the start button of stage 1 (takes a plane), until the equipment dialog shows.
+	static void StartStage1(DialogSelectStage coSelector)
+	{
+		Press(coSelector, "btnstage_1");
+		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
+		EngineLoop.Run(10);
+		Touch(coSelector, coSelector._BtnStartStage);
+		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
+		RunUntil(() => coEquip.Visible);
+	}
+
+	[Fact]
+	public void J06_HangarPlanes()
+	{
+		DialogSelectStage coSelector = ToSelector(100);
+		Hangar coHangar = Hangar.singleton;
+		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
+		StartStage1(coSelector);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+		// With the hangar's clock running (as the selector runs it when it shows), the plane is being built.
+		coHangar.EnableCounter = true;
+		EngineLoop.Run(30);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+
+		// Back at the selector the plane is being built, not back at once.
+		coSelector = ToSelector(100, null, false);
+		coHangar = Hangar.singleton;
+		EngineLoop.Run(30);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+		Assert.True(coHangar.GetTimeLeft() > 60f);
+
+		// Speeding it up costs stars by the time left; with too few stars nothing happens.
+		int nCost = coHangar.SpeedUpCost;
+		Assert.True(nCost > 100);
+		Press(coSelector, "BtnSpeedUpHangar");
+		Assert.Equal(100, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
+		SaveGame.CurrentNumCollectedStars = nCost + 5;
+		Press(coSelector, "BtnSpeedUpHangar");
+		Assert.InRange(SaveGame.CurrentNumCollectedStars, 5, 6);
+		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
+
+		// A plane for a rewarded video, offered when the hangar runs low (two planes left): the offer,
+		// then the video watched to its end brings one plane.
+		PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 2);
+		coSelector = ToSelector(100, null, false);
+		coHangar = Hangar.singleton;
+		Assert.Equal(2, coHangar.NumPlanesInHangar);
+		Press(coSelector, "BtnAdsForShip");
+		Press(coSelector, "BtnAdsShow");
+		RunUntil(() => coHangar.NumPlanesInHangar == 3, 120);
+		EngineLoop.Run(30);
+		Assert.Equal(3, coHangar.NumPlanesInHangar);
+	}
+
+	[Fact]
+	public void Rule_HangarTimingAcrossARestart()
+	{
+		DialogSelectStage coSelector = ToSelector(100);
+		StartStage1(coSelector);
+		StartStage1(ToSelector(100, null, false));
+		Hangar coHangar = Hangar.singleton;
+		int nPlanes = coHangar.NumPlanesInHangar;
+		Assert.Equal(coHangar.MaxNumPlanesInHangar - 2, nPlanes);
+
+		// The game goes to the background for one plane's time and a little more (the clock of the
+		// device moves on), then is quit; the next start counts the time away.
+		coHangar.SendMessage("OnApplicationPause", true);
+		float fOnePlane = coHangar.GetTimeLeft() + 10f;
+		Util.SaveTime("HangarExitTime", Util.LoadTime("HangarExitTime").AddSeconds(-fOnePlane));
+		coSelector = ToSelector(100, null, false);
+		coHangar = Hangar.singleton;
+		Assert.Equal(nPlanes + 1, coHangar.NumPlanesInHangar);
+		Assert.InRange(coHangar.GetTimeLeft(), 1f, coHangar.TotalTimeProduction - 5f);
+	}
+
+	// ---- J07 --------------------------------------------------------------------------------------
+
+	[Fact]
+	public void J07_EquipTheShip()
+	{
+		// A player with the laser bought in the shop (the energy shield not), 15 stars.
+		ToSelector(15);
+		PlayerPrefsWrapper.SetIntSecure("ULaser", 0);
+		DialogSelectStage coSelector = ToSelector(15, null, false);
+		StartStage1(coSelector);
+		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
+		Assert.True(coEquip._LaserSlot._BtnPlus.Enabled);
+		Assert.False(coEquip._EnergyShieldSlot._BtnPlus.Visible);
+		Assert.True(coEquip._EnergyShieldSlot._IconLocked.activeSelf);
+
+		// One laser charge for 10 stars; the next costs 15: shown as too dear, and a press takes nothing.
+		Press(coEquip, "plus_laser");
+		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.CollectedNumLaser);
+		Assert.False(coEquip._LaserSlot._BtnPlus.Enabled);
+		Assert.True(coEquip._LaserSlot._PriceDisabledRoot.activeSelf);
+		Assert.Equal("15\u00b1", coEquip._LaserSlot._PriceDisabledRoot.GetComponentInChildren<TextMesh>().text);
+		Press(coEquip, "plus_laser");
+		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.CollectedNumLaser);
+
+		// Start: the dialog goes and the stage begins with the charge.
+		bool bStarted = false;
+		Action coStarted = () => bStarted = true;
+		DialogEquipShip.EventStartStagePressed += coStarted;
+		Press(coEquip, "BtnClose");
+		DialogEquipShip.EventStartStagePressed -= coStarted;
+		Assert.True(bStarted);
+		RunUntil(() => !coEquip.Visible);
+		Assert.Equal(1, SaveGame.CollectedNumLaser);
+	}
+
+	// ---- J08 --------------------------------------------------------------------------------------
+
+	static DialogUpgradeShop ToShop(int nStars)
+	{
+		DialogSelectStage coSelector = ToSelector(nStars);
+		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
+		Press(coSelector, "BtnSHOP");
+		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
+		RunUntil(() => coShop.Visible && !FadeScreen.singleton.Visible);
+		return coShop;
+	}
+
+	static ShopSlot Slot(DialogUpgradeShop coShop, string strName)
+	{
+		return Array.Find(coShop._Slots, s => s._UpgradeName == strName);
+	}
+
+	[Fact]
+	public void J08_UpgradeShop()
+	{
+		DialogUpgradeShop coShop = ToShop(1000);
+		ShopSlot coLaser = Slot(coShop, "Laser");
+		UpgradeManager coUpgrades = UpgradeManager.singleton;
+		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
+
+		// Buying the laser (100 stars) starts its production (60 s); a second press meanwhile does nothing.
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
+		Assert.True(coUpgrades.IsUpgradeCounterEnabled("Laser"));
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
+		EngineLoop.RunSeconds(30f);
+		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
+		EngineLoop.RunSeconds(31f);
+		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
+		Assert.Equal(0, SaveGame.UpgradeLevelLaserEnergy);
+
+		// The next level, finished now: the rest of the production paid in stars.
+		int nPrice = coLaser.GetUpgradePrice(0);
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(900 - nPrice, SaveGame.CurrentNumCollectedStars);
+		int nNow = coUpgrades.GetCostUpgradeNow("Laser");
+		Assert.True(nNow > 0);
+		Press(coShop, coLaser._BtnPlusNow);
+		Assert.Equal(900 - nPrice - nNow, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.UpgradeLevelLaserEnergy);
+		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
+
+		// A sale (a quest's reward): every upgrade at half price.
+		int nFull = coLaser.GetUpgradePrice(1);
+		Promocje.singleton.DiscountAll = true;
+		Assert.Equal(nFull / 2, coLaser.GetUpgradePrice(1));
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(nStars - nFull / 2, SaveGame.CurrentNumCollectedStars);
+	}
+
+	// ---- rules ------------------------------------------------------------------------------------
+
+	// A saved player (the intro played, 100 stars) with more saved state, started anew.
+	static DialogSelectStage ToSelectorWith(Action coSaved)
+	{
+		TestGame.NewRun();
+		if (s_Server != null)
+			s_Server.Stop();
+		s_Server = null;
+		PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);
+		PlayerPrefsWrapper.SetInt("Stage1Status", 1);
+		PlayerPrefsWrapper.SetIntSecure("PlayerXP", 100);
+		PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
+		coSaved();
+		return ToSelector(100, null, false);
+	}
+
+	static void Medals(int nStage, params int[] vMissions)
+	{
+		foreach (int nMission in vMissions)
+			PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(nStage, nMission, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 1);
+	}
+
+	[Fact]
+	public void Rule_StageUnlocking()
+	{
+		// Stage 1 flown but not completed (only the stars medal): stage 2 stays locked.
+		DialogSelectStage coSelector = ToSelectorWith(() => Medals(1, 0));
+		Assert.True(coSelector._Stages[0].Unlocked);
+		Assert.False(coSelector._Stages[0].Completed);
+		Assert.False(coSelector._Stages[1].Unlocked);
+
+		// Stage 1 completed with one medal: stage 2 asks for two.
+		coSelector = ToSelectorWith(() => Medals(1, 1));
+		Assert.True(coSelector._Stages[0].Completed);
+		Assert.False(coSelector._Stages[1].Unlocked);
+
+		// Two medals: stage 2 opens, and only stage 2.
+		coSelector = ToSelectorWith(() => Medals(1, 1, 2));
+		Assert.True(coSelector._Stages[1].Unlocked);
+		Assert.False(coSelector._Stages[2].Unlocked);
+
+		// Stage 6 opens by the community poll: stage 5 completed and its medals won, the votes counted.
+		Action coToStage5 = () =>
+		{
+			for (int i = 1; i <= 5; i++)
+			{
+				PlayerPrefsWrapper.SetInt("Stage" + i + "Status", 2);
+				Medals(i, 0, 1);
+			}
+		};
+		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "499"); });
+		Assert.True(coSelector._Stages[4].Unlocked);
+		Assert.False(coSelector._Stages[5].Unlocked);
+		Assert.True(coSelector._Stages[5]._ProgressRoot.activeSelf);
+		Assert.Equal("99%", coSelector._Stages[5]._ProgressPercent.text);
+		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "500"); });
+		Assert.True(coSelector._Stages[5].Unlocked);
+	}
+
+	[Fact]
+	public void Rule_UpgradePricesAndProductionTimes()
+	{
+		DialogUpgradeShop coShop = ToShop(1000);
+		ShopSlot coLaser = Slot(coShop, "Laser");
+		UpgradeManager coUpgrades = UpgradeManager.singleton;
+
+		// Prices: the item itself, then levels between the band prices (50, 150, 400, 1000, 2500), capped.
+		Assert.Equal(100, coLaser.GetUpgradePrice(-1));
+		Assert.Equal(60, coLaser.GetUpgradePrice(0));
+		Assert.Equal(150, coLaser.GetUpgradePrice(9));
+		Assert.Equal(175, coLaser.GetUpgradePrice(10));
+		Assert.Equal(2500, coLaser.GetUpgradePrice(100));
+
+		// Times: the item 60 s; level 1 between the band times (60, 600, ...); finishing now costs the
+		// hangar's stars a minute of what is left.
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(60f, coUpgrades.GetProductionTimeLeft("Laser"));
+		Assert.Equal(10, coUpgrades.GetCostUpgradeNow("Laser"));
+		Press(coShop, coLaser._BtnPlusNow);
+		Assert.Equal(890, SaveGame.CurrentNumCollectedStars);
+		Press(coShop, coLaser._BtnPlus);
+		Assert.Equal(830, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(114f, coUpgrades.GetProductionTimeLeft("Laser"));
+		Assert.Equal(19, coUpgrades.GetCostUpgradeNow("Laser"));
+	}
+
+	[Fact]
+	public void Rule_TooFewStarsRefusedNothingSpent()
+	{
+		DialogUpgradeShop coShop = ToShop(105);
+		ShopSlot coLaser = Slot(coShop, "Laser");
+		ShopSlot coShield = Slot(coShop, "EnergyShield");
+		int nRefused = 0;
+		Action coRefused = () => nRefused++;
+		DialogUpgradeShop.EventNotEnaughtStars += coRefused;
+		try
+		{
+			// The laser for 100 of 105 stars; the energy shield (100) then refused.
+			Press(coShop, coLaser._BtnPlus);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			Press(coShop, coShield._BtnPlus);
+			Assert.Equal(1, nRefused);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			Assert.False(UpgradeManager.singleton.IsUpgradeCounterEnabled("EnergyShield"));
+			Assert.Equal(-1, SaveGame.UpgradeLevelEnergyShield);
+
+			// Finishing the laser now costs 10: refused, the production goes on.
+			Press(coShop, coLaser._BtnPlusNow);
+			Assert.Equal(2, nRefused);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Laser"));
+			Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
+		}
+		finally
+		{
+			DialogUpgradeShop.EventNotEnaughtStars -= coRefused;
+		}
+	}
+
+	// ---- J04 --------------------------------------------------------------------------------------
+
+	// The song a music manager's players play now (null: silence).
+	static string Playing(Component coMusic)
+	{
+		foreach (AudioSource coSource in coMusic.GetComponentsInChildren<AudioSource>(true))
+		{
+			if (coSource.isPlaying && coSource.clip != null && coSource.volume > 0f)
+				return coSource.clip.name;
+		}
+		return null;
+	}
+
+	[Fact]
+	public void J04_MusicFollowsTheGame()
+	{
+		// The menu song at the selector; the stage's music silent.
+		DialogSelectStage coSelector = ToSelector(100);
+		MainMenuMusicManager coMenu = MainMenuMusicManager.singleton;
+		MusicManager coStage = MusicManager.singleton;
+		Assert.Equal("MenuSong", Playing(coMenu));
+		Assert.Null(Playing(coStage));
+
+		// The stage starts: its song plays, the menu song goes.
+		StartStage1(coSelector);
+		Press(Dialog<DialogEquipShip>("DialogEquipShip"), "BtnClose");
+		RunUntil(() => Playing(coStage) == "StageSong" && Playing(coMenu) == null);
+
+		// The music volume setting reaches the players at once.
+		GameSettings.MusicVolume = 0.3f;
+		EngineLoop.Run(60);
+		foreach (AudioSource coSource in coStage.GetComponentsInChildren<AudioSource>(true))
+			Assert.True(coSource.volume <= 0.3f + 0.001f);
+
+		// A boss that changes the music comes in: its song after a while; once killed, the stage's song.
+		GameObject goBoss = new GameObject("Boss");
+		goBoss.SetActive(false);
+		Boss coBoss = goBoss.AddComponent<Boss>();
+		GameRun.Raise(typeof(Boss), "EventBossEnteredStage", coBoss);
+		RunUntil(() => Playing(coStage) == "BossSong", 300);
+		GameRun.Raise(typeof(Boss), "EventBossKilled", coBoss);
+		RunUntil(() => Playing(coStage) == "StageSong");
+
+		// The game loses the focus (paused by the system): all sound pauses, and goes on with the focus.
+		coStage.SendMessage("OnApplicationFocus", false);
+		Assert.True(AudioListener.pause);
+		coStage.SendMessage("OnApplicationFocus", true);
+		Assert.False(AudioListener.pause);
+
+		// Game over: the stage's music stops, the game-over sound plays at the sound volume.
+		GameSettings.SfxVolume = 0.5f;
+		GameRun.Raise(typeof(Stage), "EventGameOver");
+		EngineLoop.Run(5);
+		Assert.Null(Playing(coStage));
+		AudioSource coSound = Array.Find(SfxManager.singleton.GetComponentsInChildren<AudioSource>(), a => a.isPlaying);
+		Assert.Equal("SfxGameOver", coSound.clip.name);
+		Assert.Equal(0.5f, coSound.volume);
 	}
 }

@@ -12,6 +12,8 @@ public static class TestGame
 	// A new run on an empty data folder.
 	public static string NewRun()
 	{
+		// The objects of the run before go first, saving (as they go) into their own data folder.
+		EngineLoop.Reset();
 		EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Restart();
 		return EngineLoop.PersistentDataPath;
