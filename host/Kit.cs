@@ -344,7 +344,9 @@ namespace Host
 			{
 				return null;
 			}
-			for (Transform t = goOwner.transform; t != null; t = t.parent)
+			// A fade of a part is the part's own, never the fade of the dialog above it.
+			bool bFade = typeof(DialogInOut).IsAssignableFrom(tField);
+			for (Transform t = goOwner.transform; t != null && !bFade; t = t.parent)
 			{
 				Component coFound = t.gameObject.GetComponent(tField);
 				if (coFound != null)
@@ -354,7 +356,11 @@ namespace Host
 			}
 			if (tField.IsAbstract)
 			{
-				return null;
+				if (!bFade)
+				{
+					return null;
+				}
+				tField = typeof(DialogFadeInOut);
 			}
 			GameObject goPart = Child(goOwner, strField.TrimStart('_'));
 			if (NeedsAnimation(tField))

@@ -298,7 +298,13 @@ namespace Host
 			coSelect.m_PollSectorText = LocalizedText(coSelect.gameObject, "PollSector");
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
+			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			// The difficulty pages' "next" buttons play their animation.
+			foreach (TDifficultyMover.PageData coPage in coSelect._PopUpStageDetails._DifficultyMover._Pages)
+			{
+				coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("BtnNextDifficulty");
+			}
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);

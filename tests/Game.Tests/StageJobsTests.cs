@@ -1,0 +1,74 @@
+// The jobs of a stage (J09-J19, J34): a stage scene built by the host's builders, started the way the
+// selector starts it, then played through the game's own classes; the test plays the physics part.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class StageJobsTests
+{
+	// The second start of the game (intro played) up to the stage selector, then the stage's start; the ship
+	// has flown in.
+	static Stage PlayStage(int nStage)
+	{
+		TestGame.NewRun();
+		TestGame.Restart(typeof(SaveGame), typeof(GameSettings), typeof(GameInput));
+		PluginSettings.Reset();
+		Host.Kit.Reset();
+		SaveGame.IsIntroPlayed = true;
+		EngineLoop.SceneBuilder = Host.Scenes.Build;
+		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		DialogSelectStage coSelect = null;
+		for (int i = 0; i < 2000 && !(coSelect != null && coSelect.Visible); i++)
+		{
+			Frame();
+			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
+		}
+		Frames(60);
+		// The selector's start (its dialog hidden) ends in the stage's start (DialogEquipShip.EventStartStagePressed).
+		coSelect.HideDialogNow();
+		Stage.singleton.SendMessage("EvStartGame");
+		Frames(75);
+		return Stage.singleton;
+	}
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			Frame();
+		}
+	}
+
+	static void Frame()
+	{
+		EngineLoop.Step();
+		Host.Kit.Tick();
+	}
+
+	// A touch that ends on the dialog's button (TDialog hands it to ButtonPressed).
+	static void Press(TDialog coDialog, TDialogComponent coButton)
+	{
+		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+
+	[Fact]
+	public void J09_ShipFollowsTheTouchWhileTheCameraScrolls()
+	{
+		PlayStage(1);
+		Player coShip = Player.singleton;
+		Assert.True(coShip.IsFlying);
+		float fCameraZ = GameCamera.singleton.Position.z;
+		Vector3 vStart = coShip.transform.localPosition;
+
+		// Touch control: the ship goes where the finger is (right of the screen's middle).
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
+		Frames(30);
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Ended));
+		Frame();
+		float fRight = coShip.transform.localPosition.x;
+		Assert.True(fRight > vStart.x + 1f, "touch steers right: " + vStart.x + " -> " + fRight);
+		Assert.True(GameCamera.singleton.Position.z > fCameraZ + 0.1f, "the camera scrolls forward");
+	}
+}
