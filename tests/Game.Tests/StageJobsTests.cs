@@ -25,11 +25,32 @@ public class StageJobsTests
 			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		}
 		Frames(60);
-		// The selector's start (its dialog hidden) ends in the stage's start (DialogEquipShip.EventStartStagePressed).
-		coSelect.HideDialogNow();
-		Stage.singleton.SendMessage("EvStartGame");
+		coSelect._BtnStartStage.name = "BtnGO";	// the scene file's name of the start button
+		Press(coSelect, coSelect._BtnStartStage);
+		// The news, then the ship's equipment; its close button starts the stage.
+		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
+		for (int i = 0; i < 600 && !coEquip.Visible; i++)
+		{
+			Frame();
+		}
+		Frames(30);
+		Press(coEquip, CloseButton(coEquip));
 		Frames(75);
 		return Stage.singleton;
+	}
+
+	// The equipment dialog's close button, as its scene holds it.
+	static TDialogComponent CloseButton(TDialog coDialog)
+	{
+		TDialogComponent coButton = coDialog.GetDialogComponent("BtnClose");
+		if (coButton == null)
+		{
+			TButton coClose = Host.Kit.Part<TButton>(coDialog.gameObject, "BtnClose");
+			coClose._GameObjectOnTouchUp = Host.Kit.Child(coClose.gameObject, "OnTouchUp");
+			coDialog.AddComponents(coClose);
+			coButton = coClose;
+		}
+		return coButton;
 	}
 
 	static void Frames(int n)
