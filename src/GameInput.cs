@@ -302,8 +302,8 @@ public class GameInput : MonoBehaviour
         UpdateGamePad();
     }
 
-    // The pads' buttons of the key map and their sticks: a pad button connects and activates the
-    // gamepad, a touch deactivates it.
+    // The pads' buttons of the key map and their sticks (vertical first, as Player reads them): a pad
+    // button connects and activates the gamepad, a touch deactivates it.
     private void UpdateGamePad()
     {
         if (m_bGamePadActive && (Input.touchCount > 0 || Input.GetMouseButtonDown(0)))
@@ -358,11 +358,11 @@ public class GameInput : MonoBehaviour
             float fH2 = Input.GetAxis("Horizontal2"), fV2 = Input.GetAxis("Vertical2");
             if (EventGamePad1AxisUpdated != null)
             {
-                EventGamePad1AxisUpdated(fH1, fV1, fH1 != 0f || fV1 != 0f);
+                EventGamePad1AxisUpdated(fV1, fH1, fH1 != 0f || fV1 != 0f);
             }
             if (EventGamePad2AxisUpdated != null)
             {
-                EventGamePad2AxisUpdated(fH2, fV2, fH2 != 0f || fV2 != 0f);
+                EventGamePad2AxisUpdated(fV2, fH2, fH2 != 0f || fV2 != 0f);
             }
         }
     }

@@ -75,7 +75,7 @@ public class StageJobsTests
 	}
 
 	[Fact]
-	public void J09_ShipFollowsTheTouchWhileTheCameraScrolls()
+	public void J09_ShipFollowsTouchDragAndStickWhileTheCameraScrolls()
 	{
 		PlayStage(1);
 		Player coShip = Player.singleton;
@@ -87,9 +87,30 @@ public class StageJobsTests
 		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
 		Frames(30);
 		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Ended));
-		Frame();
+		Frames(2);
 		float fRight = coShip.transform.localPosition.x;
 		Assert.True(fRight > vStart.x + 1f, "touch steers right: " + vStart.x + " -> " + fRight);
 		Assert.True(GameCamera.singleton.Position.z > fCameraZ + 0.1f, "the camera scrolls forward");
+
+		// Relative control: a drag to the left moves the ship left from where it is, not to the finger.
+		GameSettings.ControlType = GameSettings.EControlType.RELATIVE_TOUCH;
+		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.5f, Screen.height * 0.3f), TouchPhase.Began));
+		Frame();
+		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.4f, Screen.height * 0.3f), TouchPhase.Moved));
+		Frames(30);
+		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.4f, Screen.height * 0.3f), TouchPhase.Ended));
+		Frames(2);
+		float fRelative = coShip.transform.localPosition.x;
+		Assert.True(fRelative < fRight && fRelative > 0f, "relative drag left: " + fRight + " -> " + fRelative);
+
+		// Joystick control: the pad's stick moves the ship.
+		GameSettings.ControlType = GameSettings.EControlType.JOYSTICK;
+		Input.SetKey(KeyCode.Joystick1Button2, true);
+		Frame();
+		Input.SetKey(KeyCode.Joystick1Button2, false);
+		Input.SetAxis("Horizontal", -1f);
+		Frames(20);
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
 	}
 }
