@@ -44,7 +44,8 @@ namespace Host
 		public static GameObject Child(GameObject goParent, string strName)
 		{
 			GameObject go = new GameObject(strName);
-			go.transform.parent = goParent.transform;
+			// At its parent's place, as a scene file's child is (its local position is zero).
+			go.transform.SetParent(goParent.transform, false);
 			return go;
 		}
 

@@ -101,6 +101,7 @@ namespace Host
 		static Bullet BulletPrefab(eWeaponType eType)
 		{
 			GameObject goBullet = Kit.Prefab("Bullet" + eType);
+			goBullet.AddComponent<SphereCollider>();	// the bullets hit by their trigger
 			Bullet coBullet = (Bullet)goBullet.AddComponent(BULLET_TYPES[(int)eType]);
 			Kit.Parts(coBullet, goBullet, 1, 4);
 			return coBullet;

@@ -11,13 +11,25 @@ public class StageJobsTests
 	// has flown in.
 	static Stage PlayStage(int nStage)
 	{
+		return PlayStage(nStage, null);
+	}
+
+	// As above; coPrefabs tunes the ship's prefab (its inspector values) once the loader has made it.
+	static Stage PlayStage(int nStage, Action<Player> coPrefabs)
+	{
 		TestGame.NewRun();
-		TestGame.Restart(typeof(SaveGame), typeof(GameSettings), typeof(GameInput));
+		TestGame.Restart(typeof(SaveGame));
+		FreshStatics();
 		PluginSettings.Reset();
 		Host.Kit.Reset();
 		SaveGame.IsIntroPlayed = true;
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		Frame();
+		if (coPrefabs != null)
+		{
+			coPrefabs(((GameObject)EngineLoop.Assets["PlayerShips/PlayerShip1"]).GetComponent<Player>());
+		}
 		DialogSelectStage coSelect = null;
 		for (int i = 0; i < 2000 && !(coSelect != null && coSelect.Visible); i++)
 		{
@@ -51,6 +63,42 @@ public class StageJobsTests
 			coButton = coClose;
 		}
 		return coButton;
+	}
+
+	// The static values of the classes a stage reads (control type, gamepad state...), as the first test saw
+	// them: a new run starts from them again. A static constructor can't be run twice, so they are kept.
+	static readonly Type[] STATIC_CLASSES = { typeof(GameSettings), typeof(GameInput) };
+	static readonly Dictionary<System.Reflection.FieldInfo, object> s_vStatics = new Dictionary<System.Reflection.FieldInfo, object>();
+
+	static StageJobsTests()
+	{
+		foreach (Type tClass in STATIC_CLASSES)
+		{
+			foreach (System.Reflection.FieldInfo coField in StaticValues(tClass))
+			{
+				s_vStatics[coField] = coField.GetValue(null);
+			}
+		}
+	}
+
+	// Static fields that hold values (not events, not fixed tables).
+	static IEnumerable<System.Reflection.FieldInfo> StaticValues(Type tClass)
+	{
+		foreach (System.Reflection.FieldInfo coField in tClass.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+		{
+			if (!coField.IsInitOnly && !coField.IsLiteral && coField.FieldType.IsValueType)
+			{
+				yield return coField;
+			}
+		}
+	}
+
+	static void FreshStatics()
+	{
+		foreach (KeyValuePair<System.Reflection.FieldInfo, object> coEntry in s_vStatics)
+		{
+			coEntry.Key.SetValue(null, coEntry.Value);
+		}
 	}
 
 	static void Frames(int n)
@@ -112,5 +160,84 @@ public class StageJobsTests
 		Frames(20);
 		Input.SetAxis("Horizontal", 0f);
 		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
+	}
+
+	// Single shot levels as the weapon's prefab holds them: each level fires faster.
+	static void SingleShotLevels(Player coShip)
+	{
+		foreach (Player.PlayerWeaponSlot coSlot in coShip.WeaponSlots)
+		{
+			Weapon_SingleShot coWeapon = coSlot._WeaponPrefab as Weapon_SingleShot;
+			if (coWeapon != null)
+			{
+				for (int i = 0; i < coWeapon._WeaponLevels.Length; i++)
+				{
+					coWeapon._WeaponLevels[i]._FireRate = 0.4f / (i + 1);
+					coWeapon._WeaponLevels[i]._Speed = 30f;
+					coWeapon._WeaponLevels[i]._Damage = 4f;
+				}
+			}
+		}
+	}
+
+	// A unit of the stage where the test puts it, with the body and collider its bullets hit.
+	static Enemy MakeEnemy(Vector3 vPosition, float fHealth, int nPoints)
+	{
+		GameObject go = new GameObject("Enemy");
+		go.layer = GameSettings.EnemyLayer;
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>();
+		Enemy coEnemy = go.AddComponent<Enemy>();
+		coEnemy.health = fHealth;
+		coEnemy.points = nPoints;
+		go.transform.position = vPosition;
+		return coEnemy;
+	}
+
+	static List<BulletSimple> Bullets()
+	{
+		List<BulletSimple> vBullets = new List<BulletSimple>();
+		foreach (BulletSimple coBullet in UnityEngine.Object.FindObjectsOfType(typeof(BulletSimple)))
+		{
+			if (coBullet.projectedByPlayer)
+			{
+				vBullets.Add(coBullet);
+			}
+		}
+		return vBullets;
+	}
+
+	// Shots of the single shot weapon in a second.
+	static int ShotsInASecond()
+	{
+		int nBefore = Stage.singleton._Stats_SingleShotBulletsFired;
+		Frames(30);
+		return Stage.singleton._Stats_SingleShotBulletsFired - nBefore;
+	}
+
+	[Fact]
+	public void J10_ShipFiresByWeaponLevelAndItsBulletsFlyAndHit()
+	{
+		PlayStage(1, SingleShotLevels);
+		int nLevel0 = ShotsInASecond();
+		Assert.InRange(nLevel0, 2, 3);
+
+		// The bullets fly ahead of the ship and leave the pool when they hit.
+		List<BulletSimple> vBullets = Bullets();
+		Assert.NotEmpty(vBullets);
+		BulletSimple coBullet = vBullets[0];
+		float fZ = coBullet.transform.position.z;
+		Frame();
+		Assert.True(coBullet.transform.position.z > fZ + 0.2f, "a bullet flies forward");
+		Enemy coEnemy = MakeEnemy(coBullet.transform.position, 10f, 50);
+		Frame();
+		coBullet.SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
+		Assert.Equal(6f, coEnemy.health, 3);
+		Frame();
+		Assert.False(coBullet);
+
+		// A better weapon level fires faster.
+		Player.singleton.GetWeaponOfType(eWeaponType.SingleShot).SetLevel(2 * GlobalGameData.singleton._MaxUpgradeVal);
+		Assert.True(ShotsInASecond() > nLevel0 + 2);
 	}
 }
