@@ -95,8 +95,8 @@ namespace Host
 			}
 		}
 
-		// The bullet of each weapon: shots, missiles and the laser beam.
-		static readonly Type[] BULLET_TYPES = { typeof(BulletSimple), typeof(BulletSimple), typeof(BulletMissile), typeof(BulletLaser), typeof(BulletSimple) };
+		// The bullet of each weapon: shots, missiles, the laser beam and the mega-bomb's wave.
+		static readonly Type[] BULLET_TYPES = { typeof(BulletSimple), typeof(BulletSimple), typeof(BulletMissile), typeof(BulletLaser), typeof(BulletWave) };
 
 		static Bullet BulletPrefab(eWeaponType eType)
 		{

@@ -72,6 +72,7 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera._GUICamera.orthographic = true;	// the GUI is drawn flat: a touch hits the button under it only
 			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
 

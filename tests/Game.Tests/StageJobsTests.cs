@@ -11,11 +11,13 @@ public class StageJobsTests
 	// has flown in.
 	static Stage PlayStage(int nStage)
 	{
-		return PlayStage(nStage, null);
+		return PlayStage(nStage, null, null);
 	}
 
-	// As above; coPrefabs tunes the ship's prefab (its inspector values) once the loader has made it.
-	static Stage PlayStage(int nStage, Action<Player> coPrefabs)
+	// As above; once the loader has made the managers, coProgress sets the saved progress (upgrades,
+	// charges) and coPrefabs tunes the ship's prefab (its inspector values);
+	// coEquip is what the player takes in the equipment dialog (charges).
+	static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
 	{
 		TestGame.NewRun();
 		TestGame.Restart(typeof(SaveGame));
@@ -26,6 +28,10 @@ public class StageJobsTests
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
 		Frame();
+		if (coProgress != null)
+		{
+			coProgress();
+		}
 		if (coPrefabs != null)
 		{
 			coPrefabs(((GameObject)EngineLoop.Assets["PlayerShips/PlayerShip1"]).GetComponent<Player>());
@@ -40,13 +46,17 @@ public class StageJobsTests
 		coSelect._BtnStartStage.name = "BtnGO";	// the scene file's name of the start button
 		Press(coSelect, coSelect._BtnStartStage);
 		// The news, then the ship's equipment; its close button starts the stage.
-		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		for (int i = 0; i < 600 && !coEquip.Visible; i++)
+		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
+		for (int i = 0; i < 600 && !coEquipDialog.Visible; i++)
 		{
 			Frame();
 		}
 		Frames(30);
-		Press(coEquip, CloseButton(coEquip));
+		if (coEquip != null)
+		{
+			coEquip();
+		}
+		Press(coEquipDialog, CloseButton(coEquipDialog));
 		Frames(75);
 		return Stage.singleton;
 	}
@@ -162,11 +172,22 @@ public class StageJobsTests
 		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
 	}
 
-	// Single shot levels as the weapon's prefab holds them: each level fires faster.
-	static void SingleShotLevels(Player coShip)
+	// The weapons' levels as their prefabs hold them: each single shot level fires faster; the mega-bomb's
+	// wave grows to its range in a second.
+	static void WeaponLevels(Player coShip)
 	{
 		foreach (Player.PlayerWeaponSlot coSlot in coShip.WeaponSlots)
 		{
+			Weapon_MegaBomb coBomb = coSlot._WeaponPrefab as Weapon_MegaBomb;
+			if (coBomb != null)
+			{
+				foreach (Weapon_MegaBomb.WeaponLevel_MegaBomb coLevel in coBomb._WeaponLevels)
+				{
+					coLevel._Range = 10f;
+					coLevel._Speed = 10f;
+					coLevel._Damage = 50f;
+				}
+			}
 			Weapon_SingleShot coWeapon = coSlot._WeaponPrefab as Weapon_SingleShot;
 			if (coWeapon != null)
 			{
@@ -218,7 +239,7 @@ public class StageJobsTests
 	[Fact]
 	public void J10_ShipFiresByWeaponLevelAndItsBulletsFlyAndHit()
 	{
-		PlayStage(1, SingleShotLevels);
+		PlayStage(1, null, WeaponLevels);
 		int nLevel0 = ShotsInASecond();
 		Assert.InRange(nLevel0, 2, 3);
 
@@ -239,5 +260,28 @@ public class StageJobsTests
 		// A better weapon level fires faster.
 		Player.singleton.GetWeaponOfType(eWeaponType.SingleShot).SetLevel(2 * GlobalGameData.singleton._MaxUpgradeVal);
 		Assert.True(ShotsInASecond() > nLevel0 + 2);
+	}
+
+	[Fact]
+	public void J11_MegaBombFromTheHud()
+	{
+		PlayStage(1, () => SaveGame.UpgradeLevelMegaBomb = 0, WeaponLevels, () => SaveGame.CollectedNumMegaBomb = 1);
+		DialogGamePanel coPanel = (DialogGamePanel)TSingleton<DialogManager>.singleton.GetDialog("DialogGamePanel");
+		Assert.True(coPanel.Visible);
+
+		TButton coBomb = coPanel._PowerUpBtnsSet[0]._BtnMegaBomb;
+
+		// The mega-bomb: a wave goes out from the ship and ends at its range; the charge is spent.
+		coBomb.name = "BtnMagaBomb";	// the scene file's name of the button
+		Press(coPanel, coBomb);
+		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
+		Frames(60);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
+
+		// No charge left: the button fires nothing.
+		Press(coPanel, coBomb);
+		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}
 }
