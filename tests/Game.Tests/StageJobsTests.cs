@@ -284,4 +284,60 @@ public class StageJobsTests
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}
+
+	// The next bullet of the ship, once one flies.
+	static BulletSimple NextBullet()
+	{
+		for (int i = 0; i < 60; i++)
+		{
+			List<BulletSimple> vBullets = Bullets();
+			if (vBullets.Count > 0)
+			{
+				return vBullets[0];
+			}
+			Frame();
+		}
+		return null;
+	}
+
+	[Fact]
+	public void J12_EnemyTakesTheShipsBulletsAndDiesForItsPoints()
+	{
+		PlayStage(1, null, WeaponLevels);
+		Enemy coEnemy = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
+		Frame();
+		int nPoints = Stage.singleton.Points;
+		int nKills = Stage.singleton._Stats_UnitsDestroyed;
+		int nKilledEvents = 0;
+		Action<Enemy> coKilled = e => nKilledEvents++;
+		Enemy.onKilledEvent += coKilled;
+		try
+		{
+			// Three shots of 4: the third takes the unit's last health.
+			for (int i = 0; i < 3; i++)
+			{
+				NextBullet().SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
+				Frame();
+			}
+			Assert.True(coEnemy.IsDestroyed);
+			Assert.False(coEnemy);
+			Assert.Equal(1, nKilledEvents);
+			Assert.Equal(nKills + 1, Stage.singleton._Stats_UnitsDestroyed);
+			int nScored = Stage.singleton.Points - nPoints;
+			Assert.Equal(Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)), nScored);
+
+			// A unit switched off (not yet in play) takes no damage.
+			Enemy coIdle = MakeEnemy(Player.singleton.transform.position + new Vector3(2f, 0f, 4f), 10f, 50);
+			Frame();
+			coIdle.Activate(false);
+			NextBullet().SendMessage("OnTriggerEnter", coIdle.GetComponent<Collider>());
+			Frame();
+			Assert.Equal(10f, coIdle.health, 3);
+			Assert.Equal(1, nKilledEvents);
+		}
+		finally
+		{
+			Enemy.onKilledEvent -= coKilled;
+		}
+	}
 }
