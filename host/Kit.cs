@@ -338,16 +338,15 @@ namespace Host
 			return coLeaf;
 		}
 
-		// A game component for the field: the one on the owner or above it, else a new part, itself filled.
+		// A game component for the field: the one on the owner or above it (but for panels), else a new part, itself filled.
 		static UnityEngine.Object MakePart(Type tField, string strField, GameObject goOwner, int nDepth, int nItems)
 		{
 			if (!typeof(MonoBehaviour).IsAssignableFrom(tField) || IsSingleton(tField))
 			{
 				return null;
 			}
-			// A fade of a part is the part's own, never the fade of the dialog above it.
-			bool bFade = typeof(DialogInOut).IsAssignableFrom(tField);
-			for (Transform t = goOwner.transform; t != null && !bFade; t = t.parent)
+			// A fade or animation panel field is a panel of its own, not the dialog's own in/out.
+			for (Transform t = goOwner.transform; t != null && !typeof(DialogInOut).IsAssignableFrom(tField); t = t.parent)
 			{
 				Component coFound = t.gameObject.GetComponent(tField);
 				if (coFound != null)
@@ -357,11 +356,7 @@ namespace Host
 			}
 			if (tField.IsAbstract)
 			{
-				if (!bFade)
-				{
-					return null;
-				}
-				tField = typeof(DialogFadeInOut);
+				return null;
 			}
 			GameObject goPart = Child(goOwner, strField.TrimStart('_'));
 			if (NeedsAnimation(tField))

@@ -72,7 +72,7 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
-			coGUICamera._GUICamera.orthographic = true;	// the GUI is drawn flat: a touch hits the button under it only
+			coGUICamera.transform.position = new Vector3(0f, 0f, -10f);	// in front of the dialogs
 			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
 
@@ -88,6 +88,8 @@ namespace Host
 			coAds._OfflineAds.SetActive(false);
 
 			Kit.Part<NetConfig>(goSystem, "NetConfig");
+			// Kept from the start (its Awake keeps it), so the first log-in fetches the friends' statistics.
+			Kit.Part<HerokuStatistics>(goSystem, "HerokuStatistics");
 			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
 			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
 			Kit.Part<Hangar>(goSystem, "Hangar");
@@ -136,6 +138,35 @@ namespace Host
 		};
 
 		// The scene's dialog manager, with the input that feeds it; the dialogs go under it.
+		// The stage's pick-ups: one prefab a kind, each with its bonus class and a collider.
+		static void BonusManagerOf(GameObject goManagers)
+		{
+			BonusManager coBonuses = Kit.Part<BonusManager>(goManagers, "BonusManager");
+			coBonuses.WeaponMissilePrefab = BonusPrefab<BonusMissile>("BonusMissile", eBonusType.WeaponMissile);
+			coBonuses.WeaponLaserPrefab = BonusPrefab<BonusLaser>("BonusLaser", eBonusType.WeaponLaser);
+			coBonuses.WeaponMegaBombPrefab = BonusPrefab<BonusMegaBomb>("BonusMegaBomb", eBonusType.MegaBomb);
+			coBonuses.ShieldPrefab = BonusPrefab<BonusShield>("BonusShield", eBonusType.Shield);
+			coBonuses.LifePrefab = BonusPrefab<BonusLife>("BonusLife", eBonusType.Shield);
+			coBonuses.MagnetPrefab = BonusPrefab<BonusMagnet>("BonusMagnet", eBonusType.Magnet);
+			coBonuses.EnergyShieldPrefab = BonusPrefab<BonusEnergyShield>("BonusEnergyShield", eBonusType.EnergyShield);
+			coBonuses.WeaponSingleShootPrefab = BonusPrefab<BonusSingleShot>("BonusSingleShot", eBonusType.WeaponSingleShoot);
+			coBonuses.WeaponDoubleShotPrefab = BonusPrefab<BonusSingleShot>("BonusDoubleShot", eBonusType.WeaponDoubleShoot);
+			coBonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
+			coBonuses.Star2Prefab = coBonuses.StarPrefab;
+			coBonuses.StarNoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.Card = BonusPrefab<BonusCard>("BonusCard", eBonusType.Card);
+			coBonuses.PointsPopupPrefab = Kit.Prefab("PointsPopup");
+		}
+
+		static GameObject BonusPrefab<T>(string strName, eBonusType eType) where T : Bonus
+		{
+			GameObject go = Kit.Prefab(strName);
+			go.AddComponent<SphereCollider>();
+			go.AddComponent<T>().Type = eType;
+			return go;
+		}
+
 		static GameObject DialogRoot()
 		{
 			GameObject goGUI = Kit.Root("GUI");
@@ -228,6 +259,7 @@ namespace Host
 				coFX.shakeDefinitions[i].speed = 30f;
 			}
 			Kit.Part<PoolManager>(goManagers, "PoolManager");
+			BonusManagerOf(goManagers);
 
 			// The stage's music: its song, the boss's song and two players; it starts with the game.
 			MusicManager coMusic = Kit.Part<MusicManager>(goManagers, "MusicManager");
@@ -290,7 +322,10 @@ namespace Host
 			}
 			coSelect._BonusStages = new BonusStageData[] { new BonusStageData() };
 			coSelect._BonusStages[0]._Root = Kit.Child(coSelect.gameObject, "BonusStage1").transform;
-			coSelect._TournamentStages = new TournamentStageData[0];
+			// The tournament stage: open to a player with at least one friend.
+			coSelect._TournamentStages = new TournamentStageData[] { new TournamentStageData() };
+			coSelect._TournamentStages[0]._Root = Kit.Child(coSelect.gameObject, "TournamentStage1").transform;
+			coSelect._TournamentStages[0]._NumFriendsToUnlock = 2;
 			coSelect._FxStageJustUnlocked = Kit.Prefab("FxStageJustUnlocked");
 			coSelect._FxStageJustUnlocked.AddComponent<FxNoEmitDestroy>();
 			coSelect._FxStageUnlocked = Kit.Prefab("FxStageUnlocked");
@@ -301,16 +336,53 @@ namespace Host
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
-			// The difficulty pages' "next" buttons play their animation.
+			// The difficulty pages' "next" buttons play their own animation.
 			foreach (TDifficultyMover.PageData coPage in coSelect._PopUpStageDetails._DifficultyMover._Pages)
 			{
-				coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("BtnNextDifficulty");
+				if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)
+				{
+					coPage._BtnNextDifficulty.gameObject.AddComponent<Animation>().clip = Kit.Clip("BtnNextDifficulty");
+				}
 			}
+			// The dialog's buttons, as its "Set Components" lists them in the scene.
+			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
 
+			UpgradeShop(goGUI);
 			HiddenDialogs(goGUI, MENU_DIALOGS);
+		}
+
+		// Upgrades in a level band (GlobalGameData._MaxUpgradeVal's default).
+		const int UPGRADE_BAND = 10;
+
+		// The ship's items in the upgrade shop, the names UpgradeManager and SaveGame know them by.
+		static readonly string[] UPGRADES = { "Shield", "SingleShot", "DoubleShot", "Magnet", "Missile", "Laser", "EnergyShield", "MegaBomb" };
+
+		// The upgrade shop: a slot for each item with its price list (stars to equip it, then per level band).
+		static void UpgradeShop(GameObject goGUI)
+		{
+			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
+			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+			coShop._Slots = new ShopSlot[UPGRADES.Length];
+			for (int i = 0; i < UPGRADES.Length; i++)
+			{
+				ShopSlot coSlot = Kit.Part<ShopSlot>(coShop.gameObject, "Slot" + UPGRADES[i]);
+				coSlot._UpgradeName = UPGRADES[i];
+				coSlot._EquipmentPrice = coSlot.gameObject.AddComponent<ShipEqipmentPrice>();
+				coSlot._EquipmentPrice._ActivationPrice = 100;
+				coSlot._EquipmentPrice._LvlUpgradePrice = new int[] { 50, 150, 400, 1000, 2500 };
+				// The level bar: a quad for each upgrade of a level band.
+				coSlot._LvlUpgradeQuad = new Renderer[UPGRADE_BAND];
+				for (int q = 0; q < UPGRADE_BAND; q++)
+				{
+					coSlot._LvlUpgradeQuad[q] = Kit.Part<MeshRenderer>(coSlot.gameObject, "Quad" + q);
+				}
+				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
+				coShop._Slots[i] = coSlot;
+			}
+			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}
 
 		// Dialogs the code opens by name, hidden until then.
@@ -319,11 +391,50 @@ namespace Host
 			foreach (KeyValuePair<string, Type> coEntry in vDialogs)
 			{
 				TDialog coDialog = Dialog(goGUI, coEntry.Key, coEntry.Value);
-				coDialog._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+				// Dialogs that hide themselves in their own Awake or Start are left to do so (hidden first, their
+				// Start would wait for the first showing and hide it).
+				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
+				string[] vButtons;
+				if (BUTTONS.TryGetValue(coEntry.Value, out vButtons))
+				{
+					coDialog._Components = Array.ConvertAll(vButtons, strButton => (TDialogComponent)Kit.Part<TButton>(coDialog.gameObject, strButton));
+					foreach (TDialogComponent coButton in coDialog._Components)
+					{
+						Kit.Parts(coButton, coButton.gameObject, 1, 0);
+					}
+				}
+				if (coDialog is DialogMobileIAP)
+				{
+					// The thanks panel inside the shop fades on its own (not with the shop).
+					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
+				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
+				if (coDialog is DialogMobileSelectAvatar)
+				{
+					// The avatar buttons, by number.
+					ButtonMobileSelectAvatar[] vAvatars = ((DialogMobileSelectAvatar)coDialog)._Avatars;
+					for (int i = 0; i < vAvatars.Length; i++)
+					{
+						vAvatars[i]._AvatarID = i;
+					}
+				}
 			}
 		}
+
+		// The buttons a dialog's ButtonPressed knows by name, as its scene names them.
+		static readonly Dictionary<Type, string[]> BUTTONS = new Dictionary<Type, string[]>
+		{
+			{ typeof(DialogQuitStage), new[] { "BtnResume", "BtnRestart", "BtnMainMenu", "BtnQuit" } },
+			{ typeof(DialogStageSummary), new[] { "BtnNext" } }
+		};
+
+		static readonly Type[] SELF_HIDING =
+		{
+			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
+			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC), typeof(DialogNews), typeof(DialogOptions), typeof(DialogQuitStage),
+			typeof(DialogStageSummary), typeof(DialogUpgradeShop)
+		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.
 		static void SlotPrefabs(TDialog coDialog)
@@ -334,12 +445,21 @@ namespace Host
 			}
 			else if (coDialog is DialogMobileGameCenter)
 			{
-				((DialogMobileGameCenter)coDialog)._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+				// The board's rows scroll; the invite row shows the player's id in its "IDId" text.
+				DialogMobileGameCenter coBoard = (DialogMobileGameCenter)coDialog;
+				coBoard._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
+				coBoard._FriendPrefab.AddComponent<IDScrollableItem>();
+				coBoard._PanelSocialAndroid = Kit.Part<PanelMobileSocialsAndroid>(coBoard.gameObject, "PanelSocialAndroid");
+				Kit.Parts(coBoard._PanelSocialAndroid, coBoard._PanelSocialAndroid.gameObject, 2, 4);
+				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>();
+				Kit.Part<TextMesh>(coBoard._PanelSocialAndroid._BtnInvite.gameObject, "IDId");
 			}
 			else if (coDialog is DialogMobileAddFriend)
 			{
 				GameObject goSlot = SlotPrefab(typeof(SuggestedFriendScrollSlot), "SuggestedFriendSlot");
 				goSlot.AddComponent<IDScrollableItem>();
+				// The dialog tells a row's add button from its own by this name.
+				goSlot.GetComponent<SuggestedFriendScrollSlot>()._BtnAdd.name = "Btn_Add";
 				((DialogMobileAddFriend)coDialog)._ScrollSuggestedFriend = goSlot;
 			}
 		}
@@ -362,7 +482,6 @@ namespace Host
 
 		static readonly KeyValuePair<string, Type>[] MENU_DIALOGS =
 		{
-			new KeyValuePair<string, Type>("DialogUpgradeShop", typeof(DialogUpgradeShop)),
 			new KeyValuePair<string, Type>("DialogEquipShip", typeof(DialogEquipShip)),
 			new KeyValuePair<string, Type>("DialogMobileGameCenter", typeof(DialogMobileGameCenter)),
 			new KeyValuePair<string, Type>("DialogMobileIAP", typeof(DialogMobileIAP)),

@@ -1,0 +1,842 @@
+// Online and social jobs (J25-J33) and the game server's own test (issue 9): the game starts from its first
+// scene as the host builds it, against the game-server stand-in on loopback and the plugin stand-ins.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class OnlineJobsTests : IDisposable
+{
+	// The game's server hosts (src: NetTransporter, NetConfig, SimpleConfigManager).
+	static readonly string[] SERVER_HOSTS = { "game-server.example", "game-reload-server.example", "server.example" };
+
+	GameServer.Server m_Server;
+
+	// A fresh game on an empty data folder, its server up (or not), the first scene loaded.
+	void Start(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
+	{
+		TestGame.NewRun();
+		Begin(bServer, eSignIn);
+	}
+
+	// The game quits and starts again on the same data, against the same server.
+	void Restart()
+	{
+		Begin(false, PluginSignInResult.Succeed);
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		Frames(30);
+	}
+
+	void Begin(bool bServer, PluginSignInResult eSignIn)
+	{
+		// A new process on a device: the game's static state and the stand-ins' settings start anew.
+		TestGame.Restart();
+		PluginSettings.SignInResult = eSignIn;
+		PluginSettings.LocalPlayerName = "Pilot";
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		NetConfig.GlobalPush = NetConfig.Wrecks = NetConfig.News = NetConfig.Statistics = false;
+		NetConfig.Scores = NetConfig.Counters = NetConfig.Tournaments = NetConfig.IDLeaderboards = false;
+		if (bServer)
+		{
+			EngineLoop.AddressMap.Clear();
+			m_Server = new GameServer.Server();
+			m_Server.Start();
+			foreach (string strHost in SERVER_HOSTS)
+			{
+				EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
+			}
+		}
+		EngineLoop.SceneBuilder = Host.Scenes.Build;
+		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		EngineLoop.SceneBuilder = null;
+		EngineLoop.AddressMap.Clear();
+		if (m_Server != null)
+		{
+			m_Server.Stop();
+		}
+	}
+
+	// Frames until bDone says so (false if it never does within nMax frames).
+	static bool Until(Func<bool> bDone, int nMax = 600)
+	{
+		for (int i = 0; i < nMax; i++)
+		{
+			if (bDone())
+			{
+				return true;
+			}
+			EngineLoop.Step();
+			Host.Kit.Tick();
+		}
+		return bDone();
+	}
+
+	static void Frames(int n)
+	{
+		Until(() => false, n);
+	}
+
+	static IDServiceGameCenter Service
+	{
+		get { return TSingleton<IDServiceGameCenter>.singleton; }
+	}
+
+	// Started, and the game's own account logged in through the platform sign-in.
+	void StartLoggedIn()
+	{
+		Start();
+		Assert.True(Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
+	}
+
+	// Started and played on to the stage selector (a first run goes through the intro).
+	void StartToSelector(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
+	{
+		Start(bServer, eSignIn);
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		Frames(30);
+	}
+
+	// A dialog of the scene by its class.
+	static T Dialog<T>() where T : TDialog
+	{
+		T co = UnityEngine.Object.FindObjectOfType<T>();
+		Assert.NotNull(co);
+		return co;
+	}
+
+	// The dialog of that class once it is shown (null before).
+	static T Shown<T>() where T : TDialog
+	{
+		T co = UnityEngine.Object.FindObjectOfType<T>();
+		return co != null && co.Visible ? co : null;
+	}
+
+	// The player taps the dialog's button of that name: what the engine's touch path ends in.
+	static void Press(TDialog coDialog, string strButton)
+	{
+		TDialogComponent coButton = null;
+		foreach (TDialogComponent co in coDialog.GetComponentsInChildren<TDialogComponent>(true))
+		{
+			if (co.name == strButton)
+			{
+				coButton = co;
+			}
+		}
+		if (coButton == null)
+		{
+			coButton = Host.Kit.Part<TDialogComponent>(coDialog.gameObject, strButton);
+		}
+		Press(coDialog, coButton);
+	}
+
+	static void Press(TDialog coDialog, TDialogComponent coButton)
+	{
+		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+
+	// ---------------------------------------------------------------- issue 9: the game's server
+
+	[Fact]
+	public void Server_ConfigScoresAndCounters_LandInTheGame()
+	{
+		Start();
+		Assert.True(Until(() => NetConfig.IDLeaderboards && NetConfig.Counters && NetConfig.Statistics), "config flags from get_config_android");
+		Assert.Equal("US", NetConfig.region);
+
+		Assert.True(Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
+		string strMe = Service.PlayerId;
+		List<IDServiceFriendData> vRead = null;
+		IDServiceGameCenter.EventRetrievePlayersScoreSuccess += (strLid, vScores) => { if (strLid == "Board_S1") vRead = vScores; };
+		Service.ReportScore("Board_S1", 250);
+		Assert.True(Until(() => m_Server.Data.GetScore("Board_S1", strMe) == 250), "score stored");
+		Service.RetrievePlayersScore("Board_S1", new string[] { strMe });
+		Assert.True(Until(() => vRead != null), "friends' board read back");
+		Assert.Single(vRead);
+		Assert.Equal(strMe, vRead[0].Id);
+		Assert.Equal(250, vRead[0].Value);
+		Assert.Equal(1, vRead[0].Rank);
+
+		HerokuStatistics.CounterInc("counter:poll_level6");
+		HerokuStatistics.CounterInc("counter:poll_level6");
+		Assert.True(Until(() => m_Server.Data.GetCounter("counter:poll_level6") == 2), "counter incremented");
+		HerokuStatistics.singleton.CountersGet();
+		Assert.True(Until(() => PlayerPrefsWrapper.GetString("poll_level6", "") == "2"), "counter read back into prefs");
+	}
+
+	// ---------------------------------------------------------------- J25 platform game service
+
+	// The rows a social dialog shows: each friend's id and score text.
+	static List<GUIFriend> Rows(TDialog coDialog)
+	{
+		List<GUIFriend> vRows = new List<GUIFriend>();
+		foreach (GUIFriend co in UnityEngine.Object.FindObjectsOfType<GUIFriend>())
+		{
+			if (co.gameObject.activeInHierarchy && !string.IsNullOrEmpty(co.FriendID))
+			{
+				vRows.Add(co);
+			}
+		}
+		return vRows;
+	}
+
+	[Fact]
+	public void J25_SignInOutAndTheFriendsBoard()
+	{
+		StartToSelector();
+		IDGameCenterWrapper coPlatform = TSingleton<IDGameCenterWrapper>.singleton;
+		Assert.True(coPlatform.PlatformIsLoggedIn);
+		string strMe = Service.PlayerId;
+		Assert.Equal("PILOT", Service.PlayerAlias.ToUpper());
+
+		// A stage's high score (as a stage end keeps it); the summary reports the sum to both boards.
+		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 4321);
+		coPlatform.ReportScore(GlobalGameData.GlobalHiScore, "GlobalHS", true);
+		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
+		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321), "game board");
+
+		// The selector's social button opens the friends' board: the player's row with the score.
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0), "board shown");
+		GUIFriend coRow = Rows(coBoard)[0];
+		Assert.Equal(strMe, coRow.FriendID);
+		Assert.Equal("000 004 321", coRow._FriendScore.text);
+
+		// Sign out from the board's switch: the platform and the game's account are out.
+		Press(coBoard, "BtnLogOutG+");
+		Assert.True(Until(() => !Service.IsLoggedIn, 60), "logged out");
+		Assert.False(coPlatform.PlatformIsLoggedIn);
+
+		// Sign in again: the server knows the platform id, so the same account comes back.
+		Press(coBoard, "BtnLogInG+");
+		Assert.True(Until(() => Service.IsLoggedIn, 300), "logged in again");
+		Assert.Equal(strMe, Service.PlayerId);
+	}
+
+	// A failed or cancelled sign-in leaves the game without its account; the social button then leads to the
+	// log-in dialog, whose button signs in and goes on to the board.
+	[Theory]
+	[InlineData(PluginSignInResult.Fail)]
+	[InlineData(PluginSignInResult.Cancel)]
+	public void J25_SignInFailedOrCancelled_LogInDialogSignsInLater(PluginSignInResult eResult)
+	{
+		StartToSelector(true, eResult);
+		Frames(30);
+		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+		Assert.False(Service.IsLoggedIn);
+		Assert.DoesNotContain("POST /create_idid", m_Server.Requests);
+
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileRetrieveIDId coLogIn = null;
+		Assert.True(Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible), "log-in dialog");
+
+		PluginSettings.SignInResult = PluginSignInResult.Succeed;
+		Press(coLogIn, "BtnLogInToGC");
+		Assert.True(Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null), "signed in, board shown");
+	}
+
+	// With the server down the platform signs in but the game's own log-in ends failed, not hanging.
+	[Fact]
+	public void J25_ServerDown_AccountLogInEndsFailed()
+	{
+		StartToSelector(false);
+		Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+		Assert.False(Service.IsLoggedIn);
+		Assert.False(Service.IsLoggingIn);
+	}
+
+	// ---------------------------------------------------------------- J26 Facebook
+
+	// Another player with an account on the server (as their own game made it), optionally linked to
+	// a Facebook id, with a best score on the game's global board. Returns the idid.
+	string OtherPlayer(string strPlatformId, string strAlias, int nAvatar, string strFacebookId, int nScore)
+	{
+		string strReply = m_Server.Data.CreateIdid(Json.encode(new Hashtable { { "user_guid", strPlatformId }, { "user_data", new IDServiceFriendData(string.Empty, strAlias, nAvatar).Pack() } }));
+		string strId = Json.decode<JsonObject>(strReply)["idid"].ToString();
+		if (strFacebookId != null)
+		{
+			m_Server.Data.RegisterFb(Json.encode(new Hashtable { { "user_fb", strFacebookId }, { "user_idid", strId } }));
+		}
+		if (nScore > 0)
+		{
+			m_Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", nScore }, { "uid", strId }, { "lid", IDServiceGameCenter.LID_GLOBAL_HS } }));
+		}
+		return strId;
+	}
+
+	// The suggested friends the add-friend dialog lists.
+	static List<SuggestedFriendScrollSlot> Suggested()
+	{
+		List<SuggestedFriendScrollSlot> vSlots = new List<SuggestedFriendScrollSlot>();
+		foreach (SuggestedFriendScrollSlot co in UnityEngine.Object.FindObjectsOfType<SuggestedFriendScrollSlot>())
+		{
+			if (co.gameObject.activeInHierarchy)
+			{
+				vSlots.Add(co);
+			}
+		}
+		return vSlots;
+	}
+
+	// From the board to the add-friend dialog, the friends' search done.
+	static DialogMobileAddFriend OpenAddFriend()
+	{
+		DialogMobileGameCenter coBoard = null;
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null), "board");
+		Press(coBoard, "BtnInvite");
+		DialogMobileAddFriend coAdd = null;
+		Assert.True(Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends), "add-friend dialog");
+		Frames(5);
+		return coAdd;
+	}
+
+	[Fact]
+	public void J26_FacebookLogIn_FriendsWithAliasesAvatarsAndScores()
+	{
+		StartToSelector();
+		PluginSettings.FacebookFriends["2000002"] = "Bob Smith";
+		PluginSettings.FacebookFriends["2000003"] = "Carol Jones";
+		string strBob = OtherPlayer("g-bob", "Bob", 3, "2000002", 700);
+		OtherPlayer("g-carol", "Carol", 2, null, 0);
+
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+		Assert.Empty(Suggested());
+
+		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
+		Press(coAdd, "Btn_Facebook");
+		Assert.True(Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn), "Facebook session");
+		Assert.True(Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId), "account linked");
+		Assert.True(Until(() => Suggested().Count == 1), "friend suggested");
+		SuggestedFriendScrollSlot coSlot = Suggested()[0];
+		Assert.Equal("BOB SMITH", coSlot._NotAddedFacebookAlias.text);
+		Assert.Equal("BOB", coSlot._NotAddedFacebookPlatformAlias.text);
+		Assert.Equal(2, TSingleton<IDFacebookWrapper>.singleton.NumFriends);
+
+		// Add him and go back: the board lists him with his score and avatar.
+		Press(coAdd, coSlot._BtnAdd);
+		Press(coAdd, "BtnBack");
+		Assert.True(Service.ContainAppFriend(strBob));
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2), "board with the friend");
+		GUIFriend coRow = Rows(coBoard).Find(co => co.FriendID == strBob);
+		Assert.Equal("000 000 700", coRow._FriendScore.text);
+		Assert.Equal("BOB", coRow._FriendName.text);
+		Assert.StartsWith("IDService_Avatar_03", coRow.GetAvatar().name);
+	}
+
+	// A cancelled Facebook log-in (tapped twice: the second tap waits for the first) links nothing and
+	// offers the button again.
+	[Fact]
+	public void J26_FacebookCancelled_NothingLinkedButtonBack()
+	{
+		StartToSelector();
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+		PluginSettings.SignInResult = PluginSignInResult.Cancel;
+		Press(coAdd, "Btn_Facebook");
+		Press(coAdd, "Btn_Facebook");
+		Assert.True(Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
+		Frames(30);
+		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
+		Assert.DoesNotContain("POST /registerfb_idid", m_Server.Requests);
+		Assert.Empty(Suggested());
+	}
+
+	// ---------------------------------------------------------------- J27 the game's own account and friends
+
+	// The player types a friend code on the add-friend dialog's keyboard.
+	static void TypeFriendCode(DialogMobileAddFriend coAdd, string strCode)
+	{
+		Press(coAdd, "BtnAlias");
+		TouchScreenKeyboard.last.text = strCode;
+		Frames(2);
+		TouchScreenKeyboard.last.done = true;
+		Frames(2);
+	}
+
+	[Fact]
+	public void J27_FriendCodeAddKeptAndRemoved()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+
+		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
+		TypeFriendCode(coAdd, Service.GetIDWithChecksum(strCarol));
+		Assert.True(Until(() => coAdd._TxtFriendNameSuccess.text == "Carol"), "code found");
+		Press(coAdd, "BtnAdd");
+		Assert.True(Service.ContainAppFriend(strCarol));
+
+		// The friends list is kept: after a restart she is there with her id, alias and avatar.
+		Restart();
+		Assert.True(Until(() => Service.IsLoggedIn, 300));
+		IDServiceFriendData coCarol = Service.GetAppFriend(strCarol);
+		Assert.NotNull(coCarol);
+		Assert.Equal(strCarol, coCarol.Id);
+		Assert.Equal("Carol", coCarol.Alias);
+		Assert.Equal(2, coCarol.AvatarId);
+
+		// Removed (the row's delete button), she is gone after another restart too.
+		Service.RemoveAppFriend(strCarol);
+		Restart();
+		Assert.True(Until(() => Service.IsLoggedIn, 300));
+		Assert.False(Service.ContainAppFriend(strCarol));
+	}
+
+	// A mistyped code (bad checksum) is refused before the server is asked; an unknown one is not found.
+	[Fact]
+	public void J27_WrongOrUnknownCode_NotAdded()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		DialogMobileAddFriend coAdd = OpenAddFriend();
+		string strCode = Service.GetIDWithChecksum(strCarol);
+		string strWrong = ((strCode[0] - '0' + 1) % 10).ToString() + strCode.Substring(1);
+		TypeFriendCode(coAdd, strWrong);
+		Frames(30);
+		Assert.True(coAdd._TxtFriendNotFound.activeSelf);
+		Assert.DoesNotContain("POST /find_user_by_idid", m_Server.Requests);
+
+		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
+		Assert.True(Until(() => m_Server.Requests.Contains("POST /find_user_by_idid")));
+		Frames(30);
+		Press(coAdd, "BtnAdd");
+		Assert.False(Service.ContainAppFriend("77"));
+		Assert.Single(Service.GetAppFriends());
+	}
+
+	// A friend's stars collected (from the stats each stage run sends) grow; 1% of the growth since the
+	// last log-in is the player's to harvest.
+	[Fact]
+	public void J27_FriendsStarsGrow_HarvestFound()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"1000\"}" } }));
+		Service.AddAppFriend(strCarol, "Carol", 2);
+
+		Restart();
+		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strCarol, -1) == 1000, 300), "friend's stars read");
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0));
+
+		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"500\"}" } }));
+		Restart();
+		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
+	}
+
+	// ---------------------------------------------------------------- J28 tournaments
+
+	static Tournament Cup
+	{
+		get { return TSingleton<Tournament>.singleton; }
+	}
+
+	[Fact]
+	public void J28_TournamentOpensRunsAndRanks()
+	{
+		Start();
+		m_Server.Data.TournamentBoard = "Cup_T1";
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
+		Frames(30);
+		Assert.True(Cup.IsReady);
+		Assert.Equal("Cup_T1", Cup.LeaderboardID());
+		TimeSpan tLeft = Cup.getTimeSpan();
+		Assert.InRange(tLeft.TotalSeconds, 3500, 3600);
+		Frames(60);
+		Assert.True(Cup.getTimeSpan() < tLeft, "the timer counts down");
+
+		// The stage opens once the player has a friend.
+		TournamentStageData coStage = Dialog<DialogSelectStage>()._TournamentStages[0];
+		Assert.False(coStage.Unlocked);
+		Service.AddAppFriend(OtherPlayer("g-carol", "Carol", 2, null, 0), "Carol", 2);
+		coStage.CheckUnlocked();
+		Assert.True(coStage.Unlocked);
+		Assert.True(coStage.IsTournamentActive);
+
+		// A tournament score goes to the global and the regional board.
+		Service.ReportTournamentScore(900, 0);
+		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900));
+	}
+
+	// Before its start and after its end a tournament is not active.
+	[Theory]
+	[InlineData(600, 3600, false)]
+	[InlineData(-7200, -60, false)]
+	[InlineData(-60, 3600, true)]
+	public void J28_TournamentPhases(int nStart, int nEnd, bool bActive)
+	{
+		Start();
+		m_Server.Data.TournamentBoard = "Cup_T1";
+		m_Server.Data.TournamentStart = nStart;
+		m_Server.Data.TournamentEnd = nEnd;
+		m_Server.Data.TournamentNext = nEnd + 600;
+		Assert.True(Until(() => Cup != null && Cup.IsReady, 300));
+		StartToSelectorWait();
+		Assert.Equal(bActive, Dialog<DialogSelectStage>()._TournamentStages[0].IsTournamentActive);
+	}
+
+	static void StartToSelectorWait()
+	{
+		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
+		Frames(30);
+	}
+
+	// ---------------------------------------------------------------- J29 avatars
+
+	// From the board to the avatar dialog.
+	DialogMobileSelectAvatar OpenAvatars(out DialogMobileGameCenter coBoard)
+	{
+		DialogMobileGameCenter co = null;
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Assert.True(Until(() => (co = Shown<DialogMobileGameCenter>()) != null), "board");
+		coBoard = co;
+		Press(co, "BtnSelectAvatar");
+		DialogMobileSelectAvatar coAvatars = null;
+		Assert.True(Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null), "avatar dialog");
+		return coAvatars;
+	}
+
+	// The player taps an avatar.
+	static void Tap(ButtonMobileSelectAvatar coAvatar)
+	{
+		typeof(ButtonMobileSelectAvatar).GetMethod("FireEventAvatarPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(coAvatar, null);
+	}
+
+	[Fact]
+	public void J29_ChooseAvatar_SentAndShown()
+	{
+		StartToSelector();
+		DialogMobileGameCenter coBoard;
+		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+		Tap(coAvatars._Avatars[3]);
+		Press(coAvatars, "BtnSelect");
+		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0), "back on the board");
+		Assert.Equal(3, Service.PlayerAvatarId);
+		Assert.Contains("\"av\":\"3\"", m_Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
+		Assert.StartsWith("IDService_Avatar_03", Rows(coBoard)[0].GetAvatar().name);
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("UpdateAvatar", 0));
+	}
+
+	// Cancel keeps the avatar the player had; nothing is sent.
+	[Fact]
+	public void J29_Cancel_KeepsTheOldAvatar()
+	{
+		StartToSelector();
+		int nOld = Service.PlayerAvatarId;
+		DialogMobileGameCenter coBoard;
+		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+		Tap(coAvatars._Avatars[(nOld + 1) % 4]);
+		Press(coAvatars, "BtnCancel");
+		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null), "back on the board");
+		Assert.Equal(nOld, Service.PlayerAvatarId);
+		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
+	}
+
+	// ---------------------------------------------------------------- J30 cloud save
+
+	// The local cloud store (IDClouder.cs) keeps its file in the project's "#DebugStuff" folder; a send or
+	// load there ends, at random, in success or failure, so the game tries again at its next occasion.
+	static string CloudFile()
+	{
+		string strDir = System.IO.Path.Combine(Application.persistentDataPath, "project");
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(strDir, "#DebugStuff"));
+		EngineLoop.DataPath = strDir;
+		return System.IO.Path.Combine(strDir, "#DebugStuff", "CloudData.txt");
+	}
+
+	[Fact]
+	public void J30_ProgressSentAndTheBetterValuesMerged()
+	{
+		string strDataPath = EngineLoop.DataPath;
+		try
+		{
+			StartToSelector();
+			string strFile = CloudFile();
+			Assert.True(IDCloudWrapper.CloudEnabled, "cloud on with the platform sign-in");
+
+			// Send: stage 2 completed here.
+			PlayerPrefs.SetInt("Stage2Status", 3);
+			for (int i = 0; i < 20 && !(System.IO.File.Exists(strFile) && System.IO.File.ReadAllText(strFile).Contains("Stage2Status")); i++)
+			{
+				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+				Frames(100);
+			}
+			Dictionary<string, object> vSent = Json.decode<Dictionary<string, object>>(System.IO.File.ReadAllText(strFile));
+			Assert.Equal("3", vSent["Stage2Status"]);
+
+			// What comes back (another device): stage 3 completed there, stage 2 only unlocked. The better one stays.
+			System.IO.File.WriteAllText(strFile, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}");
+			for (int i = 0; i < 20 && !IDCloudWrapper.HasDataFromCloud; i++)
+			{
+				IDCloudWrapper.Load();
+				Frames(100);
+			}
+			TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
+			Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
+			Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
+			Assert.False(IDCloudWrapper.HasDataFromCloud);
+		}
+		finally
+		{
+			EngineLoop.DataPath = strDataPath;
+		}
+	}
+
+	// Without the platform sign-in the cloud stays off: nothing is sent.
+	[Fact]
+	public void J30_SignedOut_NothingSent()
+	{
+		string strDataPath = EngineLoop.DataPath;
+		try
+		{
+			StartToSelector(true, PluginSignInResult.Fail);
+			string strFile = CloudFile();
+			Assert.False(IDCloudWrapper.CloudEnabled);
+			PlayerPrefs.SetInt("Stage2Status", 3);
+			for (int i = 0; i < 5; i++)
+			{
+				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+				Frames(100);
+			}
+			Assert.False(System.IO.File.Exists(strFile));
+		}
+		finally
+		{
+			EngineLoop.DataPath = strDataPath;
+		}
+	}
+
+	// ---------------------------------------------------------------- J31 online config, news and version
+
+	const string CONFIG = "{\"_AndroidGiftsEnabled\":true,\"_TimeToGetGift\":5,\"_AndroidAskForReviewEnabled\":true,\"_NumUpgradesForSpecialOffer\":[3],\"_NumStarsMultiplierSpecialOffer\":[2]}";
+
+	[Fact]
+	public void J31_ConfigNewsAndVersionNotice()
+	{
+		Start();
+		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
+		m_Server.Data.VersionGame = "2.5";
+		m_Server.Data.VersionNews = "1.1";
+		m_Server.Data.NewsData = "Big update";
+		StartToSelectorWait();
+
+		Assert.True(SimpleConfigManager.Container.GiftsEnabled);
+		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
+		Assert.True(SimpleConfigManager.Container.AskForReviewEnabled);
+		Assert.True(NetConfig.News && NetConfig.Tournaments);
+		SystemVersion coVersion = TSingleton<SystemVersion>.singleton;
+		Assert.True(coVersion.IsNewVersionInAppStore);
+		Assert.True(coVersion.ShowDialogNewGameVersion);
+		Assert.Equal("Big update", coVersion.DownloadedNewsVersionData);
+	}
+
+	// A config the code refuses (no gift time) is not kept; a good one is kept and used at the next start
+	// with the server down; without the server there is no version notice.
+	[Fact]
+	public void J31_ConfigKeptForAnOfflineStart_BadConfigIgnored()
+	{
+		Start();
+		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG.Replace("\"_TimeToGetGift\":5", "\"_TimeToGetGift\":0"));
+		StartToSelectorWait();
+		Assert.False(PlayerPrefsWrapper.HasKeySecure("Cfg_Container"));
+
+		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
+		Restart();
+		Assert.True(Until(() => PlayerPrefsWrapper.HasKeySecure("Cfg_Container"), 100));
+
+		m_Server.Stop();
+		Restart();
+		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
+		Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
+	}
+
+	// ---------------------------------------------------------------- J32 native helpers
+
+	// What the game's log says while the action runs (the plugin stand-ins log their native calls).
+	static string LogOf(Action coAction)
+	{
+		System.IO.TextWriter coOut = Console.Out;
+		System.IO.StringWriter coLog = new System.IO.StringWriter();
+		Console.SetOut(coLog);
+		try
+		{
+			coAction();
+		}
+		finally
+		{
+			Console.SetOut(coOut);
+		}
+		return coLog.ToString();
+	}
+
+	[Fact]
+	public void J32_PushSignUpShareAndAlert()
+	{
+		StartToSelector();
+		DialogMobileGameCenter coBoard;
+		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+
+		// Share the friend code from the avatar dialog: the native share sheet opens.
+		string strLog = LogOf(() => { Press(coAvatars, "BtnShare_Android"); Frames(2); });
+		Assert.Contains("EtceteraAndroid: share", strLog);
+		Press(coAvatars, "BtnCancel");
+		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null));
+
+		// Push sign-up from the board: the info pop-up, "yes", then the registration.
+		Press(coBoard, "BtnActivatePush");
+		Assert.True(coBoard._PushInfoPopup.Visible);
+		strLog = LogOf(() => { Press(coBoard, "BtnNotificationYes"); Frames(120); });
+		Assert.Contains("PushNotifications: registered", strLog);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("PushAllowed", 0));
+		Assert.False(coBoard._PushInfoPopup.Visible);
+
+		// Signed out after a cancel in this game: the log-in switch shows an alert, answered on the next frame.
+		Press(coBoard, "BtnLogOutG+");
+		TSingleton<IDGameCenterWrapper>.singleton.PlatformCurrentGameWasCancelPressed = true;
+		strLog = LogOf(() => { Press(coBoard, "BtnLogInG+"); Frames(5); });
+		Assert.Contains("EtceteraAndroid: alert", strLog);
+		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
+	}
+
+	// "No" on the push pop-up registers nothing; a permission the game asks for comes back granted, one
+	// it does not handle is refused.
+	[Fact]
+	public void J32_PushDeclined_PermissionAsked()
+	{
+		StartToSelector();
+		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null));
+		Press(coBoard, "BtnActivatePush");
+		string strLog = LogOf(() => { Press(coBoard, "BtnNotificationNo"); Frames(120); });
+		Assert.DoesNotContain("PushNotifications: registered", strLog);
+		Assert.False(coBoard._PushInfoPopup.Visible);
+		Assert.False(PlayerPrefsWrapper.HasKey("PushAllowed"));
+
+		List<string> vChanged = new List<string>();
+		Action<string, bool> coChanged = (strPermission, bGranted) => vChanged.Add(strPermission + "=" + bGranted);
+		IDPermissionsManager.EventPermissionChanged += coChanged;
+		try
+		{
+			IDPermissionsManager.RequestPermission(IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE, "Photos", "To save screenshots");
+			IDPermissionsManager.RequestPermission("android.permission.CAMERA", "Camera", "Not used");
+			Frames(3);
+		}
+		finally
+		{
+			IDPermissionsManager.EventPermissionChanged -= coChanged;
+		}
+		Assert.Equal(new[] { IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE + "=True" }, vChanged);
+		Assert.True(IDPermissionsManager.CheckSelfPermission(IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE));
+		Assert.False(IDPermissionsManager.CheckSelfPermission("android.permission.CAMERA"));
+	}
+
+	// ---------------------------------------------------------------- J33 support tool
+
+	// A child at that path under the root (made when missing).
+	static GameObject Path(GameObject goRoot, string strPath)
+	{
+		Transform t = goRoot.transform;
+		foreach (string strName in strPath.Split('/'))
+		{
+			Transform tChild = t.Find(strName);
+			if (tChild == null)
+			{
+				tChild = new GameObject(strName).transform;
+				tChild.parent = t;
+			}
+			t = tChild;
+		}
+		return t.gameObject;
+	}
+
+	static readonly string[] REFUND_UPGRADES = { "UpgradeShield", "UpgradeSingleShot", "UpgradeDoubleShot", "UpgradeMagnet", "UpgradeMissiles", "UpgradeEShield", "UpgradeLaser", "UpgradeMBomb" };
+
+	// The support tool's scene: its panel of settings, as the tool's scene file lays it out.
+	static DialogRefund SupportTool()
+	{
+		GameObject go = new GameObject("DialogRefund");
+		go.SetActive(false);
+		DialogRefund coTool = go.AddComponent<DialogRefund>();
+		foreach (string strUpgrade in REFUND_UPGRADES)
+		{
+			Path(go, "PanelSettings/Upgrades/" + strUpgrade).AddComponent<UnityEngine.UI.Slider>();
+			Path(go, "PanelSettings/Upgrades/" + strUpgrade + "/Value").AddComponent<UnityEngine.UI.Text>();
+		}
+		Path(go, "PanelSettings/Stars/NumStars").AddComponent<UnityEngine.UI.Text>();
+		Path(go, "PanelSettings/Cards/BtnSelectedCard/Text").AddComponent<UnityEngine.UI.Text>();
+		Path(go, "PanelSettings/Heroku/InputField").AddComponent<UnityEngine.UI.InputField>();
+		Path(go, "PanelSettings/Heroku/Status").AddComponent<UnityEngine.UI.Text>();
+		coTool._Stages = new GameObject[9];
+		for (int i = 0; i < coTool._Stages.Length; i++)
+		{
+			coTool._Stages[i] = Path(go, "Stages/Stage" + (i + 1));
+			Path(coTool._Stages[i], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
+			Path(coTool._Stages[i], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
+		}
+		coTool._BonusStages = new GameObject[] { Path(go, "Stages/Bonus1") };
+		Path(coTool._BonusStages[0], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
+		Path(coTool._BonusStages[0], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
+		coTool._PanelMissions = Path(go, "PanelMissions").AddComponent<DialogRefundMissions>();
+		coTool._AllCards = new DialogRefund.CardData[0];
+		go.SetActive(true);
+		return coTool;
+	}
+
+	// The player's id as the game's credits show it (the one support is given).
+	static string RefundId()
+	{
+		return (string)typeof(IDRefundator).GetProperty("PlayerUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+	}
+
+	[Fact]
+	public void J33_SupportSendsProgress_GameAppliesItOnce()
+	{
+		// The support tool, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
+		TestGame.NewRun();
+		m_Server = new GameServer.Server();
+		m_Server.Start();
+		EngineLoop.AddressMap.Clear();
+		foreach (string strHost in SERVER_HOSTS)
+		{
+			EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
+		}
+		DialogRefund coTool = SupportTool();
+		UnityEngine.UI.Slider coShield = Path(coTool.gameObject, "PanelSettings/Upgrades/UpgradeShield").GetComponent<UnityEngine.UI.Slider>();
+		coShield.value = 3;
+		coTool.EvUpgradeShieldChanged(coShield);
+		coTool.EvBtnStageStatusPressed(2);
+		coTool.EvBtnPlus5000StarsPressed();
+		Path(coTool.gameObject, "PanelSettings/Heroku/InputField").GetComponent<UnityEngine.UI.InputField>().text = RefundId();
+		coTool.EvInputFieldChanged();
+		coTool.EvBtnSendPressed();
+		Assert.True(Until(() => Path(coTool.gameObject, "PanelSettings/Heroku/Status").GetComponent<UnityEngine.UI.Text>().text == "Status: Success.", 100), "sent");
+
+		// The player's game starts: the refund is fetched and applied.
+		TestGame.NewRun();
+		Begin(false, PluginSignInResult.Succeed);
+		StartToSelectorWait();
+		Assert.Equal(3, SaveGame.UpgradeLevelShield);
+		Assert.Equal((int)StageData.EStageStatus.UNLOCKED, PlayerPrefs.GetInt("Stage2Status", 0));
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Assert.True(nStars >= 5000, "stars given: " + nStars);
+
+		// Once: a resume asks again, and nothing more is given.
+		EngineLoop.Step();
+		foreach (IDRefundator co in UnityEngine.Object.FindObjectsOfType<IDRefundator>())
+		{
+			co.SendMessage("OnApplicationPause", false);
+		}
+		Frames(60);
+		Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
+	}
+}
