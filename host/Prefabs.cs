@@ -100,12 +100,13 @@ namespace Host
 			}
 		}
 
-		// The bullet of each weapon: shots, missiles and the laser beam.
-		static readonly Type[] BULLET_TYPES = { typeof(BulletSimple), typeof(BulletSimple), typeof(BulletMissile), typeof(BulletLaser), typeof(BulletSimple) };
+		// The bullet of each weapon: shots, missiles, the laser beam and the mega-bomb's wave.
+		static readonly Type[] BULLET_TYPES = { typeof(BulletSimple), typeof(BulletSimple), typeof(BulletMissile), typeof(BulletLaser), typeof(BulletWave) };
 
 		static Bullet BulletPrefab(eWeaponType eType)
 		{
 			GameObject goBullet = Kit.Prefab("Bullet" + eType);
+			goBullet.AddComponent<SphereCollider>();	// the bullets hit by their trigger
 			Bullet coBullet = (Bullet)goBullet.AddComponent(BULLET_TYPES[(int)eType]);
 			Kit.Parts(coBullet, goBullet, 1, 4);
 			return coBullet;

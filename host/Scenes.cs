@@ -368,6 +368,7 @@ namespace Host
 			coSelect.m_PollSectorText = LocalizedText(coSelect.gameObject, "PollSector");
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
+			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
 			for (int i = 0; i < coSelect._Stages.Length; i++)
 			{

@@ -1,0 +1,343 @@
+// The jobs of a stage (J09-J19, J34): a stage scene built by the host's builders, started the way the
+// selector starts it, then played through the game's own classes; the test plays the physics part.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class StageJobsTests
+{
+	// The second start of the game (intro played) up to the stage selector, then the stage's start; the ship
+	// has flown in.
+	static Stage PlayStage(int nStage)
+	{
+		return PlayStage(nStage, null, null);
+	}
+
+	// As above; once the loader has made the managers, coProgress sets the saved progress (upgrades,
+	// charges) and coPrefabs tunes the ship's prefab (its inspector values);
+	// coEquip is what the player takes in the equipment dialog (charges).
+	static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
+	{
+		TestGame.NewRun();
+		TestGame.Restart(typeof(SaveGame));
+		FreshStatics();
+		PluginSettings.Reset();
+		Host.Kit.Reset();
+		SaveGame.IsIntroPlayed = true;
+		EngineLoop.SceneBuilder = Host.Scenes.Build;
+		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		Frame();
+		if (coProgress != null)
+		{
+			coProgress();
+		}
+		if (coPrefabs != null)
+		{
+			coPrefabs(((GameObject)EngineLoop.Assets["PlayerShips/PlayerShip1"]).GetComponent<Player>());
+		}
+		DialogSelectStage coSelect = null;
+		for (int i = 0; i < 2000 && !(coSelect != null && coSelect.Visible); i++)
+		{
+			Frame();
+			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
+		}
+		Frames(60);
+		coSelect._BtnStartStage.name = "BtnGO";	// the scene file's name of the start button
+		Press(coSelect, coSelect._BtnStartStage);
+		// The news, then the ship's equipment; its close button starts the stage.
+		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
+		for (int i = 0; i < 600 && !coEquipDialog.Visible; i++)
+		{
+			Frame();
+		}
+		Frames(30);
+		if (coEquip != null)
+		{
+			coEquip();
+		}
+		Press(coEquipDialog, CloseButton(coEquipDialog));
+		Frames(75);
+		return Stage.singleton;
+	}
+
+	// The equipment dialog's close button, as its scene holds it.
+	static TDialogComponent CloseButton(TDialog coDialog)
+	{
+		TDialogComponent coButton = coDialog.GetDialogComponent("BtnClose");
+		if (coButton == null)
+		{
+			TButton coClose = Host.Kit.Part<TButton>(coDialog.gameObject, "BtnClose");
+			coClose._GameObjectOnTouchUp = Host.Kit.Child(coClose.gameObject, "OnTouchUp");
+			coDialog.AddComponents(coClose);
+			coButton = coClose;
+		}
+		return coButton;
+	}
+
+	// The static values of the classes a stage reads (control type, gamepad state...), as the first test saw
+	// them: a new run starts from them again. A static constructor can't be run twice, so they are kept.
+	static readonly Type[] STATIC_CLASSES = { typeof(GameSettings), typeof(GameInput) };
+	static readonly Dictionary<System.Reflection.FieldInfo, object> s_vStatics = new Dictionary<System.Reflection.FieldInfo, object>();
+
+	static StageJobsTests()
+	{
+		foreach (Type tClass in STATIC_CLASSES)
+		{
+			foreach (System.Reflection.FieldInfo coField in StaticValues(tClass))
+			{
+				s_vStatics[coField] = coField.GetValue(null);
+			}
+		}
+	}
+
+	// Static fields that hold values (not events, not fixed tables).
+	static IEnumerable<System.Reflection.FieldInfo> StaticValues(Type tClass)
+	{
+		foreach (System.Reflection.FieldInfo coField in tClass.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+		{
+			if (!coField.IsInitOnly && !coField.IsLiteral && coField.FieldType.IsValueType)
+			{
+				yield return coField;
+			}
+		}
+	}
+
+	static void FreshStatics()
+	{
+		foreach (KeyValuePair<System.Reflection.FieldInfo, object> coEntry in s_vStatics)
+		{
+			coEntry.Key.SetValue(null, coEntry.Value);
+		}
+	}
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			Frame();
+		}
+	}
+
+	static void Frame()
+	{
+		EngineLoop.Step();
+		Host.Kit.Tick();
+	}
+
+	// A touch that ends on the dialog's button (TDialog hands it to ButtonPressed).
+	static void Press(TDialog coDialog, TDialogComponent coButton)
+	{
+		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+
+	[Fact]
+	public void J09_ShipFollowsTouchDragAndStickWhileTheCameraScrolls()
+	{
+		PlayStage(1);
+		Player coShip = Player.singleton;
+		Assert.True(coShip.IsFlying);
+		float fCameraZ = GameCamera.singleton.Position.z;
+		Vector3 vStart = coShip.transform.localPosition;
+
+		// Touch control: the ship goes where the finger is (right of the screen's middle).
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
+		Frames(30);
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Ended));
+		Frames(2);
+		float fRight = coShip.transform.localPosition.x;
+		Assert.True(fRight > vStart.x + 1f, "touch steers right: " + vStart.x + " -> " + fRight);
+		Assert.True(GameCamera.singleton.Position.z > fCameraZ + 0.1f, "the camera scrolls forward");
+
+		// Relative control: a drag to the left moves the ship left from where it is, not to the finger.
+		GameSettings.ControlType = GameSettings.EControlType.RELATIVE_TOUCH;
+		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.5f, Screen.height * 0.3f), TouchPhase.Began));
+		Frame();
+		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.4f, Screen.height * 0.3f), TouchPhase.Moved));
+		Frames(30);
+		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.4f, Screen.height * 0.3f), TouchPhase.Ended));
+		Frames(2);
+		float fRelative = coShip.transform.localPosition.x;
+		Assert.True(fRelative < fRight && fRelative > 0f, "relative drag left: " + fRight + " -> " + fRelative);
+
+		// Joystick control: the pad's stick moves the ship.
+		GameSettings.ControlType = GameSettings.EControlType.JOYSTICK;
+		Input.SetKey(KeyCode.Joystick1Button2, true);
+		Frame();
+		Input.SetKey(KeyCode.Joystick1Button2, false);
+		Input.SetAxis("Horizontal", -1f);
+		Frames(20);
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
+	}
+
+	// The weapons' levels as their prefabs hold them: each single shot level fires faster; the mega-bomb's
+	// wave grows to its range in a second.
+	static void WeaponLevels(Player coShip)
+	{
+		foreach (Player.PlayerWeaponSlot coSlot in coShip.WeaponSlots)
+		{
+			Weapon_MegaBomb coBomb = coSlot._WeaponPrefab as Weapon_MegaBomb;
+			if (coBomb != null)
+			{
+				foreach (Weapon_MegaBomb.WeaponLevel_MegaBomb coLevel in coBomb._WeaponLevels)
+				{
+					coLevel._Range = 10f;
+					coLevel._Speed = 10f;
+					coLevel._Damage = 50f;
+				}
+			}
+			Weapon_SingleShot coWeapon = coSlot._WeaponPrefab as Weapon_SingleShot;
+			if (coWeapon != null)
+			{
+				for (int i = 0; i < coWeapon._WeaponLevels.Length; i++)
+				{
+					coWeapon._WeaponLevels[i]._FireRate = 0.4f / (i + 1);
+					coWeapon._WeaponLevels[i]._Speed = 30f;
+					coWeapon._WeaponLevels[i]._Damage = 4f;
+				}
+			}
+		}
+	}
+
+	// A unit of the stage where the test puts it, with the body and collider its bullets hit.
+	static Enemy MakeEnemy(Vector3 vPosition, float fHealth, int nPoints)
+	{
+		GameObject go = new GameObject("Enemy");
+		go.layer = GameSettings.EnemyLayer;
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>();
+		Enemy coEnemy = go.AddComponent<Enemy>();
+		coEnemy.health = fHealth;
+		coEnemy.points = nPoints;
+		go.transform.position = vPosition;
+		return coEnemy;
+	}
+
+	static List<BulletSimple> Bullets()
+	{
+		List<BulletSimple> vBullets = new List<BulletSimple>();
+		foreach (BulletSimple coBullet in UnityEngine.Object.FindObjectsOfType(typeof(BulletSimple)))
+		{
+			if (coBullet.projectedByPlayer)
+			{
+				vBullets.Add(coBullet);
+			}
+		}
+		return vBullets;
+	}
+
+	// Shots of the single shot weapon in a second.
+	static int ShotsInASecond()
+	{
+		int nBefore = Stage.singleton._Stats_SingleShotBulletsFired;
+		Frames(30);
+		return Stage.singleton._Stats_SingleShotBulletsFired - nBefore;
+	}
+
+	[Fact]
+	public void J10_ShipFiresByWeaponLevelAndItsBulletsFlyAndHit()
+	{
+		PlayStage(1, null, WeaponLevels);
+		int nLevel0 = ShotsInASecond();
+		Assert.InRange(nLevel0, 2, 3);
+
+		// The bullets fly ahead of the ship and leave the pool when they hit.
+		List<BulletSimple> vBullets = Bullets();
+		Assert.NotEmpty(vBullets);
+		BulletSimple coBullet = vBullets[0];
+		float fZ = coBullet.transform.position.z;
+		Frame();
+		Assert.True(coBullet.transform.position.z > fZ + 0.2f, "a bullet flies forward");
+		Enemy coEnemy = MakeEnemy(coBullet.transform.position, 10f, 50);
+		Frame();
+		coBullet.SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
+		Assert.Equal(6f, coEnemy.health, 3);
+		Frame();
+		Assert.False(coBullet);
+
+		// A better weapon level fires faster.
+		Player.singleton.GetWeaponOfType(eWeaponType.SingleShot).SetLevel(2 * GlobalGameData.singleton._MaxUpgradeVal);
+		Assert.True(ShotsInASecond() > nLevel0 + 2);
+	}
+
+	[Fact]
+	public void J11_MegaBombFromTheHud()
+	{
+		PlayStage(1, () => SaveGame.UpgradeLevelMegaBomb = 0, WeaponLevels, () => SaveGame.CollectedNumMegaBomb = 1);
+		DialogGamePanel coPanel = (DialogGamePanel)TSingleton<DialogManager>.singleton.GetDialog("DialogGamePanel");
+		Assert.True(coPanel.Visible);
+
+		TButton coBomb = coPanel._PowerUpBtnsSet[0]._BtnMegaBomb;
+
+		// The mega-bomb: a wave goes out from the ship and ends at its range; the charge is spent.
+		coBomb.name = "BtnMagaBomb";	// the scene file's name of the button
+		Press(coPanel, coBomb);
+		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
+		Frames(60);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
+
+		// No charge left: the button fires nothing.
+		Press(coPanel, coBomb);
+		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
+	}
+
+	// The next bullet of the ship, once one flies.
+	static BulletSimple NextBullet()
+	{
+		for (int i = 0; i < 60; i++)
+		{
+			List<BulletSimple> vBullets = Bullets();
+			if (vBullets.Count > 0)
+			{
+				return vBullets[0];
+			}
+			Frame();
+		}
+		return null;
+	}
+
+	[Fact]
+	public void J12_EnemyTakesTheShipsBulletsAndDiesForItsPoints()
+	{
+		PlayStage(1, null, WeaponLevels);
+		Enemy coEnemy = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
+		Frame();
+		int nPoints = Stage.singleton.Points;
+		int nKills = Stage.singleton._Stats_UnitsDestroyed;
+		int nKilledEvents = 0;
+		Action<Enemy> coKilled = e => nKilledEvents++;
+		Enemy.onKilledEvent += coKilled;
+		try
+		{
+			// Three shots of 4: the third takes the unit's last health.
+			for (int i = 0; i < 3; i++)
+			{
+				NextBullet().SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
+				Frame();
+			}
+			Assert.True(coEnemy.IsDestroyed);
+			Assert.False(coEnemy);
+			Assert.Equal(1, nKilledEvents);
+			Assert.Equal(nKills + 1, Stage.singleton._Stats_UnitsDestroyed);
+			int nScored = Stage.singleton.Points - nPoints;
+			Assert.Equal(Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)), nScored);
+
+			// A unit switched off (not yet in play) takes no damage.
+			Enemy coIdle = MakeEnemy(Player.singleton.transform.position + new Vector3(2f, 0f, 4f), 10f, 50);
+			Frame();
+			coIdle.Activate(false);
+			NextBullet().SendMessage("OnTriggerEnter", coIdle.GetComponent<Collider>());
+			Frame();
+			Assert.Equal(10f, coIdle.health, 3);
+			Assert.Equal(1, nKilledEvents);
+		}
+		finally
+		{
+			Enemy.onKilledEvent -= coKilled;
+		}
+	}
+}
