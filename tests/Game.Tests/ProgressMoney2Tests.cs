@@ -1,5 +1,6 @@
 // Jobs J20 (cards), J24 (ads) and J34 (gamepad and the co-op ship), through the scenes the host builds.
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,71 @@ public class ProgressMoney2Tests
 			run.Selector();
 			run.Frames(5);
 			Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
+		}
+	}
+
+	// The server's placements: a rewarded video for a plane (Unity Ads) and an interstitial at the
+	// friends-to-beat screen (Chartboost), shown once within 12 hours.
+	const string ADS_CONFIG = "{\"Locations\":[" +
+		"{\"Name\":\"AdsForShip\",\"RefreshTime\":0,\"Banner\":false,\"ManualInit\":false,\"RandomAdapter\":false,\"AdsLimit\":0,\"HoursToRestoreAds\":0," +
+		"\"Adapters\":[{\"Name\":\"UnityAds\",\"Id\":\"video\",\"Prio\":1}]}," +
+		"{\"Name\":\"StageSelector\",\"RefreshTime\":0,\"Banner\":false,\"ManualInit\":false,\"RandomAdapter\":false,\"AdsLimit\":1,\"HoursToRestoreAds\":12," +
+		"\"Adapters\":[{\"Name\":\"Chartboost\",\"Id\":\"cb\",\"Prio\":1}]}],\"AdsVersion\":3}";
+
+	// A tap on the dialog's button of that name (the dialog hands a pressed button on by its name).
+	static void Tap(TDialog coDialog, string strButton)
+	{
+		GameObject go = new GameObject(strButton);
+		go.transform.parent = coDialog.transform;
+		coDialog.GetType().GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(coDialog, new object[] { go.AddComponent<TDialogComponent>(), 0, null });
+	}
+
+	// J24: placements downloaded on the first start are used from the second; the interstitial waits
+	// for a finished stage and stops at its limit; a rewarded video gives a plane once; remove-ads
+	// stops the interstitials.
+	[Fact]
+	public void J24_RewardedVideoGivesAPlaneOnce_InterstitialWithinItsLimit_RemoveAdsStopsThem()
+	{
+		using (GameRun run = new GameRun(true, d => d.SetFile(GameServer.Server.AdsConfigFilePath, ADS_CONFIG)))
+		{
+			Assert.True(run.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
+		}
+		using (GameRun run = new GameRun(false))
+		{
+			DialogSelectStage coSelect = run.Selector();
+			run.Frames(5);
+
+			// No stage finished yet: no interstitial.
+			Assert.False(IDAdsManager.IsAdvertAvailable("StageSelector"));
+			// A finished stage switches them on (as Stage does at its end).
+			IDAdsManager.AdsEnabled = true;
+			Assert.True(IDAdsManager.IsAdvertAvailable("StageSelector"));
+			// Not in the placement's first 30 seconds.
+			IDAdsManager.ShowAd("StageSelector");
+			run.Frames(5);
+			Assert.False(IDAdsManager.IsLimitReached("StageSelector"));
+			Assert.True(run.Until(() => Time.realtimeSinceStartup > 31f, 5000));
+			IDAdsManager.ShowAd("StageSelector");
+			run.Frames(5);
+			Assert.True(IDAdsManager.IsLimitReached("StageSelector"));
+			Assert.False(IDAdsManager.IsAdvertAvailable("StageSelector"));
+
+			// Out of planes: the player watches a video for one.
+			Hangar.singleton.NumPlanesInHangar = 0;
+			Tap(coSelect, "BtnAdsForShip");
+			Tap(coSelect, "BtnAdsShow");
+			run.Frames(120);
+			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
+			run.Frames(60);
+			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
+
+			// No video to be had: nothing is given.
+			PluginSettings.AdsAvailable = false;
+			Tap(coSelect, "BtnAdsForShip");
+			Tap(coSelect, "BtnAdsShow");
+			run.Frames(120);
+			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 		}
 	}
 }
