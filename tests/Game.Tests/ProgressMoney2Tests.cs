@@ -98,6 +98,23 @@ public class ProgressMoney2Tests
 			Tap(coSelect, "BtnAdsShow");
 			run.Frames(120);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
+
+			// Remove-ads paid (only a test makes the store pay): interstitials stay off even after
+			// another finished stage, and the plane comes without a video.
+			GameRun.Raise(typeof(GoogleIABManager), "purchaseSucceededEvent", Purchase("removeads"));
+			IDAdsManager.AdsEnabled = true;
+			Assert.False(IDAdsManager.AdsEnabled);
+			Assert.False(IDAdsAdapter.InterstitialEnabled);
+			Tap(coSelect, "BtnAdsForShip");
+			run.Frames(5);
+			Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
 		}
+	}
+
+	static GooglePurchase Purchase(string strProduct)
+	{
+		GooglePurchase coPurchase = new GooglePurchase();
+		coPurchase.productId = strProduct;
+		return coPurchase;
 	}
 }
