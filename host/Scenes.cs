@@ -84,9 +84,12 @@ namespace Host
 			// The sounds of the end of a stage, each a prefab with its player.
 			coSfx._SfxGameOver = SfxPrefab("SfxGameOver");
 			coSfx._SfxGameCompleted = SfxPrefab("SfxGameCompleted");
-			coSfx._SfxPrefabs = new SfxManager.SfxData[] { new SfxManager.SfxData(), new SfxManager.SfxData() };
+			coSfx._SfxPrefabs = new SfxManager.SfxData[] { new SfxManager.SfxData(), new SfxManager.SfxData(), new SfxManager.SfxData() };
 			coSfx._SfxPrefabs[0]._PrefabSfx = coSfx._SfxGameOver;
 			coSfx._SfxPrefabs[1]._PrefabSfx = coSfx._SfxGameCompleted;
+			// The star's sound, which the stars' prefab plays when collected.
+			s_goSfxStar = SfxPrefab("SfxStar");
+			coSfx._SfxPrefabs[2]._PrefabSfx = s_goSfxStar;
 
 			IDAdsManager coAds = Kit.Part<IDAdsManager>(goSystem, "IDAdsManager");
 			coAds._AdsConfigURL_Android = ADS_CONFIG_URL;
@@ -173,6 +176,9 @@ namespace Host
 
 		// The scene's dialog manager, with the input that feeds it; the dialogs go under it.
 		// The stage's pick-ups: one prefab a kind, each with its bonus class and a collider.
+		// The star's sound in the SfxManager (built with the start's objects).
+		static GameObject s_goSfxStar;
+
 		static void BonusManagerOf(GameObject goManagers)
 		{
 			BonusManager coBonuses = Kit.Part<BonusManager>(goManagers, "BonusManager");
@@ -186,6 +192,7 @@ namespace Host
 			coBonuses.WeaponSingleShootPrefab = BonusPrefab<BonusSingleShot>("BonusSingleShot", eBonusType.WeaponSingleShoot);
 			coBonuses.WeaponDoubleShotPrefab = BonusPrefab<BonusSingleShot>("BonusDoubleShot", eBonusType.WeaponDoubleShoot);
 			coBonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
+			coBonuses.StarPrefab.GetComponent<BonusStar>()._PrefabSfxOnCollected = s_goSfxStar;
 			coBonuses.Star2Prefab = coBonuses.StarPrefab;
 			coBonuses.StarNoPointsPrefab = coBonuses.StarPrefab;
 			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;

@@ -9,7 +9,7 @@ public class StageJobsTests
 {
 	// The second start of the game (intro played) up to the stage selector, then the stage's start; the ship
 	// has flown in.
-	static Stage PlayStage(int nStage)
+	internal static Stage PlayStage(int nStage)
 	{
 		return PlayStage(nStage, null, null);
 	}
@@ -111,7 +111,7 @@ public class StageJobsTests
 		}
 	}
 
-	static void Frames(int n)
+	internal static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++)
 		{
