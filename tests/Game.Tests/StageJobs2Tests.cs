@@ -37,4 +37,65 @@ public class StageJobs2Tests
 		Assert.Equal(nPoints + 10, coStage.Points);
 		Assert.False(coStar.gameObject.activeInHierarchy);
 	}
+
+	[Fact]
+	public void J13_ShieldRepairsTheShipOrGivesPointsWhenFullAndALifeAddsALife()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		Player coShip = Player.singleton;
+		float fFull = coShip.Shield;
+		coShip.Shield = fFull - 5f;
+		BonusShield coShield = Put<BonusShield>(eBonusType.ShieldForced);
+		coShield.Shields = 2;
+		coShield._Points = 100;
+		int nPoints = coStage.Points;
+		Touch(coShield);
+		Assert.Equal(fFull - 3f, coShip.Shield);
+		Assert.Equal(nPoints, coStage.Points);
+
+		// At full shield the same pick-up gives its points instead (the shield stays at its top).
+		coShip.Shield = fFull;
+		coShield = Put<BonusShield>(eBonusType.ShieldForced);
+		coShield.Shields = 20;
+		coShield._Points = 100;
+		Touch(coShield);
+		Assert.Equal(fFull, coShip.Shield);
+		Assert.Equal(nPoints + 100, coStage.Points);
+
+		int nLifes = coStage.Lifes;
+		BonusLife coLife = UnityEngine.Object.Instantiate(BonusManager.singleton.LifePrefab, coShip.Position + new Vector3(0f, 0f, 3f), Quaternion.identity).GetComponent<BonusLife>();
+		coLife.Lifes = 1;
+		StageJobsTests.Frames(2);
+		Touch(coLife);
+		Assert.Equal(nLifes + 1, coStage.Lifes);
+	}
+
+	[Fact]
+	public void J13_WeaponUpgradeRaisesTheFireRateLevelUpToItsTop()
+	{
+		StageJobsTests.PlayStage(1);
+		WeaponPlayer coSingle = Player.singleton.GetWeaponOfType(eWeaponType.SingleShot);
+		int nLevel = coSingle.FireRateUpgradeLevel;
+		Touch(Put<BonusSingleShot>(eBonusType.WeaponSingleShoot));
+		Assert.Equal(nLevel + 1, coSingle.FireRateUpgradeLevel);
+		Assert.Equal(nLevel + 1, Player.singleton.GetWeaponOfType(eWeaponType.DoubleShot).FireRateUpgradeLevel);
+		int nTop = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal - 1;
+		for (int i = 0; i < nTop + 2; i++)
+		{
+			Touch(Put<BonusSingleShot>(eBonusType.WeaponSingleShoot));
+		}
+		Assert.Equal(nTop, coSingle.FireRateUpgradeLevel);
+	}
+
+	[Fact]
+	public void J13_MegaBombPickUpAddsAChargeUpToItsLimit()
+	{
+		StageJobsTests.PlayStage(1);
+		int nMax = TSingleton<GlobalGameData>.singleton._MaxNumCollectedMegaBomb;
+		SaveGame.CollectedNumMegaBomb = nMax - 1;
+		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
+		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
+		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
+		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
+	}
 }
