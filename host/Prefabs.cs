@@ -86,6 +86,15 @@ namespace Host
 			}
 			coPlayer.EngineFx = Kit.Part<ParticleSystem>(goShip, "EngineFx");
 			coPlayer.KillPrefab = Kit.Prefab("ShipExplosion");
+			// The magnet the ship carries once bought: its range, pull and time for each step of upgrades.
+			GameObject goMagnet = Kit.Prefab("Magnet" + strPath.Substring(strPath.Length - 1));
+			ShipEquipment_Magnet coMagnet = goMagnet.AddComponent<ShipEquipment_Magnet>();
+			ShipEquipment_Magnet.MagnetData coStep = new ShipEquipment_Magnet.MagnetData();
+			coStep._Range = 5f;
+			coStep._Force = 6f;
+			coStep._LifeTime = 3f;
+			coMagnet._Upgrades = new ShipEquipment_Magnet.MagnetData[] { coStep, coStep };
+			coPlayer._MagnetPrefab = goMagnet;
 			coPlayer.MalfunctionFX = Kit.Child(goShip, "MalfunctionFX");
 			coPlayer.MalfunctionFX.SetActive(false);
 

@@ -98,4 +98,38 @@ public class StageJobs2Tests
 		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
 		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
 	}
+
+	[Fact]
+	public void J13_LaserPickUpChargesTheLaserOnlyWhenTheShipHasOne()
+	{
+		StageJobsTests.PlayStage(1);
+		Touch(Put<BonusLaser>(eBonusType.WeaponLaser));
+		Assert.Equal(0, SaveGame.CollectedNumLaser);
+
+		StageJobsTests.PlayStage(1, () => SaveGame.UpgradeLevelLaserEnergy = 0, null);
+		int nCharges = SaveGame.CollectedNumLaser;
+		Touch(Put<BonusLaser>(eBonusType.WeaponLaser));
+		Assert.Equal(nCharges + 1, SaveGame.CollectedNumLaser);
+	}
+
+	[Fact]
+	public void J13_MagnetPickUpPullsTheStarsToTheShipAgain()
+	{
+		StageJobsTests.PlayStage(1, () => SaveGame.UpgradeLevelMagnet = 0, null);
+		ShipEquipment_Magnet coMagnet = UnityEngine.Object.FindObjectOfType<ShipEquipment_Magnet>();
+		Assert.NotNull(coMagnet);
+		EngineLoop.RunSeconds(4f);
+		Assert.False(coMagnet.IsActive);
+
+		// A star beside the ship stays there while the magnet is off.
+		BonusStar coStar = Put<BonusStar>(eBonusType.Star);
+		coStar.Position = Player.singleton.Position + new Vector3(3f, 0f, 0f);
+		StageJobsTests.Frames(15);
+		Assert.True(coStar.Position.x - Player.singleton.Position.x > 2.4f);
+
+		Touch(Put<BonusMagnet>(eBonusType.Magnet));
+		Assert.True(coMagnet.IsActive);
+		StageJobsTests.Frames(15);
+		Assert.True(!coStar.gameObject.activeInHierarchy || coStar.Position.x - Player.singleton.Position.x < 2f, "pulled: " + coStar.Position.x);
+	}
 }

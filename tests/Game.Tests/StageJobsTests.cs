@@ -17,7 +17,7 @@ public class StageJobsTests
 	// As above; once the loader has made the managers, coProgress sets the saved progress (upgrades,
 	// charges) and coPrefabs tunes the ship's prefab (its inspector values);
 	// coEquip is what the player takes in the equipment dialog (charges).
-	static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
+	internal static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
 	{
 		TestGame.NewRun();
 		TestGame.Restart(typeof(SaveGame));
