@@ -132,4 +132,47 @@ public class StageJobs2Tests
 		StageJobsTests.Frames(15);
 		Assert.True(!coStar.gameObject.activeInHierarchy || coStar.Position.x - Player.singleton.Position.x < 2f, "pulled: " + coStar.Position.x);
 	}
+
+	// A person to rescue where the ship is, built the way the host builds a scene's objects (inactive, its
+	// parts and inspector values, then switched on).
+	static Human PersonAtTheShip(int nPoints)
+	{
+		GameObject go = new GameObject("Human");
+		go.SetActive(false);
+		Human coHuman = go.AddComponent<Human>();
+		Host.Kit.Parts(coHuman, go, 1, 2);
+		// The drawn parts: the progress ring's mesh, the ring and the line to the ship.
+		coHuman.progressRing.gameObject.AddComponent<MeshFilter>();
+		coHuman.lineRenderer.gameObject.AddComponent<MeshFilter>();
+		go.AddComponent<AudioSource>();
+		coHuman._Human.gameObject.AddComponent<Animation>();
+		foreach (GameObject goDrawn in new[] { coHuman.progressRing.gameObject, coHuman.ring, coHuman.lineRenderer.gameObject, coHuman.TextBubble.gameObject })
+		{
+			if (!goDrawn.GetComponent<Renderer>())
+			{
+				goDrawn.AddComponent<MeshRenderer>().material = Host.Kit.NewMaterial("Human" + goDrawn.name);
+			}
+		}
+		coHuman.Points = nPoints;
+		coHuman.ignoreStats = false;
+		go.transform.position = Player.singleton.Position;
+		go.SetActive(true);
+		return coHuman;
+	}
+
+	[Fact]
+	public void J14_PersonRescuedWhenTheShipStaysNearCountsAndScores()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		int nPoints = coStage.Points;
+		Human coHuman = PersonAtTheShip(500);
+		for (int i = 0; i < 600 && coHuman; i++)
+		{
+			coHuman.transform.position = Player.singleton.Position;
+			StageJobsTests.Frames(1);
+		}
+		Assert.False(coHuman);
+		Assert.Equal(1, coStage._Stats_HumanRescued);
+		Assert.Equal(nPoints + 500, coStage.Points);
+	}
 }
