@@ -348,6 +348,7 @@ namespace Host
 			coPanel._PhotoFlash = FadeDialog(coPanel.gameObject, "PhotoFlash");
 			coPanel._PhotoFlash.gameObject.AddComponent<MeshRenderer>();
 			Kit.Parts(coPanel, coPanel.gameObject, 3, 4);
+			coPanel._BtnNext.name = "BtnCollect";	// the scene's name of the button that ends the stage
 		}
 
 		// The stage selector with its stages and dialogs.

@@ -175,4 +175,28 @@ public class StageJobs2Tests
 		Assert.Equal(1, coStage._Stats_HumanRescued);
 		Assert.Equal(nPoints + 500, coStage.Points);
 	}
+
+	[Fact]
+	public void J15_LastLifeLostKeepsTheStarsAndTheNextButtonShowsTheGameOver()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Touch(Put<BonusStar>(eBonusType.Star));
+		coStage.Lifes = 1;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(5);
+		Assert.True(coStage.isGameOver());
+		Assert.Equal(nStars + 1, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(nStars + 1, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 0));
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Assert.True(coPanel._BtnNext.Visible);
+
+		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		TDialog coGameOver = TSingleton<DialogManager>.singleton.GetDialog("DialogGameOver");
+		for (int i = 0; i < 300 && !coGameOver.Visible; i++)
+		{
+			StageJobsTests.Frames(1);
+		}
+		Assert.True(coGameOver.Visible);
+	}
 }

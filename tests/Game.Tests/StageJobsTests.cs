@@ -126,7 +126,7 @@ public class StageJobsTests
 	}
 
 	// A touch that ends on the dialog's button (TDialog hands it to ButtonPressed).
-	static void Press(TDialog coDialog, TDialogComponent coButton)
+	internal static void Press(TDialog coDialog, TDialogComponent coButton)
 	{
 		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.Invoke(coDialog, new object[] { coButton, 0, null });
