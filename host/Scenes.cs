@@ -349,6 +349,8 @@ namespace Host
 			coPanel._PhotoFlash.gameObject.AddComponent<MeshRenderer>();
 			Kit.Parts(coPanel, coPanel.gameObject, 3, 4);
 			coPanel._BtnNext.name = "BtnCollect";	// the scene's name of the button that ends the stage
+			coPanel._BtnNext._ComponentInOut = null;
+			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
 		}
 
 		// The stage selector with its stages and dialogs.

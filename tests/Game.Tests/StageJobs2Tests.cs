@@ -199,4 +199,42 @@ public class StageJobs2Tests
 		}
 		Assert.True(coGameOver.Visible);
 	}
+
+	[Fact]
+	public void J15_StageEndReachedShowsTheSummaryWithTheHighScore()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		coStage.AddPoints(1234);
+		// The stage's end marker, which the camera has just reached.
+		coStage.LevelEnder = new GameObject("LevelEnder");
+		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
+		int nHiScore = 0;
+		Action<int> coHiScore = n => nHiScore = n;
+		DialogStageSummary.EventNewHiScore += coHiScore;
+		try
+		{
+			DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+			Assert.False(coPanel._BtnNext.Visible);
+			float fEnd = coStage.LevelEnder.transform.position.z;
+			for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
+			{
+				StageJobsTests.Frames(1);
+			}
+			Assert.True(coStage.isGameCompleted(), "camera " + GameCamera.singleton.Position.z + " end " + fEnd);
+			Assert.True(coPanel._BtnNext.Visible);
+			StageJobsTests.Press(coPanel, coPanel._BtnNext);
+			TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
+			for (int i = 0; i < 600 && !coSummary.Visible; i++)
+			{
+				StageJobsTests.Frames(1);
+			}
+			Assert.True(coSummary.Visible);
+			Assert.True(nHiScore >= 1234, "high score " + nHiScore);
+			Assert.Equal(nHiScore, PlayerPrefsWrapper.GetIntSecure(GameSettings.ShortSelectedStageName + "_HiS", 0));
+		}
+		finally
+		{
+			DialogStageSummary.EventNewHiScore -= coHiScore;
+		}
+	}
 }
