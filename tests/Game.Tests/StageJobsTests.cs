@@ -9,7 +9,7 @@ public class StageJobsTests
 {
 	// The second start of the game (intro played) up to the stage selector, then the stage's start; the ship
 	// has flown in.
-	static Stage PlayStage(int nStage)
+	internal static Stage PlayStage(int nStage)
 	{
 		return PlayStage(nStage, null, null);
 	}
@@ -17,7 +17,7 @@ public class StageJobsTests
 	// As above; once the loader has made the managers, coProgress sets the saved progress (upgrades,
 	// charges) and coPrefabs tunes the ship's prefab (its inspector values);
 	// coEquip is what the player takes in the equipment dialog (charges).
-	static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
+	internal static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
 	{
 		TestGame.NewRun();
 		TestGame.Restart(typeof(SaveGame));
@@ -111,7 +111,7 @@ public class StageJobsTests
 		}
 	}
 
-	static void Frames(int n)
+	internal static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++)
 		{
@@ -126,7 +126,7 @@ public class StageJobsTests
 	}
 
 	// A touch that ends on the dialog's button (TDialog hands it to ButtonPressed).
-	static void Press(TDialog coDialog, TDialogComponent coButton)
+	internal static void Press(TDialog coDialog, TDialogComponent coButton)
 	{
 		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.Invoke(coDialog, new object[] { coButton, 0, null });

@@ -1,0 +1,240 @@
+// The jobs of a stage, second part (J13-J15): pick-ups, rescued people, score and the stage's end; a stage
+// started as the player starts it (StageJobsTests.PlayStage); the test plays the physics part.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class StageJobs2Tests
+{
+	// A pick-up the stage's BonusManager puts ahead of the ship, started by the loop.
+	static T Put<T>(eBonusType eType) where T : Bonus
+	{
+		BonusManager.singleton.putBonus(eType, Player.singleton.Position + new Vector3(0f, 0f, 3f), true);
+		StageJobsTests.Frames(2);
+		T coBonus = UnityEngine.Object.FindObjectOfType<T>();
+		Assert.NotNull(coBonus);
+		return coBonus;
+	}
+
+	// The ship flies into it: the physics calls OnTriggerEnter with the ship's collider.
+	static void Touch(MonoBehaviour coPickUp)
+	{
+		coPickUp.SendMessage("OnTriggerEnter", Player.singleton._ShipCollider);
+		StageJobsTests.Frames(1);
+	}
+
+	[Fact]
+	public void J13_StarCollectedAddsToTheStarsAndTheStagesCount()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		BonusStar coStar = Put<BonusStar>(eBonusType.Star);
+		coStar.Points = 10;
+		int nPoints = coStage.Points;
+		Touch(coStar);
+		Assert.Equal(nStars + 1, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, coStage._Stats_StarsCollected);
+		Assert.Equal(nPoints + 10, coStage.Points);
+		Assert.False(coStar.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void J13_ShieldRepairsTheShipOrGivesPointsWhenFullAndALifeAddsALife()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		Player coShip = Player.singleton;
+		float fFull = coShip.Shield;
+		coShip.Shield = fFull - 5f;
+		BonusShield coShield = Put<BonusShield>(eBonusType.ShieldForced);
+		coShield.Shields = 2;
+		coShield._Points = 100;
+		int nPoints = coStage.Points;
+		Touch(coShield);
+		Assert.Equal(fFull - 3f, coShip.Shield);
+		Assert.Equal(nPoints, coStage.Points);
+
+		// At full shield the same pick-up gives its points instead (the shield stays at its top).
+		coShip.Shield = fFull;
+		coShield = Put<BonusShield>(eBonusType.ShieldForced);
+		coShield.Shields = 20;
+		coShield._Points = 100;
+		Touch(coShield);
+		Assert.Equal(fFull, coShip.Shield);
+		Assert.Equal(nPoints + 100, coStage.Points);
+
+		int nLifes = coStage.Lifes;
+		BonusLife coLife = UnityEngine.Object.Instantiate(BonusManager.singleton.LifePrefab, coShip.Position + new Vector3(0f, 0f, 3f), Quaternion.identity).GetComponent<BonusLife>();
+		coLife.Lifes = 1;
+		StageJobsTests.Frames(2);
+		Touch(coLife);
+		Assert.Equal(nLifes + 1, coStage.Lifes);
+	}
+
+	[Fact]
+	public void J13_WeaponUpgradeRaisesTheFireRateLevelUpToItsTop()
+	{
+		StageJobsTests.PlayStage(1);
+		WeaponPlayer coSingle = Player.singleton.GetWeaponOfType(eWeaponType.SingleShot);
+		int nLevel = coSingle.FireRateUpgradeLevel;
+		Touch(Put<BonusSingleShot>(eBonusType.WeaponSingleShoot));
+		Assert.Equal(nLevel + 1, coSingle.FireRateUpgradeLevel);
+		Assert.Equal(nLevel + 1, Player.singleton.GetWeaponOfType(eWeaponType.DoubleShot).FireRateUpgradeLevel);
+		int nTop = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal - 1;
+		for (int i = 0; i < nTop + 2; i++)
+		{
+			Touch(Put<BonusSingleShot>(eBonusType.WeaponSingleShoot));
+		}
+		Assert.Equal(nTop, coSingle.FireRateUpgradeLevel);
+	}
+
+	[Fact]
+	public void J13_MegaBombPickUpAddsAChargeUpToItsLimit()
+	{
+		StageJobsTests.PlayStage(1);
+		int nMax = TSingleton<GlobalGameData>.singleton._MaxNumCollectedMegaBomb;
+		SaveGame.CollectedNumMegaBomb = nMax - 1;
+		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
+		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
+		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
+		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
+	}
+
+	[Fact]
+	public void J13_LaserPickUpChargesTheLaserOnlyWhenTheShipHasOne()
+	{
+		StageJobsTests.PlayStage(1);
+		Touch(Put<BonusLaser>(eBonusType.WeaponLaser));
+		Assert.Equal(0, SaveGame.CollectedNumLaser);
+
+		StageJobsTests.PlayStage(1, () => SaveGame.UpgradeLevelLaserEnergy = 0, null);
+		int nCharges = SaveGame.CollectedNumLaser;
+		Touch(Put<BonusLaser>(eBonusType.WeaponLaser));
+		Assert.Equal(nCharges + 1, SaveGame.CollectedNumLaser);
+	}
+
+	[Fact]
+	public void J13_MagnetPickUpPullsTheStarsToTheShipAgain()
+	{
+		StageJobsTests.PlayStage(1, () => SaveGame.UpgradeLevelMagnet = 0, null);
+		ShipEquipment_Magnet coMagnet = UnityEngine.Object.FindObjectOfType<ShipEquipment_Magnet>();
+		Assert.NotNull(coMagnet);
+		EngineLoop.RunSeconds(4f);
+		Assert.False(coMagnet.IsActive);
+
+		// A star beside the ship stays there while the magnet is off.
+		BonusStar coStar = Put<BonusStar>(eBonusType.Star);
+		coStar.Position = Player.singleton.Position + new Vector3(3f, 0f, 0f);
+		StageJobsTests.Frames(15);
+		Assert.True(coStar.Position.x - Player.singleton.Position.x > 2.4f);
+
+		Touch(Put<BonusMagnet>(eBonusType.Magnet));
+		Assert.True(coMagnet.IsActive);
+		StageJobsTests.Frames(15);
+		Assert.True(!coStar.gameObject.activeInHierarchy || coStar.Position.x - Player.singleton.Position.x < 2f, "pulled: " + coStar.Position.x);
+	}
+
+	// A person to rescue where the ship is, built the way the host builds a scene's objects (inactive, its
+	// parts and inspector values, then switched on).
+	static Human PersonAtTheShip(int nPoints)
+	{
+		GameObject go = new GameObject("Human");
+		go.SetActive(false);
+		Human coHuman = go.AddComponent<Human>();
+		Host.Kit.Parts(coHuman, go, 1, 2);
+		// The drawn parts: the progress ring's mesh, the ring and the line to the ship.
+		coHuman.progressRing.gameObject.AddComponent<MeshFilter>();
+		coHuman.lineRenderer.gameObject.AddComponent<MeshFilter>();
+		go.AddComponent<AudioSource>();
+		coHuman._Human.gameObject.AddComponent<Animation>();
+		foreach (GameObject goDrawn in new[] { coHuman.progressRing.gameObject, coHuman.ring, coHuman.lineRenderer.gameObject, coHuman.TextBubble.gameObject })
+		{
+			if (!goDrawn.GetComponent<Renderer>())
+			{
+				goDrawn.AddComponent<MeshRenderer>().material = Host.Kit.NewMaterial("Human" + goDrawn.name);
+			}
+		}
+		coHuman.Points = nPoints;
+		coHuman.ignoreStats = false;
+		go.transform.position = Player.singleton.Position;
+		go.SetActive(true);
+		return coHuman;
+	}
+
+	[Fact]
+	public void J14_PersonRescuedWhenTheShipStaysNearCountsAndScores()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		int nPoints = coStage.Points;
+		Human coHuman = PersonAtTheShip(500);
+		for (int i = 0; i < 600 && coHuman; i++)
+		{
+			coHuman.transform.position = Player.singleton.Position;
+			StageJobsTests.Frames(1);
+		}
+		Assert.False(coHuman);
+		Assert.Equal(1, coStage._Stats_HumanRescued);
+		Assert.Equal(nPoints + 500, coStage.Points);
+	}
+
+	[Fact]
+	public void J15_LastLifeLostKeepsTheStarsAndTheNextButtonShowsTheGameOver()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Touch(Put<BonusStar>(eBonusType.Star));
+		coStage.Lifes = 1;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(5);
+		Assert.True(coStage.isGameOver());
+		Assert.Equal(nStars + 1, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(nStars + 1, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 0));
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Assert.True(coPanel._BtnNext.Visible);
+
+		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		TDialog coGameOver = TSingleton<DialogManager>.singleton.GetDialog("DialogGameOver");
+		for (int i = 0; i < 300 && !coGameOver.Visible; i++)
+		{
+			StageJobsTests.Frames(1);
+		}
+		Assert.True(coGameOver.Visible);
+	}
+
+	[Fact]
+	public void J15_StageEndReachedShowsTheSummaryWithTheHighScore()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		coStage.AddPoints(1234);
+		// The stage's end marker, which the camera has just reached.
+		coStage.LevelEnder = new GameObject("LevelEnder");
+		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
+		int nHiScore = 0;
+		Action<int> coHiScore = n => nHiScore = n;
+		DialogStageSummary.EventNewHiScore += coHiScore;
+		try
+		{
+			DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+			Assert.False(coPanel._BtnNext.Visible);
+			float fEnd = coStage.LevelEnder.transform.position.z;
+			for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
+			{
+				StageJobsTests.Frames(1);
+			}
+			Assert.True(coStage.isGameCompleted(), "camera " + GameCamera.singleton.Position.z + " end " + fEnd);
+			Assert.True(coPanel._BtnNext.Visible);
+			StageJobsTests.Press(coPanel, coPanel._BtnNext);
+			TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
+			for (int i = 0; i < 600 && !coSummary.Visible; i++)
+			{
+				StageJobsTests.Frames(1);
+			}
+			Assert.True(coSummary.Visible);
+			Assert.True(nHiScore >= 1234, "high score " + nHiScore);
+			Assert.Equal(nHiScore, PlayerPrefsWrapper.GetIntSecure(GameSettings.ShortSelectedStageName + "_HiS", 0));
+		}
+		finally
+		{
+			DialogStageSummary.EventNewHiScore -= coHiScore;
+		}
+	}
+}
