@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-sealed class GameRun : IDisposable
+class GameRun : IDisposable
 {
 	public readonly GameServer.Server Server = new GameServer.Server();
 

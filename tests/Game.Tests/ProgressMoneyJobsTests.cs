@@ -7,64 +7,21 @@ using Xunit;
 
 public class ProgressMoneyJobsTests
 {
-	// A run of the game from the host's first scene, on a fresh data folder, with the game-server stand-in.
-	sealed class Play : IDisposable
+	// A run of the game from the host's first scene (GameRun), as a player past the tutorial.
+	sealed class Play : GameRun
 	{
-		public GameServer.Server Server = new GameServer.Server();
-
-		public Play(bool bIntroPlayed = true, bool bSameData = false)
+		public Play(bool bIntroPlayed = true, bool bSameData = false) : base(!bSameData)
 		{
-			if (!bSameData)
-				TestGame.NewRun();
-			TestGame.Restart(typeof(SaveGame), typeof(GameInput));
 			SaveGame.IsIntroPlayed = bIntroPlayed;
-			SaveGame.ShowTutorial = (int)TutorialMode.Normal;	// a player past the tutorial
-			PluginSettings.Reset();
-			Host.Kit.Reset();
-			Server.Start();
-			EngineLoop.AddressMap.Clear();
-			foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
-				EngineLoop.AddressMap[strHost] = Server.BaseAddress;
-			EngineLoop.SceneBuilder = strScene => Host.Scenes.Build(strScene);
-			Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+			SaveGame.ShowTutorial = (int)TutorialMode.Normal;
 		}
 
-		public void Frames(int n)
+		// The stage selector is up, after the scene's first frames (its objects' Start).
+		public new DialogSelectStage Selector()
 		{
-			for (int i = 0; i < n; i++)
-			{
-				EngineLoop.Step();
-				Host.Kit.Tick();
-			}
-		}
-
-		// Frames until the condition holds (at most nMax).
-		public bool Until(Func<bool> bDone, int nMax = 3000)
-		{
-			for (int i = 0; i < nMax; i++)
-			{
-				if (bDone())
-					return true;
-				Frames(1);
-			}
-			return bDone();
-		}
-
-		// The stage selector is up.
-		public DialogSelectStage Selector()
-		{
-			DialogSelectStage coSelect = null;
-			Assert.True(Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible));
-			Frames(5);	// the scene's first frames (its objects' Start)
+			DialogSelectStage coSelect = base.Selector();
+			Frames(5);
 			return coSelect;
-		}
-
-		public void Dispose()
-		{
-			EngineLoop.Reset();
-			EngineLoop.SceneBuilder = null;
-			EngineLoop.AddressMap.Clear();
-			Server.Stop();
 		}
 	}
 
