@@ -105,7 +105,7 @@ namespace Host
 			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
 			Kit.Part<Hangar>(goSystem, "Hangar");
 			Upgrades(goSystem);
-			Kit.Part<CardsManager>(goSystem, "CardsManager")._AllCards = Prefabs.Cards;
+			CardsOf(goSystem);
 			Missions(goSystem);
 			Kit.Part<AchievementsManager>(goSystem, "AchievementsManager");
 			Kit.Part<QuestsManager>(goSystem, "QuestsManager");
@@ -117,6 +117,40 @@ namespace Host
 			Kit.Part<GiftsManager>(goSystem, "GiftsManager");
 			Kit.Part<Tournament>(goSystem, "Tournament");
 			Kit.Part<Promocje>(goSystem, "Promocje");
+		}
+
+		// The cards' manager: the cards and their icons, the icon that flies to the HUD when one is picked up,
+		// its sound, and the showcase of the new card after the stage.
+		static void CardsOf(GameObject goSystem)
+		{
+			CardsManager coCards = Kit.Part<CardsManager>(goSystem, "CardsManager");
+			coCards._AllCards = Prefabs.Cards;
+			coCards._CardIconss = new Sprite[Prefabs.Cards.Length];
+			for (int i = 0; i < coCards._CardIconss.Length; i++)
+			{
+				coCards._CardIconss[i] = Kit.Asset<Sprite>("CardIcon" + (i + 1));
+				coCards._CardIconss[i].texture = Kit.Asset<Texture2D>("CardIcons");
+				coCards._CardIconss[i].textureRect = new Rect(0f, 0f, 1f, 1f);
+			}
+			coCards._PrefabMovingCollectedCard = Kit.Prefab("MovingCollectedCard");
+			coCards._PrefabSfxCollecedCard = SfxPrefab("SfxCollectedCard");
+
+			// The showcase: its own camera, and the card that turns over on a swipe.
+			GameObject goShow = Kit.Prefab("ShowingCollectedCard");
+			CollectedCardIntro coIntro = goShow.AddComponent<CollectedCardIntro>();
+			coIntro._Camera = Kit.Part<Camera>(goShow, "Camera");
+			coIntro._MovingObject = Kit.Child(goShow, "Card").transform;
+			CollectedCardRotator coRotator = Kit.Part<CollectedCardRotator>(coIntro._MovingObject.gameObject, "Rotator");
+			coRotator.gameObject.AddComponent<AudioSource>();
+			coRotator._Card = Kit.Part<MeshRenderer>(coRotator.gameObject, "Face").gameObject;
+			coRotator._Frame = Kit.Part<MeshRenderer>(coRotator.gameObject, "Frame").gameObject;
+			coRotator._Rewers = Kit.Part<MeshRenderer>(coRotator.gameObject, "Rewers").gameObject;
+			coRotator._Icon = Kit.Part<MeshRenderer>(coRotator.gameObject, "Icon").gameObject;
+			coRotator._Label = LocalizedText(coRotator.gameObject, "Label");
+			coRotator._Trails = new Renderer[] { Kit.Part<MeshRenderer>(coRotator.gameObject, "Trail") };
+			coRotator._Camera = coIntro._Camera;
+			Kit.Leaves(coRotator, coRotator.gameObject);
+			coCards._PrefabShowingCollectedCard = goShow;
 		}
 
 		// The title: splash, "tap to start" and the loading icon.

@@ -184,6 +184,10 @@ public class BonusManager : MonoBehaviour
 			if (rnd >= TSingleton<GlobalGameData>.singleton._ShieldPowerupProbability * bonus_weak_multiplier2)
 				return;		}
 
+		// A card drops only once the cards manager picks one for this stage (a card lost with the ship drops again).
+		if (bonus == eBonusType.Card && !after_dead && !(TSingleton<CardsManager>.singleton.CheckIfCanSpawnCard(bonus_weak_multiplier2) && TSingleton<CardsManager>.singleton.CreateRandomCard(GameSettings.SelectedDifficulty)))
+			return;
+
         if (!bonus2weapon.ContainsKey(bonus))
         {            GameObject prefabToSpawn;
             if( bonus2prefab.TryGetValue(bonus, out prefabToSpawn) )

@@ -329,7 +329,7 @@ public class Hangar : TSingleton<Hangar>
 
     private void EvNewPlaneFromAd(string strLocation, bool bSuccess)
     {
-        if (strLocation == "AdsForShip")
+        if (strLocation == "AdsForShip" && bSuccess)
         {
             NumPlanesInHangar++; 
 

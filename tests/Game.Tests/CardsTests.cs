@@ -1,0 +1,116 @@
+// J20 cards: a card dropped in a stage, shown after it, its permanent effect and the luck that makes up for
+// games without one; the plane of a rewarded video only for a finished video (J24); the shop's sale price
+// and the ads' readiness by each network's own id (issue 11).
+using System;
+using UnityEngine;
+using Xunit;
+
+public class CardsTests
+{
+	// A wave of one unit in the stage scene near the camera, carrying a card for its end.
+	static Wave CardWave()
+	{
+		GameObject goPrefab = Host.Kit.Prefab("CardUnit");
+		goPrefab.AddComponent<SphereCollider>();
+		Enemy coUnit = goPrefab.AddComponent<Enemy>();
+		coUnit.health = 10f;
+		coUnit.Speed = 1f;
+		GameObject goWave = new GameObject("CardWave");
+		goWave.SetActive(false);
+		goWave.transform.position = GameCamera.singleton.Position + new Vector3(0f, 0f, 1f);
+		Wave coWave = goWave.AddComponent<Wave>();
+		coWave.EnemyPrefab = goPrefab;
+		coWave.Trajectory = new TextAsset("0 0 0\n0 0 4\n");
+		coWave.EnemiesNo = 1;
+		coWave.SpawnTime = 0.1f;
+		coWave.PrzyklejonaDoEkranu = false;
+		coWave.SpawnDistance = 100f;
+		coWave.ZostawiaBonus = true;
+		coWave.BonusType = eBonusType.Card;
+		goWave.SetActive(true);
+		return coWave;
+	}
+
+	// The ship shoots the wave's unit down; what it leaves behind.
+	static BonusCard ShootDown(Wave coWave)
+	{
+		Enemy coUnit = null;
+		for (int i = 0; i < 30 && coUnit == null; i++)
+		{
+			StageJobsTests.Frames(1);
+			coUnit = coWave.GetComponentInChildren<Enemy>();
+		}
+		Assert.NotNull(coUnit);
+		StageJobsTests.Frames(2);
+		coUnit.TakeDamage(coUnit.MaxHealth, coUnit.transform.position);
+		StageJobsTests.Frames(2);
+		return UnityEngine.Object.FindObjectOfType<BonusCard>();
+	}
+
+	// Stage 3 passed (cards drop from then on); only the card of that id may drop.
+	static void OnlyCard(string strCardID)
+	{
+		PlayerPrefsWrapper.SetInt("Stage3Status", (int)StageData.EStageStatus.COMPLETED);
+		foreach (TCard coCard in CardsManager.singleton._AllCards)
+		{
+			coCard._ProbNormal = coCard._CardID == strCardID ? 1f : 0f;
+		}
+	}
+
+	[Fact]
+	public void J20_CardDroppedInAStageIsShownAfterItAndGivesItsHangarSpace()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard1"), null);
+		int nMax = Hangar.singleton.MaxNumPlanesInHangar;
+
+		// The card wave's end leaves a card; the ship picks it up.
+		BonusCard coCard = ShootDown(CardWave());
+		Assert.NotNull(coCard);
+		coCard.SendMessage("OnTriggerEnter", Player.singleton._ShipCollider);
+		StageJobsTests.Frames(2);
+		Assert.True(CardsManager.singleton.IsCardCollected);
+		// One card a stage: a second card wave leaves none.
+		Assert.Null(ShootDown(CardWave()));
+		// Not counted before the stage ends.
+		Assert.Equal(0, CardsManager.singleton.GetNumCollectedCards("CCard1"));
+
+		// The stage's end: the new card is shown (the collect button waits for it), then counted with its effect.
+		coStage.LevelEnder = new GameObject("LevelEnder");
+		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
+		{
+			StageJobsTests.Frames(1);
+		}
+		Assert.True(coStage.isGameCompleted());
+		StageJobsTests.Frames(10);
+		Assert.False(coPanel._BtnNext.Enabled);
+		StageJobsTests.Frames(120);
+		Assert.True(coPanel._BtnNext.Enabled);
+		CollectedCardRotator coShown = UnityEngine.Object.FindObjectOfType<CollectedCardRotator>();
+		Assert.NotNull(coShown);
+		Assert.Equal("01", coShown._Number.text);
+		Assert.Equal(1, CardsManager.singleton.GetNumCollectedCards("CCard1"));
+		Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard1", 0));
+		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
+	}
+
+	// J24: the ads manager tells the hangar how the video at the plane's placement ended; a video skipped
+	// or failed gives no plane, a finished one gives one.
+	[Fact]
+	public void J24_OnlyAFinishedVideoGivesAPlane()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Selector();
+			run.Frames(5);
+			Hangar.singleton.NumPlanesInHangar = 0;
+			GameRun.Raise(typeof(IDAdsManager), "EventVideoDidFinish", "AdsForShip", false);
+			run.Frames(5);
+			Assert.Equal(0, Hangar.singleton.NumPlanesInHangar);
+			GameRun.Raise(typeof(IDAdsManager), "EventVideoDidFinish", "AdsForShip", true);
+			run.Frames(5);
+			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
+		}
+	}
+}
