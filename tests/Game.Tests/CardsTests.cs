@@ -113,4 +113,60 @@ public class CardsTests
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 		}
 	}
+
+	// A game of the cards' point of view: it starts (the start button), then ends by game over or by the end
+	// reached, as the stage tells it.
+	static void Game(string strEnd)
+	{
+		GameRun.Raise(typeof(DialogSelectStage), "EventBtnStartStagePressed");
+		GameRun.Raise(typeof(Stage), strEnd);
+	}
+
+	// The luck counters as the game keeps them across runs (written when it quits).
+	static void AssertLuck(int nGamesWithoutCard, float fBoxLuck, float fBadLuck)
+	{
+		Application.Quit();
+		Assert.Equal(nGamesWithoutCard, PlayerPrefsWrapper.GetIntSecure("NGWC"));
+		Assert.Equal(fBoxLuck, PlayerPrefsWrapper.GetFloatSecure("ELFGWC"), 4);
+		Assert.Equal(fBadLuck, PlayerPrefsWrapper.GetFloatSecure("ELFBL"), 4);
+	}
+
+	// The luck compensation: a pick that finds no card raises the luck of the next; each game without a
+	// card (once stage 3 is passed) raises the chance of a drop; after the most games without one a card
+	// is sure, and a card resets the luck.
+	[Fact]
+	public void Rule_LuckMakesUpForGamesWithoutACard()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Selector();
+			run.Frames(5);
+			CardsManager coCards = CardsManager.singleton;
+
+			// Stage 3 not passed: no card, and games are not counted.
+			Game("EventGameOver");
+			Assert.False(coCards.CheckIfCanSpawnCard(1f));
+			AssertLuck(0, 0f, 0f);
+
+			// Only a card that almost never drops; a card is sure after three games without one.
+			OnlyCard("CCard1");
+			coCards._AllCards[0]._ProbNormal = 1e-7f;
+			coCards._MaxNumGamesWithoutCard = 3;
+			GameRun.Raise(typeof(DialogSelectStage), "EventBtnStartStagePressed");
+			Assert.False(coCards.CreateRandomCard(EGameDifficulty.Default));
+			GameRun.Raise(typeof(Stage), "EventGameOver");
+			AssertLuck(1, 0.005f, 0.1f);
+			Game("EventGameCompleted");
+			Game("EventGameOver");
+			AssertLuck(3, 0.015f, 0.1f);
+
+			GameRun.Raise(typeof(DialogSelectStage), "EventBtnStartStagePressed");
+			Assert.True(coCards.CheckIfCanSpawnCard(0f));
+			Assert.True(coCards.CreateRandomCard(EGameDifficulty.Default));
+			// One card a game; the game that gave one is not counted.
+			Assert.False(coCards.CheckIfCanSpawnCard(1f));
+			GameRun.Raise(typeof(Stage), "EventGameOver");
+			AssertLuck(0, 0f, 0f);
+		}
+	}
 }
