@@ -169,4 +169,87 @@ public class CardsTests
 			AssertLuck(0, 0f, 0f);
 		}
 	}
+
+	// A tap on the dialog's button of that name (the dialog hands a pressed button on by its name).
+	static void Tap(TDialog coDialog, string strButton)
+	{
+		GameObject go = new GameObject(strButton);
+		go.transform.parent = coDialog.transform;
+		coDialog.GetType().GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(coDialog, new object[] { go.AddComponent<TDialogComponent>(), 0, null });
+	}
+
+	// Issue 11: in a sale the struck-through price is twice the price shown, for the level the slot shows
+	// (its points and the extra ones), whether the player can pay it or not.
+	[Fact]
+	public void J08_SalePriceBeforeTheSaleIsTwiceThePriceShown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			DialogSelectStage coSelect = run.Selector();
+			run.Frames(5);
+			SaveGame.UpgradeLevelLaserEnergy = 0;
+			SaveGame.CurrentNumCollectedStars = 1000;
+			Promocje.singleton.DiscountAll = true;
+			Tap(coSelect, "BtnSHOP");
+			DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
+			Assert.True(run.Until(() => coShop.Visible));
+			ShopSlot coLaser = Array.Find(coShop._Slots, s => s._UpgradeName == "Laser");
+
+			coLaser.AddExtraPoint(1000);
+			int nShown = coLaser.GetUpgradePrice(1);
+			Assert.NotEqual(coLaser.GetUpgradePrice(0), nShown);
+			Assert.Equal(nShown.ToString(), coLaser._TextPriceOn.text);
+			Assert.Equal((nShown * 2).ToString(), coLaser._PriceBeforeSale.text);
+
+			// Too few stars: the same prices, the button off.
+			coLaser.UpdateSlot(0);
+			Assert.False(coLaser._BtnPlus.Enabled);
+			Assert.Equal(nShown.ToString(), coLaser._TextPriceOn.text);
+			Assert.Equal((nShown * 2).ToString(), coLaser._PriceBeforeSale.text);
+		}
+	}
+
+	// A network whose ad is ready under one ad id alone (a network keeps an ad for each of its ids).
+	class OneIdNetwork : IDAdsAdapter
+	{
+		public string m_strReadyID;
+
+		public override bool IsInterstitialReady(string location = "")
+		{
+			return location == m_strReadyID;
+		}
+	}
+
+	// A placement that picks its network at random, all the weight on the first.
+	const string TWO_NETWORKS_CONFIG = "{\"Locations\":[" +
+		"{\"Name\":\"TwoNetworks\",\"RefreshTime\":0,\"Banner\":false,\"ManualInit\":false,\"RandomAdapter\":true,\"AdsLimit\":0,\"HoursToRestoreAds\":0," +
+		"\"Adapters\":[{\"Name\":\"Chartboost\",\"Id\":\"first\",\"Prio\":1},{\"Name\":\"AdMob\",\"Id\":\"second\",\"Prio\":0}]}],\"AdsVersion\":3}";
+
+	// Issue 11: the first network picked has no ad; the next one is asked with its own ad id, and its ad
+	// is shown there.
+	[Fact]
+	public void J24_AdOfTheNextNetworkFoundByItsOwnId()
+	{
+		using (GameRun run = new GameRun(true, d => d.SetFile(GameServer.Server.AdsConfigFilePath, TWO_NETWORKS_CONFIG)))
+		{
+			Assert.True(run.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
+		}
+		using (GameRun run = new GameRun(false))
+		{
+			run.Selector();
+			IDAdsManager.AdsEnabled = true;
+			IDAdsManager.AdsLocation coPlacement = Array.Find(IDAdsManager.singleton._AdsLocations, l => l._LocationName == "TwoNetworks");
+			OneIdNetwork coFirst = new GameObject("First").AddComponent<OneIdNetwork>();
+			OneIdNetwork coSecond = new GameObject("Second").AddComponent<OneIdNetwork>();
+			coSecond.m_strReadyID = "second";
+			coPlacement._Adapters[0].Adapter = coFirst;
+			coPlacement._Adapters[1].Adapter = coSecond;
+			coPlacement._ActiveInterstitialAdapter = null;
+
+			Assert.True(IDAdsManager.IsAdvertAvailable("TwoNetworks"));
+			Assert.Same(coSecond, coPlacement._ActiveInterstitialAdapter);
+			Assert.Equal("second", coPlacement._ActiveInterstitialAdID);
+		}
+	}
 }
