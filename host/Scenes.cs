@@ -40,6 +40,10 @@ namespace Host
 			{
 				Intro();
 			}
+			else if (strName == "Bestiary")
+			{
+				Album();
+			}
 			else if (strName.StartsWith("Stage_"))
 			{
 				StageScene(strName, true);
@@ -151,6 +155,29 @@ namespace Host
 			coRotator._Camera = coIntro._Camera;
 			Kit.Leaves(coRotator, coRotator.gameObject);
 			coCards._PrefabShowingCollectedCard = goShow;
+		}
+
+		// The card album: a place for each card (a card owned shows its face), its cameras, arrows, back button and fade.
+		static void Album()
+		{
+			GameObject goAlbum = Kit.Root("Bestiary");
+			BestiaryLandscape coAlbum = goAlbum.AddComponent<BestiaryLandscape>();
+			coAlbum.DistanceXZoom0 = 2f;
+			coAlbum.DistanceYZoom0 = 3f;
+			coAlbum.DistanceYZoom2 = 8f;
+			coAlbum._UpArrow = Kit.Part<MeshRenderer>(goAlbum, "UpArrow").gameObject;
+			coAlbum._DownArrow = Kit.Part<MeshRenderer>(goAlbum, "DownArrow").gameObject;
+			coAlbum._Fader = Kit.Part<MeshRenderer>(goAlbum, "Fader").gameObject;
+			coAlbum._BackButton = Kit.Part<BoxCollider>(goAlbum, "BackButton").gameObject;
+			coAlbum._SelectorPrefab = Kit.Prefab("BestiarySelector");
+			coAlbum._SelectorPrefab.AddComponent<BestiarySelector>();
+
+			GameObject goCard = Kit.Prefab("EmptyCardZoom0");
+			BestiaryCard coCard = goCard.AddComponent<BestiaryCard>();
+			coCard._Label = LocalizedText(goCard, "Label");
+			Kit.Leaves(coCard, goCard);
+			coAlbum.EmptyCardZoom0 = goCard;
+			Kit.Parts(coAlbum, goAlbum, 1, 0);
 		}
 
 		// The title: splash, "tap to start" and the loading icon.

@@ -170,6 +170,36 @@ public class CardsTests
 		}
 	}
 
+	// J20: the album opened from the selector shows the cards the player owns (kept from earlier games), each
+	// with its count; a card not owned shows only its number.
+	[Fact]
+	public void J20_AlbumShowsTheCardsOwned()
+	{
+		using (GameRun run = new GameRun())
+		{
+			PlayerPrefsWrapper.SetIntSecure("CCard1", 1);
+			PlayerPrefsWrapper.SetIntSecure("CCard5", 2);
+			DialogSelectStage coSelect = run.Selector();
+			run.Frames(5);
+			Assert.True(coSelect._BtnBestiary.Visible);
+			Tap(coSelect, "BtnBestiary");
+			Assert.True(run.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
+			run.Frames(5);
+
+			BestiaryCard[] vCards = UnityEngine.Object.FindObjectsOfType<BestiaryCard>();
+			Assert.Equal(24, vCards.Length);
+			BestiaryCard coFirst = Array.Find(vCards, c => c._Number.text == "01");
+			BestiaryCard coFifth = Array.Find(vCards, c => c._Number.text == "05");
+			BestiaryCard coSecond = Array.Find(vCards, c => c._Number.text == "02");
+			Assert.True(coFirst._Card.enabled);
+			Assert.Equal("01", coFirst._CardsNo.text);
+			Assert.True(coFifth._Card.enabled);
+			Assert.Equal("02", coFifth._CardsNo.text);
+			Assert.True(coFifth._BackgroundMulti1.enabled);
+			Assert.False(coSecond._Card.enabled);
+		}
+	}
+
 	// A tap on the dialog's button of that name (the dialog hands a pressed button on by its name).
 	static void Tap(TDialog coDialog, string strButton)
 	{
