@@ -71,6 +71,11 @@ public class CardsTests
 		Assert.True(CardsManager.singleton.IsCardCollected);
 		// One card a stage: a second card wave leaves none.
 		Assert.Null(ShootDown(CardWave()));
+		// The ship shot down with the card: the card drops again where the ship was.
+		coStage.Lifes = 2;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(5);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BonusCard>());
 		// Not counted before the stage ends.
 		Assert.Equal(0, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 
