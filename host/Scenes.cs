@@ -536,7 +536,8 @@ namespace Host
 		static readonly Dictionary<Type, string[]> BUTTONS = new Dictionary<Type, string[]>
 		{
 			{ typeof(DialogQuitStage), new[] { "BtnResume", "BtnRestart", "BtnMainMenu", "BtnQuit" } },
-			{ typeof(DialogStageSummary), new[] { "BtnNext" } }
+			{ typeof(DialogStageSummary), new[] { "BtnNext" } },
+			{ typeof(DialogNewVersion), new[] { "BtnOk" } }
 		};
 
 		static readonly Type[] SELF_HIDING =
@@ -601,7 +602,8 @@ namespace Host
 			new KeyValuePair<string, Type>("DialogTournamentGC", typeof(DialogMobileTournamentGC)),
 			new KeyValuePair<string, Type>("DialogMobileAddFriend", typeof(DialogMobileAddFriend)),
 			new KeyValuePair<string, Type>("DialogMobileSelectAvatar", typeof(DialogMobileSelectAvatar)),
-			new KeyValuePair<string, Type>("DialogMobileRetrieveIDId", typeof(DialogMobileRetrieveIDId))
+			new KeyValuePair<string, Type>("DialogMobileRetrieveIDId", typeof(DialogMobileRetrieveIDId)),
+			new KeyValuePair<string, Type>("DialogNewVersion", typeof(DialogNewVersion))
 		};
 
 		// A dialog of the scene, under the dialog manager: it fades in and out with its whole object.

@@ -115,6 +115,7 @@ public class IDEtceteraWrapperAndroid
 
 	public static void AskForReview( int nLaunchAppCount, float fHoursUntilFirstPrompt, float fHoursBetweenPrompts, string strTitle, string strMessage, string striTunesAppId, bool bIsAmazonAppStore )
 	{
+		Prime31.EtceteraAndroid.askForReview( nLaunchAppCount, (int)fHoursUntilFirstPrompt, (int)fHoursBetweenPrompts, strTitle, strMessage, bIsAmazonAppStore );
 	}
 
 	public static void AskForReview( string strTitle, string strMessage, string striTunesAppId, bool bIsAmazonAppStore )

@@ -1,6 +1,6 @@
 // Stands in for the Prime31 Etcetera plugin for Android (EtceteraAndroid): native alerts, toasts,
-// dialogs, sharing, notifications and permissions. An alert answers with its first button on the
-// next frame, permissions are granted, other calls are logged.
+// dialogs, sharing, notifications, permissions and the review prompt. An alert answers with its first
+// button on the next frame, permissions are granted, other calls are logged.
 using UnityEngine;
 
 namespace Prime31
@@ -35,6 +35,12 @@ namespace Prime31
 		static void AnswerAlert(string button)
 		{
 			PluginFrame.Post(() => EtceteraAndroidManager.RaiseAlertButtonClicked(button));
+		}
+
+		// The store's review prompt; the plugin itself counts launches and hours before it shows.
+		public static void askForReview(int launchesUntilPrompt, int hoursUntilFirstPrompt, int hoursBetweenPrompts, string title, string message, bool isAmazonAppStore)
+		{
+			Log("review prompt \"" + title + "\": " + message + " (after " + launchesUntilPrompt + " launches, " + hoursUntilFirstPrompt + " h, then every " + hoursBetweenPrompts + " h)");
 		}
 
 		public static void showToast(string text, bool useShortDuration)

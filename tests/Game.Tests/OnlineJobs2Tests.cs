@@ -1,0 +1,128 @@
+// Online jobs, what issue 15 left: J31 the new version notice, J32 the review prompt; through the scenes the
+// host builds (GameRun), as a player past the tutorial.
+using System;
+using System.Reflection;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class OnlineJobs2Tests
+{
+	// A run of the game from the host's first scene, past the tutorial (the selector's normal mode).
+	sealed class Play : GameRun
+	{
+		public Play(bool bNewData, Action<Store> coServerData = null) : base(bNewData, coServerData)
+		{
+			SaveGame.ShowTutorial = (int)TutorialMode.Normal;
+		}
+
+		// The stage selector is up, after the scene's first frames (its objects' Start hides its dialogs).
+		public new DialogSelectStage Selector()
+		{
+			DialogSelectStage coSelect = base.Selector();
+			Frames(5);
+			return coSelect;
+		}
+	}
+
+	// The server tells of a game version newer than the player's (SystemVersion._SystemVersion 1.1).
+	static void NewVersionOnServer(Store coData)
+	{
+		coData.VersionGame = "2.5";
+		coData.VersionNews = "1.1";
+		coData.NewsData = "Big update";
+	}
+
+	// The version notice of the scene, once it is shown (null before).
+	static DialogNewVersion Notice()
+	{
+		DialogNewVersion co = UnityEngine.Object.FindObjectOfType<DialogNewVersion>();
+		return co != null && co.Visible ? co : null;
+	}
+
+	// The player taps the dialog's button of that name.
+	static void Press(TDialog coDialog, string strButton)
+	{
+		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
+		Assert.NotNull(coButton);
+		typeof(TDialog).GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+
+	// What the game's log says while the action runs (the plugin stand-ins log their native calls).
+	static string LogOf(Action coAction)
+	{
+		System.IO.TextWriter coOut = Console.Out;
+		System.IO.StringWriter coLog = new System.IO.StringWriter();
+		Console.SetOut(coLog);
+		try
+		{
+			coAction();
+		}
+		finally
+		{
+			Console.SetOut(coOut);
+		}
+		return coLog.ToString();
+	}
+
+	// ---------------------------------------------------------------- J31 version notice
+
+	// A newer version on the server: the selector shows the notice with the server's text; closed, it does
+	// not come again at the next start for the same version.
+	[Fact]
+	public void J31_NewVersionNotice_ShownOnce()
+	{
+		using (Play run = new Play(true, NewVersionOnServer))
+		{
+			run.Selector();
+			DialogNewVersion coNotice = null;
+			Assert.True(run.Until(() => (coNotice = Notice()) != null, 300), "notice shown");
+			Assert.Equal("Big update", coNotice._TextNews.text);
+			Press(coNotice, "BtnOk");
+			run.Frames(30);
+			Assert.Null(Notice());
+		}
+		using (Play run = new Play(false, NewVersionOnServer))
+		{
+			run.Selector();
+			run.Frames(120);
+			Assert.True(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
+			Assert.Null(Notice());
+		}
+	}
+
+	// With the server down the version is not known: no notice, nothing marked as shown.
+	[Fact]
+	public void J31_ServerDown_NoNotice()
+	{
+		using (Play run = new Play(true, NewVersionOnServer))
+		{
+			EngineLoop.AddressMap.Clear();
+			run.Selector();
+			run.Frames(120);
+			Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
+			Assert.Null(Notice());
+			Assert.False(TSingleton<SystemVersion>.singleton.GetDidShowGameVersion(2.5f));
+		}
+	}
+
+	// ---------------------------------------------------------------- J32 review prompt
+
+	// A mission completed on a later stage asks for a review (AskForReviewActivated 2): the selector hands
+	// the prompt to the native plugin once; after that it is only kept asked (1), with no new prompt.
+	[Fact]
+	public void J32_ReviewPromptOnce()
+	{
+		using (Play run = new Play(true))
+		{
+			DialogSelectStage coSelect = run.Selector();
+			DialogSelectStage.AskForReviewActivated = 2;
+			string strLog = LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
+			Assert.Contains("EtceteraAndroid: review prompt", strLog);
+			Assert.Equal(1, DialogSelectStage.AskForReviewActivated);
+
+			strLog = LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
+			Assert.DoesNotContain("review prompt", strLog);
+		}
+	}
+}
