@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Host
 {
-	static class Scenes
+	static partial class Scenes
 	{
 		// The first scene of the build.
 		public const string FIRST_SCENE = "Loader";
@@ -39,6 +39,10 @@ namespace Host
 			else if (strName == "Stage_0")
 			{
 				Intro();
+			}
+			else if (strName.StartsWith("Stage_Bonus"))
+			{
+				BonusStage(strName);
 			}
 			else if (strName.StartsWith("Stage_"))
 			{
@@ -269,6 +273,7 @@ namespace Host
 			public Stage Stage;
 			public GameCamera Camera;
 			public GameObject GUI;
+			public GameObject Waves;
 		}
 
 		// A stage: the stage with its camera rig and waves, the game panel and (but in the intro) the selector,
@@ -284,7 +289,7 @@ namespace Host
 			Kit.Leaves(coParts.Stage, goStage);
 			coParts.Stage.LevelEnder = null;
 
-			Kit.Root("Wave");
+			coParts.Waves = Kit.Root("Wave");
 
 			// The stage's own managers: camera effects, bullet pools, music, wind.
 			GameObject goManagers = Kit.Root("StageManagers");
@@ -319,6 +324,7 @@ namespace Host
 			if (bSelector)
 			{
 				Selector(coParts.GUI);
+				Radio(coParts);
 			}
 			return coParts;
 		}
@@ -680,7 +686,7 @@ namespace Host
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
 			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
-			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
 			"ID_STATS_UNITS_DESTROYED", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"

@@ -1,0 +1,254 @@
+// The jobs of a stage, fourth part (J17, J19): the bonus stage with its time bomb and endless loop, and the
+// radio messages of the story characters; stages reached as the player reaches them, the test plays the
+// physics part.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class StageJobs4Tests
+{
+	// The bonus stage as the player reaches it: bonus stage 1 (opened earlier) picked in the selector and
+	// started; the pause dialog's restart loads the picked stage's own scene, whose selector starts it
+	// again. coTune sets the bomb's inspector values before the start.
+	static Stage PlayBonusStage(Action<TimeBomb> coTune)
+	{
+		StageJobsTests.PlayStage(1, PickBonusStage, null);
+		Assert.True(GameSettings.IsSelectedBonusStage);
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		coPanel._BtnPause.name = "BtnQuit";	// the scene's name of the pause button
+		StageJobsTests.Press(coPanel, coPanel._BtnPause);
+		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
+		Until(() => coPause.Visible, 300);
+		StageJobsTests.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
+		Until(() => Application.loadedLevelName == "Stage_Bonus1", 600);
+		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
+		Assert.NotNull(coBomb);
+		if (coTune != null)
+		{
+			coTune(coBomb);
+		}
+		StartFromTheSelector();
+		return Stage.singleton;
+	}
+
+	// The selector of the scene just loaded: its start button, the news, then the equipment dialog's close
+	// button starts the stage.
+	static void StartFromTheSelector()
+	{
+		DialogSelectStage coSelect = null;
+		Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 600);
+		StageJobsTests.Frames(60);
+		coSelect._BtnStartStage.name = "BtnGO";
+		StageJobsTests.Press(coSelect, coSelect._BtnStartStage);
+		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
+		Until(() => coEquip.Visible, 600);
+		StageJobsTests.Frames(30);
+		StageJobsTests.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
+		Until(() => Stage.singleton.isStarted(), 300);
+	}
+
+	// Bonus stage 1, opened earlier, was the player's last pick (the selector starts on it).
+	static void PickBonusStage()
+	{
+		PlayerPrefsWrapper.SetInt(GameSettings.GetStageStatusPrefix(GameSettings.EStageType.BONUS) + "1Status", 1);
+		GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
+		GameSettings.SelectedStage = 1;
+	}
+
+	static void Until(Func<bool> bDone, int nMax)
+	{
+		for (int i = 0; i < nMax && !bDone(); i++)
+		{
+			StageJobsTests.Frames(1);
+		}
+		Assert.True(bDone());
+	}
+
+	// The bomb set to go off after six seconds, its alarm at three.
+	static void ShortFuse(TimeBomb coBomb)
+	{
+		coBomb._DetonationTime = 6f;
+		coBomb._AlarmTime = 3f;
+		coBomb._MusicFadeOutTime = 4f;
+	}
+
+	[Fact]
+	public void J17_TimeBombCountsDownSoundsItsAlarmAndItsBlastEndsTheStage()
+	{
+		Stage coStage = PlayBonusStage(ShortFuse);
+		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Assert.Equal("00:06", coPanel._TimeBombCounter.text);
+
+		// The ship flown in: the bomb's bar shows, seconds have gone, no alarm yet.
+		Until(() => Player.singleton.IsFlying, 300);
+		Assert.True(coPanel._TimeBombBar.activeSelf);
+		Assert.InRange(Seconds(coPanel), 3, 5);
+		Assert.False(coBomb._AlarmSequence.activeSelf);
+		Assert.Equal(coBomb._FontColor, coPanel._TimeBombCounter.color);
+
+		// The last three seconds: the alarm goes and the counter turns red.
+		Until(() => coBomb._AlarmSequence.activeSelf, 90);
+		Assert.InRange(Seconds(coPanel), 0, 3);
+		Assert.Equal(coBomb._AlarmFontColor, coPanel._TimeBombCounter.color);
+		Assert.False(coBomb._DetonationSequence.activeSelf);
+
+		// Run out: the bomb goes off, its blast destroys the ship, the last life: game over.
+		Until(() => coBomb._DetonationSequence.activeSelf, 120);
+		Assert.Equal("00:00", coPanel._TimeBombCounter.text);
+		Until(() => coStage.isGameOver(), 30);
+		Assert.Equal(0, coStage.Lifes);
+		Assert.False(Player.singleton.gameObject.activeSelf);
+	}
+
+	// The seconds the bomb's counter shows.
+	static int Seconds(DialogGamePanel coPanel)
+	{
+		return int.Parse(coPanel._TimeBombCounter.text.Substring(3));
+	}
+
+	// The units of the stage's waves that are in play.
+	static Enemy[] Units()
+	{
+		return (Enemy[])UnityEngine.Object.FindObjectsOfType(typeof(Enemy));
+	}
+
+	[Fact]
+	public void J17_AllUnitsDestroyedBeforeTheBlastCompleteTheStageAndStopTheBomb()
+	{
+		Stage coStage = PlayBonusStage(ShortFuse);
+		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Until(() => Units().Length == coStage._Stats_UnitsTotal, 90);
+		Assert.Equal(4, coStage._Stats_UnitsTotal);
+		StageJobsTests.Frames(10);
+		foreach (Enemy coUnit in Units())
+		{
+			Assert.False(coStage.isGameCompleted());
+			coUnit.TakeDamage(coUnit.MaxHealth, coUnit.transform.position);
+		}
+		StageJobsTests.Frames(1);
+		Assert.True(coStage.isGameCompleted());
+		string strLeft = coPanel._TimeBombCounter.text;
+
+		// The bomb's time passes: it stays still and never goes off; the ship keeps its life.
+		StageJobsTests.Frames(240);
+		Assert.Equal(strLeft, coPanel._TimeBombCounter.text);
+		Assert.False(coBomb._DetonationSequence.activeSelf);
+		Assert.False(coStage.isGameOver());
+		Assert.Equal(1, coStage.Lifes);
+		Assert.True(Player.singleton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void J17_EndlessLoopBringsTheWavesRoundAgainAndEachLapHardensTheStage()
+	{
+		Stage coStage = PlayBonusStage(null);
+		Wave coWave = GameObject.Find("Wave0").GetComponent<Wave>();
+		float fWaveZ = coWave.transform.position.z;
+		float fLoop = UnityEngine.Object.FindObjectOfType<MapLooper>().GetEndlessStageLength();
+		float fDurability = coStage._DurabilityMultiplierNormal;
+		int nLaps = 0;
+		Action coLap = () => nLaps++;
+		Stage.EventEndlessLap += coLap;
+		try
+		{
+			Until(() => coWave.GetComponentInChildren<Enemy>() != null, 90);
+			Enemy coFirstPass = coWave.GetComponentInChildren<Enemy>();
+			Until(() => nLaps > 0, 600);
+			Assert.Equal(fDurability + 1f, coStage._DurabilityMultiplierNormal);
+
+			// The wave left far behind the camera comes round ahead again, its units gone, and spawns anew.
+			Until(() => coWave.transform.position.z > fWaveZ, 600);
+			Assert.Equal(fWaveZ + fLoop, coWave.transform.position.z, 3);
+			StageJobsTests.Frames(1);
+			Assert.False(coFirstPass);
+			Until(() => coWave.GetComponentInChildren<Enemy>() != null, 300);
+		}
+		finally
+		{
+			Stage.EventEndlessLap -= coLap;
+		}
+	}
+
+	// The words of a message as the text table holds them.
+	static string Words(string strTextID)
+	{
+		return LocalizationManager.singleton.GetText(strTextID);
+	}
+
+	static string Face(RadioAvatarManager coRadio)
+	{
+		return coRadio._FaceRenderer.material.GetTexture("_MainTex").name;
+	}
+
+	[Fact]
+	public void J19_RadioMessagesAtTheirDistancesShowTheFaceAndWordsOneAfterTheOtherThenGoAway()
+	{
+		// The stage's first message is reached as the ship flies in: the girl, her face and her words
+		// written out a letter at a time.
+		StageJobsTests.PlayStage(1);
+		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
+		TextMesh coGirlText = coRadio._TextMeshes[(int)RadioAvatarData.ERadioPerson.GIRL];
+		TextMesh coBossText = coRadio._TextMeshes[(int)RadioAvatarData.ERadioPerson.BOSS];
+		Assert.True(coRadio.IsShowing);
+		Assert.True(coRadio._FaceRenderer.enabled);
+		Assert.StartsWith("Girl_", Face(coRadio));
+		Until(() => coGirlText.text.Length > 0, 60);
+		Assert.StartsWith(coGirlText.text, Words("ID_RADIO_GIRL_01"));
+		Until(() => coGirlText.text == Words("ID_RADIO_GIRL_01"), 120);
+
+		// The boss's message, reached while she spoke, waits until hers is over, then follows.
+		Assert.Equal("", coBossText.text);
+		Until(() => coBossText.text == Words("ID_RADIO_BOSS_01"), 240);
+		Assert.StartsWith("Bad_", Face(coRadio));
+
+		// Over: the radio goes away, and nothing more comes (each trigger fired once).
+		Until(() => !coRadio.IsShowing, 240);
+		Assert.False(coRadio._FaceRenderer.enabled);
+		StageJobsTests.Frames(150);
+		Assert.False(coRadio.IsShowing);
+	}
+
+	[Fact]
+	public void J19_AMessageShownOnceIsNotShownAgainWhenTheStageIsPlayedAgain()
+	{
+		StageJobsTests.PlayStage(1);
+		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
+		Until(() => !coRadio.IsShowing, 600);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("ID_RADIO_GIRL_01" + GameSettings.SelectedDifficulty, 0));
+
+		// The pause dialog's restart: the same stage again, the camera passes the same distances.
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		coPanel._BtnPause.name = "BtnQuit";
+		StageJobsTests.Press(coPanel, coPanel._BtnPause);
+		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
+		Until(() => coPause.Visible, 300);
+		StageJobsTests.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
+		RadioAvatarManager coAgain = null;
+		Until(() => (coAgain = RadioAvatarManager.singleton) != coRadio && coAgain != null, 600);
+		StartFromTheSelector();
+		float fCamera = GameCamera.CameraPosition.z;
+		StageJobsTests.Frames(90);
+		Assert.True(GameCamera.CameraPosition.z > fCamera + 1f);
+		Assert.False(coAgain.IsShowing);
+		Assert.Equal("", coAgain._TextMeshes[0].text);
+	}
+
+	[Fact]
+	public void J19_GameOverWhileAMessageShowsBreaksItOffAndDropsTheNext()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
+		Assert.True(coRadio.IsShowing);
+		coStage.Lifes = 1;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(1);
+		Assert.True(coStage.isGameOver());
+		Assert.True(coRadio._InterruptAudio.isPlaying);
+		Until(() => !coRadio.IsShowing, 60);
+		StageJobsTests.Frames(150);
+		Assert.False(coRadio.IsShowing);
+		Assert.Equal("", coRadio._TextMeshes[(int)RadioAvatarData.ERadioPerson.BOSS].text);
+	}
+}
