@@ -107,6 +107,28 @@ public class StageJobs4Tests
 		return int.Parse(coPanel._TimeBombCounter.text.Substring(3));
 	}
 
+	[Fact]
+	public void J17_BombWithoutAnAlarmSequenceStillTurnsRedAndGoesOff()
+	{
+		int nAlarms = 0;
+		Action coAlarm = () => nAlarms++;
+		TimeBomb.EventAlarmActivated += coAlarm;
+		try
+		{
+			Stage coStage = PlayBonusStage(coBomb => { ShortFuse(coBomb); coBomb._AlarmSequence = null; });
+			DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+			TimeBomb coTimeBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
+			Until(() => coPanel._TimeBombCounter.color.Equals(coTimeBomb._AlarmFontColor), 240);
+			Until(() => coStage.isGameOver(), 150);
+			Assert.True(coTimeBomb._DetonationSequence.activeSelf);
+			Assert.Equal(0, nAlarms);
+		}
+		finally
+		{
+			TimeBomb.EventAlarmActivated -= coAlarm;
+		}
+	}
+
 	// The units of the stage's waves that are in play.
 	static Enemy[] Units()
 	{
@@ -233,6 +255,16 @@ public class StageJobs4Tests
 		Assert.True(GameCamera.CameraPosition.z > fCamera + 1f);
 		Assert.False(coAgain.IsShowing);
 		Assert.Equal("", coAgain._TextMeshes[0].text);
+	}
+
+	[Fact]
+	public void J19_AMessageWithoutItsTextIdSaysSoAndStillGoesAway()
+	{
+		// The girl's message set up without words in the scene.
+		StageJobsTests.PlayStage(1, null, null, () => RadioAvatarManager.singleton._Avatars[0]._SpeechData[0]._TextID = "");
+		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
+		Until(() => coRadio._TextMeshes[0].text == "<MISSING LOCALIZATION ID>", 120);
+		Until(() => !coRadio.IsShowing, 300);
 	}
 
 	[Fact]
