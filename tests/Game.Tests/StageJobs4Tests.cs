@@ -7,9 +7,10 @@ using Xunit;
 
 public class StageJobs4Tests
 {
-	// The bonus stage as the player reaches it: bonus stage 1 (opened earlier) picked in the selector and
-	// started; the pause dialog's restart loads the picked stage's own scene, whose selector starts it
-	// again. coTune sets the bomb's inspector values before the start.
+	// The bonus stage as the player reaches it: the selector starts on bonus stage 1 (opened earlier, the
+	// last pick) and starts it in the scene it stands in; the pause dialog's restart has the loading screen
+	// load the picked stage's own scene, whose selector starts it again. coTune sets the bomb's inspector
+	// values before the start.
 	static Stage PlayBonusStage(Action<TimeBomb> coTune)
 	{
 		StageJobsTests.PlayStage(1, PickBonusStage, null);
