@@ -398,12 +398,18 @@ namespace Host
 				}
 			}
 			coSelect._BonusStages[0]._MedalsToUnlock = 8;
-			// The start button by the name the dialog knows it; it acts when the finger lifts (the touch
-			// takes a plane, a touch that slides off hands it back).
+			// The start and shop buttons by the names the dialog knows them; the start acts when the finger
+			// lifts (the touch takes a plane, a touch that slides off hands it back).
 			coSelect._BtnStartStage.name = "BtnGO";
+			coSelect._BtnUpgradeShop.name = "BtnSHOP";
 			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
-			// The hangar's speed-up button shows and hides its own object (not the dialog's fade).
-			coSelect._BtnSpeedUpHangar._ComponentInOut = null;
+			// The hangar's speed-up button and the buttons the tutorial's steps show and hide: each shows and hides
+			// its own object (not the dialog's fade).
+			foreach (TButton coButton in new TButton[] { coSelect._BtnSpeedUpHangar, coSelect._BtnOptions, coSelect._BtnBestiary, coSelect._BtnLeaderboards,
+				coSelect._BtnStartStage, coSelect._BtnUpgradeShop, coSelect._BtnTournamentLeaderboards })
+			{
+				coButton._ComponentInOut = null;
+			}
 			// The difficulty pages' next buttons pulse with their own animation.
 			foreach (TDifficultyMover coMover in coSelect.GetComponentsInChildren<TDifficultyMover>(true))
 			{
@@ -458,7 +464,39 @@ namespace Host
 				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
 				coShop._Slots[i] = coSlot;
 			}
+			// The button that closes the shop (the dialog knows it by name).
+			TButton coClose = Kit.Part<TButton>(coShop.gameObject, "BtnClose");
+			coClose._Collider = coClose.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coClose, coClose.gameObject, 1, 4);
+			coClose._ComponentInOut = null;
+			coShop._Components = new TDialogComponent[] { coClose };
+			coShop._TutorialDialogTimer = TutorialTimer(coShop.gameObject);
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+		}
+
+		// The tutorial's countdown over the shop, hidden until the tutorial's shield is bought: its time and
+		// ring, the first hint, the speed-up hint with its own button and the blinking touch hint over that
+		// button, and the last hint (back).
+		static TutorialDialogTimer TutorialTimer(GameObject goShop)
+		{
+			TutorialDialogTimer coTimer = Kit.Part<TutorialDialogTimer>(goShop, "TutorialDialogTimer");
+			GameObject go = coTimer.gameObject;
+			go.SetActive(false);
+			coTimer._TextMesh = Kit.Part<TextMesh>(go, "Time");
+			coTimer._ProgressRing = Kit.Part<MeshRenderer>(go, "ProgressRing");
+			coTimer._Info1 = Kit.Child(go, "Info1");
+			coTimer._Info2 = Kit.Child(go, "Info2");
+			coTimer._Info3 = Kit.Child(go, "Info3");
+			TButton coSpeedUp = Kit.Part<TButton>(coTimer._Info2, "BtnSpeedUp");
+			coSpeedUp.transform.localPosition = new Vector3(2f, -1.5f, 0f);	// beside the shop's own buttons
+			coSpeedUp._Collider = coSpeedUp.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coSpeedUp, coSpeedUp.gameObject, 1, 0);
+			coTimer._SpeedUpBtn = coSpeedUp;
+			TutorialTouchScreen coTouch = Kit.Part<TutorialTouchScreen>(coSpeedUp.gameObject, "BlinkBtnSpeedUp");
+			coTouch.gameObject.AddComponent<MeshRenderer>();
+			coTouch.gameObject.SetActive(false);
+			coTimer._BlinkBtnSpeedUp = coTouch.gameObject;
+			return coTimer;
 		}
 
 		// The equipment dialog's slots: their plus buttons by the names the dialog knows them, and a price

@@ -3,7 +3,8 @@
  * When the game-over dialog has covered the stage it is shown (tournament stages have their own
  * friends dialog instead) and makes the stage's results its own: the stars gathered in the stage
  * are saved with the player's stars, a better score becomes the stage's high score
- * (EventNewHiScore) and is reported to the game service. Once the fade has cleared its counters
+ * (EventNewHiScore) and is reported to the game service; in the tutorial's first steps, stars that
+ * buy an upgrade move the tutorial on to the upgrade shop. Once the fade has cleared its counters
  * count up one after the other (EventStartAnimation): score, stars of the stage, enemies
  * destroyed, humans rescued and the player's stars. Next (or back) first hurries the counting,
  * then fades over to the friends to beat, which lead on to the stage selector.
@@ -147,6 +148,14 @@ public class DialogStageSummary : TDialog
 		// The stars were gathered into the player's stars during the stage; here they are saved.
 		SaveGame.CurrentNumCollectedStars = SaveGame.CurrentNumCollectedStarsNotSafe;
 		int nStarsBank = SaveGame.CurrentNumCollectedStars;
+
+		// The tutorial's stage played: once the stars buy an upgrade, the selector leads to the upgrade shop.
+		if (SaveGame.ShowTutorial == (int)TutorialMode.TutorialUpgShop)
+		{
+			DialogUpgradeShop coShop = TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop") as DialogUpgradeShop;
+			if (coShop != null && coShop.IsNewThingToBuy(nStarsBank))
+				SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
+		}
 
 		// The stage's high score.
 		m_bNewHiScore = false;

@@ -5,7 +5,9 @@
  * the stars and starts its production in UpgradeManager; when the production ends UpgradeManager
  * raises the level in SaveGame and the slot shows it. The "now" button pays the stars that finish
  * the running production at once. Close fades back to the stage selector (EventEndHidingToStage),
- * the IAP button fades over to the in-app shop.
+ * the IAP button fades over to the in-app shop. In the tutorial, buying the shield shows the
+ * tutorial's countdown (TutorialDialogTimer), whose speed-up ends the production; the shield's
+ * upgrade ends the tutorial.
  */
 using System;
 using System.Collections.Generic;
@@ -76,6 +78,9 @@ public class DialogUpgradeShop : TDialog
 
 	[Header("Fx")]
 	public GameObject		_TutorialFxJustCompleted;
+
+	[Header("Tutorial")]
+	public TutorialDialogTimer	_TutorialDialogTimer;
 
 	private bool			m_bUpgradeQuadActive = true;
 	private float			m_fBlinkTimer = 0.0f;
@@ -304,6 +309,10 @@ public class DialogUpgradeShop : TDialog
 
 	void InitDialog()
 	{
+		// The tutorial's countdown shows from the tutorial's shield bought until the shop is left.
+		if (_TutorialDialogTimer != null)
+			_TutorialDialogTimer.gameObject.SetActive(false);
+
 		m_fBlinkTimer = 0.0f;
 		m_bUpgradeQuadActive = true;
 
@@ -372,6 +381,10 @@ public class DialogUpgradeShop : TDialog
 			return;
 
 		TSingleton<UpgradeManager>.singleton.StartUpgrade(strName, nLevel, nMaxLevel);
+
+		// The tutorial's shield: its production countdown with the speed-up hint.
+		if (strName == "Shield" && SaveGame.ShowTutorial != (int)TutorialMode.Normal && _TutorialDialogTimer != null)
+			_TutorialDialogTimer.gameObject.SetActive(true);
 
 		RefreshSlots();
 	}

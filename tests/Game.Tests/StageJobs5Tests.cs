@@ -1,0 +1,199 @@
+// Job J18: the first launch's intro and the tutorial's hints, through the host's scenes: the intro, the
+// selector's tutorial steps, the upgrade shop's countdown with its hints, and the tutorial's step kept on disk.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class StageJobs5Tests
+{
+	// ---- helpers ----------------------------------------------------------------------------------
+
+	// The first launch on new data, as the host starts it (the intro not played); the scenes built, in order.
+	static List<string> FirstLaunch(GameServer.Server coServer)
+	{
+		TestGame.NewRun();
+		coServer.Start();
+		EngineLoop.AddressMap.Clear();
+		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+			EngineLoop.AddressMap[strHost] = coServer.BaseAddress;
+		List<string> vScenes = new List<string>();
+		EngineLoop.SceneBuilder = strScene =>
+		{
+			vScenes.Add(strScene);
+			Host.Scenes.Build(strScene);
+		};
+		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		return vScenes;
+	}
+
+	static void Press(TDialog coDialog, TDialogComponent coButton)
+	{
+		typeof(TDialog).GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(coDialog, new object[] { coButton, 0, null });
+	}
+
+	// The selector up and at rest: started, its fade over, its navigation buttons shown by its animation.
+	static DialogSelectStage AtRest(Func<bool> coUntil, Action<int> coFrames)
+	{
+		DialogSelectStage coSelect = null;
+		Func<bool> bDone = () => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible
+			&& Time.timeSinceLevelLoad > 2f && coSelect._DialogInOut.IsActive && !FadeScreen.singleton.Visible && coSelect._NavigationButtons.Visible;
+		coUntil = coUntil ?? (() => true);
+		for (int i = 0; i < 3000 && !(coUntil() && bDone()); i++)
+			coFrames(1);
+		Assert.True(bDone());
+		coFrames(30);
+		return coSelect;
+	}
+
+	static DialogSelectStage AtRest(GameRun run)
+	{
+		return AtRest(null, run.Frames);
+	}
+
+	// The selector's shop button pressed, until the shop is up.
+	static DialogUpgradeShop ToShop(GameRun run, DialogSelectStage coSelect)
+	{
+		Press(coSelect, coSelect._BtnUpgradeShop);
+		DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
+		Assert.True(run.Until(() => coShop.Visible && !FadeScreen.singleton.Visible));
+		return coShop;
+	}
+
+	static ShopSlot Slot(DialogUpgradeShop coShop, string strName)
+	{
+		return Array.Find(coShop._Slots, s => s._UpgradeName == strName);
+	}
+
+	// A click on the button seen through the GUI camera.
+	static void Click(GameRun run, TButton coButton)
+	{
+		Camera coCamera = TSingleton<GUICamera>.singleton._GUICamera;
+		Input.SetMouse(coCamera.WorldToScreenPoint(coButton.transform.position), true);
+		run.Frames(1);
+		Input.SetMouse(Input.mousePosition, false);
+		run.Frames(1);
+	}
+
+	// ---- J18 --------------------------------------------------------------------------------------
+
+	[Fact]
+	public void J18_FirstLaunchPlaysTheIntroThenTheTutorialsSelectorKeptAfterARestart()
+	{
+		GameServer.Server coServer = new GameServer.Server();
+		try
+		{
+			List<string> vScenes = FirstLaunch(coServer);
+			DialogSelectStage coSelect = AtRest(() => Application.loadedLevelName == "Stage_1_16_9", n =>
+			{
+				for (int i = 0; i < n; i++)
+				{
+					EngineLoop.Step();
+					Host.Kit.Tick();
+				}
+			});
+			Assert.Equal(new[] { "Loader", "TitleScreen", "Stage_0_16_9", "Stage_1_16_9" }, vScenes);
+			Assert.True(coSelect.Visible);
+			Assert.True(SaveGame.IsIntroPlayed);
+			Assert.Equal((int)TutorialMode.TutorialUpgShop, PlayerPrefsWrapper.GetInt("ShowTutorial", -1));
+			// The tutorial's first step: the stage to play, no shop, no options.
+			Assert.True(coSelect._BtnStartStage.Visible);
+			Assert.False(coSelect._BtnUpgradeShop.Visible);
+			Assert.False(coSelect._BtnOptions.Visible);
+		}
+		finally
+		{
+			EngineLoop.Reset();
+			coServer.Stop();
+		}
+
+		// The next start goes to the selector, still in the tutorial's first step.
+		using (GameRun run = new GameRun(false))
+		{
+			DialogSelectStage coSelect = AtRest(run);
+			Assert.Equal("SelectStage", Application.loadedLevelName);
+			Assert.Equal((int)TutorialMode.TutorialUpgShop, SaveGame.ShowTutorial);
+			Assert.False(coSelect._BtnUpgradeShop.Visible);
+		}
+	}
+
+	[Fact]
+	public void J18_ShopCountdownShowsItsHintsAndItsSpeedUpEndsTheTutorialForGood()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// The tutorial's shop step: the selector offers the shop alone.
+			SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
+			SaveGame.CurrentNumCollectedStars = 500;
+			DialogSelectStage coSelect = AtRest(run);
+			Assert.False(coSelect._BtnStartStage.Visible);
+			Assert.True(coSelect._BtnUpgradeShop.Visible);
+			DialogUpgradeShop coShop = ToShop(run, coSelect);
+			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
+			Assert.False(coTimer.gameObject.activeSelf);
+
+			// The shield bought: the countdown with its first hint, the speed-up hint after 2 s, the blinking
+			// touch hint over its button 2 s later.
+			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Assert.True(coTimer.gameObject.activeInHierarchy);
+			run.Frames(1);
+			Assert.True(coTimer._Info1.activeSelf);
+			Assert.False(coTimer._Info2.activeSelf);
+			run.Frames(70);
+			Assert.True(coTimer._Info2.activeSelf);
+			Assert.False(coTimer._BlinkBtnSpeedUp.activeSelf);
+			run.Frames(70);
+			Assert.True(coTimer._BlinkBtnSpeedUp.activeInHierarchy);
+			Material coHand = coTimer._BlinkBtnSpeedUp.GetComponent<Renderer>().material;
+			HashSet<float> vFrames = new HashSet<float>();
+			for (int i = 0; i < 40; i++)
+			{
+				run.Frames(1);
+				vFrames.Add(coHand.GetTextureOffset("_MainTex").x);
+			}
+			Assert.Equal(new HashSet<float> { 0f, 0.5f }, vFrames);
+
+			// Its speed-up finishes the shield for free and ends the tutorial; the hints give way to "back".
+			int nFinished = 0;
+			Action coFinished = () => nFinished++;
+			TutorialDialogTimer.EventCounterFinished += coFinished;
+			try
+			{
+				Click(run, coTimer._SpeedUpBtn);
+				Assert.Equal(1, SaveGame.UpgradeLevelShield);
+				Assert.Equal((int)TutorialMode.Normal, PlayerPrefsWrapper.GetInt("ShowTutorial", -1));
+				Assert.False(coTimer._Info2.activeSelf);
+				Assert.False(coTimer._BlinkBtnSpeedUp.activeInHierarchy);
+				Assert.True(coTimer._Info3.activeSelf);
+				run.Frames(20);
+				Assert.Equal(1, nFinished);
+			}
+			finally
+			{
+				TutorialDialogTimer.EventCounterFinished -= coFinished;
+			}
+			Assert.Equal(500 - Slot(coShop, "Shield").GetUpgradePrice(0), SaveGame.CurrentNumCollectedStars);
+
+			// Back in the selector: the whole of it.
+			Press(coShop, coShop.GetDialogComponent("BtnClose"));
+			Assert.True(run.Until(() => !coShop.Visible));
+			coSelect = AtRest(run);
+			Assert.True(coSelect._BtnStartStage.Visible);
+			Assert.True(coSelect._BtnOptions.Visible);
+		}
+
+		// After a restart the tutorial stays over: a shield bought shows no countdown.
+		using (GameRun run = new GameRun(false))
+		{
+			DialogSelectStage coSelect = AtRest(run);
+			Assert.Equal((int)TutorialMode.Normal, SaveGame.ShowTutorial);
+			Assert.True(coSelect._BtnUpgradeShop.Visible);
+			DialogUpgradeShop coShop = ToShop(run, coSelect);
+			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Shield"));
+			run.Frames(5);
+			Assert.False(coShop._TutorialDialogTimer.gameObject.activeSelf);
+		}
+	}
+}
