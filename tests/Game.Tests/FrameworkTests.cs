@@ -42,6 +42,7 @@ public class DialogTouchTests
 	public void TouchReachesTheTopDialogsButton()
 	{
 		TestGame.NewRun();
+		PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);	// played before: the run's start keeps the tutorial over
 		PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
 		using (GameRun run = new GameRun(false))
 		{

@@ -196,4 +196,79 @@ public class StageJobs5Tests
 			Assert.False(coShop._TutorialDialogTimer.gameObject.activeSelf);
 		}
 	}
+
+	// ---- rules ------------------------------------------------------------------------------------
+
+	[Fact]
+	public void J18_StageSummaryMovesTheTutorialToTheShopOnlyOnceTheStarsBuyAnUpgrade()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		Assert.Equal((int)TutorialMode.TutorialUpgShop, SaveGame.ShowTutorial);
+		// The ship lost with too few stars for any upgrade: the tutorial stays at its first step.
+		coStage.Lifes = 1;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(5);
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
+		for (int i = 0; i < 600 && !coSummary.Visible; i++)
+			StageJobsTests.Frames(1);
+		Assert.True(coSummary.Visible);
+		Assert.True(SaveGame.CurrentNumCollectedStars < 60);
+		Assert.Equal((int)TutorialMode.TutorialUpgShop, SaveGame.ShowTutorial);
+
+		// The next stage's end with the stars for the shield: the tutorial moves on to the shop, saved.
+		SaveGame.CurrentNumCollectedStarsNotSafe += 100;
+		TSingleton<DialogManager>.singleton.ShowDialog("DialogSummaryStage");
+		Assert.Equal((int)TutorialMode.HangarWaiting, SaveGame.ShowTutorial);
+		Assert.Equal((int)TutorialMode.HangarWaiting, PlayerPrefsWrapper.GetInt("ShowTutorial", -1));
+	}
+
+	[Fact]
+	public void J18_CountdownRunOutLeavesTheShieldToItsProductionAndTheShopLeftHidesIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
+			SaveGame.CurrentNumCollectedStars = 500;
+			DialogSelectStage coSelect = AtRest(run);
+			DialogUpgradeShop coShop = ToShop(run, coSelect);
+			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
+			// Another item first: no countdown.
+			Press(coShop, Slot(coShop, "SingleShot")._BtnPlus);
+			Assert.False(coTimer.gameObject.activeSelf);
+			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Assert.True(coTimer.gameObject.activeSelf);
+
+			// The 15 s run out untouched: "back" shows, the shield is still in production, the tutorial goes on.
+			int nFinished = 0;
+			Action coFinished = () => nFinished++;
+			TutorialDialogTimer.EventCounterFinished += coFinished;
+			try
+			{
+				EngineLoop.RunSeconds(16f);
+				Assert.Equal(1, nFinished);
+			}
+			finally
+			{
+				TutorialDialogTimer.EventCounterFinished -= coFinished;
+			}
+			Assert.False(coTimer._Info2.activeSelf);
+			Assert.True(coTimer._Info3.activeSelf);
+			Assert.Equal("00:00", coTimer._TextMesh.text);
+			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Shield"));
+			Assert.Equal(0, SaveGame.UpgradeLevelShield);
+			Assert.Equal((int)TutorialMode.HangarWaiting, SaveGame.ShowTutorial);
+
+			// The shop left and opened again: the countdown is gone; the production's end ends the tutorial.
+			Press(coShop, coShop.GetDialogComponent("BtnClose"));
+			Assert.True(run.Until(() => !coShop.Visible));
+			coSelect = AtRest(run);
+			coShop = ToShop(run, coSelect);
+			Assert.False(coTimer.gameObject.activeSelf);
+			EngineLoop.RunSeconds(UpgradeManager.singleton.GetProductionTimeLeft("Shield") + 1f);
+			Assert.Equal(1, SaveGame.UpgradeLevelShield);
+			Assert.Equal((int)TutorialMode.Normal, PlayerPrefsWrapper.GetInt("ShowTutorial", -1));
+		}
+	}
 }
