@@ -101,6 +101,7 @@ public class StageJobs5Tests
 			Assert.True(coSelect._BtnStartStage.Visible);
 			Assert.False(coSelect._BtnUpgradeShop.Visible);
 			Assert.False(coSelect._BtnOptions.Visible);
+			Assert.Null(GameObject.Find("FxTutorialPressBtn(Clone)"));
 		}
 		finally
 		{
@@ -129,7 +130,12 @@ public class StageJobs5Tests
 			DialogSelectStage coSelect = AtRest(run);
 			Assert.False(coSelect._BtnStartStage.Visible);
 			Assert.True(coSelect._BtnUpgradeShop.Visible);
+			// The press-here hint on the shop button, gone once it is pressed.
+			GameObject goPressHint = GameObject.Find("FxTutorialPressBtn(Clone)");
+			Assert.NotNull(goPressHint);
+			Assert.Equal(coSelect._BtnUpgradeShop.transform.position, goPressHint.transform.position);
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
+			Assert.False(goPressHint.activeSelf);
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
 			Assert.False(coTimer.gameObject.activeSelf);
 
