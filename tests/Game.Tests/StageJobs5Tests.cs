@@ -277,4 +277,36 @@ public class StageJobs5Tests
 			Assert.Equal((int)TutorialMode.Normal, PlayerPrefsWrapper.GetInt("ShowTutorial", -1));
 		}
 	}
+
+	[Fact]
+	public void J18_PadFaceButtonSpeedsTheCountdownUpAShoulderButtonDoesNot()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
+			SaveGame.CurrentNumCollectedStars = 500;
+			DialogUpgradeShop coShop = ToShop(run, AtRest(run));
+			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
+			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			run.Frames(70);
+			Assert.True(coTimer._Info2.activeSelf);
+
+			// L1 is no answer to the hint.
+			Input.SetKey(KeyCode.Joystick1Button4, true);
+			run.Frames(1);
+			Input.SetKey(KeyCode.Joystick1Button4, false);
+			run.Frames(1);
+			Assert.Equal(0, SaveGame.UpgradeLevelShield);
+			Assert.True(coTimer._Info2.activeSelf);
+
+			// A is: the shield finished, the tutorial over.
+			Input.SetKey(KeyCode.Joystick1Button2, true);
+			run.Frames(1);
+			Input.SetKey(KeyCode.Joystick1Button2, false);
+			run.Frames(1);
+			Assert.Equal(1, SaveGame.UpgradeLevelShield);
+			Assert.Equal((int)TutorialMode.Normal, SaveGame.ShowTutorial);
+			Assert.True(coTimer._Info3.activeSelf);
+		}
+	}
 }
