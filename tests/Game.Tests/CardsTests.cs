@@ -182,6 +182,7 @@ public class CardsTests
 	{
 		using (GameRun run = new GameRun())
 		{
+			SaveGame.ShowTutorial = (int)TutorialMode.Normal;
 			PlayerPrefsWrapper.SetIntSecure("CCard1", 1);
 			PlayerPrefsWrapper.SetIntSecure("CCard5", 2);
 			DialogSelectStage coSelect = run.Selector();
