@@ -119,7 +119,7 @@ public class CardsTests
 		}
 	}
 
-	// A game of the cards' point of view: it starts (the start button), then ends by game over or by the end
+	// A game from the cards' point of view: it starts (the start button), then ends by game over or by the end
 	// reached, as the stage tells it.
 	static void Game(string strEnd)
 	{
