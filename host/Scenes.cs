@@ -380,12 +380,16 @@ namespace Host
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			coSelect._GamePadStageSwitcher._StageButtons = new TDialogComponent[coSelect._Stages.Length];
 			for (int i = 0; i < coSelect._Stages.Length; i++)
 			{
 				// Medals won so far that a stage asks for; stages 6 and 7 open by the community poll
 				// (the stages DialogSelectStage.TryUnlockStages names) and hold its progress ring.
 				NormalStageData coStage = coSelect._Stages[i];
 				coStage._MedalsToUnlock = i * 2;
+				// Its button by the name the dialog knows it, listed in order for the pad's stage switcher.
+				coStage._Button.name = "btnstage_" + (i + 1);
+				coSelect._GamePadStageSwitcher._StageButtons[i] = coStage._Button;
 				if (i + 1 == POLL_STAGE_FIRST || i + 1 == POLL_STAGE_FIRST + 1)
 				{
 					coStage._NumVotesToUnlock = POLL_VOTES;
@@ -508,6 +512,12 @@ namespace Host
 					foreach (TDialogComponent coButton in coDialog._Components)
 					{
 						Kit.Parts(coButton, coButton.gameObject, 1, 0);
+					}
+					// They stand in a column: a pad's up and down step from one to the next.
+					for (int i = 0; i < coDialog._Components.Length; i++)
+					{
+						coDialog._Components[i]._PadData._OnPressedUp = i > 0 ? new[] { coDialog._Components[i - 1] } : new TDialogComponent[0];
+						coDialog._Components[i]._PadData._OnPressedDown = i + 1 < coDialog._Components.Length ? new[] { coDialog._Components[i + 1] } : new TDialogComponent[0];
 					}
 				}
 				if (coParts != null)

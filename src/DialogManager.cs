@@ -14,7 +14,7 @@ using UnityEngine;
 /// marked _IsTransparent. A modal dialog keeps the touch from the game as well. While the fade
 /// screen covers the screen (or locks input) no dialog gets a touch or the back key.
 /// Focus: the topmost open dialog that is not transparent has the focus (EvGotFocus/EvLostFocus)
-/// and gets the back key.
+/// and gets the back key and the pad's buttons.
 /// </summary>
 public class DialogManager : TSingleton<DialogManager>
 {
@@ -248,13 +248,14 @@ public class DialogManager : TSingleton<DialogManager>
 		TDialog coOld = m_COFocusedDialog;
 		m_COFocusedDialog = coTarget;
 
+		// By message, so that the dialog's pad controller (GamePadGUIController) hears it too.
 		if (coOld != null)
 		{
-			coOld.EvLostFocus();
+			coOld.SendMessage("EvLostFocus", SendMessageOptions.DontRequireReceiver);
 		}
 		if (coTarget != null)
 		{
-			coTarget.EvGotFocus();
+			coTarget.SendMessage("EvGotFocus", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
@@ -418,6 +419,25 @@ public class DialogManager : TSingleton<DialogManager>
 		if (coDialog != null)
 		{
 			coDialog.EvKeyESCPressed();
+		}
+	}
+
+	// A pad button goes to the dialog with the focus, as the back key does.
+	public void EvGamePadButtonPressed(GameInput.EGamePadButton eButton)
+	{
+		TDialog coDialog = isActiveAndEnabled && !IsInputLockedByFade ? GetFocusTarget() : null;
+		if (coDialog != null)
+		{
+			coDialog.EvGamePadButtonPressed(eButton);
+		}
+	}
+
+	public void EvGamePadButtonReleased(GameInput.EGamePadButton eButton)
+	{
+		TDialog coDialog = isActiveAndEnabled ? GetFocusTarget() : null;
+		if (coDialog != null)
+		{
+			coDialog.EvGamePadButtonReleased(eButton);
 		}
 	}
 	#endregion

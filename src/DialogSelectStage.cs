@@ -360,6 +360,7 @@ public class DialogSelectStage : TDialog
 		if( m_bFromMainMenu )
 		{
             TSingleton<GUICamera>.singleton._Vignette.SetActive( false );
+            GameInput.IsActive = true;	// the stage's ship locked it on waking (before the tutorial may lock it)
             ShowDialog();
             m_CODialogNews.HideDialog();
 		}

@@ -337,6 +337,10 @@ public class GameInput : MonoBehaviour
                     }
                 }
                 m_vGamePadButtonsPressedDictionary[button.Value] = true;
+                if (_DialogManager != null)
+                {
+                    _DialogManager.EvGamePadButtonPressed(button.Value);
+                }
                 if (EventGamePadButtonPressed != null)
                 {
                     EventGamePadButtonPressed(button.Value);
@@ -345,6 +349,10 @@ public class GameInput : MonoBehaviour
             else if (Input.GetKeyUp(button.Key))
             {
                 m_vGamePadButtonsPressedDictionary[button.Value] = false;
+                if (_DialogManager != null)
+                {
+                    _DialogManager.EvGamePadButtonReleased(button.Value);
+                }
                 if (EventGamePadButtonReleased != null)
                 {
                     EventGamePadButtonReleased(button.Value);
@@ -961,6 +969,13 @@ public class GameInput : MonoBehaviour
         {KeyCode.Joystick2Button6, EGamePadButton.Pad2ButtonL1},
         {KeyCode.Joystick2Button7, EGamePadButton.Pad2ButtonR1},
         {KeyCode.Joystick2Button8, EGamePadButton.ButtonSelect},
-        {KeyCode.Joystick2Button9, EGamePadButton.ButtonStart}
+        {KeyCode.Joystick2Button9, EGamePadButton.ButtonStart},
+
+        // A TV remote's keys as Android hands them on: its arrows are the D-pad, its centre (Enter) is A.
+        {KeyCode.UpArrow, EGamePadButton.DPadUp},
+        {KeyCode.DownArrow, EGamePadButton.DPadDown},
+        {KeyCode.RightArrow, EGamePadButton.DPadRight},
+        {KeyCode.LeftArrow, EGamePadButton.DPadLeft},
+        {KeyCode.Return, EGamePadButton.ButtonA}
     };
 }

@@ -231,6 +231,7 @@ public class TDialog : MonoBehaviour
 
 	public void EvGamePadGUIButtonSelected(TDialogComponent coDialogComponent)
 	{
+		coDialogComponent.EvGamePadBtnDown(ButtonPressed);
 	}
 	
 	public virtual void EvGamePadButtonPressed(GameInput.EGamePadButton eButton)
@@ -242,6 +243,11 @@ public class TDialog : MonoBehaviour
 	protected TDialogComponent m_COSelectedDialogComponent;	
 	public void GamePadSetFocus(TDialogComponent coSelected)
 	{
+		if(m_COSelectedDialogComponent != null)
+			m_COSelectedDialogComponent.EvGamePadSelected(false);
+		m_COSelectedDialogComponent = coSelected;
+		if(coSelected != null)
+			coSelected.EvGamePadSelected(true);
 	}
 	
 	public virtual void EvGamePadButtonReleased(GameInput.EGamePadButton eButton)

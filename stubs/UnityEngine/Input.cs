@@ -10,10 +10,12 @@ namespace UnityEngine
 	// Only the keys the game names (Alpha0..Alpha9 stay in a row: the game counts from Alpha0).
 	public enum KeyCode
 	{
+		Return = 13,
 		Escape = 27,
 		Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		B = 98,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 		Joystick1Button0 = 350, Joystick1Button1, Joystick1Button2, Joystick1Button3, Joystick1Button4,
 		Joystick1Button5, Joystick1Button6, Joystick1Button7, Joystick1Button8, Joystick1Button9,
 		Joystick2Button0 = 370, Joystick2Button1, Joystick2Button2, Joystick2Button3, Joystick2Button4,
