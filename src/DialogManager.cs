@@ -248,14 +248,24 @@ public class DialogManager : TSingleton<DialogManager>
 		TDialog coOld = m_COFocusedDialog;
 		m_COFocusedDialog = coTarget;
 
-		// By message, so that the dialog's pad controller (GamePadGUIController) hears it too.
+		// A dialog's pad controller (GamePadGUIController) hears the pad while its dialog has the focus.
 		if (coOld != null)
 		{
-			coOld.SendMessage("EvLostFocus", SendMessageOptions.DontRequireReceiver);
+			coOld.EvLostFocus();
+			GamePadGUIController coPad = coOld.GetComponent<GamePadGUIController>();
+			if (coPad != null)
+			{
+				coPad.EvLostFocus();
+			}
 		}
 		if (coTarget != null)
 		{
-			coTarget.SendMessage("EvGotFocus", SendMessageOptions.DontRequireReceiver);
+			coTarget.EvGotFocus();
+			GamePadGUIController coPad = coTarget.GetComponent<GamePadGUIController>();
+			if (coPad != null)
+			{
+				coPad.EvGotFocus();
+			}
 		}
 	}
 
