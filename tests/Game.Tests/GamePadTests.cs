@@ -57,7 +57,8 @@ public class GamePadTests
 	}
 
 	// J34: from the map into the stage with the pad and the remote alone: A on the start button the map
-	// focuses, Y buys a laser charge in the equipment dialog, the remote's centre starts the stage.
+	// focuses, Y buys a laser charge in the equipment dialog (not a second one it can't pay), the remote's
+	// centre starts the stage.
 	[Fact]
 	public void J34_PadAndRemoteTakeThePlayerFromTheMapIntoTheStage()
 	{
@@ -72,6 +73,10 @@ public class GamePadTests
 			Assert.True(run.Until(() => coEquip.Visible, 600));
 			run.Frames(30);
 			Assert.Equal("BtnClose", Focus(coEquip).name);
+			Key(run, PAD_Y);
+			Assert.Equal(1, SaveGame.CollectedNumLaser);
+			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
+			// The next charge costs 15: Y again takes nothing.
 			Key(run, PAD_Y);
 			Assert.Equal(1, SaveGame.CollectedNumLaser);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
@@ -174,7 +179,7 @@ public class GamePadTests
 	// Issue 11: a dialog's pad controller whose start button is a plain button (no ButtonStartGame): the
 	// first A selects it, the second presses it.
 	[Fact]
-	public void PadControllerPressesAPlainStartButton()
+	public void Issue11_PadControllerPressesAPlainStartButton()
 	{
 		using (GameRun run = new GameRun())
 		{
