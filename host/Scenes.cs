@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Host
 {
-	static class Scenes
+	static partial class Scenes
 	{
 		// The first scene of the build.
 		public const string FIRST_SCENE = "Loader";
@@ -39,6 +39,10 @@ namespace Host
 			else if (strName == "Stage_0")
 			{
 				Intro();
+			}
+			else if (strName.StartsWith("Stage_Bonus"))
+			{
+				BonusStage(strName);
 			}
 			else if (strName.StartsWith("Stage_"))
 			{
@@ -269,6 +273,7 @@ namespace Host
 			public Stage Stage;
 			public GameCamera Camera;
 			public GameObject GUI;
+			public GameObject Waves;
 		}
 
 		// A stage: the stage with its camera rig and waves, the game panel and (but in the intro) the selector,
@@ -284,7 +289,7 @@ namespace Host
 			Kit.Leaves(coParts.Stage, goStage);
 			coParts.Stage.LevelEnder = null;
 
-			Kit.Root("Wave");
+			coParts.Waves = Kit.Root("Wave");
 
 			// The stage's own managers: camera effects, bullet pools, music, wind.
 			GameObject goManagers = Kit.Root("StageManagers");
@@ -319,6 +324,7 @@ namespace Host
 			if (bSelector)
 			{
 				Selector(coParts.GUI);
+				Radio(coParts);
 			}
 			return coParts;
 		}
@@ -402,12 +408,18 @@ namespace Host
 				}
 			}
 			coSelect._BonusStages[0]._MedalsToUnlock = 8;
-			// The start button by the name the dialog knows it; it acts when the finger lifts (the touch
-			// takes a plane, a touch that slides off hands it back).
+			// The start and shop buttons by the names the dialog knows them; the start acts when the finger
+			// lifts (the touch takes a plane, a touch that slides off hands it back).
 			coSelect._BtnStartStage.name = "BtnGO";
+			coSelect._BtnUpgradeShop.name = "BtnSHOP";
 			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
-			// The hangar's speed-up button shows and hides its own object (not the dialog's fade).
-			coSelect._BtnSpeedUpHangar._ComponentInOut = null;
+			// The hangar's speed-up button and the buttons the tutorial's steps show and hide: each shows and hides
+			// its own object (not the dialog's fade).
+			foreach (TButton coButton in new TButton[] { coSelect._BtnSpeedUpHangar, coSelect._BtnOptions, coSelect._BtnBestiary, coSelect._BtnLeaderboards,
+				coSelect._BtnStartStage, coSelect._BtnUpgradeShop, coSelect._BtnTournamentLeaderboards })
+			{
+				coButton._ComponentInOut = null;
+			}
 			// The difficulty pages' next buttons pulse with their own animation.
 			foreach (TDifficultyMover coMover in coSelect.GetComponentsInChildren<TDifficultyMover>(true))
 			{
@@ -462,7 +474,39 @@ namespace Host
 				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
 				coShop._Slots[i] = coSlot;
 			}
+			// The button that closes the shop (the dialog knows it by name).
+			TButton coClose = Kit.Part<TButton>(coShop.gameObject, "BtnClose");
+			coClose._Collider = coClose.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coClose, coClose.gameObject, 1, 4);
+			coClose._ComponentInOut = null;
+			coShop._Components = new TDialogComponent[] { coClose };
+			coShop._TutorialDialogTimer = TutorialTimer(coShop.gameObject);
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+		}
+
+		// The tutorial's countdown over the shop, hidden until the tutorial's shield is bought: its time and
+		// ring, the first hint, the speed-up hint with its own button and the blinking touch hint over that
+		// button, and the last hint (back).
+		static TutorialDialogTimer TutorialTimer(GameObject goShop)
+		{
+			TutorialDialogTimer coTimer = Kit.Part<TutorialDialogTimer>(goShop, "TutorialDialogTimer");
+			GameObject go = coTimer.gameObject;
+			go.SetActive(false);
+			coTimer._TextMesh = Kit.Part<TextMesh>(go, "Time");
+			coTimer._ProgressRing = Kit.Part<MeshRenderer>(go, "ProgressRing");
+			coTimer._Info1 = Kit.Child(go, "Info1");
+			coTimer._Info2 = Kit.Child(go, "Info2");
+			coTimer._Info3 = Kit.Child(go, "Info3");
+			TButton coSpeedUp = Kit.Part<TButton>(coTimer._Info2, "BtnSpeedUp");
+			coSpeedUp.transform.localPosition = new Vector3(2f, -1.5f, 0f);	// beside the shop's own buttons
+			coSpeedUp._Collider = coSpeedUp.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coSpeedUp, coSpeedUp.gameObject, 1, 0);
+			coTimer._SpeedUpBtn = coSpeedUp;
+			TutorialTouchScreen coTouch = Kit.Part<TutorialTouchScreen>(coSpeedUp.gameObject, "BlinkBtnSpeedUp");
+			coTouch.gameObject.AddComponent<MeshRenderer>();
+			coTouch.gameObject.SetActive(false);
+			coTimer._BlinkBtnSpeedUp = coTouch.gameObject;
+			return coTimer;
 		}
 
 		// The equipment dialog's slots: their plus buttons by the names the dialog knows them, and a price
@@ -692,7 +736,7 @@ namespace Host
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
 			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
-			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
 			"ID_STATS_UNITS_DESTROYED", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
