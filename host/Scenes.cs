@@ -344,13 +344,57 @@ namespace Host
 		static void GamePanel(GameObject goGUI)
 		{
 			DialogGamePanel coPanel = Dialog<DialogGamePanel>(goGUI, "DialogGamePanel");
-			coPanel._PowerUpBtnsSet = new DialogGamePanel.PowerUpBtnsSet[] { new DialogGamePanel.PowerUpBtnsSet() };
+			// Two sets of power-up buttons (one each side of the ship), filled by the panel's own "Init PowerUps Btns".
+			coPanel._PowerUpBtnsSet = new DialogGamePanel.PowerUpBtnsSet[] { PowerUpButtons(coPanel, 0), PowerUpButtons(coPanel, 1) };
+			coPanel.InitPowerUpBtnsSet();
+			// The screenshot's flash and the slow motion's fade start hidden.
 			coPanel._PhotoFlash = FadeDialog(coPanel.gameObject, "PhotoFlash");
 			coPanel._PhotoFlash.gameObject.AddComponent<MeshRenderer>();
+			coPanel._PhotoFlash._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+			coPanel._FadePause = FadeDialog(coPanel.gameObject, "FadePause");
+			coPanel._FadePause._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
 			Kit.Parts(coPanel, coPanel.gameObject, 3, 4);
 			coPanel._BtnNext.name = "BtnCollect";	// the scene's name of the button that ends the stage
 			coPanel._BtnNext._ComponentInOut = null;
 			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
+		}
+
+		// Charge slots a power-up button shows.
+		const int POWER_UP_SLOTS = 5;
+
+		// A set of power-up buttons under its root, by the names the panel's "Init PowerUps Btns" reads: each button
+		// (circle, icon, charge slots) fades in and out with its slots, the ship's health beside them; hidden until
+		// the slow motion shows them.
+		static DialogGamePanel.PowerUpBtnsSet PowerUpButtons(DialogGamePanel coPanel, int nSet)
+		{
+			DialogGamePanel.PowerUpBtnsSet coSet = new DialogGamePanel.PowerUpBtnsSet();
+			coSet._PowerUpBtnsRoot = Kit.Child(coPanel.gameObject, "PowerUpBtns" + nSet).transform;
+			string[] vButtons = { "BtnLaser", "BtnMagaBomb", "BtnEnergyShield" };
+			string[] vSlots = { "lbar_", "bbar_", "sbar_" };
+			DialogFadeInOut[] vFades = new DialogFadeInOut[vButtons.Length];
+			for (int b = 0; b < vButtons.Length; b++)
+			{
+				TButton coButton = Kit.Part<TButton>(coSet._PowerUpBtnsRoot.gameObject, vButtons[b]);
+				Kit.Part<MeshRenderer>(coButton.gameObject, "Circle");
+				Kit.Part<MeshRenderer>(coButton.gameObject, "Icon");
+				GameObject goBar = Kit.Child(coButton.gameObject, "bar");
+				vFades[b] = coButton.gameObject.AddComponent<DialogFadeInOut>();
+				vFades[b]._Animation = Kit.Linear();
+				vFades[b]._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+				vFades[b]._Renderers = new Renderer[POWER_UP_SLOTS];
+				for (int i = 0; i < POWER_UP_SLOTS; i++)
+				{
+					vFades[b]._Renderers[i] = Kit.Part<MeshRenderer>(goBar, vSlots[b] + i);
+				}
+				coButton._ComponentInOut = vFades[b];
+			}
+			coSet._FadeLaser = vFades[0];
+			coSet._FadeMegaBomb = vFades[1];
+			coSet._FadeEnergyShield = vFades[2];
+			DialogFadeInOut coInfo = FadeDialog(coSet._PowerUpBtnsRoot.gameObject, "ShipInfo");
+			coInfo._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+			Kit.Part<TextMesh>(coInfo.gameObject, "HealthPercent");
+			return coSet;
 		}
 
 		// The stage selector with its stages and dialogs.

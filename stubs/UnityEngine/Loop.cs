@@ -253,13 +253,12 @@ namespace UnityEngine
 
 		internal static void DestroyDue()
 		{
-			foreach (KeyValuePair<Object, float> p in s_vToDestroy.ToArray())
-				if (p.Value <= Time.time)
-				{
-					s_vToDestroy.Remove(p);
-					if (p.Key)
-						DestroyNow(p.Key);
-				}
+			// The due entries leave in one pass: an object destroyed thousands of times in a frame stays cheap.
+			List<KeyValuePair<Object, float>> vDue = s_vToDestroy.FindAll(p => p.Value <= Time.time);
+			s_vToDestroy.RemoveAll(p => p.Value <= Time.time);
+			foreach (KeyValuePair<Object, float> p in vDue)
+				if (p.Key)
+					DestroyNow(p.Key);
 		}
 
 		internal static void DestroyNow(Object obj)
