@@ -95,6 +95,26 @@ namespace Host
 			coStep._LifeTime = 3f;
 			coMagnet._Upgrades = new ShipEquipment_Magnet.MagnetData[] { coStep, coStep };
 			coPlayer._MagnetPrefab = goMagnet;
+			// The energy shield the ship carries once bought: its mesh (the active effect, the energy-left bar), the
+			// time a charge lasts and the sphere it covers, for each step of upgrades.
+			GameObject goEnergy = Kit.Prefab("EnergyShield" + strPath.Substring(strPath.Length - 1));
+			ShipEquipment_EnergyShield coEnergy = goEnergy.AddComponent<ShipEquipment_EnergyShield>();
+			coEnergy._AudioSource = goEnergy.AddComponent<AudioSource>();
+			EnergyMesh coMesh = Kit.Prefab("EnergyMesh" + strPath.Substring(strPath.Length - 1)).AddComponent<EnergyMesh>();
+			coMesh._FxActive = Kit.Part<ParticleSystem>(coMesh.gameObject, "FxActive");
+			coMesh._EnergyLeftRenderer = Kit.Part<MeshRenderer>(coMesh.gameObject, "EnergyLeft");
+			ShipEquipment_EnergyShield.EnergyShieldLevel coLevel = new ShipEquipment_EnergyShield.EnergyShieldLevel();
+			coLevel._ShieldPrefab = coMesh;
+			coLevel._ActiveTime = 2f;
+			coLevel._SphereRadius = 1.5f;
+			coEnergy._ShieldLevels = new ShipEquipment_EnergyShield.EnergyShieldLevel[] { coLevel, coLevel };
+			coPlayer._EnergyShieldPrefab = goEnergy;
+			// The panel beside the ship (its health, the laser's energy bar, a line to the ship): a child of the ship
+			// that leaves it when it wakes.
+			ShipPanel coShipPanel = Kit.Part<ShipPanel>(goShip, "ShipPanel");
+			coShipPanel._LaserEnergyBar = Kit.Part<MeshFilter>(coShipPanel.gameObject, "LaserEnergyBar").gameObject.AddComponent<IDT_MeshQuad>();
+			coShipPanel._LineToShip = Kit.Part<MeshFilter>(coShipPanel.gameObject, "LineToShip").gameObject.AddComponent<GUILineRenderer>();
+			Kit.Parts(coShipPanel, coShipPanel.gameObject, 1, 4);
 			coPlayer.MalfunctionFX = Kit.Child(goShip, "MalfunctionFX");
 			coPlayer.MalfunctionFX.SetActive(false);
 
@@ -116,6 +136,13 @@ namespace Host
 		{
 			GameObject goBullet = Kit.Prefab("Bullet" + eType);
 			goBullet.AddComponent<SphereCollider>();	// the bullets hit by their trigger
+			if (eType == eWeaponType.Laser)
+			{
+				// The beam plays its sound and its show and go-home clips.
+				goBullet.AddComponent<AudioSource>();
+				goBullet.AddComponent<SfxStage>();
+				goBullet.AddComponent<Animation>();
+			}
 			Bullet coBullet = (Bullet)goBullet.AddComponent(BULLET_TYPES[(int)eType]);
 			Kit.Parts(coBullet, goBullet, 1, 4);
 			return coBullet;
