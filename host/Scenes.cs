@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Host
 {
-	static class Scenes
+	static partial class Scenes
 	{
 		// The first scene of the build.
 		public const string FIRST_SCENE = "Loader";
@@ -39,6 +39,10 @@ namespace Host
 			else if (strName == "Stage_0")
 			{
 				Intro();
+			}
+			else if (strName.StartsWith("Stage_Bonus"))
+			{
+				BonusStage(strName);
 			}
 			else if (strName.StartsWith("Stage_"))
 			{
@@ -269,6 +273,7 @@ namespace Host
 			public Stage Stage;
 			public GameCamera Camera;
 			public GameObject GUI;
+			public GameObject Waves;
 		}
 
 		// A stage: the stage with its camera rig and waves, the game panel and (but in the intro) the selector,
@@ -284,7 +289,7 @@ namespace Host
 			Kit.Leaves(coParts.Stage, goStage);
 			coParts.Stage.LevelEnder = null;
 
-			Kit.Root("Wave");
+			coParts.Waves = Kit.Root("Wave");
 
 			// The stage's own managers: camera effects, bullet pools, music, wind.
 			GameObject goManagers = Kit.Root("StageManagers");
@@ -319,6 +324,7 @@ namespace Host
 			if (bSelector)
 			{
 				Selector(coParts.GUI);
+				Radio(coParts);
 			}
 			return coParts;
 		}
@@ -424,12 +430,16 @@ namespace Host
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
+			coSelect._GamePadStageSwitcher._StageButtons = new TDialogComponent[coSelect._Stages.Length];
 			for (int i = 0; i < coSelect._Stages.Length; i++)
 			{
 				// Medals won so far that a stage asks for; stages 6 and 7 open by the community poll
 				// (the stages DialogSelectStage.TryUnlockStages names) and hold its progress ring.
 				NormalStageData coStage = coSelect._Stages[i];
 				coStage._MedalsToUnlock = i * 2;
+				// Its button by the name the dialog knows it, listed in order for the pad's stage switcher.
+				coStage._Button.name = "btnstage_" + (i + 1);
+				coSelect._GamePadStageSwitcher._StageButtons[i] = coStage._Button;
 				if (i + 1 == POLL_STAGE_FIRST || i + 1 == POLL_STAGE_FIRST + 1)
 				{
 					coStage._NumVotesToUnlock = POLL_VOTES;
@@ -442,12 +452,18 @@ namespace Host
 				}
 			}
 			coSelect._BonusStages[0]._MedalsToUnlock = 8;
-			// The start button by the name the dialog knows it; it acts when the finger lifts (the touch
-			// takes a plane, a touch that slides off hands it back).
+			// The start and shop buttons by the names the dialog knows them; the start acts when the finger
+			// lifts (the touch takes a plane, a touch that slides off hands it back).
 			coSelect._BtnStartStage.name = "BtnGO";
+			coSelect._BtnUpgradeShop.name = "BtnSHOP";
 			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
-			// The hangar's speed-up button shows and hides its own object (not the dialog's fade).
-			coSelect._BtnSpeedUpHangar._ComponentInOut = null;
+			// The hangar's speed-up button and the buttons the tutorial's steps show and hide: each shows and hides
+			// its own object (not the dialog's fade).
+			foreach (TButton coButton in new TButton[] { coSelect._BtnSpeedUpHangar, coSelect._BtnOptions, coSelect._BtnBestiary, coSelect._BtnLeaderboards,
+				coSelect._BtnStartStage, coSelect._BtnUpgradeShop, coSelect._BtnTournamentLeaderboards })
+			{
+				coButton._ComponentInOut = null;
+			}
 			// The difficulty pages' next buttons pulse with their own animation.
 			foreach (TDifficultyMover coMover in coSelect.GetComponentsInChildren<TDifficultyMover>(true))
 			{
@@ -502,7 +518,39 @@ namespace Host
 				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
 				coShop._Slots[i] = coSlot;
 			}
+			// The button that closes the shop (the dialog knows it by name).
+			TButton coClose = Kit.Part<TButton>(coShop.gameObject, "BtnClose");
+			coClose._Collider = coClose.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coClose, coClose.gameObject, 1, 4);
+			coClose._ComponentInOut = null;
+			coShop._Components = new TDialogComponent[] { coClose };
+			coShop._TutorialDialogTimer = TutorialTimer(coShop.gameObject);
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+		}
+
+		// The tutorial's countdown over the shop, hidden until the tutorial's shield is bought: its time and
+		// ring, the first hint, the speed-up hint with its own button and the blinking touch hint over that
+		// button, and the last hint (back).
+		static TutorialDialogTimer TutorialTimer(GameObject goShop)
+		{
+			TutorialDialogTimer coTimer = Kit.Part<TutorialDialogTimer>(goShop, "TutorialDialogTimer");
+			GameObject go = coTimer.gameObject;
+			go.SetActive(false);
+			coTimer._TextMesh = Kit.Part<TextMesh>(go, "Time");
+			coTimer._ProgressRing = Kit.Part<MeshRenderer>(go, "ProgressRing");
+			coTimer._Info1 = Kit.Child(go, "Info1");
+			coTimer._Info2 = Kit.Child(go, "Info2");
+			coTimer._Info3 = Kit.Child(go, "Info3");
+			TButton coSpeedUp = Kit.Part<TButton>(coTimer._Info2, "BtnSpeedUp");
+			coSpeedUp.transform.localPosition = new Vector3(2f, -1.5f, 0f);	// beside the shop's own buttons
+			coSpeedUp._Collider = coSpeedUp.gameObject.AddComponent<BoxCollider>();
+			Kit.Parts(coSpeedUp, coSpeedUp.gameObject, 1, 0);
+			coTimer._SpeedUpBtn = coSpeedUp;
+			TutorialTouchScreen coTouch = Kit.Part<TutorialTouchScreen>(coSpeedUp.gameObject, "BlinkBtnSpeedUp");
+			coTouch.gameObject.AddComponent<MeshRenderer>();
+			coTouch.gameObject.SetActive(false);
+			coTimer._BlinkBtnSpeedUp = coTouch.gameObject;
+			return coTimer;
 		}
 
 		// The equipment dialog's slots: their plus buttons by the names the dialog knows them, and a price
@@ -553,6 +601,12 @@ namespace Host
 					{
 						Kit.Parts(coButton, coButton.gameObject, 1, 0);
 					}
+					// They stand in a column: a pad's up and down step from one to the next.
+					for (int i = 0; i < coDialog._Components.Length; i++)
+					{
+						coDialog._Components[i]._PadData._OnPressedUp = i > 0 ? new[] { coDialog._Components[i - 1] } : new TDialogComponent[0];
+						coDialog._Components[i]._PadData._OnPressedDown = i + 1 < coDialog._Components.Length ? new[] { coDialog._Components[i + 1] } : new TDialogComponent[0];
+					}
 				}
 				if (coParts != null)
 				{
@@ -580,7 +634,8 @@ namespace Host
 		static readonly Dictionary<Type, string[]> BUTTONS = new Dictionary<Type, string[]>
 		{
 			{ typeof(DialogQuitStage), new[] { "BtnResume", "BtnRestart", "BtnMainMenu", "BtnQuit" } },
-			{ typeof(DialogStageSummary), new[] { "BtnNext" } }
+			{ typeof(DialogStageSummary), new[] { "BtnNext" } },
+			{ typeof(DialogNewVersion), new[] { "BtnOk" } }
 		};
 
 		static readonly Type[] SELF_HIDING =
@@ -645,7 +700,8 @@ namespace Host
 			new KeyValuePair<string, Type>("DialogTournamentGC", typeof(DialogMobileTournamentGC)),
 			new KeyValuePair<string, Type>("DialogMobileAddFriend", typeof(DialogMobileAddFriend)),
 			new KeyValuePair<string, Type>("DialogMobileSelectAvatar", typeof(DialogMobileSelectAvatar)),
-			new KeyValuePair<string, Type>("DialogMobileRetrieveIDId", typeof(DialogMobileRetrieveIDId))
+			new KeyValuePair<string, Type>("DialogMobileRetrieveIDId", typeof(DialogMobileRetrieveIDId)),
+			new KeyValuePair<string, Type>("DialogNewVersion", typeof(DialogNewVersion))
 		};
 
 		// A dialog of the scene, under the dialog manager: it fades in and out with its whole object.
@@ -724,7 +780,7 @@ namespace Host
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
 			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
-			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
 			"ID_STATS_UNITS_DESTROYED", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"

@@ -14,7 +14,7 @@ using UnityEngine;
 /// marked _IsTransparent. A modal dialog keeps the touch from the game as well. While the fade
 /// screen covers the screen (or locks input) no dialog gets a touch or the back key.
 /// Focus: the topmost open dialog that is not transparent has the focus (EvGotFocus/EvLostFocus)
-/// and gets the back key.
+/// and gets the back key and the pad's buttons.
 /// </summary>
 public class DialogManager : TSingleton<DialogManager>
 {
@@ -248,13 +248,24 @@ public class DialogManager : TSingleton<DialogManager>
 		TDialog coOld = m_COFocusedDialog;
 		m_COFocusedDialog = coTarget;
 
+		// A dialog's pad controller (GamePadGUIController) hears the pad while its dialog has the focus.
 		if (coOld != null)
 		{
 			coOld.EvLostFocus();
+			GamePadGUIController coPad = coOld.GetComponent<GamePadGUIController>();
+			if (coPad != null)
+			{
+				coPad.EvLostFocus();
+			}
 		}
 		if (coTarget != null)
 		{
 			coTarget.EvGotFocus();
+			GamePadGUIController coPad = coTarget.GetComponent<GamePadGUIController>();
+			if (coPad != null)
+			{
+				coPad.EvGotFocus();
+			}
 		}
 	}
 
@@ -418,6 +429,25 @@ public class DialogManager : TSingleton<DialogManager>
 		if (coDialog != null)
 		{
 			coDialog.EvKeyESCPressed();
+		}
+	}
+
+	// A pad button goes to the dialog with the focus, as the back key does.
+	public void EvGamePadButtonPressed(GameInput.EGamePadButton eButton)
+	{
+		TDialog coDialog = isActiveAndEnabled && !IsInputLockedByFade ? GetFocusTarget() : null;
+		if (coDialog != null)
+		{
+			coDialog.EvGamePadButtonPressed(eButton);
+		}
+	}
+
+	public void EvGamePadButtonReleased(GameInput.EGamePadButton eButton)
+	{
+		TDialog coDialog = isActiveAndEnabled ? GetFocusTarget() : null;
+		if (coDialog != null)
+		{
+			coDialog.EvGamePadButtonReleased(eButton);
 		}
 	}
 	#endregion
