@@ -1297,7 +1297,7 @@ public class DialogSelectStage : TDialog
 	
 	private void EvBtnStartGameDown(bool bPerformAction)
 	{
-		if(!m_bStartMission)
+		if(!m_bStartMission || bPerformAction)
 		{
 			Hangar.singleton.NumPlanesInHangar--;
 		}

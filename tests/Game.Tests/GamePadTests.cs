@@ -66,8 +66,11 @@ public class GamePadTests
 		{
 			DialogSelectStage coSelect = Selector(run);
 			Assert.Same(coSelect._BtnStartStage, Focus(coSelect));
+			int nPlanes = Hangar.singleton.NumPlanesInHangar;
 			Key(run, PAD_A);
 			Assert.Equal(1, GameSettings.SelectedStage);
+			// The stage started with the pad takes its plane as a touch does.
+			Assert.Equal(nPlanes - 1, Hangar.singleton.NumPlanesInHangar);
 
 			TDialog coEquip = Dialog("DialogEquipShip");
 			Assert.True(run.Until(() => coEquip.Visible, 600));
