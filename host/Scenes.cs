@@ -681,14 +681,27 @@ namespace Host
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 				if (coDialog is DialogMobileSelectAvatar)
 				{
-					// The avatar buttons, by number.
-					ButtonMobileSelectAvatar[] vAvatars = ((DialogMobileSelectAvatar)coDialog)._Avatars;
-					for (int i = 0; i < vAvatars.Length; i++)
-					{
-						vAvatars[i]._AvatarID = i;
-					}
+					AvatarParts((DialogMobileSelectAvatar)coDialog);
 				}
 			}
+		}
+
+		// The avatar buttons, by number: the four free ones and one more bought with stars; the confirm
+		// panel's price and star texts hold their formats.
+		static void AvatarParts(DialogMobileSelectAvatar coSelect)
+		{
+			ButtonMobileSelectAvatarPurchase coBought = Kit.Part<ButtonMobileSelectAvatarPurchase>(coSelect.gameObject, "Avatars4");
+			Kit.Parts(coBought, coBought.gameObject, 2, 4);
+			coBought._Price = 500;
+			List<ButtonMobileSelectAvatar> vAvatars = new List<ButtonMobileSelectAvatar>(coSelect._Avatars) { coBought };
+			for (int i = 0; i < vAvatars.Count; i++)
+			{
+				vAvatars[i]._AvatarID = i;
+			}
+			coSelect._Avatars = vAvatars.ToArray();
+			PanelPurchaseAvatarConfirm coPanel = coSelect._PanelConfirm;
+			coPanel._PriceAvailable.text = coPanel._PriceNotAvailable.text = "{0}";
+			coPanel._CurrentNumStars.text = "{0}";
 		}
 
 		// The buttons a dialog's ButtonPressed knows by name, as its scene names them.

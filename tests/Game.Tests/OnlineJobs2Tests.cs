@@ -1,5 +1,5 @@
-// Online jobs, what issue 15 left: J31 the new version notice, J32 the review prompt; through the scenes the
-// host builds (GameRun), as a player past the tutorial.
+// Online jobs, what issue 15 left: J29 an avatar bought with stars, J31 the new version notice, J32 the
+// review prompt; through the scenes the host builds (GameRun), as a player past the tutorial.
 using System;
 using System.Reflection;
 using GameServer;
@@ -63,6 +63,59 @@ public class OnlineJobs2Tests
 			Console.SetOut(coOut);
 		}
 		return coLog.ToString();
+	}
+
+	// ---------------------------------------------------------------- J29 avatar bought with stars
+
+	// The avatar dialog's fifth avatar costs 500 stars (the host's scene). Too few stars: the confirm panel
+	// shows the price as not available and its Yes can't be pressed. Enough: Yes takes the price, the avatar
+	// is selected and stays bought after a restart.
+	[Fact]
+	public void J29_BuyAnAvatarWithStars()
+	{
+		using (Play run = new Play(true))
+		{
+			run.Selector();
+			SaveGame.CurrentNumCollectedStars = 499;
+			DialogMobileGameCenter coBoard;
+			DialogMobileSelectAvatar coAvatars = OnlineJobsTests.OpenAvatars(out coBoard);
+			ButtonMobileSelectAvatar coLocked = coAvatars._Avatars[4];
+			PanelPurchaseAvatarConfirm coPanel = coAvatars._PanelConfirm;
+
+			OnlineJobsTests.Tap(coLocked);
+			Assert.True(run.Until(() => coPanel.gameObject.activeSelf, 300), "confirm panel");
+			Assert.True(coPanel._RootNotAvailable.activeSelf);
+			Assert.False(coPanel._RootAvailable.activeSelf);
+			Assert.Equal("500", coPanel._PriceNotAvailable.text);
+			Assert.False(coPanel._BtnYes.Enabled);
+			coAvatars.EvGamePadGUIButtonSelected(coPanel._BtnYes);
+			Assert.Equal(499, SaveGame.CurrentNumCollectedStars);
+			Assert.False(coLocked.IsUnlocked);
+			coAvatars.EvGamePadGUIButtonSelected(coPanel._BtnNo);
+			Assert.True(run.Until(() => !coPanel.gameObject.activeSelf, 300), "panel closed");
+
+			SaveGame.CurrentNumCollectedStars = 800;
+			OnlineJobsTests.Tap(coLocked);
+			Assert.True(run.Until(() => coPanel.gameObject.activeSelf, 300), "confirm panel");
+			Assert.True(coPanel._RootAvailable.activeSelf);
+			Assert.Equal("500", coPanel._PriceAvailable.text);
+			Assert.Equal("800", coPanel._CurrentNumStars.text);
+			Assert.True(coPanel._BtnYes.Enabled);
+			coAvatars.EvGamePadGUIButtonSelected(coPanel._BtnYes);
+			Assert.Equal(300, SaveGame.CurrentNumCollectedStars);
+			Assert.True(coLocked.IsUnlocked);
+			Assert.True(coLocked.IsSelected);
+			coAvatars.EvGamePadGUIButtonSelected(coAvatars._BtnSelect);
+			Assert.True(run.Until(() => TSingleton<IDServiceGameCenter>.singleton.PlayerAvatarId == 4, 600), "avatar 4 taken");
+		}
+		using (Play run = new Play(false))
+		{
+			run.Selector();
+			Assert.Equal(300, SaveGame.CurrentNumCollectedStars);
+			DialogMobileGameCenter coBoard;
+			DialogMobileSelectAvatar coAvatars = OnlineJobsTests.OpenAvatars(out coBoard);
+			Assert.True(coAvatars._Avatars[4].IsUnlocked);
+		}
 	}
 
 	// ---------------------------------------------------------------- J31 version notice

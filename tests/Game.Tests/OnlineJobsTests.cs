@@ -558,7 +558,7 @@ public class OnlineJobsTests : IDisposable
 	// ---------------------------------------------------------------- J29 avatars
 
 	// From the board to the avatar dialog.
-	DialogMobileSelectAvatar OpenAvatars(out DialogMobileGameCenter coBoard)
+	internal static DialogMobileSelectAvatar OpenAvatars(out DialogMobileGameCenter coBoard)
 	{
 		DialogMobileGameCenter co = null;
 		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
@@ -571,7 +571,7 @@ public class OnlineJobsTests : IDisposable
 	}
 
 	// The player taps an avatar.
-	static void Tap(ButtonMobileSelectAvatar coAvatar)
+	internal static void Tap(ButtonMobileSelectAvatar coAvatar)
 	{
 		typeof(ButtonMobileSelectAvatar).GetMethod("FireEventAvatarPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(coAvatar, null);
 	}
