@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's messages and coroutines: methods found by name (private and inherited too),
-// SendMessage/BroadcastMessage, and coroutines with their yield instructions.
+// SendMessage, and coroutines with their yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,15 +64,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Send(GameObject go, string name, object value, SendMessageOptions options, bool broadcast)
+		internal static void Send(GameObject go, string name, object value, SendMessageOptions options)
 		{
 			bool received = false;
-			List<Component> targets = new List<Component>();
-			if (broadcast)
-				targets.AddRange(go.GetComponentsInChildren(typeof(MonoBehaviour), false));
-			else
-				targets.AddRange(go.GetComponents(typeof(MonoBehaviour)));
-			foreach (Component c in targets)
+			foreach (Component c in go.GetComponents(typeof(MonoBehaviour)))
 				if (!c.m_bDestroyed && Has(c, name))
 				{
 					received = true;

@@ -33,8 +33,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return m_strName; }
 		internal virtual void SetName(string value) { m_strName = value; }
 
-		public int GetInstanceID() { return m_nId; }
-
 		public override int GetHashCode() { return m_nId; }
 
 		public override bool Equals(object other)
@@ -278,17 +276,10 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
-			Messages.Send(this, methodName, value, options, false);
+			Messages.Send(this, methodName, value, options);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			Messages.Send(this, methodName, parameter, options, true);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		public static GameObject Find(string name) { return Scene.Find(name); }
 
@@ -305,13 +296,7 @@ namespace UnityEngine
 
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			GameObject[] v = FindGameObjectsWithTag(tag);
-			return v.Length > 0 ? v[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Scene.Live().FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray();
+			return Scene.Live().Find(go => go.activeInHierarchy && go.tag == tag);
 		}
 	}
 
@@ -370,10 +355,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessage(methodName, value, options); }
 
 		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, null, options); }
 	}
 
 	public class Behaviour : Component
@@ -409,8 +390,6 @@ namespace UnityEngine
 			public float m_fTime;
 			public float m_fRepeat;
 		}
-
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 

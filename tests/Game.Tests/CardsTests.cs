@@ -15,20 +15,11 @@ public class CardsTests
 		Enemy coUnit = goPrefab.AddComponent<Enemy>();
 		coUnit.health = 10f;
 		coUnit.Speed = 1f;
-		GameObject goWave = new GameObject("CardWave");
-		goWave.SetActive(false);
-		goWave.transform.position = GameCamera.singleton.Position + new Vector3(0f, 0f, 1f);
-		Wave coWave = goWave.AddComponent<Wave>();
-		coWave.EnemyPrefab = goPrefab;
-		coWave.Trajectory = new TextAsset("0 0 0\n0 0 4\n");
-		coWave.EnemiesNo = 1;
-		coWave.SpawnTime = 0.1f;
-		coWave.PrzyklejonaDoEkranu = false;
-		coWave.SpawnDistance = 100f;
-		coWave.ZostawiaBonus = true;
-		coWave.BonusType = eBonusType.Card;
-		goWave.SetActive(true);
-		return coWave;
+		return GameplayTests.WaveOf(goPrefab, coWave =>
+		{
+			coWave.ZostawiaBonus = true;
+			coWave.BonusType = eBonusType.Card;
+		});
 	}
 
 	// The ship shoots the wave's unit down; what it leaves behind.

@@ -5,7 +5,7 @@ using Xunit;
 
 public class DialogsTests
 {
-	static void Press(TDialog coDialog, string strButton)
+	internal static void Press(TDialog coDialog, string strButton)
 	{
 		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
 		Assert.NotNull(coButton);

@@ -1,4 +1,5 @@
 // Issue 6: the path of a wave parsed from its text; a unit a wave spawns, and a boss, on their paths to their death.
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -25,7 +26,7 @@ public class GameplayTests
 	}
 
 	// A wave in the stage scene, near the camera, spawning one unit of the prefab on a straight path along z.
-	static Wave WaveOf(GameObject goPrefab)
+	internal static Wave WaveOf(GameObject goPrefab, Action<Wave> coSetUp = null)
 	{
 		GameObject goWave = new GameObject("TestWave");
 		goWave.SetActive(false);
@@ -37,6 +38,8 @@ public class GameplayTests
 		coWave.SpawnTime = 0.1f;
 		coWave.PrzyklejonaDoEkranu = false;
 		coWave.SpawnDistance = 100f;
+		if (coSetUp != null)
+			coSetUp(coWave);
 		goWave.SetActive(true);
 		return coWave;
 	}

@@ -40,31 +40,6 @@ public class OnlineJobs2Tests
 		return co != null && co.Visible ? co : null;
 	}
 
-	// The player taps the dialog's button of that name.
-	static void Press(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
-		Assert.NotNull(coButton);
-		typeof(TDialog).GetMethod("ButtonPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(coDialog, new object[] { coButton, 0, null });
-	}
-
-	// What the game's log says while the action runs (the plugin stand-ins log their native calls).
-	static string LogOf(Action coAction)
-	{
-		System.IO.TextWriter coOut = Console.Out;
-		System.IO.StringWriter coLog = new System.IO.StringWriter();
-		Console.SetOut(coLog);
-		try
-		{
-			coAction();
-		}
-		finally
-		{
-			Console.SetOut(coOut);
-		}
-		return coLog.ToString();
-	}
-
 	// ---------------------------------------------------------------- J29 avatar bought with stars
 
 	// The avatar dialog's fifth avatar costs 500 stars (the host's scene). Too few stars: the confirm panel
@@ -131,7 +106,7 @@ public class OnlineJobs2Tests
 			DialogNewVersion coNotice = null;
 			Assert.True(run.Until(() => (coNotice = Notice()) != null, 300), "notice shown");
 			Assert.Equal("Big update", coNotice._TextNews.text);
-			Press(coNotice, "BtnOk");
+			DialogsTests.Press(coNotice, "BtnOk");
 			run.Frames(30);
 			Assert.Null(Notice());
 		}
@@ -170,11 +145,11 @@ public class OnlineJobs2Tests
 		{
 			DialogSelectStage coSelect = run.Selector();
 			DialogSelectStage.AskForReviewActivated = 2;
-			string strLog = LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
+			string strLog = OnlineJobsTests.LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
 			Assert.Contains("EtceteraAndroid: review prompt", strLog);
 			Assert.Equal(1, DialogSelectStage.AskForReviewActivated);
 
-			strLog = LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
+			strLog = OnlineJobsTests.LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
 			Assert.DoesNotContain("review prompt", strLog);
 		}
 	}

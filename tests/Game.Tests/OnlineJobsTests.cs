@@ -134,13 +134,7 @@ public class OnlineJobsTests : IDisposable
 		{
 			coButton = Host.Kit.Part<TDialogComponent>(coDialog.gameObject, strButton);
 		}
-		Press(coDialog, coButton);
-	}
-
-	static void Press(TDialog coDialog, TDialogComponent coButton)
-	{
-		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.Invoke(coDialog, new object[] { coButton, 0, null });
+		StageJobsTests.Press(coDialog, coButton);
 	}
 
 	// ---------------------------------------------------------------- issue 9: the game's server
@@ -323,7 +317,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(2, TSingleton<IDFacebookWrapper>.singleton.NumFriends);
 
 		// Add him and go back: the board lists him with his score and avatar.
-		Press(coAdd, coSlot._BtnAdd);
+		StageJobsTests.Press(coAdd, coSlot._BtnAdd);
 		Press(coAdd, "BtnBack");
 		Assert.True(Service.ContainAppFriend(strBob));
 		DialogMobileGameCenter coBoard = null;
@@ -464,10 +458,10 @@ public class OnlineJobsTests : IDisposable
 		GUIFriend coCarol = vRows[0];
 		Assert.True(Until(() => coCarol.HasStarsToHarvest, 300), "stars to harvest shown");
 
-		Press(coToBeat, coCarol._HarvestButton);
+		StageJobsTests.Press(coToBeat, coCarol._HarvestButton);
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
-		Press(coToBeat, coCarol._HarvestButton);
+		StageJobsTests.Press(coToBeat, coCarol._HarvestButton);
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 	}
 
@@ -727,7 +721,7 @@ public class OnlineJobsTests : IDisposable
 	// ---------------------------------------------------------------- J32 native helpers
 
 	// What the game's log says while the action runs (the plugin stand-ins log their native calls).
-	static string LogOf(Action coAction)
+	internal static string LogOf(Action coAction)
 	{
 		System.IO.TextWriter coOut = Console.Out;
 		System.IO.StringWriter coLog = new System.IO.StringWriter();

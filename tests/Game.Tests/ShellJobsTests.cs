@@ -71,13 +71,7 @@ public class ShellJobsTests
 			go.transform.parent = coDialog.transform;
 			coButton = go.AddComponent<TButton>();
 		}
-		Press(coDialog, coButton);
-	}
-
-	static void Press(TDialog coDialog, TDialogComponent coButton)
-	{
-		MethodInfo coMethod = coDialog.GetType().GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic);
-		coMethod.Invoke(coDialog, new object[] { coButton, 0, Camera.main });
+		StageJobsTests.Press(coDialog, coButton);
 	}
 
 	static T Dialog<T>(string strName) where T : TDialog
@@ -337,10 +331,10 @@ public class ShellJobsTests
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
 
 		// Buying the laser (100 stars) starts its production (60 s); a second press meanwhile does nothing.
-		Press(coShop, coLaser._BtnPlus);
+		StageJobsTests.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
 		Assert.True(coUpgrades.IsUpgradeCounterEnabled("Laser"));
-		Press(coShop, coLaser._BtnPlus);
+		StageJobsTests.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
 		EngineLoop.RunSeconds(30f);
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
@@ -350,11 +344,11 @@ public class ShellJobsTests
 
 		// The next level, finished now: the rest of the production paid in stars.
 		int nPrice = coLaser.GetUpgradePrice(0);
-		Press(coShop, coLaser._BtnPlus);
+		StageJobsTests.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(900 - nPrice, SaveGame.CurrentNumCollectedStars);
 		int nNow = coUpgrades.GetCostUpgradeNow("Laser");
 		Assert.True(nNow > 0);
-		Press(coShop, coLaser._BtnPlusNow);
+		StageJobsTests.Press(coShop, coLaser._BtnPlusNow);
 		Assert.Equal(900 - nPrice - nNow, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.UpgradeLevelLaserEnergy);
 		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
@@ -364,7 +358,7 @@ public class ShellJobsTests
 		Promocje.singleton.DiscountAll = true;
 		Assert.Equal(nFull / 2, coLaser.GetUpgradePrice(1));
 		int nStars = SaveGame.CurrentNumCollectedStars;
-		Press(coShop, coLaser._BtnPlus);
+		StageJobsTests.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(nStars - nFull / 2, SaveGame.CurrentNumCollectedStars);
 	}
 
@@ -444,12 +438,12 @@ public class ShellJobsTests
 
 		// Times: the item 60 s; level 1 between the band times (60, 600, ...); finishing now costs the
 		// hangar's stars a minute of what is left.
-		Press(coShop, coLaser._BtnPlus);
+		StageJobsTests.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(60f, coUpgrades.GetProductionTimeLeft("Laser"));
 		Assert.Equal(10, coUpgrades.GetCostUpgradeNow("Laser"));
-		Press(coShop, coLaser._BtnPlusNow);
+		StageJobsTests.Press(coShop, coLaser._BtnPlusNow);
 		Assert.Equal(890, SaveGame.CurrentNumCollectedStars);
-		Press(coShop, coLaser._BtnPlus);
+		StageJobsTests.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(830, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(114f, coUpgrades.GetProductionTimeLeft("Laser"));
 		Assert.Equal(19, coUpgrades.GetCostUpgradeNow("Laser"));
@@ -467,16 +461,16 @@ public class ShellJobsTests
 		try
 		{
 			// The laser for 100 of 105 stars; the energy shield (100) then refused.
-			Press(coShop, coLaser._BtnPlus);
+			StageJobsTests.Press(coShop, coLaser._BtnPlus);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
-			Press(coShop, coShield._BtnPlus);
+			StageJobsTests.Press(coShop, coShield._BtnPlus);
 			Assert.Equal(1, nRefused);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 			Assert.False(UpgradeManager.singleton.IsUpgradeCounterEnabled("EnergyShield"));
 			Assert.Equal(-1, SaveGame.UpgradeLevelEnergyShield);
 
 			// Finishing the laser now costs 10: refused, the production goes on.
-			Press(coShop, coLaser._BtnPlusNow);
+			StageJobsTests.Press(coShop, coLaser._BtnPlusNow);
 			Assert.Equal(2, nRefused);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Laser"));

@@ -28,11 +28,6 @@ public class StageJobs5Tests
 		return vScenes;
 	}
 
-	static void Press(TDialog coDialog, TDialogComponent coButton)
-	{
-		typeof(TDialog).GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(coDialog, new object[] { coButton, 0, null });
-	}
-
 	// The selector up and at rest: started, its fade over, its navigation buttons shown by its animation.
 	static DialogSelectStage AtRest(Func<bool> coUntil, Action<int> coFrames)
 	{
@@ -55,7 +50,7 @@ public class StageJobs5Tests
 	// The selector's shop button pressed, until the shop is up.
 	static DialogUpgradeShop ToShop(GameRun run, DialogSelectStage coSelect)
 	{
-		Press(coSelect, coSelect._BtnUpgradeShop);
+		StageJobsTests.Press(coSelect, coSelect._BtnUpgradeShop);
 		DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
 		Assert.True(run.Until(() => coShop.Visible && !FadeScreen.singleton.Visible));
 		return coShop;
@@ -141,7 +136,7 @@ public class StageJobs5Tests
 
 			// The shield bought: the countdown with its first hint, the speed-up hint after 2 s, the blinking
 			// touch hint over its button 2 s later.
-			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(coTimer.gameObject.activeInHierarchy);
 			run.Frames(1);
 			Assert.True(coTimer._Info1.activeSelf);
@@ -182,7 +177,7 @@ public class StageJobs5Tests
 			Assert.Equal(500 - Slot(coShop, "Shield").GetUpgradePrice(0), SaveGame.CurrentNumCollectedStars);
 
 			// Back in the selector: the whole of it.
-			Press(coShop, coShop.GetDialogComponent("BtnClose"));
+			StageJobsTests.Press(coShop, coShop.GetDialogComponent("BtnClose"));
 			Assert.True(run.Until(() => !coShop.Visible));
 			coSelect = AtRest(run);
 			Assert.True(coSelect._BtnStartStage.Visible);
@@ -196,7 +191,7 @@ public class StageJobs5Tests
 			Assert.Equal((int)TutorialMode.Normal, SaveGame.ShowTutorial);
 			Assert.True(coSelect._BtnUpgradeShop.Visible);
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
-			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Shield"));
 			run.Frames(5);
 			Assert.False(coShop._TutorialDialogTimer.gameObject.activeSelf);
@@ -241,9 +236,9 @@ public class StageJobs5Tests
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
 			// Another item first: no countdown.
-			Press(coShop, Slot(coShop, "SingleShot")._BtnPlus);
+			StageJobsTests.Press(coShop, Slot(coShop, "SingleShot")._BtnPlus);
 			Assert.False(coTimer.gameObject.activeSelf);
-			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(coTimer.gameObject.activeSelf);
 
 			// The 15 s run out untouched: "back" shows, the shield is still in production, the tutorial goes on.
@@ -267,7 +262,7 @@ public class StageJobs5Tests
 			Assert.Equal((int)TutorialMode.HangarWaiting, SaveGame.ShowTutorial);
 
 			// The shop left and opened again: the countdown is gone; the production's end ends the tutorial.
-			Press(coShop, coShop.GetDialogComponent("BtnClose"));
+			StageJobsTests.Press(coShop, coShop.GetDialogComponent("BtnClose"));
 			Assert.True(run.Until(() => !coShop.Visible));
 			coSelect = AtRest(run);
 			coShop = ToShop(run, coSelect);
@@ -287,7 +282,7 @@ public class StageJobs5Tests
 			SaveGame.CurrentNumCollectedStars = 500;
 			DialogUpgradeShop coShop = ToShop(run, AtRest(run));
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
-			Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			run.Frames(70);
 			Assert.True(coTimer._Info2.activeSelf);
 
