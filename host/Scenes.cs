@@ -525,9 +525,10 @@ namespace Host
 			{
 				coButton._ComponentInOut = null;
 			}
-			// The difficulty pages' next buttons pulse with their own animation.
+			// The difficulty pages' next buttons pulse with their own animation; a medal just won plays its effect's sound.
 			foreach (TDifficultyMover coMover in coSelect.GetComponentsInChildren<TDifficultyMover>(true))
 			{
+				coMover._FxMissionJustCompleted.AddComponent<AudioSource>();
 				foreach (TDifficultyMover.PageData coPage in coMover._Pages)
 				{
 					if (coPage._BtnNextDifficulty != null && coPage._BtnNextDifficulty.GetComponent<Animation>() == null)

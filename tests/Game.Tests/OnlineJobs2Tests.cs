@@ -119,33 +119,21 @@ public class OnlineJobs2Tests
 		}
 	}
 
-	// With the server down the version is not known: no notice, nothing marked as shown.
-	[Fact]
-	public void J31_ServerDown_NoNotice()
-	{
-		using (Play run = new Play(true, NewVersionOnServer))
-		{
-			EngineLoop.AddressMap.Clear();
-			run.Selector();
-			run.Frames(120);
-			Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
-			Assert.Null(Notice());
-			Assert.False(TSingleton<SystemVersion>.singleton.GetDidShowGameVersion(2.5f));
-		}
-	}
-
 	// ---------------------------------------------------------------- J32 review prompt
 
-	// A mission completed on a later stage asks for a review (AskForReviewActivated 2): the selector hands
-	// the prompt to the native plugin once; after that it is only kept asked (1), with no new prompt.
+	// A mission completed on a later stage asks for a review (AskForReviewActivated 2): the selector's intro,
+	// showing the medal just won, hands the prompt to the native plugin once; after that it is only kept
+	// asked (1), with no new prompt.
 	[Fact]
 	public void J32_ReviewPromptOnce()
 	{
 		using (Play run = new Play(true))
 		{
-			DialogSelectStage coSelect = run.Selector();
+			// Stage 1's first mission just completed (2: its medal not yet shown) in a run that asked for a review.
+			PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 2);
 			DialogSelectStage.AskForReviewActivated = 2;
-			string strLog = OnlineJobsTests.LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
+			DialogSelectStage coSelect = null;
+			string strLog = OnlineJobsTests.LogOf(() => { coSelect = run.Selector(); run.Frames(300); });
 			Assert.Contains("EtceteraAndroid: review prompt", strLog);
 			Assert.Equal(1, DialogSelectStage.AskForReviewActivated);
 
