@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using IDFX;
+using IDTools;
 
 public class DialogSelectStage : TDialog
 {

@@ -1,3 +1,4 @@
+using TWCore;
 using UnityEngine;
 using MineTra;
 

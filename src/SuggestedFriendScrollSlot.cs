@@ -1,4 +1,5 @@
 using UnityEngine;
+using TWCore;
 
 public class SuggestedFriendScrollSlot 
     : MonoBehaviour

@@ -123,7 +123,7 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
         {
             foreach (ShiftData Data in _Shifts)
             {
-                // Only PRIVATE texture entries own their material; shared ones are left alone.
+                // Only INSTANCE texture entries own their material; shared ones are left alone.
                 if (Data._Shift == IDT_Enums.EShiftChannels.TEXTURE && Data._MaterialType == IDT_Enums.EMaterialInstance.INSTANCE)
                     DestroyImmediate(Data.m_Material);
             }
