@@ -688,9 +688,12 @@ namespace Host
 		}
 
 		// The avatar buttons, by number: the four free ones and one more bought with stars; the confirm
-		// panel's price and star texts hold their formats.
+		// panel's price and star texts hold their formats. The dialog shows and hides its whole object (it
+		// leaves under the fade screen, so it has no fade of its own).
 		static void AvatarParts(DialogMobileSelectAvatar coSelect)
 		{
+			UnityEngine.Object.DestroyImmediate(coSelect._DialogInOut);
+			coSelect._DialogInOut = null;
 			ButtonMobileSelectAvatarPurchase coBought = Kit.Part<ButtonMobileSelectAvatarPurchase>(coSelect.gameObject, "Avatars4");
 			Kit.Parts(coBought, coBought.gameObject, 2, 4);
 			coBought._Price = 500;

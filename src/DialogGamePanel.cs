@@ -1458,12 +1458,11 @@ public class			DialogGamePanel
 	}
 
 	/// <summary>
-	/// The panel shows for the stage. The Init*Slots methods only touch the selected set, so the loop
-	/// briefly selects each set to fill all of them. Selection is then reset to 0.
+	/// The Init*Slots methods only touch the selected set, so the loop briefly selects each set to
+	/// fill all of them. Selection is then reset to 0.
 	/// </summary>
 	void				EvBtnStartStagePressed()
 	{
-		ShowDialog();
 		EvCollectedStar(null, SaveGame.CurrentNumCollectedStars);
 		for (int i = 0; i < _PowerUpBtnsSet.Length; ++i)
 		{

@@ -194,7 +194,7 @@ public class DialogMobileSelectAvatar : TDialog
 	void EvEndFadingToLeaderboards()
 	{
 		FadeScreen.EventEndShowing -= EvEndFadingToLeaderboards;
-		HideDialogNow();
+		HideDialog();
 		if(!m_bUpdatingAvatar) {
 			EvUpdatingAvatarCompleted(true);
 		}

@@ -329,7 +329,7 @@ public class Hangar : TSingleton<Hangar>
 
     private void EvNewPlaneFromAd(string strLocation, bool bSuccess)
     {
-        if (strLocation == "AdsForShip" && bSuccess)
+        if (strLocation == "AdsForShip")
         {
             NumPlanesInHangar++; 
 
@@ -445,7 +445,6 @@ public class Hangar : TSingleton<Hangar>
             {
                 m_fTimePassed = 0;
                 m_fLastRecordedTime = Time.realtimeSinceStartup;
-                m_fCurrentTimeProduction = TotalTimeProduction;
             }
             
             m_nNumPlanesInHangar = Mathf.Clamp(value, 0, MaxNumPlanesInHangar);

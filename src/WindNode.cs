@@ -47,8 +47,7 @@ public class WindNode : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		if (EventDestroyed!=null)
-			EventDestroyed(this);
+		EventDestroyed(this);
 	}
 	
 	public void AddSpring(Vector3 vForward, float fStrength, float fDist, float fDelay)

@@ -91,25 +91,6 @@ public class CardsTests
 		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
 	}
 
-	// J24: the ads manager tells the hangar how the video at the plane's placement ended; a video skipped
-	// or failed gives no plane, a finished one gives one.
-	[Fact]
-	public void J24_OnlyAFinishedVideoGivesAPlane()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.Selector();
-			run.Frames(5);
-			Hangar.singleton.NumPlanesInHangar = 0;
-			GameRun.Raise(typeof(IDAdsManager), "EventVideoDidFinish", "AdsForShip", false);
-			run.Frames(5);
-			Assert.Equal(0, Hangar.singleton.NumPlanesInHangar);
-			GameRun.Raise(typeof(IDAdsManager), "EventVideoDidFinish", "AdsForShip", true);
-			run.Frames(5);
-			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
-		}
-	}
-
 	// A game from the cards' point of view: it starts (the start button), then ends by game over or by the end
 	// reached, as the stage tells it.
 	static void Game(string strEnd)

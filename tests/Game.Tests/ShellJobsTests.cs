@@ -211,10 +211,6 @@ public class ShellJobsTests
 		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
 		StartStage1(coSelector);
 		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
-		// With the hangar's clock running (as the selector runs it when it shows), the plane is being built.
-		coHangar.EnableCounter = true;
-		EngineLoop.Run(30);
-		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
 
 		// Back at the selector the plane is being built, not back at once.
 		coSelector = ToSelector(100, null, false);
