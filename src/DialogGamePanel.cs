@@ -1463,6 +1463,7 @@ public class			DialogGamePanel
 	/// </summary>
 	void				EvBtnStartStagePressed()
 	{
+		ShowDialog();
 		EvCollectedStar(null, SaveGame.CurrentNumCollectedStars);
 		for (int i = 0; i < _PowerUpBtnsSet.Length; ++i)
 		{

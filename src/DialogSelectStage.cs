@@ -191,7 +191,7 @@ public class DialogSelectStage : TDialog
 	
 	private bool m_bStartMission = false;
 
-    private int m_nSelectedStageIndex = -1;
+    private int m_nSelectedStageIndex = 0;
 	
 	private int m_nTotalMedals = 0;
 	
@@ -362,6 +362,7 @@ public class DialogSelectStage : TDialog
 		if( m_bFromMainMenu )
 		{
             TSingleton<GUICamera>.singleton._Vignette.SetActive( false );
+            GameInput.IsActive = true;	// the stage's ship locked it on waking (before the tutorial may lock it)
             ShowDialog();
             m_CODialogNews.HideDialog();
 		}
@@ -1298,7 +1299,7 @@ public class DialogSelectStage : TDialog
 	
 	private void EvBtnStartGameDown(bool bPerformAction)
 	{
-		if(!m_bStartMission)
+		if(!m_bStartMission || bPerformAction)
 		{
 			Hangar.singleton.NumPlanesInHangar--;
 		}

@@ -969,6 +969,13 @@ public class GameInput : MonoBehaviour
         {KeyCode.Joystick2Button6, EGamePadButton.Pad2ButtonL1},
         {KeyCode.Joystick2Button7, EGamePadButton.Pad2ButtonR1},
         {KeyCode.Joystick2Button8, EGamePadButton.ButtonSelect},
-        {KeyCode.Joystick2Button9, EGamePadButton.ButtonStart}
+        {KeyCode.Joystick2Button9, EGamePadButton.ButtonStart},
+
+        // A TV remote's keys as Android hands them on: its arrows are the D-pad, its centre (Enter) is A.
+        {KeyCode.UpArrow, EGamePadButton.DPadUp},
+        {KeyCode.DownArrow, EGamePadButton.DPadDown},
+        {KeyCode.RightArrow, EGamePadButton.DPadRight},
+        {KeyCode.LeftArrow, EGamePadButton.DPadLeft},
+        {KeyCode.Return, EGamePadButton.ButtonA}
     };
 }

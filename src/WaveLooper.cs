@@ -100,11 +100,17 @@ public class WaveLooper : MonoBehaviour
 	
 		Player.singleton._BezStrzelania=_BezStrzelania;	
 
+		Stage.EventStartGame += EvStartGame;
+	}
+
+	// The dialogs shown after the stage stop the loop; the selector shown before the stage does not.
+	void EvStartGame(){
 		DialogMobileStageFriendsToBeat.EventDialogActivated += EvDialogActivated;
 		DialogSelectStage.EventDialogActivated += EvDialogActivated;
 	}
 
 	void OnDestroy(){
+		Stage.EventStartGame -= EvStartGame;
 		DialogMobileStageFriendsToBeat.EventDialogActivated -= EvDialogActivated;
 		DialogSelectStage.EventDialogActivated -= EvDialogActivated;
 	}

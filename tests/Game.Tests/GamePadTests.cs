@@ -62,7 +62,10 @@ public class GamePadTests
 	[Fact]
 	public void J34_PadAndRemoteTakeThePlayerFromTheMapIntoTheStage()
 	{
-		using (GameRun run = new GameRun())
+		// A hangar short of planes, its production time known (a full one gives its first plane back at once).
+		TestGame.NewRun();
+		PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 10);
+		using (GameRun run = new GameRun(false))
 		{
 			DialogSelectStage coSelect = Selector(run);
 			Assert.Same(coSelect._BtnStartStage, Focus(coSelect));
