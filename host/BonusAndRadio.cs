@@ -33,8 +33,11 @@ namespace Host
 			WaveLooper coLooper = coParts.Waves.AddComponent<WaveLooper>();
 			coLooper._Map = coMap;
 			coLooper._CameraPivot = coParts.Camera._Pivot;
+			// A unit: its body and trigger on the enemy layer, where the ship's shots reach it.
 			GameObject goUnit = Kit.Prefab("BonusUnit");
-			goUnit.AddComponent<SphereCollider>();
+			goUnit.layer = GameSettings.EnemyLayer;
+			goUnit.AddComponent<Rigidbody>();
+			goUnit.AddComponent<SphereCollider>().isTrigger = true;
 			Enemy coUnit = goUnit.AddComponent<Enemy>();
 			coUnit.health = 10f;
 			coUnit.points = 100;
@@ -66,10 +69,11 @@ namespace Host
 			ConstantLaserDamage coBlast = Kit.Part<ConstantLaserDamage>(coBomb._DetonationSequence, "Blast");
 			coBlast._Damage = 100000f;
 			coBlast._EnergyShieldPenetration = 1f;
-			coBlast.gameObject.AddComponent<SphereCollider>();
+			// The blast's trigger reaches the whole stage, the ship with it.
+			SphereCollider coReach = coBlast.gameObject.AddComponent<SphereCollider>();
+			coReach.radius = 1000f;
+			coReach.isTrigger = true;
 			coBomb._DetonationSequence.SetActive(false);
-			// The blast's trigger touches the ship from the moment it goes off.
-			Kit.At(0f, () => coBlast && coBlast.gameObject.activeInHierarchy, () => LaserTouchesShip(coBlast));
 		}
 
 		static Transform[] Tiles(GameObject goTerrain, string strName, int nCount, float fStartZ)

@@ -86,7 +86,10 @@ namespace Host
 			coPlayer._BaseSpeed = 10f;
 			coPlayer.ShipModel = Kit.Part<MeshRenderer>(goShip, "Model").transform;
 			coPlayer.AnimHelper = Kit.Child(goShip, "AnimHelper").transform;
+			// The ship's trigger and body: pick-ups, units and lasers touch it through the physics.
 			coPlayer._ShipCollider = goShip.AddComponent<SphereCollider>();
+			coPlayer._ShipCollider.isTrigger = true;
+			goShip.AddComponent<Rigidbody>();
 			coPlayer._DamageRenderer = coPlayer.ShipModel.GetComponent<MeshRenderer>();
 			coPlayer._DamageMaterials = new Material[4];
 			for (int i = 0; i < coPlayer._DamageMaterials.Length; i++)
@@ -134,6 +137,7 @@ namespace Host
 				eWeaponType eType = (eWeaponType)vTypes.GetValue(i);
 				coPlayer.WeaponSlots[i] = new Player.PlayerWeaponSlot();
 				coPlayer.WeaponSlots[i]._Pivot = Kit.Child(goShip, "Pivot" + eType).transform;
+				coPlayer.WeaponSlots[i]._Pivot.localPosition = new Vector3(0f, 0f, 0.8f);	// at the nose, clear of the ship's trigger
 				coPlayer.WeaponSlots[i]._WeaponPrefab = Weapon(eType);
 			}
 		}
@@ -144,7 +148,10 @@ namespace Host
 		static Bullet BulletPrefab(eWeaponType eType)
 		{
 			GameObject goBullet = Kit.Prefab("Bullet" + eType);
-			goBullet.AddComponent<SphereCollider>();	// the bullets hit by their trigger
+			// The bullets hit by their trigger.
+			SphereCollider coTrigger = goBullet.AddComponent<SphereCollider>();
+			coTrigger.radius = 0.25f;
+			coTrigger.isTrigger = true;
 			if (eType == eWeaponType.Laser)
 			{
 				// The beam plays its sound and its show and go-home clips.

@@ -268,7 +268,7 @@ namespace Host
 		static GameObject BonusPrefab<T>(string strName, eBonusType eType) where T : Bonus
 		{
 			GameObject go = Kit.Prefab(strName);
-			go.AddComponent<SphereCollider>();
+			go.AddComponent<SphereCollider>().isTrigger = true;
 			go.AddComponent<T>().Type = eType;
 			return go;
 		}
@@ -302,30 +302,23 @@ namespace Host
 			coIntro._Activate.SetActive(false);
 			goIntro.AddComponent<Animator>();
 
-			// The boss's laser that ends the intro flight.
-			GameObject goLaser = Kit.Root("BossLaser");
+			// The boss's laser that ends the intro flight: a beam over the ship's way, which the intro's clip
+			// switches on at 20 s; it touches the ship until it is down.
+			GameObject goLaser = Kit.Child(coStage.Camera._Pivot.gameObject, "BossLaser");
 			ConstantLaserDamage coLaser = goLaser.AddComponent<ConstantLaserDamage>();
 			coLaser._Damage = 2000f;
-			goLaser.AddComponent<BoxCollider>();
+			BoxCollider coBeam = goLaser.AddComponent<BoxCollider>();
+			coBeam.size = new Vector3(40f, 20f, 40f);
+			coBeam.isTrigger = true;
+			goLaser.SetActive(false);
 
 			// The intro's clips: their events start the flight, bring the ship in and end the flight; the
-			// laser touches the ship until it is down; the fade-out clip's event ends the intro.
+			// fade-out clip's event ends the intro.
 			Kit.At(1f, null, () => goIntro.SendMessage("onIntroStarted"));
 			Kit.At(4f, null, () => goIntro.SendMessage("onIntroFlyInto"));
 			Kit.At(8f, null, () => goIntro.SendMessage("onIntroFinished"));
-			Kit.At(20f, null, () => LaserTouchesShip(coLaser));
+			Kit.At(20f, null, () => goLaser.SetActive(true));
 			Kit.At(0f, () => coIntro._Activate.activeSelf, () => Kit.At(2f, null, () => coStage.Stage.SendMessage("FinishIntro")));
-		}
-
-		// One frame of the laser's trigger touching the ship, again each frame while the ship flies.
-		static void LaserTouchesShip(ConstantLaserDamage coLaser)
-		{
-			if (!coLaser || !Player.singleton || !Player.singleton.gameObject.activeInHierarchy)
-			{
-				return;
-			}
-			coLaser.SendMessage("OnTriggerStay", Player.singleton._ShipCollider);
-			Kit.At(0f, null, () => LaserTouchesShip(coLaser));
 		}
 
 		// What a stage scene holds, for the scenes that add to it.

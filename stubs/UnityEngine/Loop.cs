@@ -54,6 +54,9 @@ namespace UnityEngine
 						b.StartCoroutine((IEnumerator)r);
 				}
 			CallAll("FixedUpdate");
+			// The physics' step: no fixed step runs while time stands still.
+			if (Time.timeScale > 0f)
+				Physics.ReportTriggers();
 			CallAll("Update");
 			foreach (MonoBehaviour b in Scene.Behaviours())
 				RunInvokes(b);
@@ -101,6 +104,7 @@ namespace UnityEngine
 				if (go.transform.parent == null)
 					Scene.DestroyNow(go);
 			Scene.Clear();
+			Physics.Reset();
 			Time.Reset();
 			PlayerPrefs.Unload();
 			Input.Clear();

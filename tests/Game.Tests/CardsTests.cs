@@ -17,6 +17,7 @@ public class CardsTests
 		coUnit.Speed = 1f;
 		return GameplayTests.WaveOf(goPrefab, coWave =>
 		{
+			coWave.transform.position += new Vector3(4f, 0f, 0f);	// beside the ship's way
 			coWave.ZostawiaBonus = true;
 			coWave.BonusType = eBonusType.Card;
 		});
@@ -57,8 +58,8 @@ public class CardsTests
 		// The card wave's end leaves a card; the ship picks it up.
 		BonusCard coCard = ShootDown(CardWave());
 		Assert.NotNull(coCard);
-		coCard.SendMessage("OnTriggerEnter", Player.singleton._ShipCollider);
-		StageJobsTests.Frames(2);
+		StageJobs2Tests.Touch(coCard);
+		StageJobsTests.Frames(1);
 		Assert.True(CardsManager.singleton.IsCardCollected);
 		// One card a stage: a second card wave leaves none.
 		Assert.Null(ShootDown(CardWave()));

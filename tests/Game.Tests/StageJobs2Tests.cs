@@ -1,5 +1,5 @@
 // The jobs of a stage, second part (J13-J15): pick-ups, rescued people, score and the stage's end; a stage
-// started as the player starts it (StageJobsTests.PlayStage); the test plays the physics part.
+// started as the player starts it (StageJobsTests.PlayStage).
 using System;
 using UnityEngine;
 using Xunit;
@@ -16,10 +16,10 @@ public class StageJobs2Tests
 		return coBonus;
 	}
 
-	// The ship flies into it: the physics calls OnTriggerEnter with the ship's collider.
-	static void Touch(MonoBehaviour coPickUp)
+	// The pick-up comes under the ship; the engine's physics reports the contact.
+	internal static void Touch(MonoBehaviour coPickUp)
 	{
-		coPickUp.SendMessage("OnTriggerEnter", Player.singleton._ShipCollider);
+		coPickUp.transform.position = Player.singleton.Position;
 		StageJobsTests.Frames(1);
 	}
 

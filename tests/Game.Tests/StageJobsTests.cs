@@ -1,5 +1,5 @@
 // The jobs of a stage (J09-J19, J34): a stage scene built by the host's builders, started the way the
-// selector starts it, then played through the game's own classes; the test plays the physics part.
+// selector starts it, then played through the game's own classes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -250,9 +250,8 @@ public class StageJobsTests
 		float fZ = coBullet.transform.position.z;
 		Frame();
 		Assert.True(coBullet.transform.position.z > fZ + 0.2f, "a bullet flies forward");
-		Enemy coEnemy = MakeEnemy(coBullet.transform.position, 10f, 50);
+		Enemy coEnemy = MakeEnemy(coBullet.transform.position + new Vector3(0f, 0f, 1f), 10f, 50);
 		Frame();
-		coBullet.SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
 		Assert.Equal(6f, coEnemy.health, 3);
 		Frame();
 		Assert.False(coBullet);
@@ -285,21 +284,6 @@ public class StageJobsTests
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}
 
-	// The next bullet of the ship, once one flies.
-	static BulletSimple NextBullet()
-	{
-		for (int i = 0; i < 60; i++)
-		{
-			List<BulletSimple> vBullets = Bullets();
-			if (vBullets.Count > 0)
-			{
-				return vBullets[0];
-			}
-			Frame();
-		}
-		return null;
-	}
-
 	[Fact]
 	public void J12_EnemyTakesTheShipsBulletsAndDiesForItsPoints()
 	{
@@ -314,9 +298,8 @@ public class StageJobsTests
 		try
 		{
 			// Three shots of 4: the third takes the unit's last health.
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < 90 && coEnemy; i++)
 			{
-				NextBullet().SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
 				Frame();
 			}
 			Assert.True(coEnemy.IsDestroyed);
@@ -327,11 +310,10 @@ public class StageJobsTests
 			Assert.Equal(Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)), nScored);
 
 			// A unit switched off (not yet in play) takes no damage.
-			Enemy coIdle = MakeEnemy(Player.singleton.transform.position + new Vector3(2f, 0f, 4f), 10f, 50);
+			Enemy coIdle = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
 			Frame();
 			coIdle.Activate(false);
-			NextBullet().SendMessage("OnTriggerEnter", coIdle.GetComponent<Collider>());
-			Frame();
+			Frames(60);
 			Assert.Equal(10f, coIdle.health, 3);
 			Assert.Equal(1, nKilledEvents);
 		}
