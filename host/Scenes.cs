@@ -684,6 +684,16 @@ namespace Host
 				{
 					AvatarParts((DialogMobileSelectAvatar)coDialog);
 				}
+				if (coDialog is DialogMobileTournamentGC)
+				{
+					// The ranking's pages (world, region, friends) copy one scrolling row a player.
+					GameObject goRow = SlotPrefab(typeof(GUIFriend), "FriendSlotTournament");
+					goRow.AddComponent<IDScrollableItem>();
+					foreach (RankingMover.PageData coPage in ((DialogMobileTournamentGC)coDialog)._RankingMover._Pages)
+					{
+						coPage._FriendPrefab = goRow;
+					}
+				}
 			}
 		}
 

@@ -524,6 +524,10 @@ public class OnlineJobsTests : IDisposable
 		List<IDGameCenterWrapper.GCFriend> vWorld = (List<IDGameCenterWrapper.GCFriend>)typeof(DialogMobileTournamentGC).GetField("m_vWorldLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(coBoards);
 		Assert.Equal(2, vWorld.Count);
 		Assert.Equal("Carol", vWorld[0]._Alias);
+
+		// The pages list their rows: the world's and the friends' two each, the region's the player alone.
+		Assert.True(Until(() => Rows(coBoards).Count == 5, 60), "rows listed: " + Rows(coBoards).Count);
+		Assert.Equal(2, Rows(coBoards).FindAll(co => co.FriendID == strCarol && co._FriendScore.text == "000 001 200").Count);
 	}
 
 	// Before its start and after its end a tournament is not active.
