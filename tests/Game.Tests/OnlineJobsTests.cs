@@ -437,20 +437,34 @@ public class OnlineJobsTests : IDisposable
 		Service.AddAppFriend(strCarol, "Carol", 2);
 		// Carol adds the player too (her game leaves it in the server's cache): a real friend.
 		m_Server.Data.PushToCache(Json.encode(new Hashtable { { "fields", Json.encode(new List<string> { Service.PlayerId + ":FRIEND" }) }, { "values", Json.encode(new List<string> { "Friend." + strCarol }) }, { "expire", 8640000 } }));
-		TSingleton<FriendsManager>.singleton.RetrieveRealFriends();
-		Assert.True(Until(() => Service.GetAppFriend(strCarol).IsRealFriend), "real friend");
 		PlayerPrefsWrapper.SetInt("harvest_" + strCarol, 5);
 		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 500);
-		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
-		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, Service.PlayerId) == 500));
-		int nStars = SaveGame.CurrentNumCollectedStars;
-		// A player past the upgrade shop's tutorial (no harvesting before it).
+		// A player past the upgrade shop's tutorial (no harvesting before it), at a later start.
 		SaveGame.ShowTutorial = (int)TutorialMode.Normal;
+		Restart();
+		Assert.True(Until(() => Service.IsLoggedIn && Service.GetAppFriend(strCarol).IsRealFriend, 300), "a real friend");
+		int nStars = SaveGame.CurrentNumCollectedStars;
 
-		// The summary's next dialog.
-		DialogManager.singleton.ShowDialog("DialogMobileStageFriendsToBeat");
+		// A stage: started from the selector, the ship lost, its summary; the summary's next dialog.
+		Press(Dialog<DialogSelectStage>(), "BtnGO");
+		TDialog coEquip = null;
+		Assert.True(Until(() => (coEquip = Shown<DialogEquipShip>()) != null), "equipment");
+		Frames(30);
+		Press(coEquip, "BtnClose");
+		Assert.True(Until(() => Player.singleton != null && Player.singleton.IsFlying), "flying");
+		Frames(30);
+		Stage.singleton.Lifes = 1;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		DialogGamePanel coPanel = Dialog<DialogGamePanel>();
+		Assert.True(Until(() => coPanel._BtnNext.gameObject.activeInHierarchy), "stage over");
+		Press(coPanel, "BtnCollect");
+		DialogStageSummary coSummary = null;
+		Assert.True(Until(() => (coSummary = Shown<DialogStageSummary>()) != null), "summary");
+		Frames(300);
+		Press(coSummary, "BtnNext");
 		DialogMobileStageFriendsToBeat coToBeat = null;
-		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null && Rows(coToBeat).Count == 2, 300), "friends listed");
+		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null), "friends to beat");
+		Assert.True(Until(() => Rows(coToBeat).Count == 2, 600), "friends listed: " + Rows(coToBeat).Count);
 		List<GUIFriend> vRows = Rows(coToBeat);
 		vRows.Sort((a, b) => a._FriendIndex.text.CompareTo(b._FriendIndex.text));
 		Assert.Equal(strCarol, vRows[0].FriendID);
@@ -458,10 +472,12 @@ public class OnlineJobsTests : IDisposable
 		GUIFriend coCarol = vRows[0];
 		Assert.True(Until(() => coCarol.HasStarsToHarvest, 300), "stars to harvest shown");
 
-		StageJobsTests.Press(coToBeat, coCarol._HarvestButton);
+		// The row's harvest button, among the dialog's buttons by the row's number.
+		Assert.True(Until(() => coToBeat.GetDialogComponent("0") == coCarol._HarvestButton, 300), "harvest button");
+		Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
-		StageJobsTests.Press(coToBeat, coCarol._HarvestButton);
+		Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 	}
 
