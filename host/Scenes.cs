@@ -871,8 +871,12 @@ namespace Host
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
 		};
 
+		// The ids whose words hold a value the code puts in (string.Format): the friend code of the invite.
+		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY" };
+
 		// The text table: a heading row (id, then the languages), then a row an id with its words in each
-		// language (the table's own words are not part of the sources: the id marked with its language).
+		// language (the table's own words are not part of the sources: the id marked with its language,
+		// and the place of the value the code puts in).
 		static LocalizationManager.Row[] TextTable(Array vLanguages)
 		{
 			LocalizationManager.Row[] vRows = new LocalizationManager.Row[TEXT_IDS.Length + 1];
@@ -884,7 +888,7 @@ namespace Host
 				for (int l = 0; l < vLanguages.Length; l++)
 				{
 					string strLanguage = vLanguages.GetValue(l).ToString();
-					vRows[r]._Columns[l + 1] = r == 0 ? strLanguage : TEXT_IDS[r - 1] + " (" + strLanguage + ")";
+					vRows[r]._Columns[l + 1] = r == 0 ? strLanguage : TEXT_IDS[r - 1] + " (" + strLanguage + ")" + (Array.IndexOf(TEXT_FORMATS, TEXT_IDS[r - 1]) >= 0 ? " {0}" : "");
 				}
 			}
 			return vRows;

@@ -764,9 +764,9 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 
-		// Share the friend code from the avatar dialog: the native share sheet opens.
+		// Share the friend code from the avatar dialog: the native share sheet opens with the invite's words and the code.
 		string strLog = LogOf(() => { Press(coAvatars, "BtnShare_Android"); Frames(2); });
-		Assert.Contains("EtceteraAndroid: share", strLog);
+		Assert.Contains("EtceteraAndroid: share \"ID_FRIEND_INVITE_TITLE (ENGLISH)\": ID_FRIEND_INVITE_BODY (ENGLISH) " + Service.PlayerIdWithChecksum, strLog);
 		Press(coAvatars, "BtnCancel");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null));
 
