@@ -26,13 +26,64 @@ public class IDCloudEditorBinding : MonoBehaviour
 	/// </summary>
 	public void LoadFromCloud()
 	{
+#if UNITY_ANDROID && !UNITY_EDITOR
+		HerokuStatistics.getCloudFile( CloudFileName, EvCloudFileLoaded );
+#else
 		StartCoroutine( CorLoadFromCloud() );
+#endif
 	}
 	
 	public void SendToCloud( string strJSon )
 	{
+#if UNITY_ANDROID && !UNITY_EDITOR
+		HerokuStatistics.sendCloudFile( CloudFileName, strJSon, EvCloudFileSent );
+#else
 		StartCoroutine( CorSaveToCloud( strJSon ) );
+#endif
 	}
+	
+#if UNITY_ANDROID && !UNITY_EDITOR
+	// On the device the game's server keeps the player's cloud data, a file named after the platform player;
+	// the server's answer ends the send or the load.
+	private static string CloudFileName
+	{
+		get { return TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier; }
+	}
+	
+	private void EvCloudFileSent( string strAnswer )
+	{
+		if ( strAnswer == "ok" )
+		{
+			if ( EventSendingToCloudSuccess != null )
+			{
+				EventSendingToCloudSuccess();
+			}
+		}
+		else if ( EventSendingToCloudFailed != null )
+		{
+			EventSendingToCloudFailed( strAnswer );
+		}
+		
+		Destroy( gameObject );
+	}
+	
+	private void EvCloudFileLoaded( bool bSuccess, string strData )
+	{
+		if ( bSuccess )
+		{
+			if ( EventLoadingFromCloudSuccess != null )
+			{
+				EventLoadingFromCloudSuccess( strData );
+			}
+		}
+		else if ( EventLoadingFromCloudFailed != null )
+		{
+			EventLoadingFromCloudFailed( strData );
+		}
+		
+		Destroy( gameObject );
+	}
+#endif
 	
 	
 	private IEnumerator CorLoadFromCloud()
@@ -114,7 +165,7 @@ public class IDCloudEditorBinding : MonoBehaviour
 	}
 }
 
-public class IDCloudWrapper
+public class IDCloudWrapperEditor
 {
 	private static bool m_bIsSendingData = false;
 	private static bool m_bIsLoadingData = false;
@@ -132,7 +183,7 @@ public class IDCloudWrapper
 
 	public static event Action EventNewDataFromCloud;
 
-	static IDCloudWrapper()
+	static IDCloudWrapperEditor()
 	{
 		m_bCloudEnabled = PlayerPrefs.GetInt( "iCloudEnabled", 0 ) == 1;
 		
@@ -147,7 +198,7 @@ public class IDCloudWrapper
 	//
 
 	/// <summary>
-	/// Gets a value indicating whether this <see cref="IDCloudWrapper"/> has data for cloud.
+	/// Gets a value indicating whether this <see cref="IDCloudWrapperEditor"/> has data for cloud.
 	/// </summary>
 	/// <value>
 	/// <c>true</c> if has data for cloud; otherwise, <c>false</c>.
@@ -164,7 +215,7 @@ public class IDCloudWrapper
 	}
 
 	/// <summary>
-	/// Gets a value indicating whether this <see cref="IDCloudWrapper"/> has data from cloud.
+	/// Gets a value indicating whether this <see cref="IDCloudWrapperEditor"/> has data from cloud.
 	/// </summary>
 	/// <value>
 	/// <c>true</c> if has data from cloud; otherwise, <c>false</c>.
@@ -180,7 +231,7 @@ public class IDCloudWrapper
 		}
 	}
 	/// <summary>
-	/// Gets or sets a value indicating whether this <see cref="IDCloudWrapper"/> is used per application life time.
+	/// Gets or sets a value indicating whether this <see cref="IDCloudWrapperEditor"/> is used per application life time.
 	/// </summary>
 	/// <value>
 	/// <c>true</c> if enabled; otherwise, <c>false</c>.
@@ -210,7 +261,7 @@ public class IDCloudWrapper
 	}
 
 	/// <summary>
-	/// Gets a value indicating whether this <see cref="IDCloudWrapper"/> can exchange/sync data;
+	/// Gets a value indicating whether this <see cref="IDCloudWrapperEditor"/> can exchange/sync data;
 	/// the setter has no effect
 	/// </summary>
 	/// <value>
@@ -410,7 +461,7 @@ public class IDCloudWrapper
 			}
 			catch( Exception refEx )
 			{
-				Debug.LogError( "IDCloudWrapper -> ConsumeCloudData FAILED -> " + refEx.Message );
+				Debug.LogError( "IDCloudWrapperEditor -> ConsumeCloudData FAILED -> " + refEx.Message );
 			}
 			m_strDataFromCloud = string.Empty;
 		}

@@ -622,76 +622,47 @@ public class OnlineJobsTests : IDisposable
 
 	// ---------------------------------------------------------------- J30 cloud save
 
-	// The local cloud store (IDClouder.cs) keeps its file in the project's "#DebugStuff" folder; a send or
-	// load there ends, at random, in success or failure, so the game tries again at its next occasion.
-	static string CloudFile()
+	// The player's cloud data as the game's server keeps it (a file named after the platform player); empty if none.
+	string CloudData()
 	{
-		string strDir = System.IO.Path.Combine(Application.persistentDataPath, "project");
-		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(strDir, "#DebugStuff"));
-		EngineLoop.DataPath = strDir;
-		return System.IO.Path.Combine(strDir, "#DebugStuff", "CloudData.txt");
+		string strReply = m_Server.Data.GetCloudFile(Json.encode(new Hashtable { { "filename", TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier } }));
+		return strReply.StartsWith("{") ? Json.decode<JsonObject>(strReply)["file"].ToString() : string.Empty;
 	}
 
 	[Fact]
 	public void J30_ProgressSentAndTheBetterValuesMerged()
 	{
-		string strDataPath = EngineLoop.DataPath;
-		try
-		{
-			StartToSelector();
-			string strFile = CloudFile();
-			Assert.True(IDCloudWrapper.CloudEnabled, "cloud on with the platform sign-in");
+		StartToSelector();
+		Assert.True(IDCloudWrapper.CloudEnabled, "cloud on with the platform sign-in");
 
-			// Send: stage 2 completed here.
-			PlayerPrefs.SetInt("Stage2Status", 3);
-			for (int i = 0; i < 20 && !(System.IO.File.Exists(strFile) && System.IO.File.ReadAllText(strFile).Contains("Stage2Status")); i++)
-			{
-				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
-				Frames(100);
-			}
-			Dictionary<string, object> vSent = Json.decode<Dictionary<string, object>>(System.IO.File.ReadAllText(strFile));
-			Assert.Equal("3", vSent["Stage2Status"]);
+		// Stage 2 completed here: the selector's next showing sends it.
+		PlayerPrefs.SetInt("Stage2Status", 3);
+		Restart();
+		Assert.True(Until(() => CloudData().Contains("Stage2Status")), "sent");
+		Assert.Equal("3", Json.decode<Dictionary<string, object>>(CloudData())["Stage2Status"]);
 
-			// What comes back (another device): stage 3 completed there, stage 2 only unlocked. The better one stays.
-			System.IO.File.WriteAllText(strFile, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}");
-			for (int i = 0; i < 20 && !IDCloudWrapper.HasDataFromCloud; i++)
-			{
-				IDCloudWrapper.Load();
-				Frames(100);
-			}
-			TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
-			Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
-			Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
-			Assert.False(IDCloudWrapper.HasDataFromCloud);
-		}
-		finally
-		{
-			EngineLoop.DataPath = strDataPath;
-		}
+		// Another device of the player's sends its own: stage 3 completed there, stage 2 only unlocked.
+		HerokuStatistics.sendCloudFile(TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}", null);
+		Assert.True(Until(() => CloudData().Contains("Stage3Status")));
+		// Loaded and merged: the better value of each stays.
+		IDCloudWrapper.Load();
+		Assert.True(Until(() => IDCloudWrapper.HasDataFromCloud), "loaded");
+		TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
+		Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
+		Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
+		Assert.False(IDCloudWrapper.HasDataFromCloud);
 	}
 
 	// Without the platform sign-in the cloud stays off: nothing is sent.
 	[Fact]
 	public void J30_SignedOut_NothingSent()
 	{
-		string strDataPath = EngineLoop.DataPath;
-		try
-		{
-			StartToSelector(true, PluginSignInResult.Fail);
-			string strFile = CloudFile();
-			Assert.False(IDCloudWrapper.CloudEnabled);
-			PlayerPrefs.SetInt("Stage2Status", 3);
-			for (int i = 0; i < 5; i++)
-			{
-				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
-				Frames(100);
-			}
-			Assert.False(System.IO.File.Exists(strFile));
-		}
-		finally
-		{
-			EngineLoop.DataPath = strDataPath;
-		}
+		StartToSelector(true, PluginSignInResult.Fail);
+		Assert.False(IDCloudWrapper.CloudEnabled);
+		PlayerPrefs.SetInt("Stage2Status", 3);
+		TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+		Frames(60);
+		Assert.DoesNotContain("POST /send_cloud_file", m_Server.Requests);
 	}
 
 	// ---------------------------------------------------------------- J31 online config, news and version
