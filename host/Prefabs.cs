@@ -176,12 +176,62 @@ namespace Host
 			Bullet coBullet = BulletPrefab(eType);
 			Kit.Parts(coWeapon, goWeapon, 0, 5);
 			FieldInfo coLevels = coWeapon.GetType().GetField("_WeaponLevels");
-			foreach (WeaponPlayer.WeaponLevel coLevel in (Array)coLevels.GetValue(coWeapon))
+			Array vLevels = (Array)coLevels.GetValue(coWeapon);
+			for (int i = 0; i < vLevels.Length; i++)
 			{
+				WeaponPlayer.WeaponLevel coLevel = (WeaponPlayer.WeaponLevel)vLevels.GetValue(i);
 				coLevel._Prefab = coBullet;
 				coLevel._PrefabLowQuality = coBullet;
+				Level(coLevel, i, coBullet);
 			}
 			return coWeapon;
+		}
+
+		// A level's values: each level fires faster (or reaches further) than the one before.
+		static void Level(WeaponPlayer.WeaponLevel coLevel, int i, Bullet coBullet)
+		{
+			Vector2 vScale = new Vector2(0.5f + 0.1f * i, 0.6f + 0.1f * i);
+			if (coLevel is Weapon_SingleShot.WeaponLevel_SingleShot)
+			{
+				Weapon_SingleShot.WeaponLevel_SingleShot coSingle = (Weapon_SingleShot.WeaponLevel_SingleShot)coLevel;
+				coSingle._FireRate = 0.4f / (i + 1);
+				coSingle._Speed = 30f;
+				coSingle._Damage = 4f;
+				coSingle._MinMaxScale = vScale;
+			}
+			else if (coLevel is Weapon_DoubleShot.WeaponLevel_DobleShot)
+			{
+				Weapon_DoubleShot.WeaponLevel_DobleShot coDouble = (Weapon_DoubleShot.WeaponLevel_DobleShot)coLevel;
+				coDouble._FireRate = 0.4f / (i + 1);
+				coDouble._Speed = 30f;
+				coDouble._Damage = 3f + i;
+				coDouble._MinMaxScale = vScale;
+				coDouble._SideBulletPrefab = coBullet;
+				coDouble._SideBulletDamage = 2f + i;
+				coDouble._SideBulletFireRate = 0.6f / (i + 1);
+				coDouble._SideBulletSpeed = 25f;
+				coDouble._SideBulletMinMaxScale = vScale;
+			}
+			else if (coLevel is Weapon_Missile.WeaponLevel_Missile)
+			{
+				Weapon_Missile.WeaponLevel_Missile coMissile = (Weapon_Missile.WeaponLevel_Missile)coLevel;
+				coMissile._FireRate = 1.5f / (i + 1);
+				coMissile._StartSpeed = 5f;
+				coMissile._EndSpeed = 20f;
+				coMissile._Damage = 10f + 5f * i;
+			}
+			else if (coLevel is Weapon_Laser.WeaponLevel_Laser)
+			{
+				((Weapon_Laser.WeaponLevel_Laser)coLevel)._MaxEnergy = 3f + i;
+				coLevel._Damage = 20f + 10f * i;
+			}
+			else if (coLevel is Weapon_MegaBomb.WeaponLevel_MegaBomb)
+			{
+				Weapon_MegaBomb.WeaponLevel_MegaBomb coBomb = (Weapon_MegaBomb.WeaponLevel_MegaBomb)coLevel;
+				coBomb._Range = 10f + 2f * i;
+				coBomb._Speed = 10f + 2f * i;
+				coBomb._Damage = 50f + 20f * i;
+			}
 		}
 
 		static MissionsManager.LevelMissionsContainer MissionSet(string strStage)

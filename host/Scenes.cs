@@ -50,7 +50,7 @@ namespace Host
 			}
 			else if (strName.StartsWith("Stage_"))
 			{
-				StageScene(strName, true);
+				NormalStage(StageScene(strName, true));
 			}
 			else
 			{
@@ -258,6 +258,7 @@ namespace Host
 			coBonuses.WeaponDoubleShotPrefab = BonusPrefab<BonusSingleShot>("BonusDoubleShot", eBonusType.WeaponDoubleShoot);
 			coBonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
 			coBonuses.StarPrefab.GetComponent<BonusStar>()._PrefabSfxOnCollected = s_goSfxStar;
+			coBonuses.StarPrefab.GetComponent<BonusStar>().Points = 10;
 			coBonuses.Star2Prefab = coBonuses.StarPrefab;
 			coBonuses.StarNoPointsPrefab = coBonuses.StarPrefab;
 			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;
@@ -288,7 +289,7 @@ namespace Host
 		// The selector: a stage scene (the first stage's) whose selector shows first.
 		static void SelectStage()
 		{
-			StageScene("SelectStage", true);
+			NormalStage(StageScene("SelectStage", true));
 		}
 
 		// The first-run intro: stage 0 with its intro stage, the intro's timeline and the intro ship.
@@ -341,7 +342,7 @@ namespace Host
 			coParts.Stage = strName == "Stage_0" ? goStage.AddComponent<StageIntro>() : goStage.AddComponent<Stage>();
 			coParts.Stage._GameCamera = coParts.Camera.transform;
 			Kit.Leaves(coParts.Stage, goStage);
-			coParts.Stage.LevelEnder = null;
+			coParts.Stage.LevelEnder = null;	// the intro and bonus stages have no end to fly to
 
 			coParts.Waves = Kit.Root("Wave");
 
@@ -414,7 +415,10 @@ namespace Host
 			coPanel._FadePause = FadeDialog(coPanel.gameObject, "FadePause");
 			coPanel._FadePause._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
 			Kit.Parts(coPanel, coPanel.gameObject, 3, 4);
-			coPanel._BtnNext.name = "BtnCollect";	// the scene's name of the button that ends the stage
+			// The pause, screenshot and end-of-stage buttons by the names the panel's ButtonPressed knows them.
+			coPanel._BtnPause.name = "BtnQuit";
+			coPanel._BtnScreenshot.name = "BtnScreenShot";
+			coPanel._BtnNext.name = "BtnCollect";
 			coPanel._BtnNext._ComponentInOut = null;
 			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
 		}

@@ -72,8 +72,6 @@ public class CardsTests
 		Assert.Equal(0, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 
 		// The stage's end: the new card is shown (the collect button waits for it), then counted with its effect.
-		coStage.LevelEnder = new GameObject("LevelEnder");
-		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
 		{

@@ -29,7 +29,6 @@ public class StageJobs2Tests
 		Stage coStage = StageJobsTests.PlayStage(1);
 		int nStars = SaveGame.CurrentNumCollectedStars;
 		BonusStar coStar = Put<BonusStar>(eBonusType.Star);
-		coStar.Points = 10;
 		int nPoints = coStage.Points;
 		Touch(coStar);
 		Assert.Equal(nStars + 1, SaveGame.CurrentNumCollectedStars);
@@ -205,9 +204,7 @@ public class StageJobs2Tests
 	{
 		Stage coStage = StageJobsTests.PlayStage(1);
 		coStage.AddPoints(1234);
-		// The stage's end marker, which the camera has just reached.
-		coStage.LevelEnder = new GameObject("LevelEnder");
-		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
+		// The ship flies on to the stage's end marker.
 		int nHiScore = 0;
 		Action<int> coHiScore = n => nHiScore = n;
 		DialogStageSummary.EventNewHiScore += coHiScore;

@@ -168,7 +168,6 @@ public class StageJobs3Tests
 	// The pause button (its name in the scene) pressed; the pause dialog once time stands still.
 	static TDialog Pause(DialogGamePanel coPanel)
 	{
-		coPanel._BtnPause.name = "BtnQuit";
 		StageJobsTests.Press(coPanel, coPanel._BtnPause);
 		StageJobsTests.Frames(30);
 		return TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
@@ -269,7 +268,6 @@ public class StageJobs3Tests
 	{
 		StageJobsTests.PlayStage(1);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		coPanel._BtnScreenshot.name = "BtnScreenShot";	// the scene's name of the button
 		LiftFinger();
 		string strFirst = Path.Combine(Application.persistentDataPath, "SF_00001.jpg");
 		string strSecond = Path.Combine(Application.persistentDataPath, "SF_00002.jpg");

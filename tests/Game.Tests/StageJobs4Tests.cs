@@ -16,7 +16,6 @@ public class StageJobs4Tests
 		StageJobsTests.PlayStage(1, PickBonusStage, null);
 		Assert.True(GameSettings.IsSelectedBonusStage);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		coPanel._BtnPause.name = "BtnQuit";	// the scene's name of the pause button
 		StageJobsTests.Press(coPanel, coPanel._BtnPause);
 		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 		Until(() => coPause.Visible, 300);
@@ -39,7 +38,6 @@ public class StageJobs4Tests
 		DialogSelectStage coSelect = null;
 		Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 600);
 		StageJobsTests.Frames(60);
-		coSelect._BtnStartStage.name = "BtnGO";
 		StageJobsTests.Press(coSelect, coSelect._BtnStartStage);
 		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
 		Until(() => coEquip.Visible, 600);
@@ -243,7 +241,6 @@ public class StageJobs4Tests
 
 		// The pause dialog's restart: the same stage again, the camera passes the same distances.
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		coPanel._BtnPause.name = "BtnQuit";
 		StageJobsTests.Press(coPanel, coPanel._BtnPause);
 		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 		Until(() => coPause.Visible, 300);

@@ -43,7 +43,6 @@ public class StageJobsTests
 			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		}
 		Frames(60);
-		coSelect._BtnStartStage.name = "BtnGO";	// the scene file's name of the start button
 		Press(coSelect, coSelect._BtnStartStage);
 		// The news, then the ship's equipment; its close button starts the stage.
 		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
@@ -172,35 +171,6 @@ public class StageJobsTests
 		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
 	}
 
-	// The weapons' levels as their prefabs hold them: each single shot level fires faster; the mega-bomb's
-	// wave grows to its range in a second.
-	static void WeaponLevels(Player coShip)
-	{
-		foreach (Player.PlayerWeaponSlot coSlot in coShip.WeaponSlots)
-		{
-			Weapon_MegaBomb coBomb = coSlot._WeaponPrefab as Weapon_MegaBomb;
-			if (coBomb != null)
-			{
-				foreach (Weapon_MegaBomb.WeaponLevel_MegaBomb coLevel in coBomb._WeaponLevels)
-				{
-					coLevel._Range = 10f;
-					coLevel._Speed = 10f;
-					coLevel._Damage = 50f;
-				}
-			}
-			Weapon_SingleShot coWeapon = coSlot._WeaponPrefab as Weapon_SingleShot;
-			if (coWeapon != null)
-			{
-				for (int i = 0; i < coWeapon._WeaponLevels.Length; i++)
-				{
-					coWeapon._WeaponLevels[i]._FireRate = 0.4f / (i + 1);
-					coWeapon._WeaponLevels[i]._Speed = 30f;
-					coWeapon._WeaponLevels[i]._Damage = 4f;
-				}
-			}
-		}
-	}
-
 	// A unit of the stage where the test puts it, with the body and collider its bullets hit.
 	static Enemy MakeEnemy(Vector3 vPosition, float fHealth, int nPoints)
 	{
@@ -239,7 +209,7 @@ public class StageJobsTests
 	[Fact]
 	public void J10_ShipFiresByWeaponLevelAndItsBulletsFlyAndHit()
 	{
-		PlayStage(1, null, WeaponLevels);
+		PlayStage(1);
 		int nLevel0 = ShotsInASecond();
 		Assert.InRange(nLevel0, 2, 3);
 
@@ -264,14 +234,13 @@ public class StageJobsTests
 	[Fact]
 	public void J11_MegaBombFromTheHud()
 	{
-		PlayStage(1, () => SaveGame.UpgradeLevelMegaBomb = 0, WeaponLevels, () => SaveGame.CollectedNumMegaBomb = 1);
+		PlayStage(1, () => SaveGame.UpgradeLevelMegaBomb = 0, null, () => SaveGame.CollectedNumMegaBomb = 1);
 		DialogGamePanel coPanel = (DialogGamePanel)TSingleton<DialogManager>.singleton.GetDialog("DialogGamePanel");
 		Assert.True(coPanel.Visible);
 
 		TButton coBomb = coPanel._PowerUpBtnsSet[0]._BtnMegaBomb;
 
 		// The mega-bomb: a wave goes out from the ship and ends at its range; the charge is spent.
-		coBomb.name = "BtnMagaBomb";	// the scene file's name of the button
 		Press(coPanel, coBomb);
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
@@ -287,7 +256,7 @@ public class StageJobsTests
 	[Fact]
 	public void J12_EnemyTakesTheShipsBulletsAndDiesForItsPoints()
 	{
-		PlayStage(1, null, WeaponLevels);
+		PlayStage(1);
 		Enemy coEnemy = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
 		Frame();
 		int nPoints = Stage.singleton.Points;
