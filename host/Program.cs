@@ -47,6 +47,7 @@ namespace Host
 		{
 			int nFrames = DEFAULT_FRAMES;
 			string strDataDir = DefaultDataDir;
+			string strFirstScene = Scenes.FIRST_SCENE;
 			for (int i = 0; i < args.Length; i++)
 			{
 				int n;
@@ -54,20 +55,25 @@ namespace Host
 				{
 					strDataDir = args[++i];
 				}
+				else if (args[i] == "--scene" && i + 1 < args.Length)
+				{
+					// Another build's first scene: the support tool's ("Refund").
+					strFirstScene = args[++i];
+				}
 				else if (int.TryParse(args[i], NumberStyles.None, CultureInfo.InvariantCulture, out n) && n > 0)
 				{
 					nFrames = n;
 				}
 				else
 				{
-					Console.Error.WriteLine("Usage: Host [frames] [--data <folder>]  (default " + DEFAULT_FRAMES + " frames, data in " + DefaultDataDir + ")");
+					Console.Error.WriteLine("Usage: Host [frames] [--data <folder>] [--scene " + Scenes.SUPPORT_TOOL_SCENE + "]  (default " + DEFAULT_FRAMES + " frames, data in " + DefaultDataDir + ")");
 					return 2;
 				}
 			}
 
 			try
 			{
-				List<string> vScenes = Run(nFrames, strDataDir);
+				List<string> vScenes = Run(nFrames, strDataDir, strFirstScene);
 				Console.WriteLine("Scenes: " + string.Join(" -> ", vScenes));
 				Console.WriteLine("Services: " + string.Join(", ", m_vServices));
 				Console.WriteLine("Selector: " + (m_bSelectorVisible ? "shown" : "not shown") + "; server requests: " + m_nServerRequests);
@@ -85,9 +91,9 @@ namespace Host
 			}
 		}
 
-		// One run of the game: the first scene, then nFrames frames. Returns the scenes loaded, in order.
-		// Progress is kept in strDataDir between runs.
-		public static List<string> Run(int nFrames, string strDataDir)
+		// One run of the game (or of the build whose first scene is strFirstScene): the first scene, then nFrames
+		// frames. Returns the scenes loaded, in order. Progress is kept in strDataDir between runs.
+		public static List<string> Run(int nFrames, string strDataDir, string strFirstScene)
 		{
 			List<string> vScenes = new List<string>();
 			m_nExceptions = 0;
@@ -122,7 +128,7 @@ namespace Host
 			try
 			{
 				// The first scene of the build.
-				Application.LoadLevel(Scenes.FIRST_SCENE);
+				Application.LoadLevel(strFirstScene);
 				for (int i = 0; i < nFrames && !EngineLoop.QuitRequested; i++)
 				{
 					EngineLoop.Step();

@@ -44,6 +44,10 @@ namespace Host
 			{
 				Album();
 			}
+			else if (strName == SUPPORT_TOOL_SCENE)
+			{
+				SupportTool();
+			}
 			else if (strName.StartsWith("Stage_Bonus"))
 			{
 				BonusStage(strName);

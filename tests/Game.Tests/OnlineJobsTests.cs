@@ -30,7 +30,7 @@ public class OnlineJobsTests : IDisposable
 		Frames(30);
 	}
 
-	void Begin(bool bServer, PluginSignInResult eSignIn)
+	void Begin(bool bServer, PluginSignInResult eSignIn, string strScene = Host.Scenes.FIRST_SCENE)
 	{
 		// A new process on a device: the game's static state and the stand-ins' settings start anew.
 		TestGame.Restart();
@@ -50,7 +50,7 @@ public class OnlineJobsTests : IDisposable
 			}
 		}
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
-		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		Application.LoadLevel(strScene);
 	}
 
 	public void Dispose()
@@ -792,54 +792,13 @@ public class OnlineJobsTests : IDisposable
 
 	// ---------------------------------------------------------------- J33 support tool
 
-	// A child at that path under the root (made when missing).
-	static GameObject Path(GameObject goRoot, string strPath)
+	// The support tool's control at that path, as the host's scene of the tool holds it.
+	static T Control<T>(DialogRefund coTool, string strPath) where T : Component
 	{
-		Transform t = goRoot.transform;
-		foreach (string strName in strPath.Split('/'))
-		{
-			Transform tChild = t.Find(strName);
-			if (tChild == null)
-			{
-				tChild = new GameObject(strName).transform;
-				tChild.parent = t;
-			}
-			t = tChild;
-		}
-		return t.gameObject;
-	}
-
-	static readonly string[] REFUND_UPGRADES = { "UpgradeShield", "UpgradeSingleShot", "UpgradeDoubleShot", "UpgradeMagnet", "UpgradeMissiles", "UpgradeEShield", "UpgradeLaser", "UpgradeMBomb" };
-
-	// The support tool's scene: its panel of settings, as the tool's scene file lays it out.
-	static DialogRefund SupportTool()
-	{
-		GameObject go = new GameObject("DialogRefund");
-		go.SetActive(false);
-		DialogRefund coTool = go.AddComponent<DialogRefund>();
-		foreach (string strUpgrade in REFUND_UPGRADES)
-		{
-			Path(go, "PanelSettings/Upgrades/" + strUpgrade).AddComponent<UnityEngine.UI.Slider>();
-			Path(go, "PanelSettings/Upgrades/" + strUpgrade + "/Value").AddComponent<UnityEngine.UI.Text>();
-		}
-		Path(go, "PanelSettings/Stars/NumStars").AddComponent<UnityEngine.UI.Text>();
-		Path(go, "PanelSettings/Cards/BtnSelectedCard/Text").AddComponent<UnityEngine.UI.Text>();
-		Path(go, "PanelSettings/Heroku/InputField").AddComponent<UnityEngine.UI.InputField>();
-		Path(go, "PanelSettings/Heroku/Status").AddComponent<UnityEngine.UI.Text>();
-		coTool._Stages = new GameObject[9];
-		for (int i = 0; i < coTool._Stages.Length; i++)
-		{
-			coTool._Stages[i] = Path(go, "Stages/Stage" + (i + 1));
-			Path(coTool._Stages[i], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
-			Path(coTool._Stages[i], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
-		}
-		coTool._BonusStages = new GameObject[] { Path(go, "Stages/Bonus1") };
-		Path(coTool._BonusStages[0], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
-		Path(coTool._BonusStages[0], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
-		coTool._PanelMissions = Path(go, "PanelMissions").AddComponent<DialogRefundMissions>();
-		coTool._AllCards = new DialogRefund.CardData[0];
-		go.SetActive(true);
-		return coTool;
+		Transform t = coTool.transform.Find(strPath);
+		T co = t != null ? t.GetComponent<T>() : null;
+		Assert.True(co != null, "the tool's " + strPath);
+		return co;
 	}
 
 	// The player's id as the game's credits show it (the one support is given).
@@ -851,25 +810,21 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J33_SupportSendsProgress_GameAppliesItOnce()
 	{
-		// The support tool, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
+		// The support tool's build, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
 		TestGame.NewRun();
-		m_Server = new GameServer.Server();
-		m_Server.Start();
-		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in SERVER_HOSTS)
-		{
-			EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
-		}
-		DialogRefund coTool = SupportTool();
-		UnityEngine.UI.Slider coShield = Path(coTool.gameObject, "PanelSettings/Upgrades/UpgradeShield").GetComponent<UnityEngine.UI.Slider>();
+		Begin(true, PluginSignInResult.Succeed, Host.Scenes.SUPPORT_TOOL_SCENE);
+		DialogRefund coTool = null;
+		Assert.True(Until(() => (coTool = UnityEngine.Object.FindObjectOfType<DialogRefund>()) != null, 10), "the tool's scene");
+		UnityEngine.UI.Slider coShield = Control<UnityEngine.UI.Slider>(coTool, "PanelSettings/Upgrades/UpgradeShield");
 		coShield.value = 3;
-		coTool.EvUpgradeShieldChanged(coShield);
-		coTool.EvBtnStageStatusPressed(2);
-		coTool.EvBtnPlus5000StarsPressed();
-		Path(coTool.gameObject, "PanelSettings/Heroku/InputField").GetComponent<UnityEngine.UI.InputField>().text = RefundId();
-		coTool.EvInputFieldChanged();
-		coTool.EvBtnSendPressed();
-		Assert.True(Until(() => Path(coTool.gameObject, "PanelSettings/Heroku/Status").GetComponent<UnityEngine.UI.Text>().text == "Status: Success.", 100), "sent");
+		coShield.onValueChanged.Invoke(coShield.value);
+		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Stage2Status/BtnRoots/StageStatus").onClick.Invoke();
+		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Stars/BtnPlus5000Stars").onClick.Invoke();
+		UnityEngine.UI.InputField coPlayerId = Control<UnityEngine.UI.InputField>(coTool, "PanelSettings/Heroku/InputField");
+		coPlayerId.text = RefundId();
+		coPlayerId.onEndEdit.Invoke(coPlayerId.text);
+		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Heroku/BtnSend").onClick.Invoke();
+		Assert.True(Until(() => Control<UnityEngine.UI.Text>(coTool, "PanelSettings/Heroku/Status").text == "Status: Success.", 100), "sent");
 
 		// The player's game starts: the refund is fetched and applied.
 		TestGame.NewRun();
