@@ -7,38 +7,6 @@ using Xunit;
 
 public class CardsTests
 {
-	// A wave of one unit in the stage scene near the camera, carrying a card for its end.
-	static Wave CardWave()
-	{
-		GameObject goPrefab = Host.Kit.Prefab("CardUnit");
-		goPrefab.AddComponent<SphereCollider>();
-		Enemy coUnit = goPrefab.AddComponent<Enemy>();
-		coUnit.health = 10f;
-		coUnit.Speed = 1f;
-		return GameplayTests.WaveOf(goPrefab, coWave =>
-		{
-			coWave.transform.position += new Vector3(4f, 0f, 0f);	// beside the ship's way
-			coWave.ZostawiaBonus = true;
-			coWave.BonusType = eBonusType.Card;
-		});
-	}
-
-	// The ship shoots the wave's unit down; what it leaves behind.
-	static BonusCard ShootDown(Wave coWave)
-	{
-		Enemy coUnit = null;
-		for (int i = 0; i < 30 && coUnit == null; i++)
-		{
-			StageJobsTests.Frames(1);
-			coUnit = coWave.GetComponentInChildren<Enemy>();
-		}
-		Assert.NotNull(coUnit);
-		StageJobsTests.Frames(2);
-		coUnit.TakeDamage(coUnit.MaxHealth, coUnit.transform.position);
-		StageJobsTests.Frames(2);
-		return UnityEngine.Object.FindObjectOfType<BonusCard>();
-	}
-
 	// Stage 3 passed (cards drop from then on); only the card of that id may drop.
 	static void OnlyCard(string strCardID)
 	{
@@ -55,19 +23,11 @@ public class CardsTests
 		Stage coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard1"), null);
 		int nMax = Hangar.singleton.MaxNumPlanesInHangar;
 
-		// The card wave's end leaves a card; the ship picks it up.
-		BonusCard coCard = ShootDown(CardWave());
-		Assert.NotNull(coCard);
-		StageJobs2Tests.Touch(coCard);
-		StageJobsTests.Frames(1);
-		Assert.True(CardsManager.singleton.IsCardCollected);
-		// One card a stage: a second card wave leaves none.
-		Assert.Null(ShootDown(CardWave()));
-		// The ship shot down with the card: the card drops again where the ship was.
-		coStage.Lifes = 2;
-		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
-		StageJobsTests.Frames(5);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BonusCard>());
+		// The stage's card wave, shot down, leaves a card where its last unit fell; the ship flies into it.
+		Assert.True(StageJobsTests.Until(() => CardsManager.singleton.IsCardCollected, 900));
+		// One card a stage: another card wave's end leaves none.
+		BonusManager.singleton.putBonus(eBonusType.Card, Player.singleton.Position + new Vector3(0f, 0f, 3f));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<BonusCard>());
 		// Not counted before the stage ends.
 		Assert.Equal(0, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 
@@ -88,6 +48,14 @@ public class CardsTests
 		Assert.Equal(1, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard1", 0));
 		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
+
+		// In another game, the ship shot down with the card: the card drops again where the ship was.
+		coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard2"), null);
+		Assert.True(StageJobsTests.Until(() => CardsManager.singleton.IsCardCollected, 900));
+		coStage.Lifes = 2;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(5);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BonusCard>());
 	}
 
 	// J24: the ads manager tells the hangar how the video at the plane's placement ended; a video skipped

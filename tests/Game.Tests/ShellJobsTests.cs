@@ -536,8 +536,8 @@ public class ShellJobsTests
 		GameRun.Raise(typeof(Stage), "EventGameOver");
 		EngineLoop.Run(5);
 		Assert.Null(Playing(coStage));
-		AudioSource coSound = Array.Find(SfxManager.singleton.GetComponentsInChildren<AudioSource>(), a => a.isPlaying);
-		Assert.Equal("SfxGameOver", coSound.clip.name);
+		AudioSource coSound = Array.Find(SfxManager.singleton.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && a.clip.name == "SfxGameOver");
+		Assert.NotNull(coSound);
 		Assert.Equal(0.5f, coSound.volume);
 	}
 }

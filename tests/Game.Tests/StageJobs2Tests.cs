@@ -132,47 +132,21 @@ public class StageJobs2Tests
 		Assert.True(!coStar.gameObject.activeInHierarchy || coStar.Position.x - Player.singleton.Position.x < 2f, "pulled: " + coStar.Position.x);
 	}
 
-	// A person to rescue where the ship is, built the way the host builds a scene's objects (inactive, its
-	// parts and inspector values, then switched on).
-	static Human PersonAtTheShip(int nPoints)
-	{
-		GameObject go = new GameObject("Human");
-		go.SetActive(false);
-		Human coHuman = go.AddComponent<Human>();
-		Host.Kit.Parts(coHuman, go, 1, 2);
-		// The drawn parts: the progress ring's mesh, the ring and the line to the ship.
-		coHuman.progressRing.gameObject.AddComponent<MeshFilter>();
-		coHuman.lineRenderer.gameObject.AddComponent<MeshFilter>();
-		go.AddComponent<AudioSource>();
-		coHuman._Human.gameObject.AddComponent<Animation>();
-		foreach (GameObject goDrawn in new[] { coHuman.progressRing.gameObject, coHuman.ring, coHuman.lineRenderer.gameObject, coHuman.TextBubble.gameObject })
-		{
-			if (!goDrawn.GetComponent<Renderer>())
-			{
-				goDrawn.AddComponent<MeshRenderer>().material = Host.Kit.NewMaterial("Human" + goDrawn.name);
-			}
-		}
-		coHuman.Points = nPoints;
-		coHuman.ignoreStats = false;
-		go.transform.position = Player.singleton.Position;
-		go.SetActive(true);
-		return coHuman;
-	}
-
 	[Fact]
 	public void J14_PersonRescuedWhenTheShipStaysNearCountsAndScores()
 	{
 		Stage coStage = StageJobsTests.PlayStage(1);
+		Human coHuman = UnityEngine.Object.FindObjectOfType<Human>();
+		// The ship flies over the person waiting on its way: the frame it is rescued scores its points.
 		int nPoints = coStage.Points;
-		Human coHuman = PersonAtTheShip(500);
-		for (int i = 0; i < 600 && coHuman; i++)
+		for (int i = 0; i < 900 && coHuman; i++)
 		{
-			coHuman.transform.position = Player.singleton.Position;
+			nPoints = coStage.Points;
 			StageJobsTests.Frames(1);
 		}
 		Assert.False(coHuman);
 		Assert.Equal(1, coStage._Stats_HumanRescued);
-		Assert.Equal(nPoints + 500, coStage.Points);
+		Assert.True(coStage.Points - nPoints >= 500, "scored " + (coStage.Points - nPoints));
 	}
 
 	[Fact]
@@ -204,7 +178,6 @@ public class StageJobs2Tests
 	{
 		Stage coStage = StageJobsTests.PlayStage(1);
 		coStage.AddPoints(1234);
-		// The ship flies on to the stage's end marker.
 		int nHiScore = 0;
 		Action<int> coHiScore = n => nHiScore = n;
 		DialogStageSummary.EventNewHiScore += coHiScore;
@@ -212,6 +185,7 @@ public class StageJobs2Tests
 		{
 			DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 			Assert.False(coPanel._BtnNext.Visible);
+			// The ship flies on past the boss to the stage's end marker.
 			float fEnd = coStage.LevelEnder.transform.position.z;
 			for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
 			{

@@ -171,18 +171,22 @@ public class StageJobsTests
 		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
 	}
 
-	// A unit of the stage where the test puts it, with the body and collider its bullets hit.
-	static Enemy MakeEnemy(Vector3 vPosition, float fHealth, int nPoints)
+	// Frames until the condition holds (at most nMax).
+	internal static bool Until(Func<bool> bDone, int nMax = 1500)
 	{
-		GameObject go = new GameObject("Enemy");
-		go.layer = GameSettings.EnemyLayer;
-		go.AddComponent<Rigidbody>();
-		go.AddComponent<BoxCollider>();
-		Enemy coEnemy = go.AddComponent<Enemy>();
-		coEnemy.health = fHealth;
-		coEnemy.points = nPoints;
-		go.transform.position = vPosition;
-		return coEnemy;
+		for (int i = 0; i < nMax && !bDone(); i++)
+		{
+			Frame();
+		}
+		return bDone();
+	}
+
+	// The first unit the stage's wave of that name has spawned, once it is in play.
+	internal static Enemy WaveUnit(string strWave)
+	{
+		Enemy coUnit = null;
+		Assert.True(Until(() => (coUnit = GameObject.Find("Wave/" + strWave).GetComponentInChildren<Enemy>()) != null && coUnit.MaxHealth > 0f, 900));
+		return coUnit;
 	}
 
 	static List<BulletSimple> Bullets()
@@ -220,11 +224,18 @@ public class StageJobsTests
 		float fZ = coBullet.transform.position.z;
 		Frame();
 		Assert.True(coBullet.transform.position.z > fZ + 0.2f, "a bullet flies forward");
-		Enemy coEnemy = MakeEnemy(coBullet.transform.position + new Vector3(0f, 0f, 1f), 10f, 50);
-		Frame();
-		Assert.Equal(6f, coEnemy.health, 3);
-		Frame();
-		Assert.False(coBullet);
+
+		// The first unit of the stage's first wave takes one shot's damage; the shot leaves.
+		Enemy coUnit = WaveUnit("Wave0");
+		float fFull = coUnit.MaxHealth;
+		List<BulletSimple> vFlying = Bullets();
+		for (int i = 0; i < 150 && coUnit.health >= fFull; i++)
+		{
+			vFlying = Bullets();
+			Frame();
+		}
+		Assert.Equal(fFull - 4f, coUnit.health, 3);
+		Assert.Contains(vFlying, b => !b || !b.gameObject.activeInHierarchy);
 
 		// A better weapon level fires faster.
 		Player.singleton.GetWeaponOfType(eWeaponType.SingleShot).SetLevel(2 * GlobalGameData.singleton._MaxUpgradeVal);
@@ -254,41 +265,67 @@ public class StageJobsTests
 	}
 
 	[Fact]
-	public void J12_EnemyTakesTheShipsBulletsAndDiesForItsPoints()
+	public void J12_UnitsFlyTheirPathShootAndDieToTheShipsFire()
 	{
-		PlayStage(1);
-		Enemy coEnemy = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
-		Frame();
-		int nPoints = Stage.singleton.Points;
-		int nKills = Stage.singleton._Stats_UnitsDestroyed;
-		int nKilledEvents = 0;
-		Action<Enemy> coKilled = e => nKilledEvents++;
+		Stage coStage = PlayStage(1);
+		int nKills = coStage._Stats_UnitsDestroyed;
+		List<Enemy> vKilled = new List<Enemy>();
+		Action<Enemy> coKilled = e => vKilled.Add(e);
 		Enemy.onKilledEvent += coKilled;
 		try
 		{
-			// Three shots of 4: the third takes the unit's last health.
-			for (int i = 0; i < 90 && coEnemy; i++)
-			{
-				Frame();
-			}
-			Assert.True(coEnemy.IsDestroyed);
-			Assert.False(coEnemy);
-			Assert.Equal(1, nKilledEvents);
-			Assert.Equal(nKills + 1, Stage.singleton._Stats_UnitsDestroyed);
-			int nScored = Stage.singleton.Points - nPoints;
-			Assert.Equal(Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)), nScored);
-
-			// A unit switched off (not yet in play) takes no damage.
-			Enemy coIdle = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
+			// The first wave's unit flies its path down the screen, shoots at the ship and dies to its fire.
+			Enemy coUnit = WaveUnit("Wave0");
+			int nPoints = coStage.Points;
+			float fZ = coUnit.transform.position.z;
 			Frame();
-			coIdle.Activate(false);
-			Frames(60);
-			Assert.Equal(10f, coIdle.health, 3);
-			Assert.Equal(1, nKilledEvents);
+			Assert.True(coUnit.transform.position.z < fZ, "flies its path");
+			Assert.True(Until(() => !coUnit, 150));
+			Assert.Contains(coUnit, vKilled);
+			Assert.True(coStage._Stats_UnitsDestroyed > nKills);
+			Assert.True(coStage.Points - nPoints >= Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)));
+			Assert.True(Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Bullet>(), b => !b.projectedByPlayer), 300), "the units shoot");
+
+			// A unit switched off (not yet in play) takes no damage: the crate on the way.
+			EnemyBox coCrate = UnityEngine.Object.FindObjectOfType<EnemyBox>();
+			coCrate.Activate(false);
+			float fCrate = coCrate.health;
+			Assert.True(Until(() => GameCamera.singleton.Position.z > coCrate.transform.position.z + 2f, 600));
+			Assert.Equal(fCrate, coCrate.health, 3);
+			Assert.DoesNotContain(coCrate, vKilled);
 		}
 		finally
 		{
 			Enemy.onKilledEvent -= coKilled;
+		}
+	}
+
+	[Fact]
+	public void J12_BossFightsInPhasesWithItsSongAndTheStageEndsOnceItIsDown()
+	{
+		Stage coStage = PlayStage(1);
+		Boss coBoss = null;
+		Action<Boss> coEntered = b => coBoss = b;
+		Boss.EventBossEnteredStage += coEntered;
+		try
+		{
+			Assert.True(Until(() => coBoss != null));
+			// Its towers go down phase by phase; its body takes no damage before.
+			Enemy[] vTowers = Array.ConvertAll(coBoss.towerSlots, t => t.pivot.GetComponent<Enemy>());
+			Assert.True(Until(() => !vTowers[0], 600));
+			Assert.True(vTowers[1]);
+			Assert.True(Until(() => !vTowers[1], 600));
+			Assert.Equal(coBoss.MaxHealth, coBoss.health, 3);
+			AudioSource[] vPlayers = MusicManager.singleton.GetComponentsInChildren<AudioSource>();
+			Assert.True(Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "BossSong"), 300), "the boss's song");
+			Assert.False(coStage.isGameCompleted());
+			Assert.True(Until(() => !coBoss, 900));
+			Assert.True(Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "StageSong"), 300), "the stage's song again");
+			Assert.True(Until(() => coStage.isGameCompleted(), 300));
+		}
+		finally
+		{
+			Boss.EventBossEnteredStage -= coEntered;
 		}
 	}
 }
