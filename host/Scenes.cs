@@ -685,6 +685,11 @@ namespace Host
 				{
 					AvatarParts((DialogMobileSelectAvatar)coDialog);
 				}
+				// The summary's counters count up along their curves to the stage's values.
+				foreach (ScoreCounter coCounter in coDialog.GetComponentsInChildren<ScoreCounter>(true))
+				{
+					coCounter._Animation = coCounter._TimeLerp = coCounter._PitchAnimation = Kit.Linear();
+				}
 				if (coDialog is DialogMobileTournamentGC)
 				{
 					// The ranking's pages (world, region, friends) copy one scrolling row a player.

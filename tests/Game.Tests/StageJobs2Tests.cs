@@ -200,6 +200,9 @@ public class StageJobs2Tests
 				StageJobsTests.Frames(1);
 			}
 			Assert.True(coSummary.Visible);
+			// Its counter counts up to the stage's score.
+			TextMesh coScore = ((DialogStageSummary)coSummary)._CounterScore._TextMesh;
+			Assert.True(StageJobsTests.Until(() => coScore.text == coStage.Points.ToString(), 300), "counted " + coScore.text + " of " + coStage.Points);
 			Assert.True(nHiScore >= 1234, "high score " + nHiScore);
 			Assert.Equal(nHiScore, PlayerPrefsWrapper.GetIntSecure(GameSettings.ShortSelectedStageName + "_HiS", 0));
 		}
