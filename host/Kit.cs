@@ -237,7 +237,9 @@ namespace Host
 					{
 						Type tElement = tField.GetElementType();
 						Array vItems = coValue as Array;
-						if ((vItems == null || vItems.Length == 0) && nItems > 0 && CanMake(tElement, nDepth))
+						// A dialog's buttons are the scene builder's to list, under the names the dialog knows.
+						bool bButtons = tType == typeof(TDialog) && coField.Name == "_Components";
+						if ((vItems == null || vItems.Length == 0) && nItems > 0 && CanMake(tElement, nDepth) && !bButtons)
 						{
 							vItems = Array.CreateInstance(tElement, nItems);
 							for (int i = 0; i < nItems; i++)

@@ -115,7 +115,9 @@ namespace Host
 			Kit.Part<IDSocial>(goSystem, "IDSocial");
 			Kit.Part<SystemVersion>(goSystem, "SystemVersion");
 			Kit.Part<SimpleConfigManager>(goSystem, "SimpleConfigManager");
-			Kit.Part<Hangar>(goSystem, "Hangar");
+			// The plane's extra production time an upgrade level adds, at the start of each band of upgrades
+			// (GlobalGameData._MaxUpgradeVal levels) up to the highest level an item reaches.
+			Kit.Part<Hangar>(goSystem, "Hangar")._UpgradeExtraTimeProduction = new int[] { 60, 90, 120, 150, 180, 210 };
 			Upgrades(goSystem);
 			CardsOf(goSystem);
 			Missions(goSystem);
@@ -206,6 +208,7 @@ namespace Host
 			GameObject goGUI = DialogRoot();
 			DialogStartMenu coStart = Dialog<DialogStartMenu>(goGUI, "DialogStartMenu");
 			Kit.Parts(coStart, coStart.gameObject, 3, 4);
+			HoldButtons(coStart);
 			LocalizedText(coStart.gameObject, "M_014");
 			HiddenDialogs(goGUI, OPTION_DIALOGS, Options);
 		}
@@ -229,7 +232,7 @@ namespace Host
 					DialogLanguage.LanguageData coEntry = new DialogLanguage.LanguageData();
 					coEntry._Language = (LocalizationManager.ELanguageID)vLanguages.GetValue(i);
 					coEntry._Button = Kit.Part<TextMesh>(coLanguage.gameObject, "Btn" + coEntry._Language);
-					coEntry._Button.gameObject.AddComponent<TButton>();
+					ButtonOn(coEntry._Button.gameObject);
 					coLanguage._Languages[i - 1] = coEntry;
 				}
 			}
@@ -425,6 +428,7 @@ namespace Host
 			coPanel._BtnNext.name = "BtnCollect";
 			coPanel._BtnNext._ComponentInOut = null;
 			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
+			HoldButtons(coPanel);
 		}
 
 		// Charge slots a power-up button shows.
@@ -491,6 +495,14 @@ namespace Host
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
 			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
+			coSelect._StageLocalizationID = "ID_STAGE";
+			coSelect._BonusStageLocalizationID = "ID_BONUS_STAGE";
+			coSelect._MaxNumPlanesID = "ID_MAX_NUM_PLANES";
+			StageDetails(coSelect);
+			// The stages' row drags on its own root.
+			StagesMover coStagesMover = Kit.Part<StagesMover>(coSelect.gameObject, "StagesMover");
+			coStagesMover._Root = Kit.Child(coStagesMover.gameObject, "Root").transform;
+			coSelect._StagesMover = coStagesMover;
 			Kit.Parts(coSelect, coSelect.gameObject, 3, 4);
 			coSelect._GamePadStageSwitcher._StageButtons = new TDialogComponent[coSelect._Stages.Length];
 			for (int i = 0; i < coSelect._Stages.Length; i++)
@@ -538,15 +550,75 @@ namespace Host
 					}
 				}
 			}
+			// The buttons by the names the dialog knows them: the bonus and tournament stages', the boards', the
+			// rewarded video's (with its panel's), the co-op start; the panels' buttons under their panels.
+			coSelect._BonusStages[0]._Button.name = "btnstage_b1";
+			coSelect._TournamentStages[0]._Button.name = "btnstage_tournament";
+			coSelect._BtnLeaderboards.name = "BtnGameCenter";
+			coSelect._BtnTournamentLeaderboards.name = "BtnGCTournaments";
+			coSelect._BtnShowAds.name = "BtnAdsForShip";
+			coSelect._BtnStartStageCoop.name = "BtnCoopGO";
+			Button(coSelect.gameObject, "BtnAdsForShipNA");
+			Button(coSelect._FullScreenAdsWatch, "BtnAdsShow");
+			Button(coSelect._FullScreenAdsWatch, "BtnAdsCancel");
+			Button(coSelect._FullScreenAdsThanks, "BtnAdsThanks");
+			Button(coSelect._FullScreenAdsNA, "BtnAdsNA");
+			Button(coSelect._DialogAnimPoll.gameObject, "BtnPollVoteYES");
+			Button(coSelect._DialogQuitGame.gameObject, "BtnQuitGameCancel");
+			Button(coSelect._DialogQuitGame.gameObject, "BtnQuitGameOk");
+			Button(coSelect._DialogCloudSync.gameObject, "BtnCloudSyncCancel");
+			Button(coSelect._DialogCloudSync.gameObject, "BtnCloudSyncOk");
+			Button(coSelect._DialogNightmareUnlocked.gameObject, "BtnNightmareUnlocked");
+			Button(coSelect._PopUpStageDetails._PopUpTournament.gameObject, "BtnTournamentLogIn");
+			Button(coSelect._PopUpStageDetails._PopUpTournament.gameObject, "BtnTournamentAddFriend");
 			// The dialog's buttons, as its "Set Components" lists them in the scene.
 			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
+			HoldButtons(coNews);
 
 			UpgradeShop(goGUI);
 			HiddenDialogs(goGUI, MENU_DIALOGS);
 			EquipShip(goGUI.GetComponentInChildren<DialogEquipShip>(true));
+		}
+
+		// The details pop-up: its stage name and score texts, and the difficulty pages side by side under the
+		// mover's root (easy to nightmare), each with its fade, missions, next-difficulty button and its dot
+		// "Dot_n" (with its root and on/off pair); the buttons that turn the pages.
+		static void StageDetails(DialogSelectStage coSelect)
+		{
+			PopUpStageDetails coDetails = Kit.Part<PopUpStageDetails>(coSelect.gameObject, "PopUpStageDetails");
+			coDetails._StageLocalizationID = "ID_STAGE";
+			coDetails._BonusStageLocalizationID = "ID_BONUS_STAGE";
+			DifficultyMoverHorizontal coMover = Kit.Part<DifficultyMoverHorizontal>(coDetails.gameObject, "DifficultyMover");
+			coMover._Root = Kit.Child(coMover.gameObject, "Root").transform;
+			coMover._Pages = new TDifficultyMover.PageData[(int)EGameDifficulty.Nightmare + 1];
+			for (int i = 0; i < coMover._Pages.Length; i++)
+			{
+				TDifficultyMover.PageData coPage = new TDifficultyMover.PageData();
+				coPage._Root = Kit.Child(coMover._Root.gameObject, "Page" + i).transform;
+				coPage._Root.localPosition = new Vector3(i * 10f, 0f, 0f);
+				coPage._Fade = FadeDialog(coPage._Root.gameObject, "Fade");
+				coPage._BtnNextDifficulty = Kit.Child(coPage._Root.gameObject, "BtnNextDifficulty").transform;
+				coPage._DotRoot = Kit.Child(coMover.gameObject, "DotRoot" + i).transform;
+				coPage._BtnDotSelectPage = Button(coPage._DotRoot.gameObject, "Dot_" + (i + 1));
+				coPage._DotOnOff = new GameObject[] { Kit.Child(coPage._DotRoot.gameObject, "On"), Kit.Child(coPage._DotRoot.gameObject, "Off") };
+				coPage._MissionsDetails = new TDifficultyMover.MissionData[Prefabs.StageMissions[0]._Missions.Length];
+				for (int m = 0; m < coPage._MissionsDetails.Length; m++)
+				{
+					coPage._MissionsDetails[m] = new TDifficultyMover.MissionData();
+					coPage._MissionsDetails[m]._Description = Kit.Part<TextMesh>(coPage._Root.gameObject, "Mission" + m);
+					coPage._MissionsDetails[m]._StatusIcon = Kit.Part<MeshRenderer>(coPage._Root.gameObject, "MissionIcon" + m);
+				}
+				coMover._Pages[i] = coPage;
+			}
+			Kit.Parts(coMover, coMover.gameObject, 2, 4);
+			coDetails._DifficultyMover = coMover;
+			Button(coDetails.gameObject, "BtnDificulty_L");
+			Button(coDetails.gameObject, "BtnDificulty_R");
+			Kit.Parts(coDetails, coDetails.gameObject, 2, 4);
+			coSelect._PopUpStageDetails = coDetails;
 		}
 
 		// The stages the community poll opens, and the votes each asks for.
@@ -586,7 +658,7 @@ namespace Host
 			coClose._Collider = coClose.gameObject.AddComponent<BoxCollider>();
 			Kit.Parts(coClose, coClose.gameObject, 1, 4);
 			coClose._ComponentInOut = null;
-			coShop._Components = new TDialogComponent[] { coClose };
+			coShop._Components = new TDialogComponent[] { coClose, Button(coShop.gameObject, "BtnIAP") };
 			coShop._TutorialDialogTimer = TutorialTimer(coShop.gameObject);
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}
@@ -656,21 +728,6 @@ namespace Host
 				// Start would wait for the first showing and hide it).
 				coDialog._DialogInOut._HideOnAction = Array.IndexOf(SELF_HIDING, coEntry.Value) >= 0 ? DialogInOut.EHideType.DONT_HIDE : DialogInOut.EHideType.ON_START;
 				SlotPrefabs(coDialog);
-				string[] vButtons;
-				if (BUTTONS.TryGetValue(coEntry.Value, out vButtons))
-				{
-					coDialog._Components = Array.ConvertAll(vButtons, strButton => (TDialogComponent)Kit.Part<TButton>(coDialog.gameObject, strButton));
-					foreach (TDialogComponent coButton in coDialog._Components)
-					{
-						Kit.Parts(coButton, coButton.gameObject, 1, 0);
-					}
-					// They stand in a column: a pad's up and down step from one to the next.
-					for (int i = 0; i < coDialog._Components.Length; i++)
-					{
-						coDialog._Components[i]._PadData._OnPressedUp = i > 0 ? new[] { coDialog._Components[i - 1] } : new TDialogComponent[0];
-						coDialog._Components[i]._PadData._OnPressedDown = i + 1 < coDialog._Components.Length ? new[] { coDialog._Components[i + 1] } : new TDialogComponent[0];
-					}
-				}
 				if (coParts != null)
 				{
 					coParts(coDialog);
@@ -695,6 +752,22 @@ namespace Host
 						coPage._FriendPrefab = goRow;
 					}
 				}
+				if (coDialog is DialogMobileTournamentGC)
+				{
+					// The ranking's dots, one a page, by the names the dialog knows them.
+					RankingMover.PageData[] vPages = ((DialogMobileTournamentGC)coDialog)._RankingMover._Pages;
+					for (int i = 0; i < vPages.Length; i++)
+					{
+						vPages[i]._BtnDotSelectPage.name = "Dot_" + (i + 1);
+					}
+					// Its boards' titles and names, each with its text id.
+					DialogMobileTournamentGC coBoards = (DialogMobileTournamentGC)coDialog;
+					foreach (LocalizationTextMesh coText in new[] { coBoards._TitleFriends, coBoards._NameFriends, coBoards._TitleWorld, coBoards._NameWorld, coBoards._TitleLocal, coBoards._NameLocal })
+					{
+						coText._TextID = "ID_" + coText.name.ToUpperInvariant();
+					}
+				}
+				HoldButtons(coDialog);
 			}
 		}
 
@@ -716,13 +789,92 @@ namespace Host
 			coPanel._CurrentNumStars.text = "{0}";
 		}
 
-		// The buttons a dialog's ButtonPressed knows by name, as its scene names them.
+		// The dialog's buttons, as its scene lists them in _Components: for each name its ButtonPressed (or the
+		// handler it hands to) knows, the button of that name under it (the object of that name made a button,
+		// or a new one), standing in a column for the pad's up and down; then every other button under it,
+		// those its fields hold by the names the dialog knows them (FIELD_BUTTONS).
+		static void HoldButtons(TDialog coDialog)
+		{
+			foreach (TDialogComponent coPart in coDialog.GetComponentsInChildren<TDialogComponent>(true))
+			{
+				string strName;
+				if (FIELD_BUTTONS.TryGetValue(coPart.name, out strName))
+				{
+					coPart.name = strName;
+				}
+			}
+			string[] vNames = new string[0];
+			for (Type t = coDialog.GetType(); t != typeof(TDialog) && !BUTTONS.TryGetValue(t, out vNames); t = t.BaseType)
+			{
+				vNames = new string[0];
+			}
+			List<TDialogComponent> vButtons = new List<TDialogComponent>();
+			foreach (string strName in vNames)
+			{
+				Transform coPlace = Array.Find(coDialog.GetComponentsInChildren<Transform>(true), t => t.name == strName);
+				TDialogComponent coButton = coPlace == null ? Button(coDialog.gameObject, strName) : coPlace.GetComponent<TDialogComponent>() ?? ButtonOn(coPlace.gameObject);
+				coButton._PadData._OnPressedUp = vButtons.Count > 0 ? new[] { vButtons[vButtons.Count - 1] } : new TDialogComponent[0];
+				coButton._PadData._OnPressedDown = new TDialogComponent[0];
+				if (vButtons.Count > 0)
+				{
+					vButtons[vButtons.Count - 1]._PadData._OnPressedDown = new[] { coButton };
+				}
+				vButtons.Add(coButton);
+			}
+			foreach (TDialogComponent coPart in coDialog.GetComponentsInChildren<TDialogComponent>(true))
+			{
+				if (!vButtons.Contains(coPart))
+				{
+					vButtons.Add(coPart);
+				}
+			}
+			coDialog._Components = vButtons.ToArray();
+		}
+
+		// The names each dialog's ButtonPressed (or the handler it hands to) knows, as its scene names its buttons.
 		static readonly Dictionary<Type, string[]> BUTTONS = new Dictionary<Type, string[]>
 		{
+			{ typeof(DialogStartMenu), new[] { "BtnPlay", "BtnIntro", "BtnOptions" } },
+			{ typeof(DialogOptions), new[] { "BtnControlType", "BtnLanguage", "BtnHelp", "BtnCredits", "BtnBack" } },
+			{ typeof(DialogHelp), new[] { "BtnBack" } },
+			{ typeof(DialogCredits), new[] { "BtnBack" } },
+			{ typeof(DialogGifts), new[] { "BtnBack" } },
 			{ typeof(DialogQuitStage), new[] { "BtnResume", "BtnRestart", "BtnMainMenu", "BtnQuit" } },
 			{ typeof(DialogStageSummary), new[] { "BtnNext" } },
-			{ typeof(DialogNewVersion), new[] { "BtnOk" } }
+			{ typeof(DialogNewVersion), new[] { "BtnOk" } },
+			{ typeof(DialogNews), new[] { "BtnNext" } },
+			{ typeof(DialogMobileGameCenter), new[] { "BtnBack", "BtnNext", "BtnGameCenter", "BtnAchievements", "BtnQuests", "BtnSelectAvatar", "BtnInvite",
+				"BtnLogInG+", "BtnLogOutG+", "BtnActivatePush", "BtnNotificationYes", "BtnNotificationNo" } },
+			{ typeof(DialogMobileIAP), new[] { "BtnBack", "BtnBuyStars", "BtnBuy2X", "BtnBuyAdsRemoval", "BtnBuyPlaneGenerator", "BtnRestorePurchases",
+				"BtnCollectGift", "BtnAdsThanksForStars" } },
+			{ typeof(DialogMobileStageFriendsToBeat), new[] { "BtnNext", "BtnLogInG+" } },
+			{ typeof(DialogMobileTournamentGC), new[] { "BtnBack", "Dot_1", "Dot_2", "Dot_3", "BtnGameCenter", "BtnLogInG+", "BtnLogOutG+",
+				"BtnActivatePush", "BtnNotificationYes", "BtnNotificationNo" } },
+			{ typeof(DialogMobileAddFriend), new[] { "BtnBack", "BtnCancel", "BtnAdd", "BtnAlias", "Btn_RefreshFiends", "Btn_Facebook", "Btn_Invite" } },
+			{ typeof(DialogMobileSelectAvatar), new[] { "BtnSelect", "BtnCancel", "BtnShare_Android", "BtnYes", "BtnNo" } },
+			{ typeof(DialogMobileRetrieveIDId), new[] { "BtnLogInToGC", "BtnCancel" } }
 		};
+
+		// Buttons that fields hold (named after the field), by the names the dialogs' ButtonPressed knows them.
+		static readonly Dictionary<string, string> FIELD_BUTTONS = new Dictionary<string, string>
+		{
+			{ "BtnLogInGooglePlus", "BtnLogInG+" }, { "BtnLogOutGooglePlus", "BtnLogOutG+" },
+			{ "BtnLogInToFB", "Btn_Facebook" }, { "BtnEnterPlayerID", "BtnAlias" }
+		};
+
+		// A button of that name under the object (its collider and parts), shown and hidden with its own object.
+		static TButton Button(GameObject goParent, string strName)
+		{
+			return ButtonOn(Kit.Child(goParent, strName));
+		}
+
+		static TButton ButtonOn(GameObject go)
+		{
+			TButton coButton = go.AddComponent<TButton>();
+			Kit.Parts(coButton, go, 1, 0);
+			coButton._ComponentInOut = null;
+			return coButton;
+		}
 
 		static readonly Type[] SELF_HIDING =
 		{
@@ -861,14 +1013,14 @@ namespace Host
 		// The ids the code and the scenes ask the text table for.
 		static readonly string[] TEXT_IDS =
 		{
-			"ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_GM_082",
+			"ID_BONUS_STAGE", "ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_GM_082",
 			"ID_IDSERVICE_FIND_FRIEND", "ID_IDSERVICE_YOUR_ID", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_BODY_A",
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
-			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_PERM_CANCEL",
+			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
-			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE_UNLOCKED",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
-			"ID_STATS_UNITS_DESTROYED", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
+			"ID_STATS_UNITS_DESTROYED", "ID_TITLEFRIENDS", "ID_TITLELOCAL", "ID_TITLEWORLD", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
 		};
 

@@ -178,7 +178,7 @@ public class CardsTests
 			DialogSelectStage coSelect = run.Selector();
 			run.Frames(5);
 			Assert.True(coSelect._BtnBestiary.Visible);
-			Tap(coSelect, "BtnBestiary");
+			Buttons.Press(coSelect, "BtnBestiary");
 			Assert.True(run.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
 			run.Frames(5);
 
@@ -196,15 +196,6 @@ public class CardsTests
 		}
 	}
 
-	// A tap on the dialog's button of that name (the dialog hands a pressed button on by its name).
-	static void Tap(TDialog coDialog, string strButton)
-	{
-		GameObject go = new GameObject(strButton);
-		go.transform.parent = coDialog.transform;
-		coDialog.GetType().GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Invoke(coDialog, new object[] { go.AddComponent<TDialogComponent>(), 0, null });
-	}
-
 	// Issue 11: in a sale the struck-through price is twice the price shown, for the level the slot shows
 	// (its points and the extra ones), whether the player can pay it or not.
 	[Fact]
@@ -217,7 +208,7 @@ public class CardsTests
 			SaveGame.UpgradeLevelLaserEnergy = 0;
 			SaveGame.CurrentNumCollectedStars = 1000;
 			Promocje.singleton.DiscountAll = true;
-			Tap(coSelect, "BtnSHOP");
+			Buttons.Press(coSelect, "BtnSHOP");
 			DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
 			Assert.True(run.Until(() => coShop.Visible));
 			ShopSlot coLaser = Array.Find(coShop._Slots, s => s._UpgradeName == "Laser");

@@ -5,14 +5,6 @@ using Xunit;
 
 public class DialogsTests
 {
-	internal static void Press(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
-		Assert.NotNull(coButton);
-		MethodInfo coMethod = coDialog.GetType().GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic);
-		coMethod.Invoke(coDialog, new object[] { coButton, 0, Camera.main });
-	}
-
 	[Fact]
 	public void PauseResumesOrLeavesForTheMainMenu()
 	{
@@ -28,14 +20,14 @@ public class DialogsTests
 			coDialogs.ShowDialog("DialogQuitGame");
 			TDialog coPause = coDialogs.GetDialog("DialogQuitGame");
 			Assert.True(run.Until(() => coPause.Visible, 120));
-			Press(coPause, "BtnResume");
+			Buttons.Press(coPause, "BtnResume");
 			Assert.Equal(1, nResumed);
 			Assert.True(run.Until(() => !coPause.Visible, 120));
 
 			coDialogs.ShowDialog("DialogQuitGame");
 			Assert.True(run.Until(() => coPause.Visible, 120));
 			Time.timeScale = 0.1f;
-			Press(coPause, "BtnMainMenu");
+			Buttons.Press(coPause, "BtnMainMenu");
 			Assert.Equal(1, nMainMenu);
 			Assert.True(run.Until(() => Application.loadedLevelName == "MainMenu", 300));
 			Assert.Equal(1, nQuit);

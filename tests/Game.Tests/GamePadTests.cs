@@ -164,7 +164,7 @@ public class GamePadTests
 			PlayerPrefs.SetInt("Stage2Status", 1);
 			PlayerPrefs.SetInt("Stage3Status", 1);
 			DialogSelectStage coSelect = Selector(run);
-			StageJobsTests.Press(coSelect, coSelect.GetDialogComponent("btnstage_1"));
+			Buttons.Press(coSelect, coSelect.GetDialogComponent("btnstage_1"));
 			Assert.Same(coSelect._GamePadStageSwitcher, Focus(coSelect));
 
 			Key(run, PAD_R1);

@@ -106,7 +106,7 @@ public class OnlineJobs2Tests
 			DialogNewVersion coNotice = null;
 			Assert.True(run.Until(() => (coNotice = Notice()) != null, 300), "notice shown");
 			Assert.Equal("Big update", coNotice._TextNews.text);
-			DialogsTests.Press(coNotice, "BtnOk");
+			Buttons.Press(coNotice, "BtnOk");
 			run.Frames(30);
 			Assert.Null(Notice());
 		}

@@ -119,24 +119,6 @@ public class OnlineJobsTests : IDisposable
 		return co != null && co.Visible ? co : null;
 	}
 
-	// The player taps the dialog's button of that name: what the engine's touch path ends in.
-	static void Press(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = null;
-		foreach (TDialogComponent co in coDialog.GetComponentsInChildren<TDialogComponent>(true))
-		{
-			if (co.name == strButton)
-			{
-				coButton = co;
-			}
-		}
-		if (coButton == null)
-		{
-			coButton = Host.Kit.Part<TDialogComponent>(coDialog.gameObject, strButton);
-		}
-		StageJobsTests.Press(coDialog, coButton);
-	}
-
 	// ---------------------------------------------------------------- issue 9: the game's server
 
 	[Fact]
@@ -198,7 +180,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321), "game board");
 
 		// The selector's social button opens the friends' board: the player's row with the score.
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0), "board shown");
 		GUIFriend coRow = Rows(coBoard)[0];
@@ -206,12 +188,12 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal("000 004 321", coRow._FriendScore.text);
 
 		// Sign out from the board's switch: the platform and the game's account are out.
-		Press(coBoard, "BtnLogOutG+");
+		Buttons.Press(coBoard, "BtnLogOutG+");
 		Assert.True(Until(() => !Service.IsLoggedIn, 60), "logged out");
 		Assert.False(coPlatform.PlatformIsLoggedIn);
 
 		// Sign in again: the server knows the platform id, so the same account comes back.
-		Press(coBoard, "BtnLogInG+");
+		Buttons.Press(coBoard, "BtnLogInG+");
 		Assert.True(Until(() => Service.IsLoggedIn, 300), "logged in again");
 		Assert.Equal(strMe, Service.PlayerId);
 	}
@@ -229,12 +211,12 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(Service.IsLoggedIn);
 		Assert.DoesNotContain("POST /create_idid", m_Server.Requests);
 
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileRetrieveIDId coLogIn = null;
 		Assert.True(Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible), "log-in dialog");
 
 		PluginSettings.SignInResult = PluginSignInResult.Succeed;
-		Press(coLogIn, "BtnLogInToGC");
+		Buttons.Press(coLogIn, "BtnLogInToGC");
 		Assert.True(Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null), "signed in, board shown");
 	}
 
@@ -285,9 +267,9 @@ public class OnlineJobsTests : IDisposable
 	static DialogMobileAddFriend OpenAddFriend()
 	{
 		DialogMobileGameCenter coBoard = null;
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null), "board");
-		Press(coBoard, "BtnInvite");
+		Buttons.Press(coBoard, "BtnInvite");
 		DialogMobileAddFriend coAdd = null;
 		Assert.True(Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends), "add-friend dialog");
 		Frames(5);
@@ -307,7 +289,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Empty(Suggested());
 
 		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
-		Press(coAdd, "Btn_Facebook");
+		Buttons.Press(coAdd, "Btn_Facebook");
 		Assert.True(Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn), "Facebook session");
 		Assert.True(Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId), "account linked");
 		Assert.True(Until(() => Suggested().Count == 1), "friend suggested");
@@ -317,8 +299,8 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(2, TSingleton<IDFacebookWrapper>.singleton.NumFriends);
 
 		// Add him and go back: the board lists him with his score and avatar.
-		StageJobsTests.Press(coAdd, coSlot._BtnAdd);
-		Press(coAdd, "BtnBack");
+		Buttons.Press(coAdd, coSlot._BtnAdd);
+		Buttons.Press(coAdd, "BtnBack");
 		Assert.True(Service.ContainAppFriend(strBob));
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2), "board with the friend");
@@ -336,8 +318,8 @@ public class OnlineJobsTests : IDisposable
 		StartToSelector();
 		DialogMobileAddFriend coAdd = OpenAddFriend();
 		PluginSettings.SignInResult = PluginSignInResult.Cancel;
-		Press(coAdd, "Btn_Facebook");
-		Press(coAdd, "Btn_Facebook");
+		Buttons.Press(coAdd, "Btn_Facebook");
+		Buttons.Press(coAdd, "Btn_Facebook");
 		Assert.True(Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
 		Frames(30);
 		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
@@ -350,7 +332,7 @@ public class OnlineJobsTests : IDisposable
 	// The player types a friend code on the add-friend dialog's keyboard.
 	static void TypeFriendCode(DialogMobileAddFriend coAdd, string strCode)
 	{
-		Press(coAdd, "BtnAlias");
+		Buttons.Press(coAdd, "BtnAlias");
 		TouchScreenKeyboard.last.text = strCode;
 		Frames(2);
 		TouchScreenKeyboard.last.done = true;
@@ -367,7 +349,7 @@ public class OnlineJobsTests : IDisposable
 		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum(strCarol));
 		Assert.True(Until(() => coAdd._TxtFriendNameSuccess.text == "Carol"), "code found");
-		Press(coAdd, "BtnAdd");
+		Buttons.Press(coAdd, "BtnAdd");
 		Assert.True(Service.ContainAppFriend(strCarol));
 
 		// The friends list is kept: after a restart she is there with her id, alias and avatar.
@@ -403,7 +385,7 @@ public class OnlineJobsTests : IDisposable
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
 		Assert.True(Until(() => m_Server.Requests.Contains("POST /find_user_by_idid")));
 		Frames(30);
-		Press(coAdd, "BtnAdd");
+		Buttons.Press(coAdd, "BtnAdd");
 		Assert.False(Service.ContainAppFriend("77"));
 		Assert.Single(Service.GetAppFriends());
 	}
@@ -446,22 +428,22 @@ public class OnlineJobsTests : IDisposable
 		int nStars = SaveGame.CurrentNumCollectedStars;
 
 		// A stage: started from the selector, the ship lost, its summary; the summary's next dialog.
-		Press(Dialog<DialogSelectStage>(), "BtnGO");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGO");
 		TDialog coEquip = null;
 		Assert.True(Until(() => (coEquip = Shown<DialogEquipShip>()) != null), "equipment");
 		Frames(30);
-		Press(coEquip, "BtnClose");
+		Buttons.Press(coEquip, "BtnClose");
 		Assert.True(Until(() => Player.singleton != null && Player.singleton.IsFlying), "flying");
 		Frames(30);
 		Stage.singleton.Lifes = 1;
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
 		DialogGamePanel coPanel = Dialog<DialogGamePanel>();
 		Assert.True(Until(() => coPanel._BtnNext.gameObject.activeInHierarchy), "stage over");
-		Press(coPanel, "BtnCollect");
+		Buttons.Press(coPanel, "BtnCollect");
 		DialogStageSummary coSummary = null;
 		Assert.True(Until(() => (coSummary = Shown<DialogStageSummary>()) != null), "summary");
 		Frames(300);
-		Press(coSummary, "BtnNext");
+		Buttons.Press(coSummary, "BtnNext");
 		DialogMobileStageFriendsToBeat coToBeat = null;
 		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null), "friends to beat");
 		Assert.True(Until(() => Rows(coToBeat).Count == 2, 600), "friends listed: " + Rows(coToBeat).Count);
@@ -474,10 +456,10 @@ public class OnlineJobsTests : IDisposable
 
 		// The row's harvest button, among the dialog's buttons by the row's number.
 		Assert.True(Until(() => coToBeat.GetDialogComponent("0") == coCarol._HarvestButton, 300), "harvest button");
-		Press(coToBeat, "0");
+		Buttons.Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
-		Press(coToBeat, "0");
+		Buttons.Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 	}
 
@@ -528,7 +510,7 @@ public class OnlineJobsTests : IDisposable
 		Service.ReportTournamentScore(900, 0);
 		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900));
 
-		Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
 		DialogMobileTournamentGC coBoards = null;
 		List<IDGameCenterWrapper.GCFriend> vFriends = null;
 		System.Reflection.FieldInfo fFriends = typeof(DialogMobileTournamentGC).GetField("m_vFriendsLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -575,10 +557,10 @@ public class OnlineJobsTests : IDisposable
 	internal static DialogMobileSelectAvatar OpenAvatars(out DialogMobileGameCenter coBoard)
 	{
 		DialogMobileGameCenter co = null;
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		Assert.True(Until(() => (co = Shown<DialogMobileGameCenter>()) != null), "board");
 		coBoard = co;
-		Press(co, "BtnSelectAvatar");
+		Buttons.Press(co, "BtnSelectAvatar");
 		DialogMobileSelectAvatar coAvatars = null;
 		Assert.True(Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null), "avatar dialog");
 		return coAvatars;
@@ -597,7 +579,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[3]);
-		Press(coAvatars, "BtnSelect");
+		Buttons.Press(coAvatars, "BtnSelect");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0), "back on the board");
 		Assert.Equal(3, Service.PlayerAvatarId);
 		Assert.Contains("\"av\":\"3\"", m_Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
@@ -614,7 +596,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[(nOld + 1) % 4]);
-		Press(coAvatars, "BtnCancel");
+		Buttons.Press(coAvatars, "BtnCancel");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null), "back on the board");
 		Assert.Equal(nOld, Service.PlayerAvatarId);
 		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
@@ -736,23 +718,23 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 
 		// Share the friend code from the avatar dialog: the native share sheet opens with the invite's words and the code.
-		string strLog = LogOf(() => { Press(coAvatars, "BtnShare_Android"); Frames(2); });
+		string strLog = LogOf(() => { Buttons.Press(coAvatars, "BtnShare_Android"); Frames(2); });
 		Assert.Contains("EtceteraAndroid: share \"ID_FRIEND_INVITE_TITLE (ENGLISH)\": ID_FRIEND_INVITE_BODY (ENGLISH) " + Service.PlayerIdWithChecksum, strLog);
-		Press(coAvatars, "BtnCancel");
+		Buttons.Press(coAvatars, "BtnCancel");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null));
 
 		// Push sign-up from the board: the info pop-up, "yes", then the registration.
-		Press(coBoard, "BtnActivatePush");
+		Buttons.Press(coBoard, "BtnActivatePush");
 		Assert.True(coBoard._PushInfoPopup.Visible);
-		strLog = LogOf(() => { Press(coBoard, "BtnNotificationYes"); Frames(120); });
+		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationYes"); Frames(120); });
 		Assert.Contains("PushNotifications: registered", strLog);
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("PushAllowed", 0));
 		Assert.False(coBoard._PushInfoPopup.Visible);
 
 		// Signed out after a cancel in this game: the log-in switch shows an alert, answered on the next frame.
-		Press(coBoard, "BtnLogOutG+");
+		Buttons.Press(coBoard, "BtnLogOutG+");
 		TSingleton<IDGameCenterWrapper>.singleton.PlatformCurrentGameWasCancelPressed = true;
-		strLog = LogOf(() => { Press(coBoard, "BtnLogInG+"); Frames(5); });
+		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnLogInG+"); Frames(5); });
 		Assert.Contains("EtceteraAndroid: alert", strLog);
 		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 	}
@@ -763,11 +745,11 @@ public class OnlineJobsTests : IDisposable
 	public void J32_PushDeclined_PermissionAsked()
 	{
 		StartToSelector();
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null));
-		Press(coBoard, "BtnActivatePush");
-		string strLog = LogOf(() => { Press(coBoard, "BtnNotificationNo"); Frames(120); });
+		Buttons.Press(coBoard, "BtnActivatePush");
+		string strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationNo"); Frames(120); });
 		Assert.DoesNotContain("PushNotifications: registered", strLog);
 		Assert.False(coBoard._PushInfoPopup.Visible);
 		Assert.False(PlayerPrefsWrapper.HasKey("PushAllowed"));

@@ -44,15 +44,6 @@ public class ProgressMoney2Tests
 		"{\"Name\":\"StageSelector\",\"RefreshTime\":0,\"Banner\":false,\"ManualInit\":false,\"RandomAdapter\":false,\"AdsLimit\":1,\"HoursToRestoreAds\":12," +
 		"\"Adapters\":[{\"Name\":\"Chartboost\",\"Id\":\"cb\",\"Prio\":1}]}],\"AdsVersion\":3}";
 
-	// A tap on the dialog's button of that name (the dialog hands a pressed button on by its name).
-	static void Tap(TDialog coDialog, string strButton)
-	{
-		GameObject go = new GameObject(strButton);
-		go.transform.parent = coDialog.transform;
-		coDialog.GetType().GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic)
-			.Invoke(coDialog, new object[] { go.AddComponent<TDialogComponent>(), 0, null });
-	}
-
 	// J24: placements downloaded on the first start are used from the second; the interstitial waits
 	// for a finished stage and stops at its limit; a rewarded video gives a plane once; remove-ads
 	// stops the interstitials.
@@ -85,8 +76,8 @@ public class ProgressMoney2Tests
 
 			// Out of planes: the player watches a video for one.
 			Hangar.singleton.NumPlanesInHangar = 0;
-			Tap(coSelect, "BtnAdsForShip");
-			Tap(coSelect, "BtnAdsShow");
+			Buttons.Press(coSelect, "BtnAdsForShip");
+			Buttons.Press(coSelect, "BtnAdsShow");
 			run.Frames(120);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 			run.Frames(60);
@@ -94,8 +85,8 @@ public class ProgressMoney2Tests
 
 			// No video to be had: nothing is given.
 			PluginSettings.AdsAvailable = false;
-			Tap(coSelect, "BtnAdsForShip");
-			Tap(coSelect, "BtnAdsShow");
+			Buttons.Press(coSelect, "BtnAdsForShip");
+			Buttons.Press(coSelect, "BtnAdsShow");
 			run.Frames(120);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 
@@ -105,7 +96,7 @@ public class ProgressMoney2Tests
 			IDAdsManager.AdsEnabled = true;
 			Assert.False(IDAdsManager.AdsEnabled);
 			Assert.False(IDAdsAdapter.InterstitialEnabled);
-			Tap(coSelect, "BtnAdsForShip");
+			Buttons.Press(coSelect, "BtnAdsForShip");
 			run.Frames(5);
 			Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
 		}

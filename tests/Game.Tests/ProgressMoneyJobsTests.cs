@@ -25,36 +25,6 @@ public class ProgressMoneyJobsTests
 		}
 	}
 
-	// A tap on the dialog's button of that name (the scene's button: a box the touch ray meets).
-	static void Tap(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = null;
-		foreach (TDialogComponent coPart in coDialog.GetComponentsInChildren<TDialogComponent>(true))
-		{
-			if (coPart.name == strButton)
-				coButton = coPart;
-		}
-		if (coButton == null)
-		{
-			GameObject go = new GameObject(strButton);
-			go.transform.parent = coDialog.transform;
-			coButton = go.AddComponent<TDialogComponent>();
-		}
-		if (Array.IndexOf(coDialog._Components, coButton) < 0)
-			coDialog.AddComponents(coButton);
-		if (coButton._Collider == null)
-			coButton._Collider = coButton.gameObject.AddComponent<BoxCollider>();
-		// The button alone under the touch (the scene's layout keeps buttons apart); a camera looks at it and
-		// the touch is in the middle of the screen.
-		coButton.transform.position = new Vector3(5000f, 5000f, 0f);
-		Camera coCamera = new GameObject("TapCamera").AddComponent<Camera>();
-		coCamera.transform.position = coButton.transform.position - new Vector3(0f, 0f, 10f);
-		Vector3 vTouch = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-		coDialog.EvMouseButtonDown(0, vTouch, coCamera);
-		coDialog.EvMouseButtonUp(0, vTouch, coCamera);
-		UnityEngine.Object.Destroy(coCamera.gameObject);
-	}
-
 	// The store (Google Play billing) answers: only a test raises its events.
 	static void StoreAnswers(string strEvent, params object[] vArgs)
 	{
@@ -96,7 +66,7 @@ public class ProgressMoneyJobsTests
 			Assert.Equal(IDInAppManager.singleton.GetInAppPrice("stars.pack1"), coShop._SlotBuyStars._TxtPrice.text);
 
 			// Remove-ads: billing answers unpaid, so nothing is granted and the slot stays buyable.
-			Tap(coShop, "BtnBuyAdsRemoval");
+			Buttons.Press(coShop, "BtnBuyAdsRemoval");
 			play.Frames(30);
 			Assert.False(BillingManager.IAPRemoveAds);
 			Assert.True(coShop._SlotAdsRemoval._RootActive.activeSelf);
@@ -128,7 +98,7 @@ public class ProgressMoneyJobsTests
 			int nStars = SaveGame.CurrentNumCollectedStars;
 
 			// Refused (the billing stand-in): the shop hears it and fades to the upgrade shop.
-			Tap(coShop, "BtnBuyStars");
+			Buttons.Press(coShop, "BtnBuyStars");
 			for (int i = 0; i < 300 && coShop.Visible; i++) { play.Frames(1); }
 			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
 			Assert.False(coShop.Visible);
@@ -149,7 +119,7 @@ public class ProgressMoneyJobsTests
 		using (Play play = new Play())
 		{
 			DialogMobileIAP coShop = OpenShop(play);
-			Tap(coShop, "BtnRestorePurchases");
+			Buttons.Press(coShop, "BtnRestorePurchases");
 			play.Frames(30);
 			Assert.False(BillingManager.IAPHangarUpgrade);	// the stand-in owns nothing
 
@@ -224,7 +194,7 @@ public class ProgressMoneyJobsTests
 		DialogMobileGameCenter coBoard = Dialog<DialogMobileGameCenter>("DialogMobileGameCenter");
 		coBoard.ShowDialog();
 		play.Frames(30);
-		Tap(coBoard, "BtnAchievements");
+		Buttons.Press(coBoard, "BtnAchievements");
 		play.Frames(60);
 	}
 

@@ -81,7 +81,7 @@ public class ServicesTests
 				TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
 				foreach (string strButton in new[] { "BtnBuyAdsRemoval", "BtnBuy2X", "BtnBuyPlaneGenerator", "BtnBuyStars" })
 				{
-					PressButton(coShop, strButton);
+					Buttons.Press(coShop, strButton);
 					run.Frames(30);
 				}
 
@@ -129,7 +129,7 @@ public class ServicesTests
 			run.Frames(30);
 			Assert.True(coGifts.IsReadyToCollectGift);
 			TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
-			PressButton(coShop, "BtnCollectGift");
+			Buttons.Press(coShop, "BtnCollectGift");
 			Assert.True(run.Until(() => SaveGame.CurrentNumCollectedStars != nStars, 600));
 			run.Frames(60);
 
@@ -140,18 +140,4 @@ public class ServicesTests
 		}
 	}
 
-	// A press of the dialog's button by its name, as the dialog's touch handling calls it (a button
-	// of that name is added where the scene builder left the dialog without one).
-	internal static void PressButton(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = Array.Find(coDialog.GetComponentsInChildren<TDialogComponent>(true), c => c.name == strButton);
-		if (coButton == null)
-		{
-			GameObject go = new GameObject(strButton);
-			go.transform.parent = coDialog.transform;
-			coButton = go.AddComponent<TDialogComponent>();
-		}
-		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Invoke(coDialog, new object[] { coButton, 0, null });
-	}
 }

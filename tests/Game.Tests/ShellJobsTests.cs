@@ -61,19 +61,6 @@ public class ShellJobsTests
 		Kit.Tick();
 	}
 
-	// A touch on the dialog's button of that name (the dialog hands its buttons' touches to ButtonPressed).
-	static void Press(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
-		if (coButton == null)
-		{
-			GameObject go = new GameObject(strButton);
-			go.transform.parent = coDialog.transform;
-			coButton = go.AddComponent<TButton>();
-		}
-		StageJobsTests.Press(coDialog, coButton);
-	}
-
 	static T Dialog<T>(string strName) where T : TDialog
 	{
 		return (T)TSingleton<DialogManager>.singleton.GetDialog(strName);
@@ -106,14 +93,14 @@ public class ShellJobsTests
 		Assert.False(coSelector._Stages[1].Unlocked);
 
 		// A locked stage can be looked at but not started.
-		Press(coSelector, "btnstage_2");
+		Buttons.Press(coSelector, "btnstage_2");
 		EngineLoop.Run(10);
 		Assert.Equal(ButtonStartGame.EState.NOT_AVAILABLE, coSelector._BtnStartStage.State);
 
-		Press(coSelector, "btnstage_1");
+		Buttons.Press(coSelector, "btnstage_1");
 		EngineLoop.Run(10);
 		Assert.Equal(ButtonStartGame.EState.ACTIVE, coSelector._BtnStartStage.State);
-		Press(coSelector, "BtnGO");
+		Buttons.Press(coSelector, "BtnGO");
 		DialogNews coNews = Dialog<DialogNews>("DialogNews");
 		RunUntil(() => coNews.Visible);
 		Assert.Equal(1, GameSettings.SelectedStage);
@@ -125,12 +112,12 @@ public class ShellJobsTests
 	static DialogOptions ToOptions(out TextMesh coText)
 	{
 		DialogSelectStage coSelector = ToSelector(100);
-		Press(coSelector, "BtnOptions");
+		Buttons.Press(coSelector, "BtnOptions");
 		RunUntil(() => Application.loadedLevelName == "MainMenu");
 		DialogStartMenu coStart = UnityEngine.Object.FindObjectOfType<DialogStartMenu>();
 		RunUntil(() => coStart.Visible);
 		coText = coStart.GetComponentInChildren<LocalizationTextMesh>().GetComponent<TextMesh>();
-		Press(coStart, "BtnOptions");
+		Buttons.Press(coStart, "BtnOptions");
 		DialogOptions coOptions = Dialog<DialogOptions>("DialogOptions");
 		RunUntil(() => coOptions.Visible && !FadeScreen.singleton.Visible);
 		return coOptions;
@@ -139,7 +126,7 @@ public class ShellJobsTests
 	// Leaves a dialog by its back button and waits for the options.
 	static void BackToOptions(TDialog coDialog, DialogOptions coOptions)
 	{
-		Press(coDialog, "BtnBack");
+		Buttons.Press(coDialog, "BtnBack");
 		RunUntil(() => coOptions.Visible && !coDialog.Visible && !FadeScreen.singleton.Visible);
 	}
 
@@ -156,32 +143,32 @@ public class ShellJobsTests
 		Assert.Equal(0.25f, GameSettings.SfxVolume);
 		Assert.Equal(0.5f, GameSettings.MusicVolume);
 		GameSettings.EControlType eControl = GameSettings.ControlType;
-		Press(coOptions, "BtnControlType");
+		Buttons.Press(coOptions, "BtnControlType");
 		Assert.NotEqual(eControl, GameSettings.ControlType);
 
 		// The language: the texts and their font switch; a second button before the fade ends is not taken.
-		Press(coOptions, "BtnLanguage");
-		Press(coOptions, "BtnHelp");
+		Buttons.Press(coOptions, "BtnLanguage");
+		Buttons.Press(coOptions, "BtnHelp");
 		DialogLanguage coLanguage = Dialog<DialogLanguage>("DialogLanguage");
 		RunUntil(() => coLanguage.Visible && !FadeScreen.singleton.Visible);
 		Assert.False(Dialog<DialogHelp>("DialogHelp").Visible);
-		Press(coLanguage, "BtnRUSSIAN");
+		Buttons.Press(coLanguage, "BtnRUSSIAN");
 		RunUntil(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible);
 		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
 		Assert.Equal(LocalizationManager.singleton.GetFontData(LocalizationManager.ELanguageID.RUSSIAN)._Font, coText.font);
 
 		// Help and credits, each back to the options.
-		Press(coOptions, "BtnHelp");
+		Buttons.Press(coOptions, "BtnHelp");
 		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp");
 		RunUntil(() => coHelp.Visible);
 		BackToOptions(coHelp, coOptions);
-		Press(coOptions, "BtnCredits");
+		Buttons.Press(coOptions, "BtnCredits");
 		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
 		RunUntil(() => coCredits.Visible);
 		BackToOptions(coCredits, coOptions);
 
 		// Back saves the settings: they hold after a restart.
-		Press(coOptions, "BtnBack");
+		Buttons.Press(coOptions, "BtnBack");
 		RunUntil(() => coText.gameObject.activeInHierarchy);
 		TestGame.Restart(typeof(GameSettings));
 		Assert.Equal(0.25f, GameSettings.SfxVolume);
@@ -195,7 +182,7 @@ public class ShellJobsTests
 	// A touch on the start button of stage 1 (takes a plane), until the equipment dialog shows.
 	static void StartStage1(DialogSelectStage coSelector)
 	{
-		Press(coSelector, "btnstage_1");
+		Buttons.Press(coSelector, "btnstage_1");
 		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
 		EngineLoop.Run(10);
 		Touch(coSelector, coSelector._BtnStartStage);
@@ -226,11 +213,11 @@ public class ShellJobsTests
 		// Speeding it up costs stars by the time left; with too few stars nothing happens.
 		int nCost = coHangar.SpeedUpCost;
 		Assert.True(nCost > 100);
-		Press(coSelector, "BtnSpeedUpHangar");
+		Buttons.Press(coSelector, "BtnSpeedUpHangar");
 		Assert.Equal(100, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(coHangar.MaxNumPlanesInHangar - 1, coHangar.NumPlanesInHangar);
 		SaveGame.CurrentNumCollectedStars = nCost + 5;
-		Press(coSelector, "BtnSpeedUpHangar");
+		Buttons.Press(coSelector, "BtnSpeedUpHangar");
 		Assert.InRange(SaveGame.CurrentNumCollectedStars, 5, 6);
 		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
 
@@ -240,8 +227,8 @@ public class ShellJobsTests
 		coSelector = ToSelector(100, null, false);
 		coHangar = Hangar.singleton;
 		Assert.Equal(2, coHangar.NumPlanesInHangar);
-		Press(coSelector, "BtnAdsForShip");
-		Press(coSelector, "BtnAdsShow");
+		Buttons.Press(coSelector, "BtnAdsForShip");
+		Buttons.Press(coSelector, "BtnAdsShow");
 		RunUntil(() => coHangar.NumPlanesInHangar == 3, 120);
 		EngineLoop.Run(30);
 		Assert.Equal(3, coHangar.NumPlanesInHangar);
@@ -284,13 +271,13 @@ public class ShellJobsTests
 		Assert.True(coEquip._EnergyShieldSlot._IconLocked.activeSelf);
 
 		// One laser charge for 10 stars; the next costs 15: shown as too dear, and a press takes nothing.
-		Press(coEquip, "plus_laser");
+		Buttons.Press(coEquip, "plus_laser");
 		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 		Assert.False(coEquip._LaserSlot._BtnPlus.Enabled);
 		Assert.True(coEquip._LaserSlot._PriceDisabledRoot.activeSelf);
 		Assert.Equal("15\u00b1", coEquip._LaserSlot._PriceDisabledRoot.GetComponentInChildren<TextMesh>().text);
-		Press(coEquip, "plus_laser");
+		Buttons.Press(coEquip, "plus_laser");
 		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 
@@ -298,7 +285,7 @@ public class ShellJobsTests
 		bool bStarted = false;
 		Action coStarted = () => bStarted = true;
 		DialogEquipShip.EventStartStagePressed += coStarted;
-		Press(coEquip, "BtnClose");
+		Buttons.Press(coEquip, "BtnClose");
 		DialogEquipShip.EventStartStagePressed -= coStarted;
 		Assert.True(bStarted);
 		RunUntil(() => !coEquip.Visible);
@@ -311,7 +298,7 @@ public class ShellJobsTests
 	{
 		DialogSelectStage coSelector = ToSelector(nStars);
 		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
-		Press(coSelector, "BtnSHOP");
+		Buttons.Press(coSelector, "BtnSHOP");
 		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
 		RunUntil(() => coShop.Visible && !FadeScreen.singleton.Visible);
 		return coShop;
@@ -331,10 +318,10 @@ public class ShellJobsTests
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
 
 		// Buying the laser (100 stars) starts its production (60 s); a second press meanwhile does nothing.
-		StageJobsTests.Press(coShop, coLaser._BtnPlus);
+		Buttons.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
 		Assert.True(coUpgrades.IsUpgradeCounterEnabled("Laser"));
-		StageJobsTests.Press(coShop, coLaser._BtnPlus);
+		Buttons.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
 		EngineLoop.RunSeconds(30f);
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
@@ -344,11 +331,11 @@ public class ShellJobsTests
 
 		// The next level, finished now: the rest of the production paid in stars.
 		int nPrice = coLaser.GetUpgradePrice(0);
-		StageJobsTests.Press(coShop, coLaser._BtnPlus);
+		Buttons.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(900 - nPrice, SaveGame.CurrentNumCollectedStars);
 		int nNow = coUpgrades.GetCostUpgradeNow("Laser");
 		Assert.True(nNow > 0);
-		StageJobsTests.Press(coShop, coLaser._BtnPlusNow);
+		Buttons.Press(coShop, coLaser._BtnPlusNow);
 		Assert.Equal(900 - nPrice - nNow, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.UpgradeLevelLaserEnergy);
 		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
@@ -358,7 +345,7 @@ public class ShellJobsTests
 		Promocje.singleton.DiscountAll = true;
 		Assert.Equal(nFull / 2, coLaser.GetUpgradePrice(1));
 		int nStars = SaveGame.CurrentNumCollectedStars;
-		StageJobsTests.Press(coShop, coLaser._BtnPlus);
+		Buttons.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(nStars - nFull / 2, SaveGame.CurrentNumCollectedStars);
 	}
 
@@ -438,12 +425,12 @@ public class ShellJobsTests
 
 		// Times: the item 60 s; level 1 between the band times (60, 600, ...); finishing now costs the
 		// hangar's stars a minute of what is left.
-		StageJobsTests.Press(coShop, coLaser._BtnPlus);
+		Buttons.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(60f, coUpgrades.GetProductionTimeLeft("Laser"));
 		Assert.Equal(10, coUpgrades.GetCostUpgradeNow("Laser"));
-		StageJobsTests.Press(coShop, coLaser._BtnPlusNow);
+		Buttons.Press(coShop, coLaser._BtnPlusNow);
 		Assert.Equal(890, SaveGame.CurrentNumCollectedStars);
-		StageJobsTests.Press(coShop, coLaser._BtnPlus);
+		Buttons.Press(coShop, coLaser._BtnPlus);
 		Assert.Equal(830, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(114f, coUpgrades.GetProductionTimeLeft("Laser"));
 		Assert.Equal(19, coUpgrades.GetCostUpgradeNow("Laser"));
@@ -461,16 +448,16 @@ public class ShellJobsTests
 		try
 		{
 			// The laser for 100 of 105 stars; the energy shield (100) then refused.
-			StageJobsTests.Press(coShop, coLaser._BtnPlus);
+			Buttons.Press(coShop, coLaser._BtnPlus);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
-			StageJobsTests.Press(coShop, coShield._BtnPlus);
+			Buttons.Press(coShop, coShield._BtnPlus);
 			Assert.Equal(1, nRefused);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 			Assert.False(UpgradeManager.singleton.IsUpgradeCounterEnabled("EnergyShield"));
 			Assert.Equal(-1, SaveGame.UpgradeLevelEnergyShield);
 
 			// Finishing the laser now costs 10: refused, the production goes on.
-			StageJobsTests.Press(coShop, coLaser._BtnPlusNow);
+			Buttons.Press(coShop, coLaser._BtnPlusNow);
 			Assert.Equal(2, nRefused);
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Laser"));
@@ -507,7 +494,7 @@ public class ShellJobsTests
 
 		// The stage starts: its song plays, the menu song goes.
 		StartStage1(coSelector);
-		Press(Dialog<DialogEquipShip>("DialogEquipShip"), "BtnClose");
+		Buttons.Press(Dialog<DialogEquipShip>("DialogEquipShip"), "BtnClose");
 		RunUntil(() => Playing(coStage) == "StageSong" && Playing(coMenu) == null);
 
 		// The music volume setting reaches the players at once.

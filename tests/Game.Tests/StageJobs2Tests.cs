@@ -190,7 +190,7 @@ public class StageJobs2Tests
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Assert.True(coPanel._BtnNext.Visible);
 
-		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		Buttons.Press(coPanel, coPanel._BtnNext);
 		TDialog coGameOver = TSingleton<DialogManager>.singleton.GetDialog("DialogGameOver");
 		for (int i = 0; i < 300 && !coGameOver.Visible; i++)
 		{
@@ -219,7 +219,7 @@ public class StageJobs2Tests
 			}
 			Assert.True(coStage.isGameCompleted(), "camera " + GameCamera.singleton.Position.z + " end " + fEnd);
 			Assert.True(coPanel._BtnNext.Visible);
-			StageJobsTests.Press(coPanel, coPanel._BtnNext);
+			Buttons.Press(coPanel, coPanel._BtnNext);
 			TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
 			for (int i = 0; i < 600 && !coSummary.Visible; i++)
 			{

@@ -44,7 +44,7 @@ public class StageJobs3Tests
 	// The finger goes down on the panel's button and stays there.
 	static void Hold(DialogGamePanel coPanel, TButton coButton)
 	{
-		StageJobsTests.Press(coPanel, coButton);
+		Buttons.Press(coPanel, coButton);
 		Touch(TouchPhase.Stationary);
 	}
 
@@ -71,7 +71,7 @@ public class StageJobs3Tests
 		Assert.False(coSet._BtnMegaBomb.Visible, "no mega-bomb charge, no button");
 
 		// A tap: the laser burns one charge and the game speeds up again.
-		StageJobsTests.Press(coPanel, coSet._BtnLaser);
+		Buttons.Press(coPanel, coSet._BtnLaser);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 		Assert.True(Laser().IsFiring);
 		StageJobsTests.Frames(20);
@@ -79,7 +79,7 @@ public class StageJobs3Tests
 		Assert.False(coPanel._FadePause.Visible);
 
 		// A second press while the charge still burns takes no other charge.
-		StageJobsTests.Press(coPanel, coSet._BtnLaser);
+		Buttons.Press(coPanel, coSet._BtnLaser);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 		StageJobsTests.Frames(30);
 		Assert.False(Laser().IsFiring);
@@ -106,7 +106,7 @@ public class StageJobs3Tests
 		Assert.False(coSet._BtnLaser.Visible, "the last charge spent hides the button");
 
 		// A press with no charge left fires nothing.
-		StageJobsTests.Press(coPanel, coSet._BtnLaser);
+		Buttons.Press(coPanel, coSet._BtnLaser);
 		StageJobsTests.Frames(2);
 		Assert.False(Laser().IsFiring);
 		Assert.Equal(0, SaveGame.CollectedNumLaser);
@@ -141,7 +141,7 @@ public class StageJobs3Tests
 		Assert.Equal(fRadius, Player.singleton._ShipCollider.radius);
 
 		// A press with no charge left: no shield.
-		StageJobsTests.Press(coPanel, coSet._BtnEnergyShield);
+		Buttons.Press(coPanel, coSet._BtnEnergyShield);
 		Release();
 		Assert.False(coShield.IsActive);
 		Assert.Equal(fRadius, Player.singleton._ShipCollider.radius);
@@ -157,7 +157,7 @@ public class StageJobs3Tests
 		Assert.False(coShipPanel.Visible);
 
 		// The laser pressed shows the panel; stopped, the bar shows the energy left (one charge of the laser's most).
-		StageJobsTests.Press(coPanel, coPanel._PowerUpBtnsSet[0]._BtnLaser);
+		Buttons.Press(coPanel, coPanel._PowerUpBtnsSet[0]._BtnLaser);
 		Assert.True(coShipPanel.Visible);
 		StageJobsTests.Frames(50);
 		Assert.False(Laser().IsFiring);
@@ -168,7 +168,7 @@ public class StageJobs3Tests
 	// The pause button (its name in the scene) pressed; the pause dialog once time stands still.
 	static TDialog Pause(DialogGamePanel coPanel)
 	{
-		StageJobsTests.Press(coPanel, coPanel._BtnPause);
+		Buttons.Press(coPanel, coPanel._BtnPause);
 		StageJobsTests.Frames(30);
 		return TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 	}
@@ -196,7 +196,7 @@ public class StageJobs3Tests
 			Assert.Equal(fCameraZ, GameCamera.singleton.Position.z);
 
 			// Resume: the dialog goes, the slow motion is back; a touch brings the normal speed.
-			StageJobsTests.Press(coDialog, coDialog.GetDialogComponent("BtnResume"));
+			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnResume"));
 			StageJobsTests.Frames(20);
 			Assert.False(coDialog.Visible);
 			Assert.Equal(0.1f, Time.timeScale, 3);
@@ -209,7 +209,7 @@ public class StageJobs3Tests
 
 			// Quit: the stage's scene goes (its bullets in flight with it) and the stage selector shows again.
 			coDialog = Pause(coPanel);
-			StageJobsTests.Press(coDialog, coDialog.GetDialogComponent("BtnQuit"));
+			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnQuit"));
 			StageJobsTests.Frames(120);
 			Assert.Equal(1, nQuit);
 			Assert.Equal(1f, Time.timeScale);
@@ -235,8 +235,8 @@ public class StageJobs3Tests
 		{
 			// Restart, and main menu pressed while the screen fades out: the first press stands.
 			TDialog coDialog = Pause(UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
-			StageJobsTests.Press(coDialog, coDialog.GetDialogComponent("BtnRestart"));
-			StageJobsTests.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
+			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnRestart"));
+			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
 			StageJobsTests.Frames(120);
 			Assert.Equal(0, nMainMenu);
 			Assert.Equal(GameSettings.SelectedStageFileName, Application.loadedLevelName);
@@ -250,7 +250,7 @@ public class StageJobs3Tests
 			StageJobsTests.PlayStage(1);
 			DialogQuitStage.EventBtnMainMenuPressed += coMainMenu;
 			coDialog = Pause(UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
-			StageJobsTests.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
+			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
 			StageJobsTests.Frames(60);
 			Assert.Equal(1, nMainMenu);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -273,7 +273,7 @@ public class StageJobs3Tests
 		string strSecond = Path.Combine(Application.persistentDataPath, "SF_00002.jpg");
 
 		// Time stands still under the flash while the picture is saved; then the slow motion goes on.
-		StageJobsTests.Press(coPanel, coPanel._BtnScreenshot);
+		Buttons.Press(coPanel, coPanel._BtnScreenshot);
 		StageJobsTests.Frames(3);
 		Assert.True(coPanel._PhotoFlash.Visible);
 		Assert.Equal(0f, Time.timeScale);
@@ -284,7 +284,7 @@ public class StageJobs3Tests
 		Assert.Equal(0.1f, Time.timeScale, 3);
 
 		// The next picture takes the next number and the one before is removed.
-		StageJobsTests.Press(coPanel, coPanel._BtnScreenshot);
+		Buttons.Press(coPanel, coPanel._BtnScreenshot);
 		StageJobsTests.Frames(33);
 		Assert.True(File.Exists(strSecond));
 		Assert.False(File.Exists(strFirst));

@@ -16,10 +16,10 @@ public class StageJobs4Tests
 		StageJobsTests.PlayStage(1, PickBonusStage, null);
 		Assert.True(GameSettings.IsSelectedBonusStage);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		StageJobsTests.Press(coPanel, coPanel._BtnPause);
+		Buttons.Press(coPanel, coPanel._BtnPause);
 		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 		Until(() => coPause.Visible, 300);
-		StageJobsTests.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
+		Buttons.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
 		Until(() => Application.loadedLevelName == "Stage_Bonus1", 600);
 		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
 		Assert.NotNull(coBomb);
@@ -38,11 +38,11 @@ public class StageJobs4Tests
 		DialogSelectStage coSelect = null;
 		Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 600);
 		StageJobsTests.Frames(60);
-		StageJobsTests.Press(coSelect, coSelect._BtnStartStage);
+		Buttons.Press(coSelect, coSelect._BtnStartStage);
 		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
 		Until(() => coEquip.Visible, 600);
 		StageJobsTests.Frames(30);
-		StageJobsTests.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
+		Buttons.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
 		Until(() => Stage.singleton.isStarted(), 300);
 	}
 
@@ -241,10 +241,10 @@ public class StageJobs4Tests
 
 		// The pause dialog's restart: the same stage again, the camera passes the same distances.
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		StageJobsTests.Press(coPanel, coPanel._BtnPause);
+		Buttons.Press(coPanel, coPanel._BtnPause);
 		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 		Until(() => coPause.Visible, 300);
-		StageJobsTests.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
+		Buttons.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
 		RadioAvatarManager coAgain = null;
 		Until(() => (coAgain = RadioAvatarManager.singleton) != coRadio && coAgain != null, 600);
 		StartFromTheSelector();

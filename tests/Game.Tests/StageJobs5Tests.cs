@@ -50,7 +50,7 @@ public class StageJobs5Tests
 	// The selector's shop button pressed, until the shop is up.
 	static DialogUpgradeShop ToShop(GameRun run, DialogSelectStage coSelect)
 	{
-		StageJobsTests.Press(coSelect, coSelect._BtnUpgradeShop);
+		Buttons.Press(coSelect, coSelect._BtnUpgradeShop);
 		DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
 		Assert.True(run.Until(() => coShop.Visible && !FadeScreen.singleton.Visible));
 		return coShop;
@@ -136,7 +136,7 @@ public class StageJobs5Tests
 
 			// The shield bought: the countdown with its first hint, the speed-up hint after 2 s, the blinking
 			// touch hint over its button 2 s later.
-			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(coTimer.gameObject.activeInHierarchy);
 			run.Frames(1);
 			Assert.True(coTimer._Info1.activeSelf);
@@ -177,7 +177,7 @@ public class StageJobs5Tests
 			Assert.Equal(500 - Slot(coShop, "Shield").GetUpgradePrice(0), SaveGame.CurrentNumCollectedStars);
 
 			// Back in the selector: the whole of it.
-			StageJobsTests.Press(coShop, coShop.GetDialogComponent("BtnClose"));
+			Buttons.Press(coShop, coShop.GetDialogComponent("BtnClose"));
 			Assert.True(run.Until(() => !coShop.Visible));
 			coSelect = AtRest(run);
 			Assert.True(coSelect._BtnStartStage.Visible);
@@ -191,7 +191,7 @@ public class StageJobs5Tests
 			Assert.Equal((int)TutorialMode.Normal, SaveGame.ShowTutorial);
 			Assert.True(coSelect._BtnUpgradeShop.Visible);
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
-			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Shield"));
 			run.Frames(5);
 			Assert.False(coShop._TutorialDialogTimer.gameObject.activeSelf);
@@ -210,7 +210,7 @@ public class StageJobs5Tests
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
 		StageJobsTests.Frames(5);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		Buttons.Press(coPanel, coPanel._BtnNext);
 		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
 		for (int i = 0; i < 600 && !coSummary.Visible; i++)
 			StageJobsTests.Frames(1);
@@ -236,9 +236,9 @@ public class StageJobs5Tests
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
 			// Another item first: no countdown.
-			StageJobsTests.Press(coShop, Slot(coShop, "SingleShot")._BtnPlus);
+			Buttons.Press(coShop, Slot(coShop, "SingleShot")._BtnPlus);
 			Assert.False(coTimer.gameObject.activeSelf);
-			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(coTimer.gameObject.activeSelf);
 
 			// The 15 s run out untouched: "back" shows, the shield is still in production, the tutorial goes on.
@@ -262,7 +262,7 @@ public class StageJobs5Tests
 			Assert.Equal((int)TutorialMode.HangarWaiting, SaveGame.ShowTutorial);
 
 			// The shop left and opened again: the countdown is gone; the production's end ends the tutorial.
-			StageJobsTests.Press(coShop, coShop.GetDialogComponent("BtnClose"));
+			Buttons.Press(coShop, coShop.GetDialogComponent("BtnClose"));
 			Assert.True(run.Until(() => !coShop.Visible));
 			coSelect = AtRest(run);
 			coShop = ToShop(run, coSelect);
@@ -282,7 +282,7 @@ public class StageJobs5Tests
 			SaveGame.CurrentNumCollectedStars = 500;
 			DialogUpgradeShop coShop = ToShop(run, AtRest(run));
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
-			StageJobsTests.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
+			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			run.Frames(70);
 			Assert.True(coTimer._Info2.activeSelf);
 

@@ -43,7 +43,7 @@ public class StageJobsTests
 			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		}
 		Frames(60);
-		Press(coSelect, coSelect._BtnStartStage);
+		Buttons.Press(coSelect, coSelect._BtnStartStage);
 		// The news, then the ship's equipment; its close button starts the stage.
 		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
 		for (int i = 0; i < 600 && !coEquipDialog.Visible; i++)
@@ -55,7 +55,7 @@ public class StageJobsTests
 		{
 			coEquip();
 		}
-		Press(coEquipDialog, CloseButton(coEquipDialog));
+		Buttons.Press(coEquipDialog, CloseButton(coEquipDialog));
 		Frames(75);
 		return Stage.singleton;
 	}
@@ -122,13 +122,6 @@ public class StageJobsTests
 	{
 		EngineLoop.Step();
 		Host.Kit.Tick();
-	}
-
-	// A touch that ends on the dialog's button (TDialog hands it to ButtonPressed).
-	internal static void Press(TDialog coDialog, TDialogComponent coButton)
-	{
-		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Invoke(coDialog, new object[] { coButton, 0, null });
 	}
 
 	[Fact]
@@ -241,14 +234,14 @@ public class StageJobsTests
 		TButton coBomb = coPanel._PowerUpBtnsSet[0]._BtnMegaBomb;
 
 		// The mega-bomb: a wave goes out from the ship and ends at its range; the charge is spent.
-		Press(coPanel, coBomb);
+		Buttons.Press(coPanel, coBomb);
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 		Frames(60);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 
 		// No charge left: the button fires nothing.
-		Press(coPanel, coBomb);
+		Buttons.Press(coPanel, coBomb);
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}
