@@ -503,14 +503,7 @@ public class ShellJobsTests
 		foreach (AudioSource coSource in coStage.GetComponentsInChildren<AudioSource>(true))
 			Assert.True(coSource.volume <= 0.3f + 0.001f);
 
-		// A boss that changes the music comes in: its song after a while; once killed, the stage's song.
-		GameObject goBoss = new GameObject("Boss");
-		goBoss.SetActive(false);
-		Boss coBoss = goBoss.AddComponent<Boss>();
-		GameRun.Raise(typeof(Boss), "EventBossEnteredStage", coBoss);
-		RunUntil(() => Playing(coStage) == "BossSong", 300);
-		GameRun.Raise(typeof(Boss), "EventBossKilled", coBoss);
-		RunUntil(() => Playing(coStage) == "StageSong");
+		// The boss's song: StageJobsTests.J12_BossFightsInPhasesWithItsSongAndTheStageEndsOnceItIsDown, with the stage's boss.
 
 		// The game loses the focus (paused by the system): all sound pauses, and goes on with the focus.
 		coStage.SendMessage("OnApplicationFocus", false);
