@@ -147,6 +147,20 @@ public class StageJobs2Tests
 		Assert.False(coHuman);
 		Assert.Equal(1, coStage._Stats_HumanRescued);
 		Assert.True(coStage.Points - nPoints >= 500, "scored " + (coStage.Points - nPoints));
+		// Further on, the ship flies over a friend's wreck: the friend is saved once.
+		int nSaved = 0;
+		System.Action coSaved = () => nSaved++;
+		FriendWreck.EventCollected += coSaved;
+		try
+		{
+			Assert.True(StageJobsTests.Until(() => !UnityEngine.Object.FindObjectOfType<FriendWreck>(), 600));
+			StageJobsTests.Frames(30);
+			Assert.Equal(1, nSaved);
+		}
+		finally
+		{
+			FriendWreck.EventCollected -= coSaved;
+		}
 	}
 
 	[Fact]
