@@ -7,37 +7,6 @@ using Xunit;
 
 public class CardsTests
 {
-	// A wave of one unit in the stage scene near the camera, carrying a card for its end.
-	static Wave CardWave()
-	{
-		GameObject goPrefab = Host.Kit.Prefab("CardUnit");
-		goPrefab.AddComponent<SphereCollider>();
-		Enemy coUnit = goPrefab.AddComponent<Enemy>();
-		coUnit.health = 10f;
-		coUnit.Speed = 1f;
-		return GameplayTests.WaveOf(goPrefab, coWave =>
-		{
-			coWave.ZostawiaBonus = true;
-			coWave.BonusType = eBonusType.Card;
-		});
-	}
-
-	// The ship shoots the wave's unit down; what it leaves behind.
-	static BonusCard ShootDown(Wave coWave)
-	{
-		Enemy coUnit = null;
-		for (int i = 0; i < 30 && coUnit == null; i++)
-		{
-			StageJobsTests.Frames(1);
-			coUnit = coWave.GetComponentInChildren<Enemy>();
-		}
-		Assert.NotNull(coUnit);
-		StageJobsTests.Frames(2);
-		coUnit.TakeDamage(coUnit.MaxHealth, coUnit.transform.position);
-		StageJobsTests.Frames(2);
-		return UnityEngine.Object.FindObjectOfType<BonusCard>();
-	}
-
 	// Stage 3 passed (cards drop from then on); only the card of that id may drop.
 	static void OnlyCard(string strCardID)
 	{
@@ -54,25 +23,15 @@ public class CardsTests
 		Stage coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard1"), null);
 		int nMax = Hangar.singleton.MaxNumPlanesInHangar;
 
-		// The card wave's end leaves a card; the ship picks it up.
-		BonusCard coCard = ShootDown(CardWave());
-		Assert.NotNull(coCard);
-		coCard.SendMessage("OnTriggerEnter", Player.singleton._ShipCollider);
-		StageJobsTests.Frames(2);
-		Assert.True(CardsManager.singleton.IsCardCollected);
-		// One card a stage: a second card wave leaves none.
-		Assert.Null(ShootDown(CardWave()));
-		// The ship shot down with the card: the card drops again where the ship was.
-		coStage.Lifes = 2;
-		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
-		StageJobsTests.Frames(5);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BonusCard>());
+		// The stage's card wave, shot down, leaves a card where its last unit fell; the ship flies into it.
+		Assert.True(StageJobsTests.Until(() => CardsManager.singleton.IsCardCollected, 900));
+		// One card a stage: another card wave's end leaves none.
+		BonusManager.singleton.putBonus(eBonusType.Card, Player.singleton.Position + new Vector3(0f, 0f, 3f));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<BonusCard>());
 		// Not counted before the stage ends.
 		Assert.Equal(0, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 
 		// The stage's end: the new card is shown (the collect button waits for it), then counted with its effect.
-		coStage.LevelEnder = new GameObject("LevelEnder");
-		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
 		{
@@ -89,6 +48,14 @@ public class CardsTests
 		Assert.Equal(1, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard1", 0));
 		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
+
+		// In another game, the ship shot down with the card: the card drops again where the ship was.
+		coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard2"), null);
+		Assert.True(StageJobsTests.Until(() => CardsManager.singleton.IsCardCollected, 900));
+		coStage.Lifes = 2;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		StageJobsTests.Frames(5);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BonusCard>());
 	}
 
 	// A game from the cards' point of view: it starts (the start button), then ends by game over or by the end
@@ -160,7 +127,7 @@ public class CardsTests
 			DialogSelectStage coSelect = run.Selector();
 			run.Frames(5);
 			Assert.True(coSelect._BtnBestiary.Visible);
-			Tap(coSelect, "BtnBestiary");
+			Buttons.Press(coSelect, "BtnBestiary");
 			Assert.True(run.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
 			run.Frames(5);
 
@@ -178,15 +145,6 @@ public class CardsTests
 		}
 	}
 
-	// A tap on the dialog's button of that name (the dialog hands a pressed button on by its name).
-	static void Tap(TDialog coDialog, string strButton)
-	{
-		GameObject go = new GameObject(strButton);
-		go.transform.parent = coDialog.transform;
-		coDialog.GetType().GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Invoke(coDialog, new object[] { go.AddComponent<TDialogComponent>(), 0, null });
-	}
-
 	// Issue 11: in a sale the struck-through price is twice the price shown, for the level the slot shows
 	// (its points and the extra ones), whether the player can pay it or not.
 	[Fact]
@@ -199,7 +157,7 @@ public class CardsTests
 			SaveGame.UpgradeLevelLaserEnergy = 0;
 			SaveGame.CurrentNumCollectedStars = 1000;
 			Promocje.singleton.DiscountAll = true;
-			Tap(coSelect, "BtnSHOP");
+			Buttons.Press(coSelect, "BtnSHOP");
 			DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
 			Assert.True(run.Until(() => coShop.Visible));
 			ShopSlot coLaser = Array.Find(coShop._Slots, s => s._UpgradeName == "Laser");

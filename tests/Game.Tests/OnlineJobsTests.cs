@@ -30,7 +30,7 @@ public class OnlineJobsTests : IDisposable
 		Frames(30);
 	}
 
-	void Begin(bool bServer, PluginSignInResult eSignIn)
+	void Begin(bool bServer, PluginSignInResult eSignIn, string strScene = Host.Scenes.FIRST_SCENE)
 	{
 		// A new process on a device: the game's static state and the stand-ins' settings start anew.
 		TestGame.Restart();
@@ -50,7 +50,7 @@ public class OnlineJobsTests : IDisposable
 			}
 		}
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
-		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		Application.LoadLevel(strScene);
 	}
 
 	public void Dispose()
@@ -119,24 +119,6 @@ public class OnlineJobsTests : IDisposable
 		return co != null && co.Visible ? co : null;
 	}
 
-	// The player taps the dialog's button of that name: what the engine's touch path ends in.
-	static void Press(TDialog coDialog, string strButton)
-	{
-		TDialogComponent coButton = null;
-		foreach (TDialogComponent co in coDialog.GetComponentsInChildren<TDialogComponent>(true))
-		{
-			if (co.name == strButton)
-			{
-				coButton = co;
-			}
-		}
-		if (coButton == null)
-		{
-			coButton = Host.Kit.Part<TDialogComponent>(coDialog.gameObject, strButton);
-		}
-		StageJobsTests.Press(coDialog, coButton);
-	}
-
 	// ---------------------------------------------------------------- issue 9: the game's server
 
 	[Fact]
@@ -198,7 +180,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321), "game board");
 
 		// The selector's social button opens the friends' board: the player's row with the score.
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0), "board shown");
 		GUIFriend coRow = Rows(coBoard)[0];
@@ -206,12 +188,12 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal("000 004 321", coRow._FriendScore.text);
 
 		// Sign out from the board's switch: the platform and the game's account are out.
-		Press(coBoard, "BtnLogOutG+");
+		Buttons.Press(coBoard, "BtnLogOutG+");
 		Assert.True(Until(() => !Service.IsLoggedIn, 60), "logged out");
 		Assert.False(coPlatform.PlatformIsLoggedIn);
 
 		// Sign in again: the server knows the platform id, so the same account comes back.
-		Press(coBoard, "BtnLogInG+");
+		Buttons.Press(coBoard, "BtnLogInG+");
 		Assert.True(Until(() => Service.IsLoggedIn, 300), "logged in again");
 		Assert.Equal(strMe, Service.PlayerId);
 	}
@@ -229,12 +211,12 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(Service.IsLoggedIn);
 		Assert.DoesNotContain("POST /create_idid", m_Server.Requests);
 
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileRetrieveIDId coLogIn = null;
 		Assert.True(Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible), "log-in dialog");
 
 		PluginSettings.SignInResult = PluginSignInResult.Succeed;
-		Press(coLogIn, "BtnLogInToGC");
+		Buttons.Press(coLogIn, "BtnLogInToGC");
 		Assert.True(Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null), "signed in, board shown");
 	}
 
@@ -285,9 +267,9 @@ public class OnlineJobsTests : IDisposable
 	static DialogMobileAddFriend OpenAddFriend()
 	{
 		DialogMobileGameCenter coBoard = null;
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null), "board");
-		Press(coBoard, "BtnInvite");
+		Buttons.Press(coBoard, "BtnInvite");
 		DialogMobileAddFriend coAdd = null;
 		Assert.True(Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends), "add-friend dialog");
 		Frames(5);
@@ -307,7 +289,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Empty(Suggested());
 
 		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
-		Press(coAdd, "Btn_Facebook");
+		Buttons.Press(coAdd, "Btn_Facebook");
 		Assert.True(Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn), "Facebook session");
 		Assert.True(Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId), "account linked");
 		Assert.True(Until(() => Suggested().Count == 1), "friend suggested");
@@ -317,8 +299,8 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(2, TSingleton<IDFacebookWrapper>.singleton.NumFriends);
 
 		// Add him and go back: the board lists him with his score and avatar.
-		StageJobsTests.Press(coAdd, coSlot._BtnAdd);
-		Press(coAdd, "BtnBack");
+		Buttons.Press(coAdd, coSlot._BtnAdd);
+		Buttons.Press(coAdd, "BtnBack");
 		Assert.True(Service.ContainAppFriend(strBob));
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2), "board with the friend");
@@ -336,8 +318,8 @@ public class OnlineJobsTests : IDisposable
 		StartToSelector();
 		DialogMobileAddFriend coAdd = OpenAddFriend();
 		PluginSettings.SignInResult = PluginSignInResult.Cancel;
-		Press(coAdd, "Btn_Facebook");
-		Press(coAdd, "Btn_Facebook");
+		Buttons.Press(coAdd, "Btn_Facebook");
+		Buttons.Press(coAdd, "Btn_Facebook");
 		Assert.True(Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
 		Frames(30);
 		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
@@ -350,7 +332,7 @@ public class OnlineJobsTests : IDisposable
 	// The player types a friend code on the add-friend dialog's keyboard.
 	static void TypeFriendCode(DialogMobileAddFriend coAdd, string strCode)
 	{
-		Press(coAdd, "BtnAlias");
+		Buttons.Press(coAdd, "BtnAlias");
 		TouchScreenKeyboard.last.text = strCode;
 		Frames(2);
 		TouchScreenKeyboard.last.done = true;
@@ -367,7 +349,7 @@ public class OnlineJobsTests : IDisposable
 		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum(strCarol));
 		Assert.True(Until(() => coAdd._TxtFriendNameSuccess.text == "Carol"), "code found");
-		Press(coAdd, "BtnAdd");
+		Buttons.Press(coAdd, "BtnAdd");
 		Assert.True(Service.ContainAppFriend(strCarol));
 
 		// The friends list is kept: after a restart she is there with her id, alias and avatar.
@@ -403,7 +385,7 @@ public class OnlineJobsTests : IDisposable
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
 		Assert.True(Until(() => m_Server.Requests.Contains("POST /find_user_by_idid")));
 		Frames(30);
-		Press(coAdd, "BtnAdd");
+		Buttons.Press(coAdd, "BtnAdd");
 		Assert.False(Service.ContainAppFriend("77"));
 		Assert.Single(Service.GetAppFriends());
 	}
@@ -437,20 +419,34 @@ public class OnlineJobsTests : IDisposable
 		Service.AddAppFriend(strCarol, "Carol", 2);
 		// Carol adds the player too (her game leaves it in the server's cache): a real friend.
 		m_Server.Data.PushToCache(Json.encode(new Hashtable { { "fields", Json.encode(new List<string> { Service.PlayerId + ":FRIEND" }) }, { "values", Json.encode(new List<string> { "Friend." + strCarol }) }, { "expire", 8640000 } }));
-		TSingleton<FriendsManager>.singleton.RetrieveRealFriends();
-		Assert.True(Until(() => Service.GetAppFriend(strCarol).IsRealFriend), "real friend");
 		PlayerPrefsWrapper.SetInt("harvest_" + strCarol, 5);
 		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 500);
-		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
-		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, Service.PlayerId) == 500));
-		int nStars = SaveGame.CurrentNumCollectedStars;
-		// A player past the upgrade shop's tutorial (no harvesting before it).
+		// A player past the upgrade shop's tutorial (no harvesting before it), at a later start.
 		SaveGame.ShowTutorial = (int)TutorialMode.Normal;
+		Restart();
+		Assert.True(Until(() => Service.IsLoggedIn && Service.GetAppFriend(strCarol).IsRealFriend, 300), "a real friend");
+		int nStars = SaveGame.CurrentNumCollectedStars;
 
-		// The summary's next dialog.
-		DialogManager.singleton.ShowDialog("DialogMobileStageFriendsToBeat");
+		// A stage: started from the selector, the ship lost, its summary; the summary's next dialog.
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGO");
+		TDialog coEquip = null;
+		Assert.True(Until(() => (coEquip = Shown<DialogEquipShip>()) != null), "equipment");
+		Frames(30);
+		Buttons.Press(coEquip, "BtnClose");
+		Assert.True(Until(() => Player.singleton != null && Player.singleton.IsFlying), "flying");
+		Frames(30);
+		Stage.singleton.Lifes = 1;
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		DialogGamePanel coPanel = Dialog<DialogGamePanel>();
+		Assert.True(Until(() => coPanel._BtnNext.gameObject.activeInHierarchy), "stage over");
+		Buttons.Press(coPanel, "BtnCollect");
+		DialogStageSummary coSummary = null;
+		Assert.True(Until(() => (coSummary = Shown<DialogStageSummary>()) != null), "summary");
+		Frames(300);
+		Buttons.Press(coSummary, "BtnNext");
 		DialogMobileStageFriendsToBeat coToBeat = null;
-		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null && Rows(coToBeat).Count == 2, 300), "friends listed");
+		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null), "friends to beat");
+		Assert.True(Until(() => Rows(coToBeat).Count == 2, 600), "friends listed: " + Rows(coToBeat).Count);
 		List<GUIFriend> vRows = Rows(coToBeat);
 		vRows.Sort((a, b) => a._FriendIndex.text.CompareTo(b._FriendIndex.text));
 		Assert.Equal(strCarol, vRows[0].FriendID);
@@ -458,10 +454,12 @@ public class OnlineJobsTests : IDisposable
 		GUIFriend coCarol = vRows[0];
 		Assert.True(Until(() => coCarol.HasStarsToHarvest, 300), "stars to harvest shown");
 
-		StageJobsTests.Press(coToBeat, coCarol._HarvestButton);
+		// The row's harvest button, among the dialog's buttons by the row's number.
+		Assert.True(Until(() => coToBeat.GetDialogComponent("0") == coCarol._HarvestButton, 300), "harvest button");
+		Buttons.Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
-		StageJobsTests.Press(coToBeat, coCarol._HarvestButton);
+		Buttons.Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 	}
 
@@ -512,7 +510,7 @@ public class OnlineJobsTests : IDisposable
 		Service.ReportTournamentScore(900, 0);
 		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900));
 
-		Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
 		DialogMobileTournamentGC coBoards = null;
 		List<IDGameCenterWrapper.GCFriend> vFriends = null;
 		System.Reflection.FieldInfo fFriends = typeof(DialogMobileTournamentGC).GetField("m_vFriendsLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -524,6 +522,10 @@ public class OnlineJobsTests : IDisposable
 		List<IDGameCenterWrapper.GCFriend> vWorld = (List<IDGameCenterWrapper.GCFriend>)typeof(DialogMobileTournamentGC).GetField("m_vWorldLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(coBoards);
 		Assert.Equal(2, vWorld.Count);
 		Assert.Equal("Carol", vWorld[0]._Alias);
+
+		// The pages list their rows: the world's and the friends' two each, the region's the player alone.
+		Assert.True(Until(() => Rows(coBoards).Count == 5, 60), "rows listed: " + Rows(coBoards).Count);
+		Assert.Equal(2, Rows(coBoards).FindAll(co => co.FriendID == strCarol && co._FriendScore.text == "000 001 200").Count);
 	}
 
 	// Before its start and after its end a tournament is not active.
@@ -555,10 +557,10 @@ public class OnlineJobsTests : IDisposable
 	internal static DialogMobileSelectAvatar OpenAvatars(out DialogMobileGameCenter coBoard)
 	{
 		DialogMobileGameCenter co = null;
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		Assert.True(Until(() => (co = Shown<DialogMobileGameCenter>()) != null), "board");
 		coBoard = co;
-		Press(co, "BtnSelectAvatar");
+		Buttons.Press(co, "BtnSelectAvatar");
 		DialogMobileSelectAvatar coAvatars = null;
 		Assert.True(Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null), "avatar dialog");
 		return coAvatars;
@@ -577,7 +579,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[3]);
-		Press(coAvatars, "BtnSelect");
+		Buttons.Press(coAvatars, "BtnSelect");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0), "back on the board");
 		Assert.Equal(3, Service.PlayerAvatarId);
 		Assert.Contains("\"av\":\"3\"", m_Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
@@ -594,7 +596,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[(nOld + 1) % 4]);
-		Press(coAvatars, "BtnCancel");
+		Buttons.Press(coAvatars, "BtnCancel");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null), "back on the board");
 		Assert.Equal(nOld, Service.PlayerAvatarId);
 		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
@@ -602,76 +604,47 @@ public class OnlineJobsTests : IDisposable
 
 	// ---------------------------------------------------------------- J30 cloud save
 
-	// The local cloud store (IDClouder.cs) keeps its file in the project's "#DebugStuff" folder; a send or
-	// load there ends, at random, in success or failure, so the game tries again at its next occasion.
-	static string CloudFile()
+	// The player's cloud data as the game's server keeps it (a file named after the platform player); empty if none.
+	string CloudData()
 	{
-		string strDir = System.IO.Path.Combine(Application.persistentDataPath, "project");
-		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(strDir, "#DebugStuff"));
-		EngineLoop.DataPath = strDir;
-		return System.IO.Path.Combine(strDir, "#DebugStuff", "CloudData.txt");
+		string strReply = m_Server.Data.GetCloudFile(Json.encode(new Hashtable { { "filename", TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier } }));
+		return strReply.StartsWith("{") ? Json.decode<JsonObject>(strReply)["file"].ToString() : string.Empty;
 	}
 
 	[Fact]
 	public void J30_ProgressSentAndTheBetterValuesMerged()
 	{
-		string strDataPath = EngineLoop.DataPath;
-		try
-		{
-			StartToSelector();
-			string strFile = CloudFile();
-			Assert.True(IDCloudWrapper.CloudEnabled, "cloud on with the platform sign-in");
+		StartToSelector();
+		Assert.True(IDCloudWrapper.CloudEnabled, "cloud on with the platform sign-in");
 
-			// Send: stage 2 completed here.
-			PlayerPrefs.SetInt("Stage2Status", 3);
-			for (int i = 0; i < 20 && !(System.IO.File.Exists(strFile) && System.IO.File.ReadAllText(strFile).Contains("Stage2Status")); i++)
-			{
-				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
-				Frames(100);
-			}
-			Dictionary<string, object> vSent = Json.decode<Dictionary<string, object>>(System.IO.File.ReadAllText(strFile));
-			Assert.Equal("3", vSent["Stage2Status"]);
+		// Stage 2 completed here: the selector's next showing sends it.
+		PlayerPrefs.SetInt("Stage2Status", 3);
+		Restart();
+		Assert.True(Until(() => CloudData().Contains("Stage2Status")), "sent");
+		Assert.Equal("3", Json.decode<Dictionary<string, object>>(CloudData())["Stage2Status"]);
 
-			// What comes back (another device): stage 3 completed there, stage 2 only unlocked. The better one stays.
-			System.IO.File.WriteAllText(strFile, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}");
-			for (int i = 0; i < 20 && !IDCloudWrapper.HasDataFromCloud; i++)
-			{
-				IDCloudWrapper.Load();
-				Frames(100);
-			}
-			TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
-			Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
-			Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
-			Assert.False(IDCloudWrapper.HasDataFromCloud);
-		}
-		finally
-		{
-			EngineLoop.DataPath = strDataPath;
-		}
+		// Another device of the player's sends its own: stage 3 completed there, stage 2 only unlocked.
+		HerokuStatistics.sendCloudFile(TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}", null);
+		Assert.True(Until(() => CloudData().Contains("Stage3Status")));
+		// Loaded and merged: the better value of each stays.
+		IDCloudWrapper.Load();
+		Assert.True(Until(() => IDCloudWrapper.HasDataFromCloud), "loaded");
+		TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
+		Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
+		Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
+		Assert.False(IDCloudWrapper.HasDataFromCloud);
 	}
 
 	// Without the platform sign-in the cloud stays off: nothing is sent.
 	[Fact]
 	public void J30_SignedOut_NothingSent()
 	{
-		string strDataPath = EngineLoop.DataPath;
-		try
-		{
-			StartToSelector(true, PluginSignInResult.Fail);
-			string strFile = CloudFile();
-			Assert.False(IDCloudWrapper.CloudEnabled);
-			PlayerPrefs.SetInt("Stage2Status", 3);
-			for (int i = 0; i < 5; i++)
-			{
-				TSingleton<IDCloudManager>.singleton.SendDataToCloud();
-				Frames(100);
-			}
-			Assert.False(System.IO.File.Exists(strFile));
-		}
-		finally
-		{
-			EngineLoop.DataPath = strDataPath;
-		}
+		StartToSelector(true, PluginSignInResult.Fail);
+		Assert.False(IDCloudWrapper.CloudEnabled);
+		PlayerPrefs.SetInt("Stage2Status", 3);
+		TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+		Frames(60);
+		Assert.DoesNotContain("POST /send_cloud_file", m_Server.Requests);
 	}
 
 	// ---------------------------------------------------------------- J31 online config, news and version
@@ -744,24 +717,24 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 
-		// Share the friend code from the avatar dialog: the native share sheet opens.
-		string strLog = LogOf(() => { Press(coAvatars, "BtnShare_Android"); Frames(2); });
-		Assert.Contains("EtceteraAndroid: share", strLog);
-		Press(coAvatars, "BtnCancel");
+		// Share the friend code from the avatar dialog: the native share sheet opens with the invite's words and the code.
+		string strLog = LogOf(() => { Buttons.Press(coAvatars, "BtnShare_Android"); Frames(2); });
+		Assert.Contains("EtceteraAndroid: share \"ID_FRIEND_INVITE_TITLE (ENGLISH)\": ID_FRIEND_INVITE_BODY (ENGLISH) " + Service.PlayerIdWithChecksum, strLog);
+		Buttons.Press(coAvatars, "BtnCancel");
 		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null));
 
 		// Push sign-up from the board: the info pop-up, "yes", then the registration.
-		Press(coBoard, "BtnActivatePush");
+		Buttons.Press(coBoard, "BtnActivatePush");
 		Assert.True(coBoard._PushInfoPopup.Visible);
-		strLog = LogOf(() => { Press(coBoard, "BtnNotificationYes"); Frames(120); });
+		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationYes"); Frames(120); });
 		Assert.Contains("PushNotifications: registered", strLog);
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("PushAllowed", 0));
 		Assert.False(coBoard._PushInfoPopup.Visible);
 
 		// Signed out after a cancel in this game: the log-in switch shows an alert, answered on the next frame.
-		Press(coBoard, "BtnLogOutG+");
+		Buttons.Press(coBoard, "BtnLogOutG+");
 		TSingleton<IDGameCenterWrapper>.singleton.PlatformCurrentGameWasCancelPressed = true;
-		strLog = LogOf(() => { Press(coBoard, "BtnLogInG+"); Frames(5); });
+		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnLogInG+"); Frames(5); });
 		Assert.Contains("EtceteraAndroid: alert", strLog);
 		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 	}
@@ -772,11 +745,11 @@ public class OnlineJobsTests : IDisposable
 	public void J32_PushDeclined_PermissionAsked()
 	{
 		StartToSelector();
-		Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null));
-		Press(coBoard, "BtnActivatePush");
-		string strLog = LogOf(() => { Press(coBoard, "BtnNotificationNo"); Frames(120); });
+		Buttons.Press(coBoard, "BtnActivatePush");
+		string strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationNo"); Frames(120); });
 		Assert.DoesNotContain("PushNotifications: registered", strLog);
 		Assert.False(coBoard._PushInfoPopup.Visible);
 		Assert.False(PlayerPrefsWrapper.HasKey("PushAllowed"));
@@ -801,54 +774,13 @@ public class OnlineJobsTests : IDisposable
 
 	// ---------------------------------------------------------------- J33 support tool
 
-	// A child at that path under the root (made when missing).
-	static GameObject Path(GameObject goRoot, string strPath)
+	// The support tool's control at that path, as the host's scene of the tool holds it.
+	static T Control<T>(DialogRefund coTool, string strPath) where T : Component
 	{
-		Transform t = goRoot.transform;
-		foreach (string strName in strPath.Split('/'))
-		{
-			Transform tChild = t.Find(strName);
-			if (tChild == null)
-			{
-				tChild = new GameObject(strName).transform;
-				tChild.parent = t;
-			}
-			t = tChild;
-		}
-		return t.gameObject;
-	}
-
-	static readonly string[] REFUND_UPGRADES = { "UpgradeShield", "UpgradeSingleShot", "UpgradeDoubleShot", "UpgradeMagnet", "UpgradeMissiles", "UpgradeEShield", "UpgradeLaser", "UpgradeMBomb" };
-
-	// The support tool's scene: its panel of settings, as the tool's scene file lays it out.
-	static DialogRefund SupportTool()
-	{
-		GameObject go = new GameObject("DialogRefund");
-		go.SetActive(false);
-		DialogRefund coTool = go.AddComponent<DialogRefund>();
-		foreach (string strUpgrade in REFUND_UPGRADES)
-		{
-			Path(go, "PanelSettings/Upgrades/" + strUpgrade).AddComponent<UnityEngine.UI.Slider>();
-			Path(go, "PanelSettings/Upgrades/" + strUpgrade + "/Value").AddComponent<UnityEngine.UI.Text>();
-		}
-		Path(go, "PanelSettings/Stars/NumStars").AddComponent<UnityEngine.UI.Text>();
-		Path(go, "PanelSettings/Cards/BtnSelectedCard/Text").AddComponent<UnityEngine.UI.Text>();
-		Path(go, "PanelSettings/Heroku/InputField").AddComponent<UnityEngine.UI.InputField>();
-		Path(go, "PanelSettings/Heroku/Status").AddComponent<UnityEngine.UI.Text>();
-		coTool._Stages = new GameObject[9];
-		for (int i = 0; i < coTool._Stages.Length; i++)
-		{
-			coTool._Stages[i] = Path(go, "Stages/Stage" + (i + 1));
-			Path(coTool._Stages[i], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
-			Path(coTool._Stages[i], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
-		}
-		coTool._BonusStages = new GameObject[] { Path(go, "Stages/Bonus1") };
-		Path(coTool._BonusStages[0], "BtnRoots/StageStatus/Label").AddComponent<UnityEngine.UI.Text>();
-		Path(coTool._BonusStages[0], "BtnRoots/MissionsStatus").AddComponent<UnityEngine.UI.Text>();
-		coTool._PanelMissions = Path(go, "PanelMissions").AddComponent<DialogRefundMissions>();
-		coTool._AllCards = new DialogRefund.CardData[0];
-		go.SetActive(true);
-		return coTool;
+		Transform t = coTool.transform.Find(strPath);
+		T co = t != null ? t.GetComponent<T>() : null;
+		Assert.True(co != null, "the tool's " + strPath);
+		return co;
 	}
 
 	// The player's id as the game's credits show it (the one support is given).
@@ -860,25 +792,21 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J33_SupportSendsProgress_GameAppliesItOnce()
 	{
-		// The support tool, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
+		// The support tool's build, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
 		TestGame.NewRun();
-		m_Server = new GameServer.Server();
-		m_Server.Start();
-		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in SERVER_HOSTS)
-		{
-			EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
-		}
-		DialogRefund coTool = SupportTool();
-		UnityEngine.UI.Slider coShield = Path(coTool.gameObject, "PanelSettings/Upgrades/UpgradeShield").GetComponent<UnityEngine.UI.Slider>();
+		Begin(true, PluginSignInResult.Succeed, Host.Scenes.SUPPORT_TOOL_SCENE);
+		DialogRefund coTool = null;
+		Assert.True(Until(() => (coTool = UnityEngine.Object.FindObjectOfType<DialogRefund>()) != null, 10), "the tool's scene");
+		UnityEngine.UI.Slider coShield = Control<UnityEngine.UI.Slider>(coTool, "PanelSettings/Upgrades/UpgradeShield");
 		coShield.value = 3;
-		coTool.EvUpgradeShieldChanged(coShield);
-		coTool.EvBtnStageStatusPressed(2);
-		coTool.EvBtnPlus5000StarsPressed();
-		Path(coTool.gameObject, "PanelSettings/Heroku/InputField").GetComponent<UnityEngine.UI.InputField>().text = RefundId();
-		coTool.EvInputFieldChanged();
-		coTool.EvBtnSendPressed();
-		Assert.True(Until(() => Path(coTool.gameObject, "PanelSettings/Heroku/Status").GetComponent<UnityEngine.UI.Text>().text == "Status: Success.", 100), "sent");
+		coShield.onValueChanged.Invoke(coShield.value);
+		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Stage2Status/BtnRoots/StageStatus").onClick.Invoke();
+		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Stars/BtnPlus5000Stars").onClick.Invoke();
+		UnityEngine.UI.InputField coPlayerId = Control<UnityEngine.UI.InputField>(coTool, "PanelSettings/Heroku/InputField");
+		coPlayerId.text = RefundId();
+		coPlayerId.onEndEdit.Invoke(coPlayerId.text);
+		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Heroku/BtnSend").onClick.Invoke();
+		Assert.True(Until(() => Control<UnityEngine.UI.Text>(coTool, "PanelSettings/Heroku/Status").text == "Status: Success.", 100), "sent");
 
 		// The player's game starts: the refund is fetched and applied.
 		TestGame.NewRun();

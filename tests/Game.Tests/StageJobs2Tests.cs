@@ -1,5 +1,5 @@
 // The jobs of a stage, second part (J13-J15): pick-ups, rescued people, score and the stage's end; a stage
-// started as the player starts it (StageJobsTests.PlayStage); the test plays the physics part.
+// started as the player starts it (StageJobsTests.PlayStage).
 using System;
 using UnityEngine;
 using Xunit;
@@ -16,10 +16,10 @@ public class StageJobs2Tests
 		return coBonus;
 	}
 
-	// The ship flies into it: the physics calls OnTriggerEnter with the ship's collider.
-	static void Touch(MonoBehaviour coPickUp)
+	// The pick-up comes under the ship; the engine's physics reports the contact.
+	internal static void Touch(MonoBehaviour coPickUp)
 	{
-		coPickUp.SendMessage("OnTriggerEnter", Player.singleton._ShipCollider);
+		coPickUp.transform.position = Player.singleton.Position;
 		StageJobsTests.Frames(1);
 	}
 
@@ -29,7 +29,6 @@ public class StageJobs2Tests
 		Stage coStage = StageJobsTests.PlayStage(1);
 		int nStars = SaveGame.CurrentNumCollectedStars;
 		BonusStar coStar = Put<BonusStar>(eBonusType.Star);
-		coStar.Points = 10;
 		int nPoints = coStage.Points;
 		Touch(coStar);
 		Assert.Equal(nStars + 1, SaveGame.CurrentNumCollectedStars);
@@ -133,47 +132,35 @@ public class StageJobs2Tests
 		Assert.True(!coStar.gameObject.activeInHierarchy || coStar.Position.x - Player.singleton.Position.x < 2f, "pulled: " + coStar.Position.x);
 	}
 
-	// A person to rescue where the ship is, built the way the host builds a scene's objects (inactive, its
-	// parts and inspector values, then switched on).
-	static Human PersonAtTheShip(int nPoints)
-	{
-		GameObject go = new GameObject("Human");
-		go.SetActive(false);
-		Human coHuman = go.AddComponent<Human>();
-		Host.Kit.Parts(coHuman, go, 1, 2);
-		// The drawn parts: the progress ring's mesh, the ring and the line to the ship.
-		coHuman.progressRing.gameObject.AddComponent<MeshFilter>();
-		coHuman.lineRenderer.gameObject.AddComponent<MeshFilter>();
-		go.AddComponent<AudioSource>();
-		coHuman._Human.gameObject.AddComponent<Animation>();
-		foreach (GameObject goDrawn in new[] { coHuman.progressRing.gameObject, coHuman.ring, coHuman.lineRenderer.gameObject, coHuman.TextBubble.gameObject })
-		{
-			if (!goDrawn.GetComponent<Renderer>())
-			{
-				goDrawn.AddComponent<MeshRenderer>().material = Host.Kit.NewMaterial("Human" + goDrawn.name);
-			}
-		}
-		coHuman.Points = nPoints;
-		coHuman.ignoreStats = false;
-		go.transform.position = Player.singleton.Position;
-		go.SetActive(true);
-		return coHuman;
-	}
-
 	[Fact]
 	public void J14_PersonRescuedWhenTheShipStaysNearCountsAndScores()
 	{
 		Stage coStage = StageJobsTests.PlayStage(1);
+		Human coHuman = UnityEngine.Object.FindObjectOfType<Human>();
+		// The ship flies over the person waiting on its way: the frame it is rescued scores its points.
 		int nPoints = coStage.Points;
-		Human coHuman = PersonAtTheShip(500);
-		for (int i = 0; i < 600 && coHuman; i++)
+		for (int i = 0; i < 900 && coHuman; i++)
 		{
-			coHuman.transform.position = Player.singleton.Position;
+			nPoints = coStage.Points;
 			StageJobsTests.Frames(1);
 		}
 		Assert.False(coHuman);
 		Assert.Equal(1, coStage._Stats_HumanRescued);
-		Assert.Equal(nPoints + 500, coStage.Points);
+		Assert.True(coStage.Points - nPoints >= 500, "scored " + (coStage.Points - nPoints));
+		// Further on, the ship flies over a friend's wreck: the friend is saved once.
+		int nSaved = 0;
+		System.Action coSaved = () => nSaved++;
+		FriendWreck.EventCollected += coSaved;
+		try
+		{
+			Assert.True(StageJobsTests.Until(() => !UnityEngine.Object.FindObjectOfType<FriendWreck>(), 600));
+			StageJobsTests.Frames(30);
+			Assert.Equal(1, nSaved);
+		}
+		finally
+		{
+			FriendWreck.EventCollected -= coSaved;
+		}
 	}
 
 	[Fact]
@@ -191,7 +178,7 @@ public class StageJobs2Tests
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Assert.True(coPanel._BtnNext.Visible);
 
-		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		Buttons.Press(coPanel, coPanel._BtnNext);
 		TDialog coGameOver = TSingleton<DialogManager>.singleton.GetDialog("DialogGameOver");
 		for (int i = 0; i < 300 && !coGameOver.Visible; i++)
 		{
@@ -205,9 +192,6 @@ public class StageJobs2Tests
 	{
 		Stage coStage = StageJobsTests.PlayStage(1);
 		coStage.AddPoints(1234);
-		// The stage's end marker, which the camera has just reached.
-		coStage.LevelEnder = new GameObject("LevelEnder");
-		coStage.LevelEnder.transform.position = GameCamera.singleton.Position - new Vector3(0f, 0f, 0.5f);
 		int nHiScore = 0;
 		Action<int> coHiScore = n => nHiScore = n;
 		DialogStageSummary.EventNewHiScore += coHiScore;
@@ -215,6 +199,7 @@ public class StageJobs2Tests
 		{
 			DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 			Assert.False(coPanel._BtnNext.Visible);
+			// The ship flies on past the boss to the stage's end marker.
 			float fEnd = coStage.LevelEnder.transform.position.z;
 			for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
 			{
@@ -222,13 +207,16 @@ public class StageJobs2Tests
 			}
 			Assert.True(coStage.isGameCompleted(), "camera " + GameCamera.singleton.Position.z + " end " + fEnd);
 			Assert.True(coPanel._BtnNext.Visible);
-			StageJobsTests.Press(coPanel, coPanel._BtnNext);
+			Buttons.Press(coPanel, coPanel._BtnNext);
 			TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
 			for (int i = 0; i < 600 && !coSummary.Visible; i++)
 			{
 				StageJobsTests.Frames(1);
 			}
 			Assert.True(coSummary.Visible);
+			// Its counter counts up to the stage's score.
+			TextMesh coScore = ((DialogStageSummary)coSummary)._CounterScore._TextMesh;
+			Assert.True(StageJobsTests.Until(() => coScore.text == coStage.Points.ToString(), 300), "counted " + coScore.text + " of " + coStage.Points);
 			Assert.True(nHiScore >= 1234, "high score " + nHiScore);
 			Assert.Equal(nHiScore, PlayerPrefsWrapper.GetIntSecure(GameSettings.ShortSelectedStageName + "_HiS", 0));
 		}

@@ -1,5 +1,5 @@
 // The jobs of a stage (J09-J19, J34): a stage scene built by the host's builders, started the way the
-// selector starts it, then played through the game's own classes; the test plays the physics part.
+// selector starts it, then played through the game's own classes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,8 +43,7 @@ public class StageJobsTests
 			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		}
 		Frames(60);
-		coSelect._BtnStartStage.name = "BtnGO";	// the scene file's name of the start button
-		Press(coSelect, coSelect._BtnStartStage);
+		Buttons.Press(coSelect, coSelect._BtnStartStage);
 		// The news, then the ship's equipment; its close button starts the stage.
 		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
 		for (int i = 0; i < 600 && !coEquipDialog.Visible; i++)
@@ -56,7 +55,7 @@ public class StageJobsTests
 		{
 			coEquip();
 		}
-		Press(coEquipDialog, CloseButton(coEquipDialog));
+		Buttons.Press(coEquipDialog, CloseButton(coEquipDialog));
 		Frames(75);
 		return Stage.singleton;
 	}
@@ -125,13 +124,6 @@ public class StageJobsTests
 		Host.Kit.Tick();
 	}
 
-	// A touch that ends on the dialog's button (TDialog hands it to ButtonPressed).
-	internal static void Press(TDialog coDialog, TDialogComponent coButton)
-	{
-		typeof(TDialog).GetMethod("ButtonPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Invoke(coDialog, new object[] { coButton, 0, null });
-	}
-
 	[Fact]
 	public void J09_ShipFollowsTouchDragAndStickWhileTheCameraScrolls()
 	{
@@ -172,47 +164,22 @@ public class StageJobsTests
 		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
 	}
 
-	// The weapons' levels as their prefabs hold them: each single shot level fires faster; the mega-bomb's
-	// wave grows to its range in a second.
-	static void WeaponLevels(Player coShip)
+	// Frames until the condition holds (at most nMax).
+	internal static bool Until(Func<bool> bDone, int nMax = 1500)
 	{
-		foreach (Player.PlayerWeaponSlot coSlot in coShip.WeaponSlots)
+		for (int i = 0; i < nMax && !bDone(); i++)
 		{
-			Weapon_MegaBomb coBomb = coSlot._WeaponPrefab as Weapon_MegaBomb;
-			if (coBomb != null)
-			{
-				foreach (Weapon_MegaBomb.WeaponLevel_MegaBomb coLevel in coBomb._WeaponLevels)
-				{
-					coLevel._Range = 10f;
-					coLevel._Speed = 10f;
-					coLevel._Damage = 50f;
-				}
-			}
-			Weapon_SingleShot coWeapon = coSlot._WeaponPrefab as Weapon_SingleShot;
-			if (coWeapon != null)
-			{
-				for (int i = 0; i < coWeapon._WeaponLevels.Length; i++)
-				{
-					coWeapon._WeaponLevels[i]._FireRate = 0.4f / (i + 1);
-					coWeapon._WeaponLevels[i]._Speed = 30f;
-					coWeapon._WeaponLevels[i]._Damage = 4f;
-				}
-			}
+			Frame();
 		}
+		return bDone();
 	}
 
-	// A unit of the stage where the test puts it, with the body and collider its bullets hit.
-	static Enemy MakeEnemy(Vector3 vPosition, float fHealth, int nPoints)
+	// The first unit the stage's wave of that name has spawned, once it is in play.
+	internal static Enemy WaveUnit(string strWave)
 	{
-		GameObject go = new GameObject("Enemy");
-		go.layer = GameSettings.EnemyLayer;
-		go.AddComponent<Rigidbody>();
-		go.AddComponent<BoxCollider>();
-		Enemy coEnemy = go.AddComponent<Enemy>();
-		coEnemy.health = fHealth;
-		coEnemy.points = nPoints;
-		go.transform.position = vPosition;
-		return coEnemy;
+		Enemy coUnit = null;
+		Assert.True(Until(() => (coUnit = GameObject.Find("Wave/" + strWave).GetComponentInChildren<Enemy>()) != null && coUnit.MaxHealth > 0f, 900));
+		return coUnit;
 	}
 
 	static List<BulletSimple> Bullets()
@@ -239,7 +206,7 @@ public class StageJobsTests
 	[Fact]
 	public void J10_ShipFiresByWeaponLevelAndItsBulletsFlyAndHit()
 	{
-		PlayStage(1, null, WeaponLevels);
+		PlayStage(1);
 		int nLevel0 = ShotsInASecond();
 		Assert.InRange(nLevel0, 2, 3);
 
@@ -250,12 +217,18 @@ public class StageJobsTests
 		float fZ = coBullet.transform.position.z;
 		Frame();
 		Assert.True(coBullet.transform.position.z > fZ + 0.2f, "a bullet flies forward");
-		Enemy coEnemy = MakeEnemy(coBullet.transform.position, 10f, 50);
-		Frame();
-		coBullet.SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
-		Assert.Equal(6f, coEnemy.health, 3);
-		Frame();
-		Assert.False(coBullet);
+
+		// The first unit of the stage's first wave takes one shot's damage; the shot leaves.
+		Enemy coUnit = WaveUnit("Wave0");
+		float fFull = coUnit.MaxHealth;
+		List<BulletSimple> vFlying = Bullets();
+		for (int i = 0; i < 150 && coUnit.health >= fFull; i++)
+		{
+			vFlying = Bullets();
+			Frame();
+		}
+		Assert.Equal(fFull - 4f, coUnit.health, 3);
+		Assert.Contains(vFlying, b => !b || !b.gameObject.activeInHierarchy);
 
 		// A better weapon level fires faster.
 		Player.singleton.GetWeaponOfType(eWeaponType.SingleShot).SetLevel(2 * GlobalGameData.singleton._MaxUpgradeVal);
@@ -265,79 +238,87 @@ public class StageJobsTests
 	[Fact]
 	public void J11_MegaBombFromTheHud()
 	{
-		PlayStage(1, () => SaveGame.UpgradeLevelMegaBomb = 0, WeaponLevels, () => SaveGame.CollectedNumMegaBomb = 1);
+		PlayStage(1, () => SaveGame.UpgradeLevelMegaBomb = 0, null, () => SaveGame.CollectedNumMegaBomb = 1);
 		DialogGamePanel coPanel = (DialogGamePanel)TSingleton<DialogManager>.singleton.GetDialog("DialogGamePanel");
 		Assert.True(coPanel.Visible);
 
 		TButton coBomb = coPanel._PowerUpBtnsSet[0]._BtnMegaBomb;
 
 		// The mega-bomb: a wave goes out from the ship and ends at its range; the charge is spent.
-		coBomb.name = "BtnMagaBomb";	// the scene file's name of the button
-		Press(coPanel, coBomb);
+		Buttons.Press(coPanel, coBomb);
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 		Frames(60);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 
 		// No charge left: the button fires nothing.
-		Press(coPanel, coBomb);
+		Buttons.Press(coPanel, coBomb);
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}
 
-	// The next bullet of the ship, once one flies.
-	static BulletSimple NextBullet()
-	{
-		for (int i = 0; i < 60; i++)
-		{
-			List<BulletSimple> vBullets = Bullets();
-			if (vBullets.Count > 0)
-			{
-				return vBullets[0];
-			}
-			Frame();
-		}
-		return null;
-	}
-
 	[Fact]
-	public void J12_EnemyTakesTheShipsBulletsAndDiesForItsPoints()
+	public void J12_UnitsFlyTheirPathShootAndDieToTheShipsFire()
 	{
-		PlayStage(1, null, WeaponLevels);
-		Enemy coEnemy = MakeEnemy(Player.singleton.transform.position + new Vector3(0f, 0f, 4f), 10f, 50);
-		Frame();
-		int nPoints = Stage.singleton.Points;
-		int nKills = Stage.singleton._Stats_UnitsDestroyed;
-		int nKilledEvents = 0;
-		Action<Enemy> coKilled = e => nKilledEvents++;
+		Stage coStage = PlayStage(1);
+		int nKills = coStage._Stats_UnitsDestroyed;
+		List<Enemy> vKilled = new List<Enemy>();
+		Action<Enemy> coKilled = e => vKilled.Add(e);
 		Enemy.onKilledEvent += coKilled;
 		try
 		{
-			// Three shots of 4: the third takes the unit's last health.
-			for (int i = 0; i < 3; i++)
-			{
-				NextBullet().SendMessage("OnTriggerEnter", coEnemy.GetComponent<Collider>());
-				Frame();
-			}
-			Assert.True(coEnemy.IsDestroyed);
-			Assert.False(coEnemy);
-			Assert.Equal(1, nKilledEvents);
-			Assert.Equal(nKills + 1, Stage.singleton._Stats_UnitsDestroyed);
-			int nScored = Stage.singleton.Points - nPoints;
-			Assert.Equal(Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)), nScored);
+			// The first wave's unit flies its path down the screen, shoots at the ship and dies to its fire.
+			Enemy coUnit = WaveUnit("Wave0");
+			int nPoints = coStage.Points;
+			float fZ = coUnit.transform.position.z;
+			Frame();
+			Assert.True(coUnit.transform.position.z < fZ, "flies its path");
+			Assert.True(Until(() => !coUnit, 150));
+			Assert.Contains(coUnit, vKilled);
+			Assert.True(coStage._Stats_UnitsDestroyed > nKills);
+			Assert.True(coStage.Points - nPoints >= Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)));
+			Assert.True(Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Bullet>(), b => !b.projectedByPlayer), 300), "the units shoot");
 
-			// A unit switched off (not yet in play) takes no damage.
-			Enemy coIdle = MakeEnemy(Player.singleton.transform.position + new Vector3(2f, 0f, 4f), 10f, 50);
-			Frame();
-			coIdle.Activate(false);
-			NextBullet().SendMessage("OnTriggerEnter", coIdle.GetComponent<Collider>());
-			Frame();
-			Assert.Equal(10f, coIdle.health, 3);
-			Assert.Equal(1, nKilledEvents);
+			// A unit switched off (not yet in play) takes no damage: the crate on the way.
+			EnemyBox coCrate = UnityEngine.Object.FindObjectOfType<EnemyBox>();
+			coCrate.Activate(false);
+			float fCrate = coCrate.health;
+			Assert.True(Until(() => GameCamera.singleton.Position.z > coCrate.transform.position.z + 2f, 600));
+			Assert.Equal(fCrate, coCrate.health, 3);
+			Assert.DoesNotContain(coCrate, vKilled);
 		}
 		finally
 		{
 			Enemy.onKilledEvent -= coKilled;
+		}
+	}
+
+	[Fact]
+	public void J12_BossFightsInPhasesWithItsSongAndTheStageEndsOnceItIsDown()
+	{
+		Stage coStage = PlayStage(1);
+		Boss coBoss = null;
+		Action<Boss> coEntered = b => coBoss = b;
+		Boss.EventBossEnteredStage += coEntered;
+		try
+		{
+			Assert.True(Until(() => coBoss != null));
+			// Its towers go down phase by phase; its body takes no damage before.
+			Enemy[] vTowers = Array.ConvertAll(coBoss.towerSlots, t => t.pivot.GetComponent<Enemy>());
+			Assert.True(Until(() => !vTowers[0], 600));
+			Assert.True(vTowers[1]);
+			Assert.True(Until(() => !vTowers[1], 600));
+			Assert.Equal(coBoss.MaxHealth, coBoss.health, 3);
+			AudioSource[] vPlayers = MusicManager.singleton.GetComponentsInChildren<AudioSource>();
+			Assert.True(Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "BossSong"), 300), "the boss's song");
+			Assert.False(coStage.isGameCompleted());
+			Assert.True(Until(() => !coBoss, 900));
+			Assert.True(Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "StageSong"), 300), "the stage's song again");
+			Assert.True(Until(() => coStage.isGameCompleted(), 300));
+		}
+		finally
+		{
+			Boss.EventBossEnteredStage -= coEntered;
 		}
 	}
 }
