@@ -53,11 +53,7 @@ public class ProgressMoneyJobsTests
 	{
 		using (Play play = new Play())
 		{
-			play.Selector();
-			DialogMobileIAP coShop = Dialog<DialogMobileIAP>("DialogMobileIAP");
-			TSingleton<DialogManager>.singleton.ShowDialog("DialogMobileIAP");
-			play.Frames(30);
-			Assert.True(coShop.Visible);
+			DialogMobileIAP coShop = OpenShop(play);
 
 			// The product list and the store's prices are on the slots.
 			Assert.Equal(4, IDInAppManager.singleton.GetAllInAppsID().Length);
@@ -80,13 +76,18 @@ public class ProgressMoneyJobsTests
 		}
 	}
 
-	// Opens the shop from the selector's scene and lets it come in.
-	static DialogMobileIAP OpenShop(Play play)
+	// The player opens the upgrade shop from the selector, and the in-app shop from there.
+	internal static DialogMobileIAP OpenShop(GameRun play)
 	{
-		play.Selector();
-		TSingleton<DialogManager>.singleton.ShowDialog("DialogMobileIAP");
-		play.Frames(30);
-		return Dialog<DialogMobileIAP>("DialogMobileIAP");
+		DialogSelectStage coSelect = play.Selector();
+		play.Frames(5);	// the scene's first frames: the shops' Start hides them
+		Buttons.Press(coSelect, "BtnSHOP");
+		DialogUpgradeShop coUpgrades = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
+		Assert.True(play.Until(() => coUpgrades.Visible && !FadeScreen.singleton.Visible, 300));
+		Buttons.Press(coUpgrades, "BtnIAP");
+		DialogMobileIAP coShop = Dialog<DialogMobileIAP>("DialogMobileIAP");
+		Assert.True(play.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 300));
+		return coShop;
 	}
 
 	[Fact]
@@ -153,12 +154,15 @@ public class ProgressMoneyJobsTests
 		return vUnlocked;
 	}
 
+	// The player opens the upgrade shop from the selector and closes it, back at the selector.
 	static void ShowUpgradeShop(Play play)
 	{
-		TSingleton<DialogManager>.singleton.ShowDialog("DialogUpgradeShop");
-		play.Frames(30);
-		TSingleton<DialogManager>.singleton.HideDialog("DialogUpgradeShop");
-		play.Frames(30);
+		DialogSelectStage coSelect = play.Selector();
+		Buttons.Press(coSelect, "BtnSHOP");
+		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
+		Assert.True(play.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 300));
+		Buttons.Press(coShop, "BtnClose");
+		Assert.True(play.Until(() => coSelect.Visible && !coShop.Visible && !FadeScreen.singleton.Visible, 300));
 	}
 
 	[Fact]
@@ -188,14 +192,24 @@ public class ProgressMoneyJobsTests
 		}
 	}
 
-	// The platform board's achievements button.
+	// The selector's board button (a player not signed in signs in first, with the log-in dialog's button),
+	// the board's achievements button, then back to the selector.
 	static void OpenAchievements(Play play)
 	{
+		DialogSelectStage coSelect = play.Selector();
+		Buttons.Press(coSelect, "BtnGameCenter");
 		DialogMobileGameCenter coBoard = Dialog<DialogMobileGameCenter>("DialogMobileGameCenter");
-		coBoard.ShowDialog();
-		play.Frames(30);
+		DialogMobileRetrieveIDId coLogIn = Dialog<DialogMobileRetrieveIDId>("DialogMobileRetrieveIDId");
+		Assert.True(play.Until(() => (coBoard.Visible || coLogIn.Visible) && !FadeScreen.singleton.Visible, 600));
+		if (coLogIn.Visible)
+		{
+			Buttons.Press(coLogIn, "BtnLogInToGC");
+		}
+		Assert.True(play.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 900));
 		Buttons.Press(coBoard, "BtnAchievements");
 		play.Frames(60);
+		Buttons.Press(coBoard, "BtnBack");
+		Assert.True(play.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600));
 	}
 
 	[Fact]
@@ -253,17 +267,16 @@ public class ProgressMoneyJobsTests
 			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
 
 			// Back at the selector: the rewards are handed out, each quest once.
-			TSingleton<DialogManager>.singleton.ShowDialog("DialogSelectStage");
-			play.Frames(10);
+			ShowUpgradeShop(play);
 			Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
 			int nCards = 0;
 			for (int i = 1; i <= CardsManager.NUM_CARDS; i++)
 				nCards += CardsManager.singleton.GetCollectedCards(i)._NumCollected;
 			Assert.Equal(1, nCards);
 
-			TSingleton<DialogManager>.singleton.ShowDialog("DialogSelectStage");
+			ShowUpgradeShop(play);
 			ServiceCompletesQuest("quest.stars", "Stars", "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}");
-			TSingleton<DialogManager>.singleton.ShowDialog("DialogSelectStage");
+			ShowUpgradeShop(play);
 			Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
 		}
 	}

@@ -74,11 +74,8 @@ public class ServicesTests
 			GoogleIABManager.purchaseFailedEvent += coFailed;
 			try
 			{
-				run.Selector();
-				run.Frames(5);	// the scene's first frames: the shop's Start hides it
 				int nStars = SaveGame.CurrentNumCollectedStars;
-				DialogManager.singleton.ShowDialog("DialogMobileIAP");
-				TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
+				TDialog coShop = ProgressMoneyJobsTests.OpenShop(run);
 				foreach (string strButton in new[] { "BtnBuyAdsRemoval", "BtnBuy2X", "BtnBuyPlaneGenerator", "BtnBuyStars" })
 				{
 					Buttons.Press(coShop, strButton);
@@ -125,10 +122,8 @@ public class ServicesTests
 
 			// The shop prepares the gift's ad; its collect button plays it, then adds the stars.
 			int nStars = SaveGame.CurrentNumCollectedStars;
-			DialogManager.singleton.ShowDialog("DialogMobileIAP");
-			run.Frames(30);
+			TDialog coShop = ProgressMoneyJobsTests.OpenShop(run);
 			Assert.True(coGifts.IsReadyToCollectGift);
-			TDialog coShop = DialogManager.singleton.GetDialog("DialogMobileIAP");
 			Buttons.Press(coShop, "BtnCollectGift");
 			Assert.True(run.Until(() => SaveGame.CurrentNumCollectedStars != nStars, 600));
 			run.Frames(60);

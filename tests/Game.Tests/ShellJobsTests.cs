@@ -106,6 +106,36 @@ public class ShellJobsTests
 		Assert.Equal(1, GameSettings.SelectedStage);
 	}
 
+	// The details pop-up of a player who won every medal of stage 1 on easy: the missions of the page shown,
+	// the stage's own score, the difficulty turned with the arrows and the dots, a locked stage's text.
+	[Fact]
+	public void J05_StageDetailsAndDifficulty()
+	{
+		DialogSelectStage coSelector = ToSelectorWith(() =>
+		{
+			Medals(1, 0, 1, 2, 3);
+			PlayerPrefsWrapper.SetIntSecure(GameSettings.ShortStageNamePrefix + "2_HiS", 1234);
+		});
+		TDifficultyMover coMover = coSelector._PopUpStageDetails._DifficultyMover;
+		Buttons.Press(coSelector, "btnstage_1");
+		RunUntil(() => coMover.Visible && !string.IsNullOrEmpty(coMover._Pages[0]._MissionsDetails[0]._Description.text));
+		Buttons.Press(coSelector, "BtnDificulty_R");
+		Assert.Equal(EGameDifficulty.Hard, GameSettings.SelectedDifficulty);
+		Assert.False(string.IsNullOrEmpty(coMover._Pages[1]._MissionsDetails[0]._Description.text));
+		Buttons.Press(coSelector, "Dot_1");
+		Assert.Equal(EGameDifficulty.Easy, GameSettings.SelectedDifficulty);
+		Buttons.Press(coSelector, "BtnDificulty_R");
+		Buttons.Press(coSelector, "BtnDificulty_L");
+		Assert.Equal(EGameDifficulty.Easy, GameSettings.SelectedDifficulty);
+
+		// Stage 2 (open): its own score; stage 3 (locked): what it asks for.
+		Buttons.Press(coSelector, "btnstage_2");
+		RunUntil(() => coSelector._PopUpStageDetails._DetailsStageScore[0].text == "000 001 234");
+		Buttons.Press(coSelector, "btnstage_3");
+		RunUntil(() => !string.IsNullOrEmpty(coSelector._BonusStageLockedText.text));
+		Assert.StartsWith("ID_M_090", coSelector._BonusStageLockedText.text);	// stage 2 to finish first
+	}
+
 	// ---- J03 --------------------------------------------------------------------------------------
 
 	// From the selector to the main menu and its options.
@@ -232,6 +262,14 @@ public class ShellJobsTests
 		RunUntil(() => coHangar.NumPlanesInHangar == 3, 120);
 		EngineLoop.Run(30);
 		Assert.Equal(3, coHangar.NumPlanesInHangar);
+
+		// A returning player whose shield is upgraded: the start (the hangar's production time counts the
+		// upgrades) and the start button throw nothing, and the stage takes its plane.
+		PlayerPrefsWrapper.SetIntSecure("UShield", 3);
+		string strLog = OnlineJobsTests.LogOf(() => StartStage1(coSelector = ToSelector(100, null, false)));
+		Assert.DoesNotContain("Exception", strLog);
+		Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
+		Assert.True(Hangar.singleton.TotalTimeProduction > Hangar.singleton._PlaneTimeProdution);
 	}
 
 	[Fact]

@@ -7,13 +7,13 @@ using Xunit;
 
 public class StageJobs4Tests
 {
-	// The bonus stage as the player reaches it: the selector starts on bonus stage 1 (opened earlier, the
-	// last pick) and starts it in the scene it stands in; the pause dialog's restart has the loading screen
+	// The bonus stage as the player reaches it: the player picks bonus stage 1 (opened earlier) on the
+	// selector's map and starts it in the scene it stands in; the pause dialog's restart has the loading screen
 	// load the picked stage's own scene, whose selector starts it again. coTune sets the bomb's inspector
 	// values before the start.
 	static Stage PlayBonusStage(Action<TimeBomb> coTune)
 	{
-		StageJobsTests.PlayStage(1, PickBonusStage, null);
+		StageJobsTests.PlayStage(1, OpenBonusStage, null, null, "btnstage_b1");
 		Assert.True(GameSettings.IsSelectedBonusStage);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Buttons.Press(coPanel, coPanel._BtnPause);
@@ -47,11 +47,10 @@ public class StageJobs4Tests
 	}
 
 	// Bonus stage 1, opened earlier, was the player's last pick (the selector starts on it).
-	static void PickBonusStage()
+	// Bonus stage 1 opened earlier.
+	static void OpenBonusStage()
 	{
 		PlayerPrefsWrapper.SetInt(GameSettings.GetStageStatusPrefix(GameSettings.EStageType.BONUS) + "1Status", 1);
-		GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
-		GameSettings.SelectedStage = 1;
 	}
 
 	static void Until(Func<bool> bDone, int nMax)

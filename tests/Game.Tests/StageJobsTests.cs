@@ -17,7 +17,7 @@ public class StageJobsTests
 	// As above; once the loader has made the managers, coProgress sets the saved progress (upgrades,
 	// charges) and coPrefabs tunes the ship's prefab (its inspector values);
 	// coEquip is what the player takes in the equipment dialog (charges).
-	internal static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null)
+	internal static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null, string strStageButton = null)
 	{
 		TestGame.NewRun();
 		TestGame.Restart(typeof(SaveGame));
@@ -43,6 +43,12 @@ public class StageJobsTests
 			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		}
 		Frames(60);
+		if (strStageButton != null)
+		{
+			// The player picks the stage on the selector's map.
+			Buttons.Press(coSelect, strStageButton);
+			Frames(60);
+		}
 		Buttons.Press(coSelect, coSelect._BtnStartStage);
 		// The news, then the ship's equipment; its close button starts the stage.
 		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
@@ -55,23 +61,9 @@ public class StageJobsTests
 		{
 			coEquip();
 		}
-		Buttons.Press(coEquipDialog, CloseButton(coEquipDialog));
+		Buttons.Press(coEquipDialog, "BtnClose");
 		Frames(75);
 		return Stage.singleton;
-	}
-
-	// The equipment dialog's close button, as its scene holds it.
-	static TDialogComponent CloseButton(TDialog coDialog)
-	{
-		TDialogComponent coButton = coDialog.GetDialogComponent("BtnClose");
-		if (coButton == null)
-		{
-			TButton coClose = Host.Kit.Part<TButton>(coDialog.gameObject, "BtnClose");
-			coClose._GameObjectOnTouchUp = Host.Kit.Child(coClose.gameObject, "OnTouchUp");
-			coDialog.AddComponents(coClose);
-			coButton = coClose;
-		}
-		return coButton;
 	}
 
 	// The static values of the classes a stage reads (control type, gamepad state...), as the first test saw
