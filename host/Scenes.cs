@@ -721,6 +721,7 @@ namespace Host
 		{
 			{ typeof(DialogQuitStage), new[] { "BtnResume", "BtnRestart", "BtnMainMenu", "BtnQuit" } },
 			{ typeof(DialogStageSummary), new[] { "BtnNext" } },
+			{ typeof(DialogMobileStageFriendsToBeat), new[] { "BtnNext" } },
 			{ typeof(DialogNewVersion), new[] { "BtnOk" } }
 		};
 

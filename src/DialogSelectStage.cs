@@ -2321,7 +2321,7 @@ public class DialogSelectStage : TDialog
 
     void EvDialogStageFriendsToBeatEndFadingToSelectStage()
     {
-        ShowDialog();
+        EvEndFadingReinit();
         TSingleton<FadeScreen>.singleton.Visible = false;
     }
 

@@ -234,4 +234,39 @@ public class StageJobs2Tests
 			DialogStageSummary.EventNewHiScore -= coHiScore;
 		}
 	}
+
+	// A stage played to its end, its summary, the friends to beat and back to the map: GO starts a second stage.
+	[Fact]
+	public void J15_SecondStageStartsAfterTheSummaryAndTheFriendsToBeat()
+	{
+		StageJobsTests.PlayStage(1);
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Until(() => coPanel._BtnNext.Visible, 1500);
+		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
+		Until(() => coSummary.Visible, 600);
+		StageJobsTests.Press(coSummary, coSummary.GetDialogComponent("BtnNext"));
+		TDialog coToBeat = TSingleton<DialogManager>.singleton.GetDialog("DialogMobileStageFriendsToBeat");
+		Until(() => coToBeat.Visible, 600);
+		StageJobsTests.Frames(30);
+		StageJobsTests.Press(coToBeat, coToBeat.GetDialogComponent("BtnNext"));
+		DialogSelectStage coSelect = null;
+		Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900);
+		StageJobsTests.Frames(60);
+		StageJobsTests.Press(coSelect, coSelect._BtnStartStage);
+		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
+		Until(() => coEquip.Visible, 600);
+		StageJobsTests.Frames(30);
+		StageJobsTests.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
+		Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300);
+	}
+
+	static void Until(Func<bool> bDone, int nMax)
+	{
+		for (int i = 0; i < nMax && !bDone(); i++)
+		{
+			StageJobsTests.Frames(1);
+		}
+		Assert.True(bDone());
+	}
 }
