@@ -218,32 +218,23 @@ public class StageJobs2Tests
 	{
 		StageJobsTests.PlayStage(1);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		Until(() => coPanel._BtnNext.Visible, 1500);
-		StageJobsTests.Press(coPanel, coPanel._BtnNext);
+		Assert.True(StageJobsTests.Until(() => coPanel._BtnNext.Visible), "stage ended");
+		Buttons.Press(coPanel, coPanel._BtnNext);
 		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
-		Until(() => coSummary.Visible, 600);
-		StageJobsTests.Press(coSummary, coSummary.GetDialogComponent("BtnNext"));
+		Assert.True(StageJobsTests.Until(() => coSummary.Visible, 600), "summary");
+		Buttons.Press(coSummary, "BtnNext");
 		TDialog coToBeat = TSingleton<DialogManager>.singleton.GetDialog("DialogMobileStageFriendsToBeat");
-		Until(() => coToBeat.Visible, 600);
+		Assert.True(StageJobsTests.Until(() => coToBeat.Visible, 600), "friends to beat");
 		StageJobsTests.Frames(30);
-		StageJobsTests.Press(coToBeat, coToBeat.GetDialogComponent("BtnNext"));
+		Buttons.Press(coToBeat, "BtnNext");
 		DialogSelectStage coSelect = null;
-		Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900);
+		Assert.True(StageJobsTests.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900), "map");
 		StageJobsTests.Frames(60);
-		StageJobsTests.Press(coSelect, coSelect._BtnStartStage);
+		Buttons.Press(coSelect, "BtnGO");
 		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		Until(() => coEquip.Visible, 600);
+		Assert.True(StageJobsTests.Until(() => coEquip.Visible, 600), "second stage's equipment");
 		StageJobsTests.Frames(30);
-		StageJobsTests.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
-		Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300);
-	}
-
-	static void Until(Func<bool> bDone, int nMax)
-	{
-		for (int i = 0; i < nMax && !bDone(); i++)
-		{
-			StageJobsTests.Frames(1);
-		}
-		Assert.True(bDone());
+		Buttons.Press(coEquip, "BtnClose");
+		Assert.True(StageJobsTests.Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300), "second stage flying");
 	}
 }
