@@ -1,5 +1,5 @@
 // Settings for the plugin stand-ins, set by the host or tests: who the local player is, how a
-// sign-in ends, the local player's Facebook friends and whether ads are served.
+// sign-in ends, the local player's Facebook friends, whether ads are served and the store's prices.
 using System.Collections.Generic;
 
 public enum PluginSignInResult
@@ -26,6 +26,9 @@ public static class PluginSettings
 	// False: no ad is ready and loading one fails.
 	public static bool AdsAvailable = true;
 
+	// The billing store's prices, as shown to the player: product id -> price (none by default).
+	public static Dictionary<string, string> StorePrices = new Dictionary<string, string>();
+
 	// Back to the defaults; also forgets what the services keep in memory (sign-ins, scores,
 	// achievements, events, sessions).
 	public static void Reset()
@@ -35,6 +38,7 @@ public static class PluginSettings
 		SignInResult = PluginSignInResult.Succeed;
 		AdsAvailable = true;
 		FacebookFriends = new Dictionary<string, string>();
+		StorePrices = new Dictionary<string, string>();
 		PluginFrame.Clear();
 		Prime31.PlayGameServices.Clear();
 		Prime31.FacebookAndroid.Clear();

@@ -53,17 +53,19 @@ public class ProgressMoneyJobsTests
 	{
 		using (Play play = new Play())
 		{
+			// The store prices remove-ads only.
+			PluginSettings.StorePrices["removeads"] = "4,99 EUR";
 			play.Selector();
 			DialogMobileIAP coShop = Dialog<DialogMobileIAP>("DialogMobileIAP");
 			TSingleton<DialogManager>.singleton.ShowDialog("DialogMobileIAP");
 			play.Frames(30);
 			Assert.True(coShop.Visible);
 
-			// The product list and the store's prices are on the slots.
+			// The product list; the store's price on its slot, the product config's own price where the store gives none.
 			Assert.Equal(4, IDInAppManager.singleton.GetAllInAppsID().Length);
-			Assert.False(string.IsNullOrEmpty(coShop._SlotAdsRemoval._TxtPrice.text));
-			Assert.Equal(IDInAppManager.singleton.GetInAppPrice("removeads"), coShop._SlotAdsRemoval._TxtPrice.text);
-			Assert.Equal(IDInAppManager.singleton.GetInAppPrice("stars.pack1"), coShop._SlotBuyStars._TxtPrice.text);
+			Assert.Equal("4,99 EUR", coShop._SlotAdsRemoval._TxtPrice.text);
+			Assert.Equal("$0.99", coShop._SlotBuyStars._TxtPrice.text);
+			Assert.Equal("$1.99", coShop._Slot2X._TxtPrice.text);
 
 			// Remove-ads: billing answers unpaid, so nothing is granted and the slot stays buyable.
 			Buttons.Press(coShop, "BtnBuyAdsRemoval");

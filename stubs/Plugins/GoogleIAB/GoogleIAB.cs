@@ -1,6 +1,6 @@
 // Stands in for the Prime31 Google Play in-app billing plugin (GoogleIAB). Billing answers
-// unpaid, on the next frame: the inventory lists the asked products without purchases, a purchase
-// fails, a consume fails.
+// unpaid, on the next frame: the inventory lists, without purchases, the asked products the store
+// has a price for (PluginSettings.StorePrices, none by default), a purchase fails, a consume fails.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,16 +9,20 @@ public static class GoogleIAB
 	// Google Play's answer code when the user backs out of the purchase.
 	const int RESPONSE_USER_CANCELED = 1;
 
-	// Answers with the details of the asked products and no purchases.
+	// Answers with the details of the asked products the store prices, and no purchases.
 	public static void queryInventory(string[] skus)
 	{
 		List<GoogleSkuInfo> vSkus = new List<GoogleSkuInfo>();
 		foreach (string sku in skus)
 		{
-			GoogleSkuInfo info = new GoogleSkuInfo();
-			info.productId = sku;
-			info.price = "$0.99";
-			vSkus.Add(info);
+			string strPrice;
+			if (PluginSettings.StorePrices.TryGetValue(sku, out strPrice))
+			{
+				GoogleSkuInfo info = new GoogleSkuInfo();
+				info.productId = sku;
+				info.price = strPrice;
+				vSkus.Add(info);
+			}
 		}
 		PluginFrame.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(), vSkus));
 	}
