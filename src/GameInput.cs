@@ -303,12 +303,14 @@ public class GameInput : MonoBehaviour
     }
 
     // The pads' buttons of the key map and their sticks (vertical first, as Player reads them): a pad
-    // button connects and activates the gamepad, a touch deactivates it.
+    // button connects and activates the gamepad, which steers with the stick (the joystick control, not
+    // saved); a touch deactivates it and gives back the saved control.
     private void UpdateGamePad()
     {
         if (m_bGamePadActive && (Input.touchCount > 0 || Input.GetMouseButtonDown(0)))
         {
             m_bGamePadActive = false;
+            GameSettings.ControlType = (GameSettings.EControlType)PlayerPrefsWrapper.GetInt("ControlType", (int)GameSettings.EControlType.TOUCH);
             if (EventGamePadDeactivated != null)
             {
                 EventGamePadDeactivated();
@@ -331,6 +333,7 @@ public class GameInput : MonoBehaviour
                 if (!m_bGamePadActive)
                 {
                     m_bGamePadActive = true;
+                    GameSettings.ControlType = GameSettings.EControlType.JOYSTICK;
                     if (EventGamePadActivated != null)
                     {
                         EventGamePadActivated();

@@ -154,6 +154,30 @@ public class GamePadTests
 		}
 	}
 
+	// J34: in play a pad button makes the stick the ship's control (not saved), the stick steers the ship; a
+	// touch gives back the saved control and the ship follows the finger again.
+	[Fact]
+	public void J34_PadStickSteersTheShipUntilATouch()
+	{
+		StageJobsTests.PlayStage(1);
+		Transform coShip = Player.singleton.transform;
+		Key(PAD_A);
+		Assert.Equal(GameSettings.EControlType.JOYSTICK, GameSettings.ControlType);
+		float fX = coShip.localPosition.x;
+		Input.SetAxis("Horizontal", -1f);
+		StageJobsTests.Frames(20);
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(coShip.localPosition.x < fX - 0.5f, "stick left: " + fX + " -> " + coShip.localPosition.x);
+
+		fX = coShip.localPosition.x;
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
+		StageJobsTests.Frames(30);
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Ended));
+		StageJobsTests.Frames(2);
+		Assert.Equal(GameSettings.EControlType.TOUCH, GameSettings.ControlType);
+		Assert.True(coShip.localPosition.x > fX + 1f, "finger right: " + fX + " -> " + coShip.localPosition.x);
+	}
+
 	// On the map a touched stage hands the focus to the stage switcher: R1 and L1, and the remote's arrows,
 	// step over the stages and stop at the first.
 	[Fact]

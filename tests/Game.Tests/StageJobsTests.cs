@@ -125,7 +125,7 @@ public class StageJobsTests
 	}
 
 	[Fact]
-	public void J09_ShipFollowsTouchDragAndStickWhileTheCameraScrolls()
+	public void J09_ShipFollowsTouchAndDragWhileTheCameraScrolls()
 	{
 		PlayStage(1);
 		Player coShip = Player.singleton;
@@ -152,16 +152,6 @@ public class StageJobsTests
 		Frames(2);
 		float fRelative = coShip.transform.localPosition.x;
 		Assert.True(fRelative < fRight && fRelative > 0f, "relative drag left: " + fRight + " -> " + fRelative);
-
-		// Joystick control: the pad's stick moves the ship.
-		GameSettings.ControlType = GameSettings.EControlType.JOYSTICK;
-		Input.SetKey(KeyCode.Joystick1Button2, true);
-		Frame();
-		Input.SetKey(KeyCode.Joystick1Button2, false);
-		Input.SetAxis("Horizontal", -1f);
-		Frames(20);
-		Input.SetAxis("Horizontal", 0f);
-		Assert.True(coShip.transform.localPosition.x < fRelative - 0.5f, "stick left: " + fRelative + " -> " + coShip.transform.localPosition.x);
 	}
 
 	// Frames until the condition holds (at most nMax).
