@@ -2323,7 +2323,7 @@ public class DialogSelectStage : TDialog
 
     void EvDialogStageFriendsToBeatEndFadingToSelectStage()
     {
-        ShowDialog();
+        EvEndFadingReinit();
         TSingleton<FadeScreen>.singleton.Visible = false;
     }
 

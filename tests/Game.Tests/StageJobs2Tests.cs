@@ -225,4 +225,30 @@ public class StageJobs2Tests
 			DialogStageSummary.EventNewHiScore -= coHiScore;
 		}
 	}
+
+	// A stage played to its end, its summary, the friends to beat and back to the map: GO starts a second stage.
+	[Fact]
+	public void J15_SecondStageStartsAfterTheSummaryAndTheFriendsToBeat()
+	{
+		StageJobsTests.PlayStage(1);
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Assert.True(StageJobsTests.Until(() => coPanel._BtnNext.Visible), "stage ended");
+		Buttons.Press(coPanel, coPanel._BtnNext);
+		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
+		Assert.True(StageJobsTests.Until(() => coSummary.Visible, 600), "summary");
+		Buttons.Press(coSummary, "BtnNext");
+		TDialog coToBeat = TSingleton<DialogManager>.singleton.GetDialog("DialogMobileStageFriendsToBeat");
+		Assert.True(StageJobsTests.Until(() => coToBeat.Visible, 600), "friends to beat");
+		StageJobsTests.Frames(30);
+		Buttons.Press(coToBeat, "BtnNext");
+		DialogSelectStage coSelect = null;
+		Assert.True(StageJobsTests.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900), "map");
+		StageJobsTests.Frames(60);
+		Buttons.Press(coSelect, "BtnGO");
+		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
+		Assert.True(StageJobsTests.Until(() => coEquip.Visible, 600), "second stage's equipment");
+		StageJobsTests.Frames(30);
+		Buttons.Press(coEquip, "BtnClose");
+		Assert.True(StageJobsTests.Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300), "second stage flying");
+	}
 }
