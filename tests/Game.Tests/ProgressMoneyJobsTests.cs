@@ -186,15 +186,15 @@ public class ProgressMoneyJobsTests
 
 			// The player opens the achievements: sign-in, then the kept achievement goes to the service.
 			PluginSettings.SignInResult = PluginSignInResult.Succeed;
-			OpenAchievements(play);
+			OnTheBoard(play, "BtnAchievements");
 			Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 			Assert.Equal(new[] { "CgkIqLeu8pkYEAIQGg" }, vUnlocked.ToArray());
 		}
 	}
 
 	// The selector's board button (a player not signed in signs in first, with the log-in dialog's button),
-	// the board's achievements button, then back to the selector.
-	static void OpenAchievements(Play play)
+	// the board's button of that name, then back to the selector.
+	static void OnTheBoard(Play play, string strButton)
 	{
 		DialogSelectStage coSelect = play.Selector();
 		Buttons.Press(coSelect, "BtnGameCenter");
@@ -206,7 +206,7 @@ public class ProgressMoneyJobsTests
 			Buttons.Press(coLogIn, "BtnLogInToGC");
 		}
 		Assert.True(play.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 900));
-		Buttons.Press(coBoard, "BtnAchievements");
+		Buttons.Press(coBoard, strButton);
 		play.Frames(60);
 		Buttons.Press(coBoard, "BtnBack");
 		Assert.True(play.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600));
@@ -234,8 +234,8 @@ public class ProgressMoneyJobsTests
 			ShowUpgradeShop(play);
 			Assert.Empty(vUnlocked);	// earned before: not earned again
 
-			OpenAchievements(play);
-			OpenAchievements(play);
+			OnTheBoard(play, "BtnAchievements");
+			OnTheBoard(play, "BtnAchievements");
 			Assert.Equal(new[] { "CgkIqLeu8pkYEAIQGg" }, vUnlocked.ToArray());
 		}
 	}
@@ -273,6 +273,9 @@ public class ProgressMoneyJobsTests
 			for (int i = 1; i <= CardsManager.NUM_CARDS; i++)
 				nCards += CardsManager.singleton.GetCollectedCards(i)._NumCollected;
 			Assert.Equal(1, nCards);
+
+			// The board's quests button opens the service's quest list.
+			Assert.Contains("quest list shown", OnlineJobsTests.LogOf(() => OnTheBoard(play, "BtnQuests")));
 
 			ShowUpgradeShop(play);
 			ServiceCompletesQuest("quest.stars", "Stars", "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}");

@@ -443,6 +443,14 @@ public class ShellJobsTests
 		Assert.False(coSelector._Stages[5].Unlocked);
 		Assert.True(coSelector._Stages[5]._ProgressRoot.activeSelf);
 		Assert.Equal("99%", coSelector._Stages[5]._ProgressPercent.text);
+		// The player looks at stage 6: the poll shows; a vote yes is counted once.
+		RunUntil(() => coSelector._PopUpStageDetails._DifficultyMover.Visible);
+		Buttons.Press(coSelector, "btnstage_6");
+		RunUntil(() => coSelector._PopUpStageDetails._FadePoll.Visible);
+		Buttons.Press(coSelector, "BtnPollVoteYES");
+		Buttons.Press(coSelector, "BtnPollVoteYES");
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("poll_level6_voted", 0));
+		Assert.Equal("500", PlayerPrefsWrapper.GetString("poll_level6", ""));
 		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "500"); });
 		Assert.True(coSelector._Stages[5].Unlocked);
 	}
