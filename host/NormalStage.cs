@@ -18,6 +18,11 @@ namespace Host
 		static void NormalStage(StageParts coParts)
 		{
 			coParts.Camera.Speed = SCROLL_SPEED;
+			// The co-op ship beside the player's, under the camera as the stage puts the player's; pad 2 steers it
+			// in a stage started in co-op mode, any other start leaves it out.
+			GameObject goCoop = Kit.Child(coParts.Camera._Pivot.gameObject, "PlayerCoop");
+			Prefabs.Ship(goCoop, typeof(PlayerCoop));
+			goCoop.transform.localPosition = new Vector3(2f, 5f, 0f);
 			GameObject goWaves = coParts.Waves;
 			Bullet coShot = HostileBullet();
 

@@ -63,7 +63,7 @@ namespace Host
 			// Ships 1-3 for the stages; ship 4 is the intro's (TitleScreen selects it for the first run).
 			for (int i = 1; i <= 4; i++)
 			{
-				Ship("PlayerShips/PlayerShip" + i, i == 4 ? typeof(PlayerIntro) : typeof(Player));
+				Ship(Kit.ResourcePrefab("PlayerShips/PlayerShip" + i), i == 4 ? typeof(PlayerIntro) : typeof(Player));
 			}
 			// The players' avatars (AvatarsManager), by number; the national ones from 40 on.
 			for (int i = 0; i <= 51; i++)
@@ -73,10 +73,11 @@ namespace Host
 			Kit.DressPrefabs();
 		}
 
-		// A player's ship: the ship with its model, collider, hit flash and a slot for each weapon.
-		static void Ship(string strPath, Type tPlayer)
+		// A player's ship (a prefab, or the co-op ship a stage scene holds): the ship with its model, collider, hit
+		// flash and a slot for each weapon.
+		public static void Ship(GameObject goShip, Type tPlayer)
 		{
-			GameObject goShip = Kit.ResourcePrefab(strPath);
+			string strShip = goShip.name.Substring(goShip.name.Length - 1);
 			goShip.tag = "Player";
 			goShip.transform.localPosition = new Vector3(0f, 5f, 0f);
 			goShip.AddComponent<Animation>();
@@ -99,7 +100,7 @@ namespace Host
 			coPlayer.EngineFx = Kit.Part<ParticleSystem>(goShip, "EngineFx");
 			coPlayer.KillPrefab = Kit.Prefab("ShipExplosion");
 			// The magnet the ship carries once bought: its range, pull and time for each step of upgrades.
-			GameObject goMagnet = Kit.Prefab("Magnet" + strPath.Substring(strPath.Length - 1));
+			GameObject goMagnet = Kit.Prefab("Magnet" + strShip);
 			ShipEquipment_Magnet coMagnet = goMagnet.AddComponent<ShipEquipment_Magnet>();
 			ShipEquipment_Magnet.MagnetData coStep = new ShipEquipment_Magnet.MagnetData();
 			coStep._Range = 5f;
@@ -109,10 +110,10 @@ namespace Host
 			coPlayer._MagnetPrefab = goMagnet;
 			// The energy shield the ship carries once bought: its mesh (the active effect, the energy-left bar), the
 			// time a charge lasts and the sphere it covers, for each step of upgrades.
-			GameObject goEnergy = Kit.Prefab("EnergyShield" + strPath.Substring(strPath.Length - 1));
+			GameObject goEnergy = Kit.Prefab("EnergyShield" + strShip);
 			ShipEquipment_EnergyShield coEnergy = goEnergy.AddComponent<ShipEquipment_EnergyShield>();
 			coEnergy._AudioSource = goEnergy.AddComponent<AudioSource>();
-			EnergyMesh coMesh = Kit.Prefab("EnergyMesh" + strPath.Substring(strPath.Length - 1)).AddComponent<EnergyMesh>();
+			EnergyMesh coMesh = Kit.Prefab("EnergyMesh" + strShip).AddComponent<EnergyMesh>();
 			coMesh._FxActive = Kit.Part<ParticleSystem>(coMesh.gameObject, "FxActive");
 			coMesh._EnergyLeftRenderer = Kit.Part<MeshRenderer>(coMesh.gameObject, "EnergyLeft");
 			ShipEquipment_EnergyShield.EnergyShieldLevel coLevel = new ShipEquipment_EnergyShield.EnergyShieldLevel();

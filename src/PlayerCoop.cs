@@ -8,6 +8,18 @@ public class PlayerCoop : Player
 		Init();
 	}
 	
+	// The scene holds the co-op ship; a stage started without co-op mode leaves it out.
+	protected override void EvStartGame()
+	{
+		if (!GameSettings.CooperativeMode)
+		{
+			secondPlayer = null;
+			Destroy(gameObject);
+			return;
+		}
+		base.EvStartGame();
+	}
+	
 	protected override void RegisterInput()
 	{
 		UnregisterInput();

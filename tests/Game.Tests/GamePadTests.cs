@@ -160,6 +160,8 @@ public class GamePadTests
 	public void J34_PadStickSteersTheShipUntilATouch()
 	{
 		StageJobsTests.PlayStage(1);
+		// Started with GO: the scene's co-op ship is left out.
+		Assert.True(Player.secondPlayer == null && UnityEngine.Object.FindObjectOfType<PlayerCoop>() == null);
 		Transform coShip = Player.singleton.transform;
 		Key(PAD_A);
 		Assert.Equal(GameSettings.EControlType.JOYSTICK, GameSettings.ControlType);
@@ -176,6 +178,42 @@ public class GamePadTests
 		StageJobsTests.Frames(2);
 		Assert.Equal(GameSettings.EControlType.TOUCH, GameSettings.ControlType);
 		Assert.True(coShip.localPosition.x > fX + 1f, "finger right: " + fX + " -> " + coShip.localPosition.x);
+	}
+
+	// J34 co-op: a stage started with the co-op start has the scene's second ship flying beside the first; pad 2's
+	// A fires its guns alone and pad 2's stick steers it alone.
+	[Fact]
+	public void J34_CoopStartFliesASecondShipOnPad2()
+	{
+		using (GameRun run = new GameRun())
+		{
+			DialogSelectStage coSelect = Selector(run);
+			Buttons.Press(coSelect, "BtnCoopGO");
+			TDialog coEquip = Dialog("DialogEquipShip");
+			Assert.True(run.Until(() => coEquip.Visible, 600));
+			run.Frames(30);
+			Buttons.Press(coEquip, "BtnClose");
+			Player coSecond = Player.secondPlayer;
+			Assert.True(coSecond is PlayerCoop);
+			Assert.True(run.Until(() => Player.singleton.IsFlying && coSecond.IsFlying, 300), "both ships fly");
+
+			Weapon coGun = coSecond.GetWeaponOfType(eWeaponType.SingleShot);
+			Weapon coFirstGun = Player.singleton.GetWeaponOfType(eWeaponType.SingleShot);
+			Input.SetKey(KeyCode.Joystick2Button2, true);
+			run.Frames(2);
+			Assert.True(coGun.enabled);
+			Assert.False(coFirstGun.enabled);
+			Input.SetKey(KeyCode.Joystick2Button2, false);
+			run.Frames(1);
+			Assert.False(coGun.enabled);
+
+			float fX = coSecond.transform.localPosition.x, fFirstX = Player.singleton.transform.localPosition.x;
+			Input.SetAxis("Horizontal2", -1f);
+			run.Frames(20);
+			Input.SetAxis("Horizontal2", 0f);
+			Assert.True(coSecond.transform.localPosition.x < fX - 0.5f, "pad 2 stick left: " + fX + " -> " + coSecond.transform.localPosition.x);
+			Assert.Equal(fFirstX, Player.singleton.transform.localPosition.x, 2);
+		}
 	}
 
 	// On the map a touched stage hands the focus to the stage switcher: R1 and L1, and the remote's arrows,
