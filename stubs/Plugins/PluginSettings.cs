@@ -1,5 +1,5 @@
 // Settings for the plugin stand-ins, set by the host or tests: who the local player is, how a
-// sign-in ends, the local player's Facebook friends, whether ads are served and the store's prices.
+// sign-in ends, the local player's Facebook friends, whether ads are served, the store's prices and the game service's quests.
 using System.Collections.Generic;
 
 public enum PluginSignInResult
@@ -7,6 +7,17 @@ public enum PluginSignInResult
 	Succeed,
 	Fail,
 	Cancel
+}
+
+// A quest of the game service: its milestone counts one of the game's events from its acceptance, up to
+// Count, and then gives the reward its data names.
+public class PluginQuest
+{
+	public string Id;
+	public string Name;
+	public string EventId;
+	public long Count;
+	public string RewardData;
 }
 
 public static class PluginSettings
@@ -29,6 +40,9 @@ public static class PluginSettings
 	// The billing store's prices, as shown to the player: product id -> price (none by default).
 	public static Dictionary<string, string> StorePrices = new Dictionary<string, string>();
 
+	// The quests the game service offers (none by default).
+	public static List<PluginQuest> Quests = new List<PluginQuest>();
+
 	// Back to the defaults; also forgets what the services keep in memory (sign-ins, scores,
 	// achievements, events, sessions).
 	public static void Reset()
@@ -39,6 +53,7 @@ public static class PluginSettings
 		AdsAvailable = true;
 		FacebookFriends = new Dictionary<string, string>();
 		StorePrices = new Dictionary<string, string>();
+		Quests = new List<PluginQuest>();
 		PluginFrame.Clear();
 		Prime31.PlayGameServices.Clear();
 		Prime31.FacebookAndroid.Clear();

@@ -256,6 +256,65 @@ public class ProgressMoneyJobsTests
 		((Action<Prime31.GPGQuest>)coField.GetValue(null))(coQuest);
 	}
 
+	// J22: a quest the service offers, accepted from the board's quests button; the stage's single shots fired,
+	// counted by the game's event, reach its milestone; the service completes it and the map pays its stars.
+	[Fact]
+	public void J22_QuestAcceptedOnTheBoardPaysItsRewardOnceAStagesEventReachesItsMilestone()
+	{
+		using (Play play = new Play())
+		{
+			PluginQuest coQuest = new PluginQuest();
+			coQuest.Id = "quest.shots";
+			coQuest.Name = "Shots";
+			coQuest.EventId = "CgkIqLeu8pkYEAIQNA";	// the platform's event of the game's SFE_08, single shots fired
+			coQuest.Count = 5;
+			coQuest.RewardData = "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}";
+			PluginSettings.Quests.Add(coQuest);
+			int nAccepted = 0, nCompleted = 0;
+			Action<Prime31.GPGQuest> coAccepted = q => nAccepted++, coCompleted = q => nCompleted++;
+			Prime31.GPGManager.questListLauncherAcceptedQuestEvent += coAccepted;
+			Prime31.GPGManager.questCompletedEvent += coCompleted;
+			try
+			{
+				DialogSelectStage coSelect = play.Selector();
+				Buttons.Press(coSelect, "BtnGameCenter");
+				DialogMobileGameCenter coBoard = Dialog<DialogMobileGameCenter>("DialogMobileGameCenter");
+				Assert.True(play.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 600), "board");
+				Buttons.Press(coBoard, "BtnQuests");
+				Assert.True(play.Until(() => nAccepted == 1, 120), "quest accepted");
+				Buttons.Press(coBoard, "BtnBack");
+				Assert.True(play.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600), "map");
+				play.Frames(30);
+
+				// A stage flown a while, then left from the pause menu: the shots are counted, the quest completes.
+				Buttons.Press(coSelect, "BtnGO");
+				TDialog coEquip = Dialog<TDialog>("DialogEquipShip");
+				Assert.True(play.Until(() => coEquip.Visible, 600), "equipment");
+				play.Frames(30);
+				Buttons.Press(coEquip, "BtnClose");
+				Assert.True(play.Until(() => Player.singleton.IsFlying && Stage.singleton._Stats_SingleShotBulletsFired >= 5, 600), "shots fired");
+				Assert.Equal(0, nCompleted);
+				DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+				Buttons.Press(coPanel, "BtnQuit");
+				TDialog coPause = Dialog<TDialog>("DialogQuitGame");
+				Assert.True(play.Until(() => coPause.Visible, 300), "pause");
+				play.Frames(30);
+				int nStars = SaveGame.CurrentNumCollectedStars;
+				Buttons.Press(coPause, "BtnQuit");
+				Assert.True(play.Until(() => nCompleted == 1, 300), "quest completed");
+				DialogSelectStage coMap = null;
+				Assert.True(play.Until(() => (coMap = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coMap.Visible, 900), "back on the map");
+				play.Frames(10);
+				Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
+			}
+			finally
+			{
+				Prime31.GPGManager.questListLauncherAcceptedQuestEvent -= coAccepted;
+				Prime31.GPGManager.questCompletedEvent -= coCompleted;
+			}
+		}
+	}
+
 	[Fact]
 	public void J22_QuestsCompletedOnTheServiceGiveTheirRewardsOnceWhenTheSelectorShows()
 	{

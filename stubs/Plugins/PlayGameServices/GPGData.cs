@@ -10,7 +10,8 @@ namespace Prime31
 
 	public enum GPGQuestMilestoneState
 	{
-		NotStarted
+		NotStarted,
+		CompletedNotClaimed
 	}
 
 	public class GPGPlayerInfo

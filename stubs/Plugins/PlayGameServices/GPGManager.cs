@@ -111,6 +111,18 @@ namespace Prime31
 				revealAchievementFailedEvent(achievementId, error);
 		}
 
+		internal static void RaiseQuestCompleted(GPGQuest quest)
+		{
+			if (questCompletedEvent != null)
+				questCompletedEvent(quest);
+		}
+
+		internal static void RaiseQuestListLauncherAcceptedQuest(GPGQuest quest)
+		{
+			if (questListLauncherAcceptedQuestEvent != null)
+				questListLauncherAcceptedQuestEvent(quest);
+		}
+
 		internal static void RaiseAllEventsLoaded(List<GPGEvent> events)
 		{
 			if (allEventsLoadedEvent != null)

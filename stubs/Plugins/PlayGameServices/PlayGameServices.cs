@@ -1,6 +1,8 @@
 // Stands in for the Prime31 Google Play Game Services plugin (PlayGameServices). Sign-in ends as
 // PluginSettings says (by default the local player signs in); scores, achievements and events are
-// kept in memory and given back when asked. Answers come through GPGManager on the next frame.
+// kept in memory and given back when asked. The quests of PluginSettings: the quest list accepts the
+// first open one (the player's pick), an accepted quest counts its event from then on and completes at
+// its milestone's count. Answers come through GPGManager on the next frame.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +16,9 @@ namespace Prime31
 		static readonly HashSet<string> s_vUnlocked = new HashSet<string>();
 		static readonly HashSet<string> s_vRevealed = new HashSet<string>();
 		static readonly Dictionary<string, long> s_vEvents = new Dictionary<string, long>();
+		// Accepted quests not yet completed: id -> their event's count at the acceptance.
+		static readonly Dictionary<string, long> s_vAccepted = new Dictionary<string, long>();
+		static readonly HashSet<string> s_vCompleted = new HashSet<string>();
 
 		const string NOT_SIGNED_IN = "Not signed in";
 
@@ -25,6 +30,8 @@ namespace Prime31
 			s_vUnlocked.Clear();
 			s_vRevealed.Clear();
 			s_vEvents.Clear();
+			s_vAccepted.Clear();
+			s_vCompleted.Clear();
 		}
 
 		public static void init(string clientId, bool requestAppStateScope, bool fetchMetadataAfterAuthentication, bool pauseUnityWhileShowingFullScreenViews)
@@ -184,6 +191,28 @@ namespace Prime31
 			long lCount;
 			s_vEvents.TryGetValue(eventId, out lCount);
 			s_vEvents[eventId] = lCount + steps;
+			foreach (PluginQuest quest in PluginSettings.Quests)
+			{
+				long lStart;
+				if (quest.EventId == eventId && s_vAccepted.TryGetValue(quest.Id, out lStart) && lCount + steps - lStart >= quest.Count)
+				{
+					s_vAccepted.Remove(quest.Id);
+					s_vCompleted.Add(quest.Id);
+					GPGQuest completed = Quest(quest, GPGQuestMilestoneState.CompletedNotClaimed);
+					PluginFrame.Post(() => GPGManager.RaiseQuestCompleted(completed));
+				}
+			}
+		}
+
+		static GPGQuest Quest(PluginQuest quest, GPGQuestMilestoneState state)
+		{
+			GPGQuest gpgQuest = new GPGQuest();
+			gpgQuest.questId = quest.Id;
+			gpgQuest.name = quest.Name;
+			gpgQuest.currentMilestone = new GPGQuestMilestone();
+			gpgQuest.currentMilestone.rewardData = quest.RewardData;
+			gpgQuest.currentMilestone.stateEnum = state;
+			return gpgQuest;
 		}
 
 		// Gives back the events counted so far.
@@ -224,10 +253,18 @@ namespace Prime31
 			Log("achievements shown");
 		}
 
-		// No quest is offered, so the player accepts none.
+		// The player accepts the first quest neither accepted nor completed.
 		public static void showQuestList()
 		{
 			Log("quest list shown");
+			PluginQuest open = PluginSettings.Quests.Find(q => !s_vAccepted.ContainsKey(q.Id) && !s_vCompleted.Contains(q.Id));
+			if (open == null)
+				return;
+			long lCount;
+			s_vEvents.TryGetValue(open.EventId, out lCount);
+			s_vAccepted[open.Id] = lCount;
+			GPGQuest accepted = Quest(open, GPGQuestMilestoneState.NotStarted);
+			PluginFrame.Post(() => GPGManager.RaiseQuestListLauncherAcceptedQuest(accepted));
 		}
 
 		static void Log(string text)
