@@ -72,8 +72,6 @@ namespace GameServer
 		// "http://127.0.0.1:PORT" once started, else null.
 		public string BaseAddress { get { return m_strBaseAddress; } }
 
-		public bool IsRunning { get { return m_Listener != null; } }
-
 		// Method and path of every request answered so far, for instance "POST /counter_inc".
 		public List<string> Requests
 		{

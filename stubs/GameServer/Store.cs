@@ -29,8 +29,6 @@ namespace GameServer
 		public string VersionGame = "0";
 		public string VersionNews = "0";
 		public string NewsData = "No news.";
-		// Time get_nowUTC answers; null means the clock.
-		public DateTime? FixedUtcNow;
 		// The current tournament (get_tournament): its leaderboard, level and times in seconds from now
 		// (start, end, next); no leaderboard means none.
 		public string TournamentBoard = "";
@@ -120,7 +118,7 @@ namespace GameServer
 		// get_nowUTC: {} -> "yyyy-MM-ddTHH:mm:ss" in UTC, without a zone mark (DateTime.TryParse keeps it as it is)
 		public string GetNowUtc(string strData)
 		{
-			DateTime now = FixedUtcNow ?? DateTime.UtcNow;
+			DateTime now = DateTime.UtcNow;
 			return now.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
@@ -129,7 +127,7 @@ namespace GameServer
 		{
 			if (string.IsNullOrEmpty(TournamentBoard))
 				return "not found";
-			long lNow = ((DateTimeOffset)DateTime.SpecifyKind(FixedUtcNow ?? DateTime.UtcNow, DateTimeKind.Utc)).ToUnixTimeSeconds();
+			long lNow = ((DateTimeOffset)DateTime.SpecifyKind(DateTime.UtcNow, DateTimeKind.Utc)).ToUnixTimeSeconds();
 			return "{\"id\":" + Json.Quote(TournamentBoard) + ",\"level\":" + TournamentLevel.ToString(CultureInfo.InvariantCulture)
 				+ ",\"start\":" + (lNow + TournamentStart).ToString(CultureInfo.InvariantCulture)
 				+ ",\"end\":" + (lNow + TournamentEnd).ToString(CultureInfo.InvariantCulture)
@@ -524,7 +522,7 @@ namespace GameServer
 
 		private DateTime Now()
 		{
-			return FixedUtcNow ?? DateTime.UtcNow;
+			return DateTime.UtcNow;
 		}
 
 		// hashtable_mset: {key, array:"{field:value...}"} -> "ok"

@@ -153,13 +153,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Legacy name of activeSelf / SetActive.
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (m_bActiveSelf == value)
@@ -252,18 +245,16 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c); }
 
-		public Component GetComponentInParent(Type type)
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = m_Transform; t != null; t = t.parent)
 			{
-				Component c = t.gameObject.GetComponent(type);
+				Component c = t.gameObject.GetComponent(typeof(T));
 				if (c != null)
-					return c;
+					return (T)(object)c;
 			}
-			return null;
+			return default(T);
 		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{

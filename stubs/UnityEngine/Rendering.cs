@@ -485,22 +485,7 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		static readonly Dictionary<string, Shader> s_vShaders = new Dictionary<string, Shader>();
-
 		public static int globalMaximumLOD = int.MaxValue;
-
-		// Every name is found: a shader of that name.
-		public static Shader Find(string name)
-		{
-			Shader s;
-			if (!s_vShaders.TryGetValue(name, out s) || s == null)
-			{
-				s = new Shader();
-				s.name = name;
-				s_vShaders[name] = s;
-			}
-			return s;
-		}
 
 		public static void WarmupAllShaders() { }
 	}
