@@ -18,7 +18,7 @@ namespace Host
 		public const int DEFAULT_FRAMES = 1500;
 
 		// The game's server hosts (src: NetTransporter, NetConfig, SimpleConfigManager); all go to the one stand-in.
-		static readonly string[] SERVER_HOSTS = { "game-server.example", "game-reload-server.example", "server.example" };
+		public static readonly string[] SERVER_HOSTS = { "game-server.example", "game-reload-server.example", "server.example" };
 
 		static int m_nExceptions;
 		static List<string> m_vServices = new List<string>();

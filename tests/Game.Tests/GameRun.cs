@@ -23,7 +23,7 @@ class GameRun : IDisposable
 		if (coServerData != null)
 			coServerData(Server.Data);
 		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+		foreach (string strHost in Host.Program.SERVER_HOSTS)
 			EngineLoop.AddressMap[strHost] = Server.BaseAddress;
 		EngineLoop.SceneBuilder = strScene => Host.Scenes.Build(strScene);
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);

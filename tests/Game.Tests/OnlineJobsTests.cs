@@ -10,9 +10,6 @@ using Xunit;
 
 public class OnlineJobsTests : IDisposable
 {
-	// The game's server hosts (src: NetTransporter, NetConfig, SimpleConfigManager).
-	static readonly string[] SERVER_HOSTS = { "game-server.example", "game-reload-server.example", "server.example" };
-
 	GameServer.Server m_Server;
 
 	// A fresh game on an empty data folder, its server up (or not), the first scene loaded.
@@ -44,7 +41,7 @@ public class OnlineJobsTests : IDisposable
 			EngineLoop.AddressMap.Clear();
 			m_Server = new GameServer.Server();
 			m_Server.Start();
-			foreach (string strHost in SERVER_HOSTS)
+			foreach (string strHost in Host.Program.SERVER_HOSTS)
 			{
 				EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
 			}

@@ -37,7 +37,7 @@ public class ShellJobsTests
 			s_Server.Start();
 		}
 		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+		foreach (string strHost in Host.Program.SERVER_HOSTS)
 			EngineLoop.AddressMap[strHost] = s_Server.BaseAddress;
 		EngineLoop.SceneBuilder = strScene =>
 		{

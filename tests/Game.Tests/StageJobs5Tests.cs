@@ -16,7 +16,7 @@ public class StageJobs5Tests
 		TestGame.NewRun();
 		coServer.Start();
 		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in new[] { "game-server.example", "game-reload-server.example", "server.example" })
+		foreach (string strHost in Host.Program.SERVER_HOSTS)
 			EngineLoop.AddressMap[strHost] = coServer.BaseAddress;
 		List<string> vScenes = new List<string>();
 		EngineLoop.SceneBuilder = strScene =>
