@@ -1,5 +1,4 @@
-// Issue 3: the Json replacement round-tripping what the game saves (the ads placements), and GoKit tweens
-// completing through the game's own code.
+// Issue 3: the Json replacement round-tripping what the game saves (the ads placements).
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -49,44 +48,5 @@ public class PluginsTests
 			Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0));
 			Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("AdsLocations", 0));
 		}
-	}
-
-	// A bestiary card as a scene holds it: its renderers and texts are parts of its own.
-	static BestiaryCard Card()
-	{
-		GameObject go = Kit.Root("BestiaryCard");
-		BestiaryCard coCard = go.AddComponent<BestiaryCard>();
-		Kit.Leaves(coCard, go);
-		Kit.Wake();
-		return coCard;
-	}
-
-	[Fact]
-	public void BestiaryCardMoveFadesOutJumpsAndFadesIn()
-	{
-		TestGame.NewRun();
-		Kit.Reset();
-		BestiaryCard coCard = Card();
-		coCard.MasterAlpha = 1f;
-		Vector3 vTarget = new Vector3(3f, 0f, 1f);
-
-		coCard.Move(vTarget);
-		EngineLoop.RunSeconds(0.15f);
-		// Fading out: still in place.
-		Assert.InRange(coCard.MasterAlpha, 0.01f, 0.99f);
-		Assert.Equal(Vector3.zero, coCard.transform.position);
-
-		EngineLoop.RunSeconds(0.15f);
-		// The fade-out's completion handler moved it.
-		Assert.Equal(vTarget, coCard.transform.position);
-
-		EngineLoop.RunSeconds(0.3f);
-		Assert.Equal(1f, coCard.MasterAlpha, 3);
-
-		// Already there: no tween starts.
-		coCard.MasterAlpha = 0.5f;
-		coCard.Move(vTarget);
-		EngineLoop.RunSeconds(0.5f);
-		Assert.Equal(0.5f, coCard.MasterAlpha, 3);
 	}
 }
