@@ -20,7 +20,9 @@ namespace Host
 			coParts.Camera.Speed = SCROLL_SPEED;
 			// The co-op ship beside the player's, under the camera as the stage puts the player's; pad 2 steers it
 			// in a stage started in co-op mode, any other start leaves it out.
-			GameObject goCoop = Kit.Child(coParts.Camera._Pivot.gameObject, "PlayerCoop");
+			// It wakes after the stage (a root of the scene, in its place under the camera).
+			GameObject goCoop = Kit.Root("PlayerCoop");
+			goCoop.transform.SetParent(coParts.Camera._Pivot, false);
 			Prefabs.Ship(goCoop, typeof(PlayerCoop));
 			goCoop.transform.localPosition = new Vector3(2f, 5f, 0f);
 			GameObject goWaves = coParts.Waves;

@@ -123,11 +123,14 @@ namespace Host
 			coEnergy._ShieldLevels = new ShipEquipment_EnergyShield.EnergyShieldLevel[] { coLevel, coLevel };
 			coPlayer._EnergyShieldPrefab = goEnergy;
 			// The panel beside the ship (its health, the laser's energy bar, a line to the ship): a child of the ship
-			// that leaves it when it wakes.
-			ShipPanel coShipPanel = Kit.Part<ShipPanel>(goShip, "ShipPanel");
-			coShipPanel._LaserEnergyBar = Kit.Part<MeshFilter>(coShipPanel.gameObject, "LaserEnergyBar").gameObject.AddComponent<IDT_MeshQuad>();
-			coShipPanel._LineToShip = Kit.Part<MeshFilter>(coShipPanel.gameObject, "LineToShip").gameObject.AddComponent<GUILineRenderer>();
-			Kit.Parts(coShipPanel, coShipPanel.gameObject, 1, 4);
+			// that leaves it when it wakes; the player's ship only.
+			if (tPlayer != typeof(PlayerCoop))
+			{
+				ShipPanel coShipPanel = Kit.Part<ShipPanel>(goShip, "ShipPanel");
+				coShipPanel._LaserEnergyBar = Kit.Part<MeshFilter>(coShipPanel.gameObject, "LaserEnergyBar").gameObject.AddComponent<IDT_MeshQuad>();
+				coShipPanel._LineToShip = Kit.Part<MeshFilter>(coShipPanel.gameObject, "LineToShip").gameObject.AddComponent<GUILineRenderer>();
+				Kit.Parts(coShipPanel, coShipPanel.gameObject, 1, 4);
+			}
 			coPlayer.MalfunctionFX = Kit.Child(goShip, "MalfunctionFX");
 			coPlayer.MalfunctionFX.SetActive(false);
 
