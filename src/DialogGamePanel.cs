@@ -1458,8 +1458,8 @@ public class			DialogGamePanel
 	}
 
 	/// <summary>
-	/// The panel shows for the stage. The Init*Slots methods only touch the selected set, so the loop
-	/// briefly selects each set to fill all of them. Selection is then reset to 0.
+	/// The Init*Slots methods only touch the selected set, so the loop briefly selects each set to
+	/// fill all of them. Selection is then reset to 0.
 	/// </summary>
 	void				EvBtnStartStagePressed()
 	{
