@@ -25,15 +25,6 @@ public class ProgressMoneyJobsTests
 		}
 	}
 
-	// The store (Google Play billing) answers: only a test raises its events.
-	static void StoreAnswers(string strEvent, params object[] vArgs)
-	{
-		FieldInfo coField = typeof(GoogleIABManager).GetField(strEvent, BindingFlags.Static | BindingFlags.NonPublic);
-		Delegate coHandlers = (Delegate)coField.GetValue(null);
-		if (coHandlers != null)
-			coHandlers.DynamicInvoke(vArgs);
-	}
-
 	static GooglePurchase Purchase(string strProduct)
 	{
 		GooglePurchase coPurchase = new GooglePurchase();
@@ -70,7 +61,7 @@ public class ProgressMoneyJobsTests
 			Assert.True(coShop._SlotAdsRemoval._RootActive.activeSelf);
 
 			// The store pays for it: ads go, the slot shows as owned.
-			StoreAnswers("purchaseSucceededEvent", Purchase("removeads"));
+			GameRun.Raise(typeof(GoogleIABManager), "purchaseSucceededEvent", Purchase("removeads"));
 			Assert.True(BillingManager.IAPRemoveAds);
 			Assert.False(IDAdsManager.AdsEnabled);
 			Assert.False(coShop._SlotAdsRemoval._RootActive.activeSelf);
@@ -108,10 +99,10 @@ public class ProgressMoneyJobsTests
 			Assert.True(Dialog<DialogUpgradeShop>("DialogUpgradeShop").Visible);
 
 			// Paid: a consumable is granted only once the store has consumed it.
-			StoreAnswers("purchaseSucceededEvent", Purchase("stars.pack1"));
+			GameRun.Raise(typeof(GoogleIABManager), "purchaseSucceededEvent", Purchase("stars.pack1"));
 			play.Frames(2);
 			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
-			StoreAnswers("consumePurchaseSucceededEvent", Purchase("stars.pack1"));
+			GameRun.Raise(typeof(GoogleIABManager), "consumePurchaseSucceededEvent", Purchase("stars.pack1"));
 			Assert.Equal(nStars + 5000, SaveGame.CurrentNumCollectedStars);
 		}
 	}
@@ -133,8 +124,8 @@ public class ProgressMoneyJobsTests
 			{
 				// The store's inventory lists what the player owns (and a product the game does not sell).
 				List<GooglePurchase> vOwned = new List<GooglePurchase> { Purchase("hangar.upgrade"), Purchase("gold.bars") };
-				StoreAnswers("queryInventorySucceededEvent", vOwned, new List<GoogleSkuInfo>());
-				StoreAnswers("queryInventorySucceededEvent", vOwned, new List<GoogleSkuInfo>());
+				GameRun.Raise(typeof(GoogleIABManager), "queryInventorySucceededEvent", vOwned, new List<GoogleSkuInfo>());
+				GameRun.Raise(typeof(GoogleIABManager), "queryInventorySucceededEvent", vOwned, new List<GoogleSkuInfo>());
 			}
 			finally
 			{
