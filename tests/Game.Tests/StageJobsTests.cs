@@ -21,7 +21,6 @@ public class StageJobsTests
 	{
 		TestGame.NewRun();
 		TestGame.Restart(typeof(SaveGame));
-		FreshStatics();
 		PluginSettings.Reset();
 		Host.Kit.Reset();
 		SaveGame.IsIntroPlayed = true;
@@ -64,42 +63,6 @@ public class StageJobsTests
 		Buttons.Press(coEquipDialog, "BtnClose");
 		Frames(75);
 		return Stage.singleton;
-	}
-
-	// The static values of the classes a stage reads (control type, gamepad state...), as the first test saw
-	// them: a new run starts from them again. A static constructor can't be run twice, so they are kept.
-	static readonly Type[] STATIC_CLASSES = { typeof(GameSettings), typeof(GameInput) };
-	static readonly Dictionary<System.Reflection.FieldInfo, object> s_vStatics = new Dictionary<System.Reflection.FieldInfo, object>();
-
-	static StageJobsTests()
-	{
-		foreach (Type tClass in STATIC_CLASSES)
-		{
-			foreach (System.Reflection.FieldInfo coField in StaticValues(tClass))
-			{
-				s_vStatics[coField] = coField.GetValue(null);
-			}
-		}
-	}
-
-	// Static fields that hold values (not events, not fixed tables).
-	static IEnumerable<System.Reflection.FieldInfo> StaticValues(Type tClass)
-	{
-		foreach (System.Reflection.FieldInfo coField in tClass.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-		{
-			if (!coField.IsInitOnly && !coField.IsLiteral && coField.FieldType.IsValueType)
-			{
-				yield return coField;
-			}
-		}
-	}
-
-	static void FreshStatics()
-	{
-		foreach (KeyValuePair<System.Reflection.FieldInfo, object> coEntry in s_vStatics)
-		{
-			coEntry.Key.SetValue(null, coEntry.Value);
-		}
 	}
 
 	internal static void Frames(int n)
