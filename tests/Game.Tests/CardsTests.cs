@@ -24,7 +24,7 @@ public class CardsTests
 		int nMax = Hangar.singleton.MaxNumPlanesInHangar;
 
 		// The stage's card wave, shot down, leaves a card where its last unit fell; the ship flies into it.
-		Assert.True(StageJobsTests.Until(() => CardsManager.singleton.IsCardCollected, 900));
+		Assert.True(GameRun.Until(() => CardsManager.singleton.IsCardCollected, 900));
 		// One card a stage: another card wave's end leaves none.
 		BonusManager.singleton.putBonus(eBonusType.Card, Player.singleton.Position + new Vector3(0f, 0f, 3f));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<BonusCard>());
@@ -35,12 +35,12 @@ public class CardsTests
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
 		{
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 		}
 		Assert.True(coStage.isGameCompleted());
-		StageJobsTests.Frames(10);
+		GameRun.Frames(10);
 		Assert.False(coPanel._BtnNext.Enabled);
-		StageJobsTests.Frames(120);
+		GameRun.Frames(120);
 		Assert.True(coPanel._BtnNext.Enabled);
 		CollectedCardRotator coShown = UnityEngine.Object.FindObjectOfType<CollectedCardRotator>();
 		Assert.NotNull(coShown);
@@ -51,10 +51,10 @@ public class CardsTests
 
 		// In another game, the ship shot down with the card: the card drops again where the ship was.
 		coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard2"), null);
-		Assert.True(StageJobsTests.Until(() => CardsManager.singleton.IsCardCollected, 900));
+		Assert.True(GameRun.Until(() => CardsManager.singleton.IsCardCollected, 900));
 		coStage.Lifes = 2;
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
-		StageJobsTests.Frames(5);
+		GameRun.Frames(5);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<BonusCard>());
 	}
 
@@ -84,7 +84,7 @@ public class CardsTests
 		using (GameRun run = new GameRun())
 		{
 			run.Selector();
-			run.Frames(5);
+			GameRun.Frames(5);
 			CardsManager coCards = CardsManager.singleton;
 
 			// Stage 3 not passed: no card, and games are not counted.
@@ -125,11 +125,11 @@ public class CardsTests
 			PlayerPrefsWrapper.SetIntSecure("CCard1", 1);
 			PlayerPrefsWrapper.SetIntSecure("CCard5", 2);
 			DialogSelectStage coSelect = run.Selector();
-			run.Frames(5);
+			GameRun.Frames(5);
 			Assert.True(coSelect._BtnBestiary.Visible);
 			Buttons.Press(coSelect, "BtnBestiary");
-			Assert.True(run.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
-			run.Frames(5);
+			Assert.True(GameRun.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
+			GameRun.Frames(5);
 
 			BestiaryCard[] vCards = UnityEngine.Object.FindObjectsOfType<BestiaryCard>();
 			Assert.Equal(24, vCards.Length);
@@ -153,13 +153,13 @@ public class CardsTests
 		using (GameRun run = new GameRun())
 		{
 			DialogSelectStage coSelect = run.Selector();
-			run.Frames(5);
+			GameRun.Frames(5);
 			SaveGame.UpgradeLevelLaserEnergy = 0;
 			SaveGame.CurrentNumCollectedStars = 1000;
 			Promocje.singleton.DiscountAll = true;
 			Buttons.Press(coSelect, "BtnSHOP");
 			DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
-			Assert.True(run.Until(() => coShop.Visible));
+			Assert.True(GameRun.Until(() => coShop.Visible));
 			ShopSlot coLaser = Array.Find(coShop._Slots, s => s._UpgradeName == "Laser");
 
 			coLaser.AddExtraPoint(1000);
@@ -199,7 +199,7 @@ public class CardsTests
 	{
 		using (GameRun run = new GameRun(true, d => d.SetFile(GameServer.Server.AdsConfigFilePath, TWO_NETWORKS_CONFIG)))
 		{
-			Assert.True(run.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
+			Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
 		}
 		using (GameRun run = new GameRun(false))
 		{

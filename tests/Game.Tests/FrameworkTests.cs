@@ -8,9 +8,9 @@ public class DialogTouchTests
 	static void Tap(GameRun run, Vector3 vScreen)
 	{
 		Input.SetMouse(vScreen, true);
-		run.Frames(1);
+		GameRun.Frames(1);
 		Input.SetMouse(vScreen, false);
-		run.Frames(1);
+		GameRun.Frames(1);
 	}
 
 	[Fact]
@@ -24,7 +24,7 @@ public class DialogTouchTests
 			int nMainMenu = 0;
 			DialogSelectStage.EventBtnMainMenuPressed += () => nMainMenu++;
 			DialogSelectStage coSelector = run.Selector();
-			Assert.True(run.Until(() => !FadeScreen.singleton.Visible && coSelector.IsActive));
+			Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible && coSelector.IsActive));
 			// The selector scene's ship woke and locked input (Player.Awake); its fly-in opens it again.
 			GameInput.IsActive = true;
 			// The scene's layout: the options button apart from the others, in front of the GUI camera.

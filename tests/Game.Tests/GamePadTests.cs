@@ -11,17 +11,17 @@ public class GamePadTests
 	static void Key(GameRun run, KeyCode eKey)
 	{
 		Input.SetKey(eKey, true);
-		run.Frames(1);
+		GameRun.Frames(1);
 		Input.SetKey(eKey, false);
-		run.Frames(1);
+		GameRun.Frames(1);
 	}
 
 	static void Key(KeyCode eKey)
 	{
 		Input.SetKey(eKey, true);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Input.SetKey(eKey, false);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 	}
 
 	// The pad's buttons in its key map.
@@ -51,8 +51,8 @@ public class GamePadTests
 		SaveGame.CurrentNumCollectedStars = 15;
 		DialogSelectStage coSelect = run.Selector();
 		// The map's intro has played (the navigation buttons are the last of it).
-		Assert.True(run.Until(() => !FadeScreen.singleton.Visible && coSelect._NavigationButtons.Visible));
-		run.Frames(5);
+		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible && coSelect._NavigationButtons.Visible));
+		GameRun.Frames(5);
 		return coSelect;
 	}
 
@@ -76,8 +76,8 @@ public class GamePadTests
 			Assert.Equal(nPlanes - 1, Hangar.singleton.NumPlanesInHangar);
 
 			TDialog coEquip = Dialog("DialogEquipShip");
-			Assert.True(run.Until(() => coEquip.Visible, 600));
-			run.Frames(30);
+			Assert.True(GameRun.Until(() => coEquip.Visible, 600));
+			GameRun.Frames(30);
 			Assert.Equal("BtnClose", Focus(coEquip).name);
 			Key(run, PAD_Y);
 			Assert.Equal(1, SaveGame.CollectedNumLaser);
@@ -88,7 +88,7 @@ public class GamePadTests
 			Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 
 			Key(run, KeyCode.Return);
-			Assert.True(run.Until(() => Player.singleton.IsFlying, 300));
+			Assert.True(GameRun.Until(() => Player.singleton.IsFlying, 300));
 			Assert.True(Stage.singleton.isStarted());
 			Assert.False(coEquip.Visible);
 		}
@@ -105,11 +105,11 @@ public class GamePadTests
 		Assert.True(coGun.enabled);
 
 		Input.SetKey(PAD_A, true);
-		StageJobsTests.Frames(2);
+		GameRun.Frames(2);
 		Assert.True(GameInput.GamePadActive);
 		Assert.True(coGun.enabled);
 		Input.SetKey(PAD_A, false);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Assert.False(coGun.enabled);
 
 		Key(PAD_B);
@@ -117,17 +117,17 @@ public class GamePadTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 
 		Input.SetKey(PAD_L1, true);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Assert.Equal(0.75f, GameCamera.singleton.ScrollSpeedUp);
 		Input.SetKey(PAD_L1, false);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Assert.Equal(0f, GameCamera.singleton.ScrollSpeedUp);
 
 		// Pause: the menu's focus starts on resume.
 		Key(PAD_START);
 		TDialog coPause = Dialog("DialogQuitGame");
 		Assert.True(coPause.Visible);
-		StageJobsTests.Frames(30);
+		GameRun.Frames(30);
 		Assert.Equal("BtnResume", Focus(coPause).name);
 		Key(KeyCode.DownArrow);
 		Assert.Equal("BtnRestart", Focus(coPause).name);
@@ -141,15 +141,15 @@ public class GamePadTests
 		try
 		{
 			Key(PAD_A);
-			StageJobsTests.Frames(60);
+			GameRun.Frames(60);
 			Assert.Equal(1, nResumed);
 			Assert.False(coPause.Visible);
 			Input.SetKey(PAD_A, true);
-			StageJobsTests.Frames(2);
+			GameRun.Frames(2);
 			Assert.Equal(1, nResumed);
 			Assert.True(coGun.enabled);
 			Input.SetKey(PAD_A, false);
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 		}
 		finally
 		{
@@ -170,15 +170,15 @@ public class GamePadTests
 		Assert.Equal(GameSettings.EControlType.JOYSTICK, GameSettings.ControlType);
 		float fX = coShip.localPosition.x;
 		Input.SetAxis("Horizontal", -1f);
-		StageJobsTests.Frames(20);
+		GameRun.Frames(20);
 		Input.SetAxis("Horizontal", 0f);
 		Assert.True(coShip.localPosition.x < fX - 0.5f, "stick left: " + fX + " -> " + coShip.localPosition.x);
 
 		fX = coShip.localPosition.x;
 		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
-		StageJobsTests.Frames(30);
+		GameRun.Frames(30);
 		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Ended));
-		StageJobsTests.Frames(2);
+		GameRun.Frames(2);
 		Assert.Equal(GameSettings.EControlType.TOUCH, GameSettings.ControlType);
 		Assert.True(coShip.localPosition.x > fX + 1f, "finger right: " + fX + " -> " + coShip.localPosition.x);
 	}
@@ -193,26 +193,26 @@ public class GamePadTests
 			DialogSelectStage coSelect = Selector(run);
 			Buttons.Press(coSelect, "BtnCoopGO");
 			TDialog coEquip = Dialog("DialogEquipShip");
-			Assert.True(run.Until(() => coEquip.Visible, 600));
-			run.Frames(30);
+			Assert.True(GameRun.Until(() => coEquip.Visible, 600));
+			GameRun.Frames(30);
 			Buttons.Press(coEquip, "BtnClose");
 			Player coSecond = Player.secondPlayer;
 			Assert.True(coSecond is PlayerCoop);
-			Assert.True(run.Until(() => Player.singleton.IsFlying && coSecond.IsFlying, 300), "both ships fly");
+			Assert.True(GameRun.Until(() => Player.singleton.IsFlying && coSecond.IsFlying, 300), "both ships fly");
 
 			Weapon coGun = coSecond.GetWeaponOfType(eWeaponType.SingleShot);
 			Weapon coFirstGun = Player.singleton.GetWeaponOfType(eWeaponType.SingleShot);
 			Input.SetKey(KeyCode.Joystick2Button2, true);
-			run.Frames(2);
+			GameRun.Frames(2);
 			Assert.True(coGun.enabled);
 			Assert.False(coFirstGun.enabled);
 			Input.SetKey(KeyCode.Joystick2Button2, false);
-			run.Frames(1);
+			GameRun.Frames(1);
 			Assert.False(coGun.enabled);
 
 			float fX = coSecond.transform.localPosition.x, fFirstX = Player.singleton.transform.localPosition.x;
 			Input.SetAxis("Horizontal2", -1f);
-			run.Frames(20);
+			GameRun.Frames(20);
 			Input.SetAxis("Horizontal2", 0f);
 			Assert.True(coSecond.transform.localPosition.x < fX - 0.5f, "pad 2 stick left: " + fX + " -> " + coSecond.transform.localPosition.x);
 			Assert.Equal(fFirstX, Player.singleton.transform.localPosition.x, 2);
@@ -267,7 +267,7 @@ public class GamePadTests
 			int nPressed = 0;
 			coStart.EventTouchDown += bPerformed => nPressed += bPerformed ? 1 : 0;
 			TSingleton<DialogManager>.singleton.ShowDialog("DialogPadMenu");
-			run.Frames(2);
+			GameRun.Frames(2);
 
 			Key(run, PAD_A);
 			Assert.Equal(0, nPressed);

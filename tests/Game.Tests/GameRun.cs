@@ -29,7 +29,7 @@ class GameRun : IDisposable
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
 	}
 
-	public void Frames(int n)
+	public static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++)
 		{
@@ -39,7 +39,7 @@ class GameRun : IDisposable
 	}
 
 	// Frames until the condition holds (at most nMax).
-	public bool Until(Func<bool> bDone, int nMax = 3000)
+	public static bool Until(Func<bool> bDone, int nMax = 3000)
 	{
 		for (int i = 0; i < nMax; i++)
 		{

@@ -58,7 +58,7 @@ public class OnlineJobs2Tests
 			PanelPurchaseAvatarConfirm coPanel = coAvatars._PanelConfirm;
 
 			OnlineJobsTests.Tap(coLocked);
-			Assert.True(run.Until(() => coPanel.gameObject.activeSelf, 300), "confirm panel");
+			Assert.True(GameRun.Until(() => coPanel.gameObject.activeSelf, 300), "confirm panel");
 			Assert.True(coPanel._RootNotAvailable.activeSelf);
 			Assert.False(coPanel._RootAvailable.activeSelf);
 			Assert.Equal("500", coPanel._PriceNotAvailable.text);
@@ -67,11 +67,11 @@ public class OnlineJobs2Tests
 			Assert.Equal(499, SaveGame.CurrentNumCollectedStars);
 			Assert.False(coLocked.IsUnlocked);
 			coAvatars.EvGamePadGUIButtonSelected(coPanel._BtnNo);
-			Assert.True(run.Until(() => !coPanel.gameObject.activeSelf, 300), "panel closed");
+			Assert.True(GameRun.Until(() => !coPanel.gameObject.activeSelf, 300), "panel closed");
 
 			SaveGame.CurrentNumCollectedStars = 800;
 			OnlineJobsTests.Tap(coLocked);
-			Assert.True(run.Until(() => coPanel.gameObject.activeSelf, 300), "confirm panel");
+			Assert.True(GameRun.Until(() => coPanel.gameObject.activeSelf, 300), "confirm panel");
 			Assert.True(coPanel._RootAvailable.activeSelf);
 			Assert.Equal("500", coPanel._PriceAvailable.text);
 			Assert.Equal("800", coPanel._CurrentNumStars.text);
@@ -81,7 +81,7 @@ public class OnlineJobs2Tests
 			Assert.True(coLocked.IsUnlocked);
 			Assert.True(coLocked.IsSelected);
 			coAvatars.EvGamePadGUIButtonSelected(coAvatars._BtnSelect);
-			Assert.True(run.Until(() => TSingleton<IDServiceGameCenter>.singleton.PlayerAvatarId == 4, 600), "avatar 4 taken");
+			Assert.True(GameRun.Until(() => TSingleton<IDServiceGameCenter>.singleton.PlayerAvatarId == 4, 600), "avatar 4 taken");
 		}
 		using (Play run = new Play(false))
 		{
@@ -104,16 +104,16 @@ public class OnlineJobs2Tests
 		{
 			run.Selector();
 			DialogNewVersion coNotice = null;
-			Assert.True(run.Until(() => (coNotice = Notice()) != null, 300), "notice shown");
+			Assert.True(GameRun.Until(() => (coNotice = Notice()) != null, 300), "notice shown");
 			Assert.Equal("Big update", coNotice._TextNews.text);
 			Buttons.Press(coNotice, "BtnOk");
-			run.Frames(30);
+			GameRun.Frames(30);
 			Assert.Null(Notice());
 		}
 		using (Play run = new Play(false, NewVersionOnServer))
 		{
 			run.Selector();
-			run.Frames(120);
+			GameRun.Frames(120);
 			Assert.True(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
 			Assert.Null(Notice());
 		}
@@ -133,11 +133,11 @@ public class OnlineJobs2Tests
 			PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 2);
 			DialogSelectStage.AskForReviewActivated = 2;
 			DialogSelectStage coSelect = null;
-			string strLog = OnlineJobsTests.LogOf(() => { coSelect = run.Selector(); run.Frames(300); });
+			string strLog = OnlineJobsTests.LogOf(() => { coSelect = run.Selector(); GameRun.Frames(300); });
 			Assert.Contains("EtceteraAndroid: review prompt", strLog);
 			Assert.Equal(1, DialogSelectStage.AskForReviewActivated);
 
-			strLog = OnlineJobsTests.LogOf(() => { coSelect.AskForReview(); run.Frames(60); });
+			strLog = OnlineJobsTests.LogOf(() => { coSelect.AskForReview(); GameRun.Frames(60); });
 			Assert.DoesNotContain("review prompt", strLog);
 		}
 	}

@@ -23,8 +23,8 @@ public class OnlineJobsTests : IDisposable
 	void Restart()
 	{
 		Begin(false, PluginSignInResult.Succeed);
-		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
-		Frames(30);
+		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		GameRun.Frames(30);
 	}
 
 	void Begin(bool bServer, PluginSignInResult eSignIn, string strScene = Host.Scenes.FIRST_SCENE)
@@ -61,26 +61,6 @@ public class OnlineJobsTests : IDisposable
 		}
 	}
 
-	// Frames until bDone says so (false if it never does within nMax frames).
-	static bool Until(Func<bool> bDone, int nMax = 600)
-	{
-		for (int i = 0; i < nMax; i++)
-		{
-			if (bDone())
-			{
-				return true;
-			}
-			EngineLoop.Step();
-			Host.Kit.Tick();
-		}
-		return bDone();
-	}
-
-	static void Frames(int n)
-	{
-		Until(() => false, n);
-	}
-
 	static IDServiceGameCenter Service
 	{
 		get { return TSingleton<IDServiceGameCenter>.singleton; }
@@ -90,15 +70,15 @@ public class OnlineJobsTests : IDisposable
 	void StartLoggedIn()
 	{
 		Start();
-		Assert.True(Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
+		Assert.True(GameRun.Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
 	}
 
 	// Started and played on to the stage selector (a first run goes through the intro).
 	void StartToSelector(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
 	{
 		Start(bServer, eSignIn);
-		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
-		Frames(30);
+		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		GameRun.Frames(30);
 	}
 
 	// A dialog of the scene by its class.
@@ -122,17 +102,17 @@ public class OnlineJobsTests : IDisposable
 	public void Server_ConfigScoresAndCounters_LandInTheGame()
 	{
 		Start();
-		Assert.True(Until(() => NetConfig.IDLeaderboards && NetConfig.Counters && NetConfig.Statistics), "config flags from get_config_android");
+		Assert.True(GameRun.Until(() => NetConfig.IDLeaderboards && NetConfig.Counters && NetConfig.Statistics, 600), "config flags from get_config_android");
 		Assert.Equal("US", NetConfig.region);
 
-		Assert.True(Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
+		Assert.True(GameRun.Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
 		string strMe = Service.PlayerId;
 		List<IDServiceFriendData> vRead = null;
 		IDServiceGameCenter.EventRetrievePlayersScoreSuccess += (strLid, vScores) => { if (strLid == "Board_S1") vRead = vScores; };
 		Service.ReportScore("Board_S1", 250);
-		Assert.True(Until(() => m_Server.Data.GetScore("Board_S1", strMe) == 250), "score stored");
+		Assert.True(GameRun.Until(() => m_Server.Data.GetScore("Board_S1", strMe) == 250, 600), "score stored");
 		Service.RetrievePlayersScore("Board_S1", new string[] { strMe });
-		Assert.True(Until(() => vRead != null), "friends' board read back");
+		Assert.True(GameRun.Until(() => vRead != null, 600), "friends' board read back");
 		Assert.Single(vRead);
 		Assert.Equal(strMe, vRead[0].Id);
 		Assert.Equal(250, vRead[0].Value);
@@ -140,9 +120,9 @@ public class OnlineJobsTests : IDisposable
 
 		HerokuStatistics.CounterInc("counter:poll_level6");
 		HerokuStatistics.CounterInc("counter:poll_level6");
-		Assert.True(Until(() => m_Server.Data.GetCounter("counter:poll_level6") == 2), "counter incremented");
+		Assert.True(GameRun.Until(() => m_Server.Data.GetCounter("counter:poll_level6") == 2, 600), "counter incremented");
 		HerokuStatistics.singleton.CountersGet();
-		Assert.True(Until(() => PlayerPrefsWrapper.GetString("poll_level6", "") == "2"), "counter read back into prefs");
+		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetString("poll_level6", "") == "2", 600), "counter read back into prefs");
 	}
 
 	// ---------------------------------------------------------------- J25 platform game service
@@ -174,24 +154,24 @@ public class OnlineJobsTests : IDisposable
 		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 4321);
 		coPlatform.ReportScore(GlobalGameData.GlobalHiScore, "GlobalHS", true);
 		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
-		Assert.True(Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321), "game board");
+		Assert.True(GameRun.Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321, 600), "game board");
 
 		// The selector's social button opens the friends' board: the player's row with the score.
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileGameCenter coBoard = null;
-		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0), "board shown");
+		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0, 600), "board shown");
 		GUIFriend coRow = Rows(coBoard)[0];
 		Assert.Equal(strMe, coRow.FriendID);
 		Assert.Equal("000 004 321", coRow._FriendScore.text);
 
 		// Sign out from the board's switch: the platform and the game's account are out.
 		Buttons.Press(coBoard, "BtnLogOutG+");
-		Assert.True(Until(() => !Service.IsLoggedIn, 60), "logged out");
+		Assert.True(GameRun.Until(() => !Service.IsLoggedIn, 60), "logged out");
 		Assert.False(coPlatform.PlatformIsLoggedIn);
 
 		// Sign in again: the server knows the platform id, so the same account comes back.
 		Buttons.Press(coBoard, "BtnLogInG+");
-		Assert.True(Until(() => Service.IsLoggedIn, 300), "logged in again");
+		Assert.True(GameRun.Until(() => Service.IsLoggedIn, 300), "logged in again");
 		Assert.Equal(strMe, Service.PlayerId);
 	}
 
@@ -203,18 +183,18 @@ public class OnlineJobsTests : IDisposable
 	public void J25_SignInFailedOrCancelled_LogInDialogSignsInLater(PluginSignInResult eResult)
 	{
 		StartToSelector(true, eResult);
-		Frames(30);
+		GameRun.Frames(30);
 		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 		Assert.False(Service.IsLoggedIn);
 		Assert.DoesNotContain("POST /create_idid", m_Server.Requests);
 
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileRetrieveIDId coLogIn = null;
-		Assert.True(Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible), "log-in dialog");
+		Assert.True(GameRun.Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible, 600), "log-in dialog");
 
 		PluginSettings.SignInResult = PluginSignInResult.Succeed;
 		Buttons.Press(coLogIn, "BtnLogInToGC");
-		Assert.True(Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null), "signed in, board shown");
+		Assert.True(GameRun.Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null, 600), "signed in, board shown");
 	}
 
 	// With the server down the platform signs in but the game's own log-in ends failed, not hanging.
@@ -265,11 +245,11 @@ public class OnlineJobsTests : IDisposable
 	{
 		DialogMobileGameCenter coBoard = null;
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
-		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null), "board");
+		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null, 600), "board");
 		Buttons.Press(coBoard, "BtnInvite");
 		DialogMobileAddFriend coAdd = null;
-		Assert.True(Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends), "add-friend dialog");
-		Frames(5);
+		Assert.True(GameRun.Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends, 600), "add-friend dialog");
+		GameRun.Frames(5);
 		return coAdd;
 	}
 
@@ -287,9 +267,9 @@ public class OnlineJobsTests : IDisposable
 
 		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
 		Buttons.Press(coAdd, "Btn_Facebook");
-		Assert.True(Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn), "Facebook session");
-		Assert.True(Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId), "account linked");
-		Assert.True(Until(() => Suggested().Count == 1), "friend suggested");
+		Assert.True(GameRun.Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn, 600), "Facebook session");
+		Assert.True(GameRun.Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId, 600), "account linked");
+		Assert.True(GameRun.Until(() => Suggested().Count == 1, 600), "friend suggested");
 		SuggestedFriendScrollSlot coSlot = Suggested()[0];
 		Assert.Equal("BOB SMITH", coSlot._NotAddedFacebookAlias.text);
 		Assert.Equal("BOB", coSlot._NotAddedFacebookPlatformAlias.text);
@@ -300,7 +280,7 @@ public class OnlineJobsTests : IDisposable
 		Buttons.Press(coAdd, "BtnBack");
 		Assert.True(Service.ContainAppFriend(strBob));
 		DialogMobileGameCenter coBoard = null;
-		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2), "board with the friend");
+		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2, 600), "board with the friend");
 		GUIFriend coRow = Rows(coBoard).Find(co => co.FriendID == strBob);
 		Assert.Equal("000 000 700", coRow._FriendScore.text);
 		Assert.Equal("BOB", coRow._FriendName.text);
@@ -317,8 +297,8 @@ public class OnlineJobsTests : IDisposable
 		PluginSettings.SignInResult = PluginSignInResult.Cancel;
 		Buttons.Press(coAdd, "Btn_Facebook");
 		Buttons.Press(coAdd, "Btn_Facebook");
-		Assert.True(Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
-		Frames(30);
+		Assert.True(GameRun.Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
+		GameRun.Frames(30);
 		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
 		Assert.DoesNotContain("POST /registerfb_idid", m_Server.Requests);
 		Assert.Empty(Suggested());
@@ -331,9 +311,9 @@ public class OnlineJobsTests : IDisposable
 	{
 		Buttons.Press(coAdd, "BtnAlias");
 		TouchScreenKeyboard.last.text = strCode;
-		Frames(2);
+		GameRun.Frames(2);
 		TouchScreenKeyboard.last.done = true;
-		Frames(2);
+		GameRun.Frames(2);
 	}
 
 	[Fact]
@@ -345,13 +325,13 @@ public class OnlineJobsTests : IDisposable
 
 		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum(strCarol));
-		Assert.True(Until(() => coAdd._TxtFriendNameSuccess.text == "Carol"), "code found");
+		Assert.True(GameRun.Until(() => coAdd._TxtFriendNameSuccess.text == "Carol", 600), "code found");
 		Buttons.Press(coAdd, "BtnAdd");
 		Assert.True(Service.ContainAppFriend(strCarol));
 
 		// The friends list is kept: after a restart she is there with her id, alias and avatar.
 		Restart();
-		Assert.True(Until(() => Service.IsLoggedIn, 300));
+		Assert.True(GameRun.Until(() => Service.IsLoggedIn, 300));
 		IDServiceFriendData coCarol = Service.GetAppFriend(strCarol);
 		Assert.NotNull(coCarol);
 		Assert.Equal(strCarol, coCarol.Id);
@@ -361,7 +341,7 @@ public class OnlineJobsTests : IDisposable
 		// Removed (the row's delete button), she is gone after another restart too.
 		Service.RemoveAppFriend(strCarol);
 		Restart();
-		Assert.True(Until(() => Service.IsLoggedIn, 300));
+		Assert.True(GameRun.Until(() => Service.IsLoggedIn, 300));
 		Assert.False(Service.ContainAppFriend(strCarol));
 	}
 
@@ -375,13 +355,13 @@ public class OnlineJobsTests : IDisposable
 		string strCode = Service.GetIDWithChecksum(strCarol);
 		string strWrong = ((strCode[0] - '0' + 1) % 10).ToString() + strCode.Substring(1);
 		TypeFriendCode(coAdd, strWrong);
-		Frames(30);
+		GameRun.Frames(30);
 		Assert.True(coAdd._TxtFriendNotFound.activeSelf);
 		Assert.DoesNotContain("POST /find_user_by_idid", m_Server.Requests);
 
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
-		Assert.True(Until(() => m_Server.Requests.Contains("POST /find_user_by_idid")));
-		Frames(30);
+		Assert.True(GameRun.Until(() => m_Server.Requests.Contains("POST /find_user_by_idid"), 600));
+		GameRun.Frames(30);
 		Buttons.Press(coAdd, "BtnAdd");
 		Assert.False(Service.ContainAppFriend("77"));
 		Assert.Single(Service.GetAppFriends());
@@ -398,12 +378,12 @@ public class OnlineJobsTests : IDisposable
 		Service.AddAppFriend(strCarol, "Carol", 2);
 
 		Restart();
-		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strCarol, -1) == 1000, 300), "friend's stars read");
+		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strCarol, -1) == 1000, 300), "friend's stars read");
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0));
 
 		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"500\"}" } }));
 		Restart();
-		Assert.True(Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
+		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
 	}
 
 	// After a stage the friends to beat are listed by score; a real friend's stars to harvest show on the
@@ -421,38 +401,38 @@ public class OnlineJobsTests : IDisposable
 		// A player past the upgrade shop's tutorial (no harvesting before it), at a later start.
 		SaveGame.ShowTutorial = (int)TutorialMode.Normal;
 		Restart();
-		Assert.True(Until(() => Service.IsLoggedIn && Service.GetAppFriend(strCarol).IsRealFriend, 300), "a real friend");
+		Assert.True(GameRun.Until(() => Service.IsLoggedIn && Service.GetAppFriend(strCarol).IsRealFriend, 300), "a real friend");
 		int nStars = SaveGame.CurrentNumCollectedStars;
 
 		// A stage: started from the selector, the ship lost, its summary; the summary's next dialog.
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGO");
 		TDialog coEquip = null;
-		Assert.True(Until(() => (coEquip = Shown<DialogEquipShip>()) != null), "equipment");
-		Frames(30);
+		Assert.True(GameRun.Until(() => (coEquip = Shown<DialogEquipShip>()) != null, 600), "equipment");
+		GameRun.Frames(30);
 		Buttons.Press(coEquip, "BtnClose");
-		Assert.True(Until(() => Player.singleton != null && Player.singleton.IsFlying), "flying");
-		Frames(30);
+		Assert.True(GameRun.Until(() => Player.singleton != null && Player.singleton.IsFlying, 600), "flying");
+		GameRun.Frames(30);
 		Stage.singleton.Lifes = 1;
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
 		DialogGamePanel coPanel = Dialog<DialogGamePanel>();
-		Assert.True(Until(() => coPanel._BtnNext.gameObject.activeInHierarchy), "stage over");
+		Assert.True(GameRun.Until(() => coPanel._BtnNext.gameObject.activeInHierarchy, 600), "stage over");
 		Buttons.Press(coPanel, "BtnCollect");
 		DialogStageSummary coSummary = null;
-		Assert.True(Until(() => (coSummary = Shown<DialogStageSummary>()) != null), "summary");
-		Frames(300);
+		Assert.True(GameRun.Until(() => (coSummary = Shown<DialogStageSummary>()) != null, 600), "summary");
+		GameRun.Frames(300);
 		Buttons.Press(coSummary, "BtnNext");
 		DialogMobileStageFriendsToBeat coToBeat = null;
-		Assert.True(Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null), "friends to beat");
-		Assert.True(Until(() => Rows(coToBeat).Count == 2, 600), "friends listed: " + Rows(coToBeat).Count);
+		Assert.True(GameRun.Until(() => (coToBeat = Shown<DialogMobileStageFriendsToBeat>()) != null, 600), "friends to beat");
+		Assert.True(GameRun.Until(() => Rows(coToBeat).Count == 2, 600), "friends listed: " + Rows(coToBeat).Count);
 		List<GUIFriend> vRows = Rows(coToBeat);
 		vRows.Sort((a, b) => a._FriendIndex.text.CompareTo(b._FriendIndex.text));
 		Assert.Equal(strCarol, vRows[0].FriendID);
 		Assert.Equal(Service.PlayerId, vRows[1].FriendID);
 		GUIFriend coCarol = vRows[0];
-		Assert.True(Until(() => coCarol.HasStarsToHarvest, 300), "stars to harvest shown");
+		Assert.True(GameRun.Until(() => coCarol.HasStarsToHarvest, 300), "stars to harvest shown");
 
 		// The row's harvest button, among the dialog's buttons by the row's number.
-		Assert.True(Until(() => coToBeat.GetDialogComponent("0") == coCarol._HarvestButton, 300), "harvest button");
+		Assert.True(GameRun.Until(() => coToBeat.GetDialogComponent("0") == coCarol._HarvestButton, 300), "harvest button");
 		Buttons.Press(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
@@ -472,13 +452,13 @@ public class OnlineJobsTests : IDisposable
 	{
 		Start();
 		m_Server.Data.TournamentBoard = "Cup_T1";
-		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
-		Frames(30);
+		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
+		GameRun.Frames(30);
 		Assert.True(Cup.IsReady);
 		Assert.Equal("Cup_T1", Cup.LeaderboardID());
 		TimeSpan tLeft = Cup.getTimeSpan();
 		Assert.InRange(tLeft.TotalSeconds, 3500, 3600);
-		Frames(60);
+		GameRun.Frames(60);
 		Assert.True(Cup.getTimeSpan() < tLeft, "the timer counts down");
 
 		// The stage opens once the player has a friend.
@@ -491,7 +471,7 @@ public class OnlineJobsTests : IDisposable
 
 		// A tournament score goes to the global and the regional board.
 		Service.ReportTournamentScore(900, 0);
-		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900));
+		Assert.True(GameRun.Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900, 600));
 	}
 
 	// The tournaments button of the selector shows the boards: friends and the world, best first.
@@ -505,13 +485,13 @@ public class OnlineJobsTests : IDisposable
 		Service.AddAppFriend(strCarol, "Carol", 2);
 		m_Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", 1200 }, { "uid", strCarol }, { "lid", "Cup_T1:GLOB" } }));
 		Service.ReportTournamentScore(900, 0);
-		Assert.True(Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900));
+		Assert.True(GameRun.Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900, 600));
 
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
 		DialogMobileTournamentGC coBoards = null;
 		List<IDGameCenterWrapper.GCFriend> vFriends = null;
 		System.Reflection.FieldInfo fFriends = typeof(DialogMobileTournamentGC).GetField("m_vFriendsLeaderboardsList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		Assert.True(Until(() => (coBoards = Shown<DialogMobileTournamentGC>()) != null && (vFriends = (List<IDGameCenterWrapper.GCFriend>)fFriends.GetValue(coBoards)).Count == 2, 300), "friends' ranking");
+		Assert.True(GameRun.Until(() => (coBoards = Shown<DialogMobileTournamentGC>()) != null && (vFriends = (List<IDGameCenterWrapper.GCFriend>)fFriends.GetValue(coBoards)).Count == 2, 300), "friends' ranking");
 		Assert.Equal(strCarol, vFriends[0]._Id);
 		Assert.Equal(1200, vFriends[0]._Value);
 		Assert.Equal(Service.PlayerId, vFriends[1]._Id);
@@ -521,7 +501,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal("Carol", vWorld[0]._Alias);
 
 		// The pages list their rows: the world's and the friends' two each, the region's the player alone.
-		Assert.True(Until(() => Rows(coBoards).Count == 5, 60), "rows listed: " + Rows(coBoards).Count);
+		Assert.True(GameRun.Until(() => Rows(coBoards).Count == 5, 60), "rows listed: " + Rows(coBoards).Count);
 		Assert.Equal(2, Rows(coBoards).FindAll(co => co.FriendID == strCarol && co._FriendScore.text == "000 001 200").Count);
 	}
 
@@ -537,15 +517,15 @@ public class OnlineJobsTests : IDisposable
 		m_Server.Data.TournamentStart = nStart;
 		m_Server.Data.TournamentEnd = nEnd;
 		m_Server.Data.TournamentNext = nEnd + 600;
-		Assert.True(Until(() => Cup != null && Cup.IsReady, 300));
+		Assert.True(GameRun.Until(() => Cup != null && Cup.IsReady, 300));
 		StartToSelectorWait();
 		Assert.Equal(bActive, Dialog<DialogSelectStage>()._TournamentStages[0].IsTournamentActive);
 	}
 
 	static void StartToSelectorWait()
 	{
-		Assert.True(Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
-		Frames(30);
+		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
+		GameRun.Frames(30);
 	}
 
 	// ---------------------------------------------------------------- J29 avatars
@@ -555,11 +535,11 @@ public class OnlineJobsTests : IDisposable
 	{
 		DialogMobileGameCenter co = null;
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
-		Assert.True(Until(() => (co = Shown<DialogMobileGameCenter>()) != null), "board");
+		Assert.True(GameRun.Until(() => (co = Shown<DialogMobileGameCenter>()) != null, 600), "board");
 		coBoard = co;
 		Buttons.Press(co, "BtnSelectAvatar");
 		DialogMobileSelectAvatar coAvatars = null;
-		Assert.True(Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null), "avatar dialog");
+		Assert.True(GameRun.Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null, 600), "avatar dialog");
 		return coAvatars;
 	}
 
@@ -577,7 +557,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[3]);
 		Buttons.Press(coAvatars, "BtnSelect");
-		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0), "back on the board");
+		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0, 600), "back on the board");
 		Assert.Equal(3, Service.PlayerAvatarId);
 		Assert.Contains("\"av\":\"3\"", m_Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
 		Assert.StartsWith("IDService_Avatar_03", Rows(coBoard)[0].GetAvatar().name);
@@ -594,7 +574,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[(nOld + 1) % 4]);
 		Buttons.Press(coAvatars, "BtnCancel");
-		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null), "back on the board");
+		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null, 600), "back on the board");
 		Assert.Equal(nOld, Service.PlayerAvatarId);
 		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
 	}
@@ -617,15 +597,15 @@ public class OnlineJobsTests : IDisposable
 		// Stage 2 completed here: the selector's next showing sends it.
 		PlayerPrefs.SetInt("Stage2Status", 3);
 		Restart();
-		Assert.True(Until(() => CloudData().Contains("Stage2Status")), "sent");
+		Assert.True(GameRun.Until(() => CloudData().Contains("Stage2Status"), 600), "sent");
 		Assert.Equal("3", Json.decode<Dictionary<string, object>>(CloudData())["Stage2Status"]);
 
 		// Another device of the player's sends its own: stage 3 completed there, stage 2 only unlocked.
 		HerokuStatistics.sendCloudFile(TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier, "{\"Stage2Status\":\"1\",\"Stage3Status\":\"3\"}", null);
-		Assert.True(Until(() => CloudData().Contains("Stage3Status")));
+		Assert.True(GameRun.Until(() => CloudData().Contains("Stage3Status"), 600));
 		// Loaded and merged: the better value of each stays.
 		IDCloudWrapper.Load();
-		Assert.True(Until(() => IDCloudWrapper.HasDataFromCloud), "loaded");
+		Assert.True(GameRun.Until(() => IDCloudWrapper.HasDataFromCloud, 600), "loaded");
 		TSingleton<IDCloudManager>.singleton.ConsumeCloudData();
 		Assert.Equal(3, PlayerPrefs.GetInt("Stage2Status", 0));
 		Assert.Equal(3, PlayerPrefs.GetInt("Stage3Status", 0));
@@ -640,7 +620,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(IDCloudWrapper.CloudEnabled);
 		PlayerPrefs.SetInt("Stage2Status", 3);
 		TSingleton<IDCloudManager>.singleton.SendDataToCloud();
-		Frames(60);
+		GameRun.Frames(60);
 		Assert.DoesNotContain("POST /send_cloud_file", m_Server.Requests);
 	}
 
@@ -680,7 +660,7 @@ public class OnlineJobsTests : IDisposable
 
 		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
 		Restart();
-		Assert.True(Until(() => PlayerPrefsWrapper.HasKeySecure("Cfg_Container"), 100));
+		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.HasKeySecure("Cfg_Container"), 100));
 
 		m_Server.Stop();
 		Restart();
@@ -715,15 +695,15 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 
 		// Share the friend code from the avatar dialog: the native share sheet opens with the invite's words and the code.
-		string strLog = LogOf(() => { Buttons.Press(coAvatars, "BtnShare_Android"); Frames(2); });
+		string strLog = LogOf(() => { Buttons.Press(coAvatars, "BtnShare_Android"); GameRun.Frames(2); });
 		Assert.Contains("EtceteraAndroid: share \"ID_FRIEND_INVITE_TITLE (ENGLISH)\": ID_FRIEND_INVITE_BODY (ENGLISH) " + Service.PlayerIdWithChecksum, strLog);
 		Buttons.Press(coAvatars, "BtnCancel");
-		Assert.True(Until(() => Shown<DialogMobileGameCenter>() != null));
+		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null, 600));
 
 		// Push sign-up from the board: the info pop-up, "yes", then the registration.
 		Buttons.Press(coBoard, "BtnActivatePush");
 		Assert.True(coBoard._PushInfoPopup.Visible);
-		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationYes"); Frames(120); });
+		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationYes"); GameRun.Frames(120); });
 		Assert.Contains("PushNotifications: registered", strLog);
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("PushAllowed", 0));
 		Assert.False(coBoard._PushInfoPopup.Visible);
@@ -731,7 +711,7 @@ public class OnlineJobsTests : IDisposable
 		// Signed out after a cancel in this game: the log-in switch shows an alert, answered on the next frame.
 		Buttons.Press(coBoard, "BtnLogOutG+");
 		TSingleton<IDGameCenterWrapper>.singleton.PlatformCurrentGameWasCancelPressed = true;
-		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnLogInG+"); Frames(5); });
+		strLog = LogOf(() => { Buttons.Press(coBoard, "BtnLogInG+"); GameRun.Frames(5); });
 		Assert.Contains("EtceteraAndroid: alert", strLog);
 		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 	}
@@ -744,9 +724,9 @@ public class OnlineJobsTests : IDisposable
 		StartToSelector();
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileGameCenter coBoard = null;
-		Assert.True(Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null));
+		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null, 600));
 		Buttons.Press(coBoard, "BtnActivatePush");
-		string strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationNo"); Frames(120); });
+		string strLog = LogOf(() => { Buttons.Press(coBoard, "BtnNotificationNo"); GameRun.Frames(120); });
 		Assert.DoesNotContain("PushNotifications: registered", strLog);
 		Assert.False(coBoard._PushInfoPopup.Visible);
 		Assert.False(PlayerPrefsWrapper.HasKey("PushAllowed"));
@@ -758,7 +738,7 @@ public class OnlineJobsTests : IDisposable
 		{
 			IDPermissionsManager.RequestPermission(IDPermissionsManager.PERM_WRITE_EXTERNAL_STORAGE, "Photos", "To save screenshots");
 			IDPermissionsManager.RequestPermission("android.permission.CAMERA", "Camera", "Not used");
-			Frames(3);
+			GameRun.Frames(3);
 		}
 		finally
 		{
@@ -793,7 +773,7 @@ public class OnlineJobsTests : IDisposable
 		TestGame.NewRun();
 		Begin(true, PluginSignInResult.Succeed, Host.Scenes.SUPPORT_TOOL_SCENE);
 		DialogRefund coTool = null;
-		Assert.True(Until(() => (coTool = UnityEngine.Object.FindObjectOfType<DialogRefund>()) != null, 10), "the tool's scene");
+		Assert.True(GameRun.Until(() => (coTool = UnityEngine.Object.FindObjectOfType<DialogRefund>()) != null, 10), "the tool's scene");
 		UnityEngine.UI.Slider coShield = Control<UnityEngine.UI.Slider>(coTool, "PanelSettings/Upgrades/UpgradeShield");
 		coShield.value = 3;
 		coShield.onValueChanged.Invoke(coShield.value);
@@ -803,7 +783,7 @@ public class OnlineJobsTests : IDisposable
 		coPlayerId.text = RefundId();
 		coPlayerId.onEndEdit.Invoke(coPlayerId.text);
 		Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Heroku/BtnSend").onClick.Invoke();
-		Assert.True(Until(() => Control<UnityEngine.UI.Text>(coTool, "PanelSettings/Heroku/Status").text == "Status: Success.", 100), "sent");
+		Assert.True(GameRun.Until(() => Control<UnityEngine.UI.Text>(coTool, "PanelSettings/Heroku/Status").text == "Status: Success.", 100), "sent");
 
 		// The player's game starts: the refund is fetched and applied.
 		TestGame.NewRun();
@@ -820,7 +800,7 @@ public class OnlineJobsTests : IDisposable
 		{
 			co.SendMessage("OnApplicationPause", false);
 		}
-		Frames(60);
+		GameRun.Frames(60);
 		Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
 	}
 }

@@ -19,13 +19,13 @@ public class PluginsTests
 	{
 		using (GameRun run = new GameRun(true, d => d.SetFile(GameServer.Server.AdsConfigFilePath, ADS_CONFIG)))
 		{
-			Assert.True(run.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
+			Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
 			// This run keeps the scene's placements.
 			Assert.DoesNotContain(IDAdsManager.singleton._AdsLocations, l => l._LocationName == "Hangar");
 		}
 		using (GameRun run = new GameRun(false))
 		{
-			run.Frames(2);
+			GameRun.Frames(2);
 			IDAdsManager.AdsLocation coLoc = Assert.Single(IDAdsManager.singleton._AdsLocations);
 			Assert.Equal("Hangar", coLoc._LocationName);
 			Assert.Equal(2.5f, coLoc._RefreshTime);
@@ -44,7 +44,7 @@ public class PluginsTests
 	{
 		using (GameRun run = new GameRun(true, d => d.SetFile(GameServer.Server.AdsConfigFilePath, "{\"Locations\":[{\"Name\":")))
 		{
-			run.Frames(200);
+			GameRun.Frames(200);
 			Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0));
 			Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("AdsLocations", 0));
 		}

@@ -15,7 +15,7 @@ public class ProgressMoney2Tests
 		using (GameRun run = new GameRun())
 		{
 			run.Selector();
-			run.Frames(5);
+			GameRun.Frames(5);
 			nMax = Hangar.singleton.MaxNumPlanesInHangar;
 			// A key the game does not know changes nothing.
 			PlayerPrefsWrapper.SetIntSecure("CCard99", 1);
@@ -31,7 +31,7 @@ public class ProgressMoney2Tests
 		using (GameRun run = new GameRun(false))
 		{
 			run.Selector();
-			run.Frames(5);
+			GameRun.Frames(5);
 			Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
 		}
 	}
@@ -52,12 +52,12 @@ public class ProgressMoney2Tests
 	{
 		using (GameRun run = new GameRun(true, d => d.SetFile(GameServer.Server.AdsConfigFilePath, ADS_CONFIG)))
 		{
-			Assert.True(run.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
+			Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetIntSecure("AdsVersion", 0) == 3));
 		}
 		using (GameRun run = new GameRun(false))
 		{
 			DialogSelectStage coSelect = run.Selector();
-			run.Frames(5);
+			GameRun.Frames(5);
 
 			// No stage finished yet: no interstitial.
 			Assert.False(IDAdsManager.IsAdvertAvailable("StageSelector"));
@@ -66,11 +66,11 @@ public class ProgressMoney2Tests
 			Assert.True(IDAdsManager.IsAdvertAvailable("StageSelector"));
 			// Not in the placement's first 30 seconds.
 			IDAdsManager.ShowAd("StageSelector");
-			run.Frames(5);
+			GameRun.Frames(5);
 			Assert.False(IDAdsManager.IsLimitReached("StageSelector"));
-			Assert.True(run.Until(() => Time.realtimeSinceStartup > 31f, 5000));
+			Assert.True(GameRun.Until(() => Time.realtimeSinceStartup > 31f, 5000));
 			IDAdsManager.ShowAd("StageSelector");
-			run.Frames(5);
+			GameRun.Frames(5);
 			Assert.True(IDAdsManager.IsLimitReached("StageSelector"));
 			Assert.False(IDAdsManager.IsAdvertAvailable("StageSelector"));
 
@@ -78,16 +78,16 @@ public class ProgressMoney2Tests
 			Hangar.singleton.NumPlanesInHangar = 0;
 			Buttons.Press(coSelect, "BtnAdsForShip");
 			Buttons.Press(coSelect, "BtnAdsShow");
-			run.Frames(120);
+			GameRun.Frames(120);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
-			run.Frames(60);
+			GameRun.Frames(60);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 
 			// No video to be had: nothing is given.
 			PluginSettings.AdsAvailable = false;
 			Buttons.Press(coSelect, "BtnAdsForShip");
 			Buttons.Press(coSelect, "BtnAdsShow");
-			run.Frames(120);
+			GameRun.Frames(120);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 
 			// Remove-ads paid (only a test makes the store pay): interstitials stay off even after
@@ -97,7 +97,7 @@ public class ProgressMoney2Tests
 			Assert.False(IDAdsManager.AdsEnabled);
 			Assert.False(IDAdsAdapter.InterstitialEnabled);
 			Buttons.Press(coSelect, "BtnAdsForShip");
-			run.Frames(5);
+			GameRun.Frames(5);
 			Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
 		}
 	}

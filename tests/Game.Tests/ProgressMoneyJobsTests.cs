@@ -56,7 +56,7 @@ public class ProgressMoneyJobsTests
 
 			// Remove-ads: billing answers unpaid, so nothing is granted and the slot stays buyable.
 			Buttons.Press(coShop, "BtnBuyAdsRemoval");
-			play.Frames(30);
+			GameRun.Frames(30);
 			Assert.False(BillingManager.IAPRemoveAds);
 			Assert.True(coShop._SlotAdsRemoval._RootActive.activeSelf);
 
@@ -73,13 +73,13 @@ public class ProgressMoneyJobsTests
 	internal static DialogMobileIAP OpenShop(GameRun play)
 	{
 		DialogSelectStage coSelect = play.Selector();
-		play.Frames(5);	// the scene's first frames: the shops' Start hides them
+		GameRun.Frames(5);	// the scene's first frames: the shops' Start hides them
 		Buttons.Press(coSelect, "BtnSHOP");
 		DialogUpgradeShop coUpgrades = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
-		Assert.True(play.Until(() => coUpgrades.Visible && !FadeScreen.singleton.Visible, 300));
+		Assert.True(GameRun.Until(() => coUpgrades.Visible && !FadeScreen.singleton.Visible, 300));
 		Buttons.Press(coUpgrades, "BtnIAP");
 		DialogMobileIAP coShop = Dialog<DialogMobileIAP>("DialogMobileIAP");
-		Assert.True(play.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 300));
+		Assert.True(GameRun.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 300));
 		return coShop;
 	}
 
@@ -93,14 +93,14 @@ public class ProgressMoneyJobsTests
 
 			// Refused (the billing stand-in): the shop hears it and fades to the upgrade shop.
 			Buttons.Press(coShop, "BtnBuyStars");
-			for (int i = 0; i < 300 && coShop.Visible; i++) { play.Frames(1); }
+			for (int i = 0; i < 300 && coShop.Visible; i++) { GameRun.Frames(1); }
 			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
 			Assert.False(coShop.Visible);
 			Assert.True(Dialog<DialogUpgradeShop>("DialogUpgradeShop").Visible);
 
 			// Paid: a consumable is granted only once the store has consumed it.
 			GameRun.Raise(typeof(GoogleIABManager), "purchaseSucceededEvent", Purchase("stars.pack1"));
-			play.Frames(2);
+			GameRun.Frames(2);
 			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
 			GameRun.Raise(typeof(GoogleIABManager), "consumePurchaseSucceededEvent", Purchase("stars.pack1"));
 			Assert.Equal(nStars + 5000, SaveGame.CurrentNumCollectedStars);
@@ -114,7 +114,7 @@ public class ProgressMoneyJobsTests
 		{
 			DialogMobileIAP coShop = OpenShop(play);
 			Buttons.Press(coShop, "BtnRestorePurchases");
-			play.Frames(30);
+			GameRun.Frames(30);
 			Assert.False(BillingManager.IAPHangarUpgrade);	// the stand-in owns nothing
 
 			int nUpgrades = 0;
@@ -153,9 +153,9 @@ public class ProgressMoneyJobsTests
 		DialogSelectStage coSelect = play.Selector();
 		Buttons.Press(coSelect, "BtnSHOP");
 		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
-		Assert.True(play.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 300));
+		Assert.True(GameRun.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 300));
 		Buttons.Press(coShop, "BtnClose");
-		Assert.True(play.Until(() => coSelect.Visible && !coShop.Visible && !FadeScreen.singleton.Visible, 300));
+		Assert.True(GameRun.Until(() => coSelect.Visible && !coShop.Visible && !FadeScreen.singleton.Visible, 300));
 	}
 
 	[Fact]
@@ -193,16 +193,16 @@ public class ProgressMoneyJobsTests
 		Buttons.Press(coSelect, "BtnGameCenter");
 		DialogMobileGameCenter coBoard = Dialog<DialogMobileGameCenter>("DialogMobileGameCenter");
 		DialogMobileRetrieveIDId coLogIn = Dialog<DialogMobileRetrieveIDId>("DialogMobileRetrieveIDId");
-		Assert.True(play.Until(() => (coBoard.Visible || coLogIn.Visible) && !FadeScreen.singleton.Visible, 600));
+		Assert.True(GameRun.Until(() => (coBoard.Visible || coLogIn.Visible) && !FadeScreen.singleton.Visible, 600));
 		if (coLogIn.Visible)
 		{
 			Buttons.Press(coLogIn, "BtnLogInToGC");
 		}
-		Assert.True(play.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 900));
+		Assert.True(GameRun.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 900));
 		Buttons.Press(coBoard, strButton);
-		play.Frames(60);
+		GameRun.Frames(60);
 		Buttons.Press(coBoard, "BtnBack");
-		Assert.True(play.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600));
+		Assert.True(GameRun.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600));
 	}
 
 	[Fact]
@@ -270,32 +270,32 @@ public class ProgressMoneyJobsTests
 				DialogSelectStage coSelect = play.Selector();
 				Buttons.Press(coSelect, "BtnGameCenter");
 				DialogMobileGameCenter coBoard = Dialog<DialogMobileGameCenter>("DialogMobileGameCenter");
-				Assert.True(play.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 600), "board");
+				Assert.True(GameRun.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 600), "board");
 				Buttons.Press(coBoard, "BtnQuests");
-				Assert.True(play.Until(() => nAccepted == 1, 120), "quest accepted");
+				Assert.True(GameRun.Until(() => nAccepted == 1, 120), "quest accepted");
 				Buttons.Press(coBoard, "BtnBack");
-				Assert.True(play.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600), "map");
-				play.Frames(30);
+				Assert.True(GameRun.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600), "map");
+				GameRun.Frames(30);
 
 				// A stage flown a while, then left from the pause menu: the shots are counted, the quest completes.
 				Buttons.Press(coSelect, "BtnGO");
 				TDialog coEquip = Dialog<TDialog>("DialogEquipShip");
-				Assert.True(play.Until(() => coEquip.Visible, 600), "equipment");
-				play.Frames(30);
+				Assert.True(GameRun.Until(() => coEquip.Visible, 600), "equipment");
+				GameRun.Frames(30);
 				Buttons.Press(coEquip, "BtnClose");
-				Assert.True(play.Until(() => Player.singleton.IsFlying && Stage.singleton._Stats_SingleShotBulletsFired >= 5, 600), "shots fired");
+				Assert.True(GameRun.Until(() => Player.singleton.IsFlying && Stage.singleton._Stats_SingleShotBulletsFired >= 5, 600), "shots fired");
 				Assert.Equal(0, nCompleted);
 				DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 				Buttons.Press(coPanel, "BtnQuit");
 				TDialog coPause = Dialog<TDialog>("DialogQuitGame");
-				Assert.True(play.Until(() => coPause.Visible, 300), "pause");
-				play.Frames(30);
+				Assert.True(GameRun.Until(() => coPause.Visible, 300), "pause");
+				GameRun.Frames(30);
 				int nStars = SaveGame.CurrentNumCollectedStars;
 				Buttons.Press(coPause, "BtnQuit");
-				Assert.True(play.Until(() => nCompleted == 1, 300), "quest completed");
+				Assert.True(GameRun.Until(() => nCompleted == 1, 300), "quest completed");
 				DialogSelectStage coMap = null;
-				Assert.True(play.Until(() => (coMap = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coMap.Visible, 900), "back on the map");
-				play.Frames(10);
+				Assert.True(GameRun.Until(() => (coMap = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coMap.Visible, 900), "back on the map");
+				GameRun.Frames(10);
 				Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
 			}
 			finally

@@ -14,20 +14,20 @@ public class ServicesTests
 		using (GameRun run = new GameRun(true, coConfig))
 		{
 			run.Selector();
-			run.Frames(30);
+			GameRun.Frames(30);
 		}
 		using (GameRun run = new GameRun(false, coConfig))
 		{
 			run.Selector();
 			GiftsManager coGifts = TSingleton<GiftsManager>.singleton;
-			Assert.True(run.Until(() => coGifts.DownloadedServerTime));
+			Assert.True(GameRun.Until(() => coGifts.DownloadedServerTime));
 			Assert.True(coGifts.Unlocked);
 			Assert.False(coGifts.IsGiftAvailable);
 			coGifts.ConsumeGift();	// too soon: nothing collected
 			Assert.Equal(0, coGifts.GetStarsForAd());
 			Assert.Equal(0, coGifts.NumConsumedGifts);
 
-			run.Frames(61 * 30);
+			GameRun.Frames(61 * 30);
 			Assert.True(coGifts.IsGiftAvailable);
 
 			// The shop prepares the gift's ad; its collect button plays it, then adds the stars.
@@ -35,8 +35,8 @@ public class ServicesTests
 			TDialog coShop = ProgressMoneyJobsTests.OpenShop(run);
 			Assert.True(coGifts.IsReadyToCollectGift);
 			Buttons.Press(coShop, "BtnCollectGift");
-			Assert.True(run.Until(() => SaveGame.CurrentNumCollectedStars != nStars, 600));
-			run.Frames(60);
+			Assert.True(GameRun.Until(() => SaveGame.CurrentNumCollectedStars != nStars, 600));
+			GameRun.Frames(60);
 
 			Assert.Equal(nStars + 200, SaveGame.CurrentNumCollectedStars);
 			Assert.Equal(1, coGifts.NumConsumedGifts);

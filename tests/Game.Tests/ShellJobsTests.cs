@@ -47,18 +47,12 @@ public class ShellJobsTests
 		};
 		Application.LoadLevel(Scenes.FIRST_SCENE);
 		for (int i = 0; i < 3000 && Application.loadedLevelName != "SelectStage"; i++)
-			Step();
+			GameRun.Frames(1);
 		Assert.Equal("SelectStage", Application.loadedLevelName);
 		EngineLoop.Run(60);
 		DialogSelectStage coSelector = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		Assert.True(coSelector.Visible);
 		return coSelector;
-	}
-
-	static void Step()
-	{
-		EngineLoop.Step();
-		Kit.Tick();
 	}
 
 	static T Dialog<T>(string strName) where T : TDialog
@@ -74,13 +68,6 @@ public class ShellJobsTests
 		Ray coRay = new Ray(coButton._Collider.transform.position - Vector3.forward * 10f, Vector3.forward);
 		Assert.True(coButton.EvBtnDown(coRay, 0, Vector3.zero, Camera.main, coAction));
 		coButton.EvBtnUp(coRay, 0, Vector3.zero, Camera.main, coAction);
-	}
-
-	static void RunUntil(Func<bool> bDone, int nFrames = 900)
-	{
-		for (int i = 0; i < nFrames && !bDone(); i++)
-			Step();
-		Assert.True(bDone());
 	}
 
 	// ---- J05 --------------------------------------------------------------------------------------
@@ -102,7 +89,7 @@ public class ShellJobsTests
 		Assert.Equal(ButtonStartGame.EState.ACTIVE, coSelector._BtnStartStage.State);
 		Buttons.Press(coSelector, "BtnGO");
 		DialogNews coNews = Dialog<DialogNews>("DialogNews");
-		RunUntil(() => coNews.Visible);
+		Assert.True(GameRun.Until(() => coNews.Visible, 900));
 		Assert.Equal(1, GameSettings.SelectedStage);
 	}
 
@@ -118,7 +105,7 @@ public class ShellJobsTests
 		});
 		TDifficultyMover coMover = coSelector._PopUpStageDetails._DifficultyMover;
 		Buttons.Press(coSelector, "btnstage_1");
-		RunUntil(() => coMover.Visible && !string.IsNullOrEmpty(coMover._Pages[0]._MissionsDetails[0]._Description.text));
+		Assert.True(GameRun.Until(() => coMover.Visible && !string.IsNullOrEmpty(coMover._Pages[0]._MissionsDetails[0]._Description.text), 900));
 		Buttons.Press(coSelector, "BtnDificulty_R");
 		Assert.Equal(EGameDifficulty.Hard, GameSettings.SelectedDifficulty);
 		Assert.False(string.IsNullOrEmpty(coMover._Pages[1]._MissionsDetails[0]._Description.text));
@@ -130,9 +117,9 @@ public class ShellJobsTests
 
 		// Stage 2 (open): its own score; stage 3 (locked): what it asks for.
 		Buttons.Press(coSelector, "btnstage_2");
-		RunUntil(() => coSelector._PopUpStageDetails._DetailsStageScore[0].text == "000 001 234");
+		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._DetailsStageScore[0].text == "000 001 234", 900));
 		Buttons.Press(coSelector, "btnstage_3");
-		RunUntil(() => !string.IsNullOrEmpty(coSelector._BonusStageLockedText.text));
+		Assert.True(GameRun.Until(() => !string.IsNullOrEmpty(coSelector._BonusStageLockedText.text), 900));
 		Assert.StartsWith("ID_M_090", coSelector._BonusStageLockedText.text);	// stage 2 to finish first
 	}
 
@@ -143,13 +130,13 @@ public class ShellJobsTests
 	{
 		DialogSelectStage coSelector = ToSelector(100);
 		Buttons.Press(coSelector, "BtnOptions");
-		RunUntil(() => Application.loadedLevelName == "MainMenu");
+		Assert.True(GameRun.Until(() => Application.loadedLevelName == "MainMenu", 900));
 		DialogStartMenu coStart = UnityEngine.Object.FindObjectOfType<DialogStartMenu>();
-		RunUntil(() => coStart.Visible);
+		Assert.True(GameRun.Until(() => coStart.Visible, 900));
 		coText = coStart.GetComponentInChildren<LocalizationTextMesh>().GetComponent<TextMesh>();
 		Buttons.Press(coStart, "BtnOptions");
 		DialogOptions coOptions = Dialog<DialogOptions>("DialogOptions");
-		RunUntil(() => coOptions.Visible && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coOptions.Visible && !FadeScreen.singleton.Visible, 900));
 		return coOptions;
 	}
 
@@ -157,7 +144,7 @@ public class ShellJobsTests
 	static void BackToOptions(TDialog coDialog, DialogOptions coOptions)
 	{
 		Buttons.Press(coDialog, "BtnBack");
-		RunUntil(() => coOptions.Visible && !coDialog.Visible && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coOptions.Visible && !coDialog.Visible && !FadeScreen.singleton.Visible, 900));
 	}
 
 	[Fact]
@@ -180,26 +167,26 @@ public class ShellJobsTests
 		Buttons.Press(coOptions, "BtnLanguage");
 		Buttons.Press(coOptions, "BtnHelp");
 		DialogLanguage coLanguage = Dialog<DialogLanguage>("DialogLanguage");
-		RunUntil(() => coLanguage.Visible && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coLanguage.Visible && !FadeScreen.singleton.Visible, 900));
 		Assert.False(Dialog<DialogHelp>("DialogHelp").Visible);
 		Buttons.Press(coLanguage, "BtnRUSSIAN");
-		RunUntil(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible, 900));
 		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
 		Assert.Equal(LocalizationManager.singleton.GetFontData(LocalizationManager.ELanguageID.RUSSIAN)._Font, coText.font);
 
 		// Help and credits, each back to the options.
 		Buttons.Press(coOptions, "BtnHelp");
 		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp");
-		RunUntil(() => coHelp.Visible);
+		Assert.True(GameRun.Until(() => coHelp.Visible, 900));
 		BackToOptions(coHelp, coOptions);
 		Buttons.Press(coOptions, "BtnCredits");
 		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
-		RunUntil(() => coCredits.Visible);
+		Assert.True(GameRun.Until(() => coCredits.Visible, 900));
 		BackToOptions(coCredits, coOptions);
 
 		// Back saves the settings: they hold after a restart.
 		Buttons.Press(coOptions, "BtnBack");
-		RunUntil(() => coText.gameObject.activeInHierarchy);
+		Assert.True(GameRun.Until(() => coText.gameObject.activeInHierarchy, 900));
 		TestGame.Restart(typeof(GameSettings));
 		Assert.Equal(0.25f, GameSettings.SfxVolume);
 		Assert.Equal(0.5f, GameSettings.MusicVolume);
@@ -213,11 +200,11 @@ public class ShellJobsTests
 	static void StartStage1(DialogSelectStage coSelector)
 	{
 		Buttons.Press(coSelector, "btnstage_1");
-		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible, 900));
 		EngineLoop.Run(10);
 		Touch(coSelector, coSelector._BtnStartStage);
 		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
-		RunUntil(() => coEquip.Visible);
+		Assert.True(GameRun.Until(() => coEquip.Visible, 900));
 	}
 
 	[Fact]
@@ -255,7 +242,7 @@ public class ShellJobsTests
 		Assert.Equal(2, coHangar.NumPlanesInHangar);
 		Buttons.Press(coSelector, "BtnAdsForShip");
 		Buttons.Press(coSelector, "BtnAdsShow");
-		RunUntil(() => coHangar.NumPlanesInHangar == 3, 120);
+		Assert.True(GameRun.Until(() => coHangar.NumPlanesInHangar == 3, 120));
 		EngineLoop.Run(30);
 		Assert.Equal(3, coHangar.NumPlanesInHangar);
 
@@ -322,7 +309,7 @@ public class ShellJobsTests
 		Buttons.Press(coEquip, "BtnClose");
 		DialogEquipShip.EventStartStagePressed -= coStarted;
 		Assert.True(bStarted);
-		RunUntil(() => !coEquip.Visible);
+		Assert.True(GameRun.Until(() => !coEquip.Visible, 900));
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 	}
 
@@ -331,10 +318,10 @@ public class ShellJobsTests
 	static DialogUpgradeShop ToShop(int nStars)
 	{
 		DialogSelectStage coSelector = ToSelector(nStars);
-		RunUntil(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible, 900));
 		Buttons.Press(coSelector, "BtnSHOP");
 		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
-		RunUntil(() => coShop.Visible && !FadeScreen.singleton.Visible);
+		Assert.True(GameRun.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 900));
 		return coShop;
 	}
 
@@ -440,9 +427,9 @@ public class ShellJobsTests
 		Assert.True(coSelector._Stages[5]._ProgressRoot.activeSelf);
 		Assert.Equal("99%", coSelector._Stages[5]._ProgressPercent.text);
 		// The player looks at stage 6: the poll shows; a vote yes is counted once.
-		RunUntil(() => coSelector._PopUpStageDetails._DifficultyMover.Visible);
+		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._DifficultyMover.Visible, 900));
 		Buttons.Press(coSelector, "btnstage_6");
-		RunUntil(() => coSelector._PopUpStageDetails._FadePoll.Visible);
+		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._FadePoll.Visible, 900));
 		Buttons.Press(coSelector, "BtnPollVoteYES");
 		Buttons.Press(coSelector, "BtnPollVoteYES");
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("poll_level6_voted", 0));
@@ -537,7 +524,7 @@ public class ShellJobsTests
 		// The stage starts: its song plays, the menu song goes.
 		StartStage1(coSelector);
 		Buttons.Press(Dialog<DialogEquipShip>("DialogEquipShip"), "BtnClose");
-		RunUntil(() => Playing(coStage) == "StageSong" && Playing(coMenu) == null);
+		Assert.True(GameRun.Until(() => Playing(coStage) == "StageSong" && Playing(coMenu) == null, 900));
 
 		// The music volume setting reaches the players at once.
 		GameSettings.MusicVolume = 0.3f;

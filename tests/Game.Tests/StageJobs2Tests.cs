@@ -10,7 +10,7 @@ public class StageJobs2Tests
 	static T Put<T>(eBonusType eType) where T : Bonus
 	{
 		BonusManager.singleton.putBonus(eType, Player.singleton.Position + new Vector3(0f, 0f, 3f), true);
-		StageJobsTests.Frames(2);
+		GameRun.Frames(2);
 		T coBonus = UnityEngine.Object.FindObjectOfType<T>();
 		Assert.NotNull(coBonus);
 		return coBonus;
@@ -20,7 +20,7 @@ public class StageJobs2Tests
 	internal static void Touch(MonoBehaviour coPickUp)
 	{
 		coPickUp.transform.position = Player.singleton.Position;
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 	}
 
 	[Fact]
@@ -64,7 +64,7 @@ public class StageJobs2Tests
 		int nLifes = coStage.Lifes;
 		BonusLife coLife = UnityEngine.Object.Instantiate(BonusManager.singleton.LifePrefab, coShip.Position + new Vector3(0f, 0f, 3f), Quaternion.identity).GetComponent<BonusLife>();
 		coLife.Lifes = 1;
-		StageJobsTests.Frames(2);
+		GameRun.Frames(2);
 		Touch(coLife);
 		Assert.Equal(nLifes + 1, coStage.Lifes);
 	}
@@ -123,12 +123,12 @@ public class StageJobs2Tests
 		// A star beside the ship stays there while the magnet is off.
 		BonusStar coStar = Put<BonusStar>(eBonusType.Star);
 		coStar.Position = Player.singleton.Position + new Vector3(3f, 0f, 0f);
-		StageJobsTests.Frames(15);
+		GameRun.Frames(15);
 		Assert.True(coStar.Position.x - Player.singleton.Position.x > 2.4f);
 
 		Touch(Put<BonusMagnet>(eBonusType.Magnet));
 		Assert.True(coMagnet.IsActive);
-		StageJobsTests.Frames(15);
+		GameRun.Frames(15);
 		Assert.True(!coStar.gameObject.activeInHierarchy || coStar.Position.x - Player.singleton.Position.x < 2f, "pulled: " + coStar.Position.x);
 	}
 
@@ -142,7 +142,7 @@ public class StageJobs2Tests
 		for (int i = 0; i < 900 && coHuman; i++)
 		{
 			nPoints = coStage.Points;
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 		}
 		Assert.False(coHuman);
 		Assert.Equal(1, coStage._Stats_HumanRescued);
@@ -153,8 +153,8 @@ public class StageJobs2Tests
 		FriendWreck.EventCollected += coSaved;
 		try
 		{
-			Assert.True(StageJobsTests.Until(() => !UnityEngine.Object.FindObjectOfType<FriendWreck>(), 600));
-			StageJobsTests.Frames(30);
+			Assert.True(GameRun.Until(() => !UnityEngine.Object.FindObjectOfType<FriendWreck>(), 600));
+			GameRun.Frames(30);
 			Assert.Equal(1, nSaved);
 		}
 		finally
@@ -171,7 +171,7 @@ public class StageJobs2Tests
 		Touch(Put<BonusStar>(eBonusType.Star));
 		coStage.Lifes = 1;
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
-		StageJobsTests.Frames(5);
+		GameRun.Frames(5);
 		Assert.True(coStage.isGameOver());
 		Assert.Equal(nStars + 1, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(nStars + 1, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 0));
@@ -182,7 +182,7 @@ public class StageJobs2Tests
 		TDialog coGameOver = TSingleton<DialogManager>.singleton.GetDialog("DialogGameOver");
 		for (int i = 0; i < 300 && !coGameOver.Visible; i++)
 		{
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 		}
 		Assert.True(coGameOver.Visible);
 	}
@@ -203,7 +203,7 @@ public class StageJobs2Tests
 			float fEnd = coStage.LevelEnder.transform.position.z;
 			for (int i = 0; i < 1500 && !coPanel._BtnNext.Visible; i++)
 			{
-				StageJobsTests.Frames(1);
+				GameRun.Frames(1);
 			}
 			Assert.True(coStage.isGameCompleted(), "camera " + GameCamera.singleton.Position.z + " end " + fEnd);
 			Assert.True(coPanel._BtnNext.Visible);
@@ -211,12 +211,12 @@ public class StageJobs2Tests
 			TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
 			for (int i = 0; i < 600 && !coSummary.Visible; i++)
 			{
-				StageJobsTests.Frames(1);
+				GameRun.Frames(1);
 			}
 			Assert.True(coSummary.Visible);
 			// Its counter counts up to the stage's score.
 			TextMesh coScore = ((DialogStageSummary)coSummary)._CounterScore._TextMesh;
-			Assert.True(StageJobsTests.Until(() => coScore.text == coStage.Points.ToString(), 300), "counted " + coScore.text + " of " + coStage.Points);
+			Assert.True(GameRun.Until(() => coScore.text == coStage.Points.ToString(), 300), "counted " + coScore.text + " of " + coStage.Points);
 			Assert.True(nHiScore >= 1234, "high score " + nHiScore);
 			Assert.Equal(nHiScore, PlayerPrefsWrapper.GetIntSecure(GameSettings.ShortSelectedStageName + "_HiS", 0));
 		}
@@ -232,23 +232,23 @@ public class StageJobs2Tests
 	{
 		StageJobsTests.PlayStage(1);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		Assert.True(StageJobsTests.Until(() => coPanel._BtnNext.Visible), "stage ended");
+		Assert.True(GameRun.Until(() => coPanel._BtnNext.Visible, 1500), "stage ended");
 		Buttons.Press(coPanel, coPanel._BtnNext);
 		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
-		Assert.True(StageJobsTests.Until(() => coSummary.Visible, 600), "summary");
+		Assert.True(GameRun.Until(() => coSummary.Visible, 600), "summary");
 		Buttons.Press(coSummary, "BtnNext");
 		TDialog coToBeat = TSingleton<DialogManager>.singleton.GetDialog("DialogMobileStageFriendsToBeat");
-		Assert.True(StageJobsTests.Until(() => coToBeat.Visible, 600), "friends to beat");
-		StageJobsTests.Frames(30);
+		Assert.True(GameRun.Until(() => coToBeat.Visible, 600), "friends to beat");
+		GameRun.Frames(30);
 		Buttons.Press(coToBeat, "BtnNext");
 		DialogSelectStage coSelect = null;
-		Assert.True(StageJobsTests.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900), "map");
-		StageJobsTests.Frames(60);
+		Assert.True(GameRun.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900), "map");
+		GameRun.Frames(60);
 		Buttons.Press(coSelect, "BtnGO");
 		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		Assert.True(StageJobsTests.Until(() => coEquip.Visible, 600), "second stage's equipment");
-		StageJobsTests.Frames(30);
+		Assert.True(GameRun.Until(() => coEquip.Visible, 600), "second stage's equipment");
+		GameRun.Frames(30);
 		Buttons.Press(coEquip, "BtnClose");
-		Assert.True(StageJobsTests.Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300), "second stage flying");
+		Assert.True(GameRun.Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300), "second stage flying");
 	}
 }

@@ -34,11 +34,11 @@ public class StageJobs3Tests
 	static void LiftFinger()
 	{
 		Touch(TouchPhase.Began);
-		StageJobsTests.Frames(3);
+		GameRun.Frames(3);
 		Touch(TouchPhase.Ended);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Input.SetTouches();
-		StageJobsTests.Frames(20);
+		GameRun.Frames(20);
 	}
 
 	// The finger goes down on the panel's button and stays there.
@@ -51,7 +51,7 @@ public class StageJobs3Tests
 	static void Release()
 	{
 		Touch(TouchPhase.Ended);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Input.SetTouches();
 	}
 
@@ -74,14 +74,14 @@ public class StageJobs3Tests
 		Buttons.Press(coPanel, coSet._BtnLaser);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 		Assert.True(Laser().IsFiring);
-		StageJobsTests.Frames(20);
+		GameRun.Frames(20);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(coPanel._FadePause.Visible);
 
 		// A second press while the charge still burns takes no other charge.
 		Buttons.Press(coPanel, coSet._BtnLaser);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
-		StageJobsTests.Frames(30);
+		GameRun.Frames(30);
 		Assert.False(Laser().IsFiring);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 
@@ -97,17 +97,17 @@ public class StageJobs3Tests
 		DialogGamePanel.PowerUpBtnsSet coSet = coPanel._PowerUpBtnsSet[0];
 		LiftFinger();
 		Hold(coPanel, coSet._BtnLaser);
-		StageJobsTests.Frames(45);
+		GameRun.Frames(45);
 		Assert.Equal(0, SaveGame.CollectedNumLaser);
 		Assert.True(Laser().IsFiring);
 		Release();
-		StageJobsTests.Frames(30);
+		GameRun.Frames(30);
 		Assert.False(Laser().IsFiring);
 		Assert.False(coSet._BtnLaser.Visible, "the last charge spent hides the button");
 
 		// A press with no charge left fires nothing.
 		Buttons.Press(coPanel, coSet._BtnLaser);
-		StageJobsTests.Frames(2);
+		GameRun.Frames(2);
 		Assert.False(Laser().IsFiring);
 		Assert.Equal(0, SaveGame.CollectedNumLaser);
 	}
@@ -129,7 +129,7 @@ public class StageJobs3Tests
 		Assert.True(coShield.IsActive);
 		Assert.Equal(coShield.SphereRadius, Player.singleton._ShipCollider.radius);
 		Assert.True(Player.singleton._ShipCollider.radius > fRadius);
-		StageJobsTests.Frames(20);
+		GameRun.Frames(20);
 		Assert.Equal(1f, Time.timeScale);
 
 		// Held past the charge's time, the next charge goes on; released, the shield ends with its charge.
@@ -159,7 +159,7 @@ public class StageJobs3Tests
 		// The laser pressed shows the panel; stopped, the bar shows the energy left (one charge of the laser's most).
 		Buttons.Press(coPanel, coPanel._PowerUpBtnsSet[0]._BtnLaser);
 		Assert.True(coShipPanel.Visible);
-		StageJobsTests.Frames(50);
+		GameRun.Frames(50);
 		Assert.False(Laser().IsFiring);
 		Assert.Equal(fBar / Laser()._MaxEnergy, coShipPanel._LaserEnergyBar._QuadSize.x, 3);
 		Assert.True(coShipPanel._LaserData.activeSelf);
@@ -169,7 +169,7 @@ public class StageJobs3Tests
 	static TDialog Pause(DialogGamePanel coPanel)
 	{
 		Buttons.Press(coPanel, coPanel._BtnPause);
-		StageJobsTests.Frames(30);
+		GameRun.Frames(30);
 		return TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 	}
 
@@ -192,25 +192,25 @@ public class StageJobs3Tests
 			Assert.True(coDialog.Visible);
 			Assert.Equal(0f, Time.timeScale);
 			float fCameraZ = GameCamera.singleton.Position.z;
-			StageJobsTests.Frames(10);
+			GameRun.Frames(10);
 			Assert.Equal(fCameraZ, GameCamera.singleton.Position.z);
 
 			// Resume: the dialog goes, the slow motion is back; a touch brings the normal speed.
 			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnResume"));
-			StageJobsTests.Frames(20);
+			GameRun.Frames(20);
 			Assert.False(coDialog.Visible);
 			Assert.Equal(0.1f, Time.timeScale, 3);
 			Touch(TouchPhase.Began);
-			StageJobsTests.Frames(20);
+			GameRun.Frames(20);
 			Assert.Equal(1f, Time.timeScale);
 			Touch(TouchPhase.Ended);
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 			Input.SetTouches();
 
 			// Quit: the stage's scene goes (its bullets in flight with it) and the stage selector shows again.
 			coDialog = Pause(coPanel);
 			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnQuit"));
-			StageJobsTests.Frames(120);
+			GameRun.Frames(120);
 			Assert.Equal(1, nQuit);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.NotSame(coPanel, UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
@@ -237,7 +237,7 @@ public class StageJobs3Tests
 			TDialog coDialog = Pause(UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
 			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnRestart"));
 			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
-			StageJobsTests.Frames(120);
+			GameRun.Frames(120);
 			Assert.Equal(0, nMainMenu);
 			Assert.Equal(GameSettings.SelectedStageFileName, Application.loadedLevelName);
 			Assert.NotSame(coStage, Stage.singleton);
@@ -251,7 +251,7 @@ public class StageJobs3Tests
 			DialogQuitStage.EventBtnMainMenuPressed += coMainMenu;
 			coDialog = Pause(UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
 			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
-			StageJobsTests.Frames(60);
+			GameRun.Frames(60);
 			Assert.Equal(1, nMainMenu);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 			Assert.Equal(1f, Time.timeScale);
@@ -274,10 +274,10 @@ public class StageJobs3Tests
 
 		// Time stands still under the flash while the picture is saved; then the slow motion goes on.
 		Buttons.Press(coPanel, coPanel._BtnScreenshot);
-		StageJobsTests.Frames(3);
+		GameRun.Frames(3);
 		Assert.True(coPanel._PhotoFlash.Visible);
 		Assert.Equal(0f, Time.timeScale);
-		StageJobsTests.Frames(30);
+		GameRun.Frames(30);
 		Assert.False(coPanel._PhotoFlash.Visible);
 		Assert.True(File.Exists(strFirst));
 		Assert.True(new FileInfo(strFirst).Length > 0);
@@ -285,7 +285,7 @@ public class StageJobs3Tests
 
 		// The next picture takes the next number and the one before is removed.
 		Buttons.Press(coPanel, coPanel._BtnScreenshot);
-		StageJobsTests.Frames(33);
+		GameRun.Frames(33);
 		Assert.True(File.Exists(strSecond));
 		Assert.False(File.Exists(strFirst));
 		Assert.Equal(2, PlayerPrefs.GetInt("ScreenShotIdx", 0));

@@ -18,9 +18,9 @@ public class StageJobs4Tests
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Buttons.Press(coPanel, coPanel._BtnPause);
 		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
-		Until(() => coPause.Visible, 300);
+		Assert.True(GameRun.Until(() => coPause.Visible, 300));
 		Buttons.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
-		Until(() => Application.loadedLevelName == "Stage_Bonus1", 600);
+		Assert.True(GameRun.Until(() => Application.loadedLevelName == "Stage_Bonus1", 600));
 		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
 		Assert.NotNull(coBomb);
 		if (coTune != null)
@@ -36,14 +36,14 @@ public class StageJobs4Tests
 	static void StartFromTheSelector()
 	{
 		DialogSelectStage coSelect = null;
-		Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 600);
-		StageJobsTests.Frames(60);
+		Assert.True(GameRun.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 600));
+		GameRun.Frames(60);
 		Buttons.Press(coSelect, coSelect._BtnStartStage);
 		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		Until(() => coEquip.Visible, 600);
-		StageJobsTests.Frames(30);
+		Assert.True(GameRun.Until(() => coEquip.Visible, 600));
+		GameRun.Frames(30);
 		Buttons.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
-		Until(() => Stage.singleton.isStarted(), 300);
+		Assert.True(GameRun.Until(() => Stage.singleton.isStarted(), 300));
 	}
 
 	// Bonus stage 1, opened earlier, was the player's last pick (the selector starts on it).
@@ -51,15 +51,6 @@ public class StageJobs4Tests
 	static void OpenBonusStage()
 	{
 		PlayerPrefsWrapper.SetInt(GameSettings.GetStageStatusPrefix(GameSettings.EStageType.BONUS) + "1Status", 1);
-	}
-
-	static void Until(Func<bool> bDone, int nMax)
-	{
-		for (int i = 0; i < nMax && !bDone(); i++)
-		{
-			StageJobsTests.Frames(1);
-		}
-		Assert.True(bDone());
 	}
 
 	// The bomb set to go off after six seconds, its alarm at three.
@@ -79,22 +70,22 @@ public class StageJobs4Tests
 		Assert.Equal("00:06", coPanel._TimeBombCounter.text);
 
 		// The ship flown in: the bomb's bar shows, seconds have gone, no alarm yet.
-		Until(() => Player.singleton.IsFlying, 300);
+		Assert.True(GameRun.Until(() => Player.singleton.IsFlying, 300));
 		Assert.True(coPanel._TimeBombBar.activeSelf);
 		Assert.InRange(Seconds(coPanel), 3, 5);
 		Assert.False(coBomb._AlarmSequence.activeSelf);
 		Assert.Equal(coBomb._FontColor, coPanel._TimeBombCounter.color);
 
 		// The last three seconds: the alarm goes and the counter turns red.
-		Until(() => coBomb._AlarmSequence.activeSelf, 90);
+		Assert.True(GameRun.Until(() => coBomb._AlarmSequence.activeSelf, 90));
 		Assert.InRange(Seconds(coPanel), 0, 3);
 		Assert.Equal(coBomb._AlarmFontColor, coPanel._TimeBombCounter.color);
 		Assert.False(coBomb._DetonationSequence.activeSelf);
 
 		// Run out: the bomb goes off, its blast destroys the ship, the last life: game over.
-		Until(() => coBomb._DetonationSequence.activeSelf, 120);
+		Assert.True(GameRun.Until(() => coBomb._DetonationSequence.activeSelf, 120));
 		Assert.Equal("00:00", coPanel._TimeBombCounter.text);
-		Until(() => coStage.isGameOver(), 30);
+		Assert.True(GameRun.Until(() => coStage.isGameOver(), 30));
 		Assert.Equal(0, coStage.Lifes);
 		Assert.False(Player.singleton.gameObject.activeSelf);
 	}
@@ -116,8 +107,8 @@ public class StageJobs4Tests
 			Stage coStage = PlayBonusStage(coBomb => { ShortFuse(coBomb); coBomb._AlarmSequence = null; });
 			DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 			TimeBomb coTimeBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
-			Until(() => coPanel._TimeBombCounter.color.Equals(coTimeBomb._AlarmFontColor), 240);
-			Until(() => coStage.isGameOver(), 150);
+			Assert.True(GameRun.Until(() => coPanel._TimeBombCounter.color.Equals(coTimeBomb._AlarmFontColor), 240));
+			Assert.True(GameRun.Until(() => coStage.isGameOver(), 150));
 			Assert.True(coTimeBomb._DetonationSequence.activeSelf);
 			Assert.Equal(0, nAlarms);
 		}
@@ -139,20 +130,20 @@ public class StageJobs4Tests
 		Stage coStage = PlayBonusStage(ShortFuse);
 		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		Until(() => Units().Length == coStage._Stats_UnitsTotal, 90);
+		Assert.True(GameRun.Until(() => Units().Length == coStage._Stats_UnitsTotal, 90));
 		Assert.Equal(4, coStage._Stats_UnitsTotal);
-		StageJobsTests.Frames(10);
+		GameRun.Frames(10);
 		foreach (Enemy coUnit in Units())
 		{
 			Assert.False(coStage.isGameCompleted());
 			coUnit.TakeDamage(coUnit.MaxHealth, coUnit.transform.position);
 		}
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Assert.True(coStage.isGameCompleted());
 		string strLeft = coPanel._TimeBombCounter.text;
 
 		// The bomb's time passes: it stays still and never goes off; the ship keeps its life.
-		StageJobsTests.Frames(240);
+		GameRun.Frames(240);
 		Assert.Equal(strLeft, coPanel._TimeBombCounter.text);
 		Assert.False(coBomb._DetonationSequence.activeSelf);
 		Assert.False(coStage.isGameOver());
@@ -173,17 +164,17 @@ public class StageJobs4Tests
 		Stage.EventEndlessLap += coLap;
 		try
 		{
-			Until(() => coWave.GetComponentInChildren<Enemy>() != null, 90);
+			Assert.True(GameRun.Until(() => coWave.GetComponentInChildren<Enemy>() != null, 90));
 			Enemy coFirstPass = coWave.GetComponentInChildren<Enemy>();
-			Until(() => nLaps > 0, 600);
+			Assert.True(GameRun.Until(() => nLaps > 0, 600));
 			Assert.Equal(fDurability + 1f, coStage._DurabilityMultiplierNormal);
 
 			// The wave left far behind the camera comes round ahead again, its units gone, and spawns anew.
-			Until(() => coWave.transform.position.z > fWaveZ, 600);
+			Assert.True(GameRun.Until(() => coWave.transform.position.z > fWaveZ, 600));
 			Assert.Equal(fWaveZ + fLoop, coWave.transform.position.z, 3);
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 			Assert.False(coFirstPass);
-			Until(() => coWave.GetComponentInChildren<Enemy>() != null, 300);
+			Assert.True(GameRun.Until(() => coWave.GetComponentInChildren<Enemy>() != null, 300));
 		}
 		finally
 		{
@@ -214,19 +205,19 @@ public class StageJobs4Tests
 		Assert.True(coRadio.IsShowing);
 		Assert.True(coRadio._FaceRenderer.enabled);
 		Assert.StartsWith("Girl_", Face(coRadio));
-		Until(() => coGirlText.text.Length > 0, 60);
+		Assert.True(GameRun.Until(() => coGirlText.text.Length > 0, 60));
 		Assert.StartsWith(coGirlText.text, Words("ID_RADIO_GIRL_01"));
-		Until(() => coGirlText.text == Words("ID_RADIO_GIRL_01"), 120);
+		Assert.True(GameRun.Until(() => coGirlText.text == Words("ID_RADIO_GIRL_01"), 120));
 
 		// The boss's message, reached while she spoke, waits until hers is over, then follows.
 		Assert.Equal("", coBossText.text);
-		Until(() => coBossText.text == Words("ID_RADIO_BOSS_01"), 240);
+		Assert.True(GameRun.Until(() => coBossText.text == Words("ID_RADIO_BOSS_01"), 240));
 		Assert.StartsWith("Bad_", Face(coRadio));
 
 		// Over: the radio goes away, and nothing more comes (each trigger fired once).
-		Until(() => !coRadio.IsShowing, 240);
+		Assert.True(GameRun.Until(() => !coRadio.IsShowing, 240));
 		Assert.False(coRadio._FaceRenderer.enabled);
-		StageJobsTests.Frames(150);
+		GameRun.Frames(150);
 		Assert.False(coRadio.IsShowing);
 	}
 
@@ -235,20 +226,20 @@ public class StageJobs4Tests
 	{
 		StageJobsTests.PlayStage(1);
 		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
-		Until(() => !coRadio.IsShowing, 600);
+		Assert.True(GameRun.Until(() => !coRadio.IsShowing, 600));
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("ID_RADIO_GIRL_01" + GameSettings.SelectedDifficulty, 0));
 
 		// The pause dialog's restart: the same stage again, the camera passes the same distances.
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Buttons.Press(coPanel, coPanel._BtnPause);
 		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
-		Until(() => coPause.Visible, 300);
+		Assert.True(GameRun.Until(() => coPause.Visible, 300));
 		Buttons.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
 		RadioAvatarManager coAgain = null;
-		Until(() => (coAgain = RadioAvatarManager.singleton) != coRadio && coAgain != null, 600);
+		Assert.True(GameRun.Until(() => (coAgain = RadioAvatarManager.singleton) != coRadio && coAgain != null, 600));
 		StartFromTheSelector();
 		float fCamera = GameCamera.CameraPosition.z;
-		StageJobsTests.Frames(90);
+		GameRun.Frames(90);
 		Assert.True(GameCamera.CameraPosition.z > fCamera + 1f);
 		Assert.False(coAgain.IsShowing);
 		Assert.Equal("", coAgain._TextMeshes[0].text);
@@ -260,8 +251,8 @@ public class StageJobs4Tests
 		// The girl's message set up without words in the scene.
 		StageJobsTests.PlayStage(1, null, null, () => RadioAvatarManager.singleton._Avatars[0]._SpeechData[0]._TextID = "");
 		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
-		Until(() => coRadio._TextMeshes[0].text == "<MISSING LOCALIZATION ID>", 120);
-		Until(() => !coRadio.IsShowing, 300);
+		Assert.True(GameRun.Until(() => coRadio._TextMeshes[0].text == "<MISSING LOCALIZATION ID>", 120));
+		Assert.True(GameRun.Until(() => !coRadio.IsShowing, 300));
 	}
 
 	[Fact]
@@ -272,11 +263,11 @@ public class StageJobs4Tests
 		Assert.True(coRadio.IsShowing);
 		coStage.Lifes = 1;
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
-		StageJobsTests.Frames(1);
+		GameRun.Frames(1);
 		Assert.True(coStage.isGameOver());
 		Assert.True(coRadio._InterruptAudio.isPlaying);
-		Until(() => !coRadio.IsShowing, 60);
-		StageJobsTests.Frames(150);
+		Assert.True(GameRun.Until(() => !coRadio.IsShowing, 60));
+		GameRun.Frames(150);
 		Assert.False(coRadio.IsShowing);
 		Assert.Equal("", coRadio._TextMeshes[(int)RadioAvatarData.ERadioPerson.BOSS].text);
 	}

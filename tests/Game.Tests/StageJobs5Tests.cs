@@ -44,7 +44,7 @@ public class StageJobs5Tests
 
 	static DialogSelectStage AtRest(GameRun run)
 	{
-		return AtRest(null, run.Frames);
+		return AtRest(null, GameRun.Frames);
 	}
 
 	// The selector's shop button pressed, until the shop is up.
@@ -52,7 +52,7 @@ public class StageJobs5Tests
 	{
 		Buttons.Press(coSelect, coSelect._BtnUpgradeShop);
 		DialogUpgradeShop coShop = (DialogUpgradeShop)TSingleton<DialogManager>.singleton.GetDialog("DialogUpgradeShop");
-		Assert.True(run.Until(() => coShop.Visible && !FadeScreen.singleton.Visible));
+		Assert.True(GameRun.Until(() => coShop.Visible && !FadeScreen.singleton.Visible));
 		return coShop;
 	}
 
@@ -66,9 +66,9 @@ public class StageJobs5Tests
 	{
 		Camera coCamera = TSingleton<GUICamera>.singleton._GUICamera;
 		Input.SetMouse(coCamera.WorldToScreenPoint(coButton.transform.position), true);
-		run.Frames(1);
+		GameRun.Frames(1);
 		Input.SetMouse(Input.mousePosition, false);
-		run.Frames(1);
+		GameRun.Frames(1);
 	}
 
 	// ---- J18 --------------------------------------------------------------------------------------
@@ -138,19 +138,19 @@ public class StageJobs5Tests
 			// touch hint over its button 2 s later.
 			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(coTimer.gameObject.activeInHierarchy);
-			run.Frames(1);
+			GameRun.Frames(1);
 			Assert.True(coTimer._Info1.activeSelf);
 			Assert.False(coTimer._Info2.activeSelf);
-			run.Frames(70);
+			GameRun.Frames(70);
 			Assert.True(coTimer._Info2.activeSelf);
 			Assert.False(coTimer._BlinkBtnSpeedUp.activeSelf);
-			run.Frames(70);
+			GameRun.Frames(70);
 			Assert.True(coTimer._BlinkBtnSpeedUp.activeInHierarchy);
 			Material coHand = coTimer._BlinkBtnSpeedUp.GetComponent<Renderer>().material;
 			HashSet<float> vFrames = new HashSet<float>();
 			for (int i = 0; i < 40; i++)
 			{
-				run.Frames(1);
+				GameRun.Frames(1);
 				vFrames.Add(coHand.GetTextureOffset("_MainTex").x);
 			}
 			Assert.Equal(new HashSet<float> { 0f, 0.5f }, vFrames);
@@ -167,7 +167,7 @@ public class StageJobs5Tests
 				Assert.False(coTimer._Info2.activeSelf);
 				Assert.False(coTimer._BlinkBtnSpeedUp.activeInHierarchy);
 				Assert.True(coTimer._Info3.activeSelf);
-				run.Frames(20);
+				GameRun.Frames(20);
 				Assert.Equal(1, nFinished);
 			}
 			finally
@@ -178,7 +178,7 @@ public class StageJobs5Tests
 
 			// Back in the selector: the whole of it.
 			Buttons.Press(coShop, coShop.GetDialogComponent("BtnClose"));
-			Assert.True(run.Until(() => !coShop.Visible));
+			Assert.True(GameRun.Until(() => !coShop.Visible));
 			coSelect = AtRest(run);
 			Assert.True(coSelect._BtnStartStage.Visible);
 			Assert.True(coSelect._BtnOptions.Visible);
@@ -193,7 +193,7 @@ public class StageJobs5Tests
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
 			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			Assert.True(UpgradeManager.singleton.IsUpgradeCounterEnabled("Shield"));
-			run.Frames(5);
+			GameRun.Frames(5);
 			Assert.False(coShop._TutorialDialogTimer.gameObject.activeSelf);
 		}
 	}
@@ -208,12 +208,12 @@ public class StageJobs5Tests
 		// The ship lost with too few stars for any upgrade: the tutorial stays at its first step.
 		coStage.Lifes = 1;
 		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
-		StageJobsTests.Frames(5);
+		GameRun.Frames(5);
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Buttons.Press(coPanel, coPanel._BtnNext);
 		TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
 		for (int i = 0; i < 600 && !coSummary.Visible; i++)
-			StageJobsTests.Frames(1);
+			GameRun.Frames(1);
 		Assert.True(coSummary.Visible);
 		Assert.True(SaveGame.CurrentNumCollectedStars < 60);
 		Assert.Equal((int)TutorialMode.TutorialUpgShop, SaveGame.ShowTutorial);
@@ -263,7 +263,7 @@ public class StageJobs5Tests
 
 			// The shop left and opened again: the countdown is gone; the production's end ends the tutorial.
 			Buttons.Press(coShop, coShop.GetDialogComponent("BtnClose"));
-			Assert.True(run.Until(() => !coShop.Visible));
+			Assert.True(GameRun.Until(() => !coShop.Visible));
 			coSelect = AtRest(run);
 			coShop = ToShop(run, coSelect);
 			Assert.False(coTimer.gameObject.activeSelf);
@@ -283,22 +283,22 @@ public class StageJobs5Tests
 			DialogUpgradeShop coShop = ToShop(run, AtRest(run));
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
 			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
-			run.Frames(70);
+			GameRun.Frames(70);
 			Assert.True(coTimer._Info2.activeSelf);
 
 			// L1 is no answer to the hint.
 			Input.SetKey(KeyCode.Joystick1Button4, true);
-			run.Frames(1);
+			GameRun.Frames(1);
 			Input.SetKey(KeyCode.Joystick1Button4, false);
-			run.Frames(1);
+			GameRun.Frames(1);
 			Assert.Equal(0, SaveGame.UpgradeLevelShield);
 			Assert.True(coTimer._Info2.activeSelf);
 
 			// A is: the shield finished, the tutorial over.
 			Input.SetKey(KeyCode.Joystick1Button2, true);
-			run.Frames(1);
+			GameRun.Frames(1);
 			Input.SetKey(KeyCode.Joystick1Button2, false);
-			run.Frames(1);
+			GameRun.Frames(1);
 			Assert.Equal(1, SaveGame.UpgradeLevelShield);
 			Assert.Equal((int)TutorialMode.Normal, SaveGame.ShowTutorial);
 			Assert.True(coTimer._Info3.activeSelf);

@@ -26,7 +26,7 @@ public class StageJobsTests
 		SaveGame.IsIntroPlayed = true;
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
-		Frame();
+		GameRun.Frames(1);
 		if (coProgress != null)
 		{
 			coProgress();
@@ -38,45 +38,31 @@ public class StageJobsTests
 		DialogSelectStage coSelect = null;
 		for (int i = 0; i < 2000 && !(coSelect != null && coSelect.Visible); i++)
 		{
-			Frame();
+			GameRun.Frames(1);
 			coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		}
-		Frames(60);
+		GameRun.Frames(60);
 		if (strStageButton != null)
 		{
 			// The player picks the stage on the selector's map.
 			Buttons.Press(coSelect, strStageButton);
-			Frames(60);
+			GameRun.Frames(60);
 		}
 		Buttons.Press(coSelect, coSelect._BtnStartStage);
 		// The news, then the ship's equipment; its close button starts the stage.
 		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
 		for (int i = 0; i < 600 && !coEquipDialog.Visible; i++)
 		{
-			Frame();
+			GameRun.Frames(1);
 		}
-		Frames(30);
+		GameRun.Frames(30);
 		if (coEquip != null)
 		{
 			coEquip();
 		}
 		Buttons.Press(coEquipDialog, "BtnClose");
-		Frames(75);
+		GameRun.Frames(75);
 		return Stage.singleton;
-	}
-
-	internal static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-		{
-			Frame();
-		}
-	}
-
-	static void Frame()
-	{
-		EngineLoop.Step();
-		Host.Kit.Tick();
 	}
 
 	[Fact]
@@ -90,9 +76,9 @@ public class StageJobsTests
 
 		// Touch control: the ship goes where the finger is (right of the screen's middle).
 		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
-		Frames(30);
+		GameRun.Frames(30);
 		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Ended));
-		Frames(2);
+		GameRun.Frames(2);
 		float fRight = coShip.transform.localPosition.x;
 		Assert.True(fRight > vStart.x + 1f, "touch steers right: " + vStart.x + " -> " + fRight);
 		Assert.True(GameCamera.singleton.Position.z > fCameraZ + 0.1f, "the camera scrolls forward");
@@ -100,30 +86,20 @@ public class StageJobsTests
 		// Relative control: a drag to the left moves the ship left from where it is, not to the finger.
 		GameSettings.ControlType = GameSettings.EControlType.RELATIVE_TOUCH;
 		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.5f, Screen.height * 0.3f), TouchPhase.Began));
-		Frame();
+		GameRun.Frames(1);
 		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.4f, Screen.height * 0.3f), TouchPhase.Moved));
-		Frames(30);
+		GameRun.Frames(30);
 		Input.SetTouches(new Touch(2, new Vector2(Screen.width * 0.4f, Screen.height * 0.3f), TouchPhase.Ended));
-		Frames(2);
+		GameRun.Frames(2);
 		float fRelative = coShip.transform.localPosition.x;
 		Assert.True(fRelative < fRight && fRelative > 0f, "relative drag left: " + fRight + " -> " + fRelative);
-	}
-
-	// Frames until the condition holds (at most nMax).
-	internal static bool Until(Func<bool> bDone, int nMax = 1500)
-	{
-		for (int i = 0; i < nMax && !bDone(); i++)
-		{
-			Frame();
-		}
-		return bDone();
 	}
 
 	// The first unit the stage's wave of that name has spawned, once it is in play.
 	internal static Enemy WaveUnit(string strWave)
 	{
 		Enemy coUnit = null;
-		Assert.True(Until(() => (coUnit = GameObject.Find("Wave/" + strWave).GetComponentInChildren<Enemy>()) != null && coUnit.MaxHealth > 0f, 900));
+		Assert.True(GameRun.Until(() => (coUnit = GameObject.Find("Wave/" + strWave).GetComponentInChildren<Enemy>()) != null && coUnit.MaxHealth > 0f, 900));
 		return coUnit;
 	}
 
@@ -144,7 +120,7 @@ public class StageJobsTests
 	static int ShotsInASecond()
 	{
 		int nBefore = Stage.singleton._Stats_SingleShotBulletsFired;
-		Frames(30);
+		GameRun.Frames(30);
 		return Stage.singleton._Stats_SingleShotBulletsFired - nBefore;
 	}
 
@@ -160,7 +136,7 @@ public class StageJobsTests
 		Assert.NotEmpty(vBullets);
 		BulletSimple coBullet = vBullets[0];
 		float fZ = coBullet.transform.position.z;
-		Frame();
+		GameRun.Frames(1);
 		Assert.True(coBullet.transform.position.z > fZ + 0.2f, "a bullet flies forward");
 
 		// The first unit of the stage's first wave takes one shot's damage; the shot leaves.
@@ -170,7 +146,7 @@ public class StageJobsTests
 		for (int i = 0; i < 150 && coUnit.health >= fFull; i++)
 		{
 			vFlying = Bullets();
-			Frame();
+			GameRun.Frames(1);
 		}
 		Assert.Equal(fFull - 4f, coUnit.health, 3);
 		Assert.Contains(vFlying, b => !b || !b.gameObject.activeInHierarchy);
@@ -193,7 +169,7 @@ public class StageJobsTests
 		Buttons.Press(coPanel, coBomb);
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
-		Frames(60);
+		GameRun.Frames(60);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 
 		// No charge left: the button fires nothing.
@@ -216,19 +192,19 @@ public class StageJobsTests
 			Enemy coUnit = WaveUnit("Wave0");
 			int nPoints = coStage.Points;
 			float fZ = coUnit.transform.position.z;
-			Frame();
+			GameRun.Frames(1);
 			Assert.True(coUnit.transform.position.z < fZ, "flies its path");
-			Assert.True(Until(() => !coUnit, 150));
+			Assert.True(GameRun.Until(() => !coUnit, 150));
 			Assert.Contains(coUnit, vKilled);
 			Assert.True(coStage._Stats_UnitsDestroyed > nKills);
 			Assert.True(coStage.Points - nPoints >= Mathf.RoundToInt(50 * GlobalGameData.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty)));
-			Assert.True(Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Bullet>(), b => !b.projectedByPlayer), 300), "the units shoot");
+			Assert.True(GameRun.Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Bullet>(), b => !b.projectedByPlayer), 300), "the units shoot");
 
 			// A unit switched off (not yet in play) takes no damage: the crate on the way.
 			EnemyBox coCrate = UnityEngine.Object.FindObjectOfType<EnemyBox>();
 			coCrate.Activate(false);
 			float fCrate = coCrate.health;
-			Assert.True(Until(() => GameCamera.singleton.Position.z > coCrate.transform.position.z + 2f, 600));
+			Assert.True(GameRun.Until(() => GameCamera.singleton.Position.z > coCrate.transform.position.z + 2f, 600));
 			Assert.Equal(fCrate, coCrate.health, 3);
 			Assert.DoesNotContain(coCrate, vKilled);
 		}
@@ -247,19 +223,19 @@ public class StageJobsTests
 		Boss.EventBossEnteredStage += coEntered;
 		try
 		{
-			Assert.True(Until(() => coBoss != null));
+			Assert.True(GameRun.Until(() => coBoss != null, 1500));
 			// Its towers go down phase by phase; its body takes no damage before.
 			Enemy[] vTowers = Array.ConvertAll(coBoss.towerSlots, t => t.pivot.GetComponent<Enemy>());
-			Assert.True(Until(() => !vTowers[0], 600));
+			Assert.True(GameRun.Until(() => !vTowers[0], 600));
 			Assert.True(vTowers[1]);
-			Assert.True(Until(() => !vTowers[1], 600));
+			Assert.True(GameRun.Until(() => !vTowers[1], 600));
 			Assert.Equal(coBoss.MaxHealth, coBoss.health, 3);
 			AudioSource[] vPlayers = MusicManager.singleton.GetComponentsInChildren<AudioSource>();
-			Assert.True(Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "BossSong"), 300), "the boss's song");
+			Assert.True(GameRun.Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "BossSong"), 300), "the boss's song");
 			Assert.False(coStage.isGameCompleted());
-			Assert.True(Until(() => !coBoss, 900));
-			Assert.True(Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "StageSong"), 300), "the stage's song again");
-			Assert.True(Until(() => coStage.isGameCompleted(), 300));
+			Assert.True(GameRun.Until(() => !coBoss, 900));
+			Assert.True(GameRun.Until(() => Array.Exists(vPlayers, a => a.isPlaying && a.clip.name == "StageSong"), 300), "the stage's song again");
+			Assert.True(GameRun.Until(() => coStage.isGameCompleted(), 300));
 		}
 		finally
 		{
