@@ -122,7 +122,6 @@ namespace UnityEngine
 		public static float time;
 		public static float timeScale = 1f;
 		public static float unscaledDeltaTime;
-		public static float unscaledTime;
 		public static float realtimeSinceStartup;
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeSinceLevelLoad;
@@ -132,7 +131,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = step;
-			unscaledTime += step;
 			realtimeSinceStartup += step;
 			deltaTime = step * timeScale;
 			time += deltaTime;
@@ -141,7 +139,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			deltaTime = time = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+			deltaTime = time = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}

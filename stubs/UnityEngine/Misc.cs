@@ -54,10 +54,10 @@ namespace UnityEngine
 	}
 }
 
-// The game imports this namespace but uses none of its members.
+// The game imports this namespace but uses none of its members: a placeholder makes it exist.
 namespace UnityEngine.SocialPlatforms
 {
-	public interface ISocialPlatform
+	internal static class NamespacePlaceholder
 	{
 	}
 }

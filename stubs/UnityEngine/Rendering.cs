@@ -196,11 +196,6 @@ namespace UnityEngine
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])m_vShared.Clone(); }
-			set
-			{
-				m_vShared = value != null ? (Material[])value.Clone() : new Material[0];
-				m_bInstanced = false;
-			}
 		}
 
 		// Reading material(s) gives this renderer its own copies, once.
@@ -224,11 +219,6 @@ namespace UnityEngine
 			{
 				Instance();
 				return sharedMaterials;
-			}
-			set
-			{
-				sharedMaterials = value;
-				m_bInstanced = true;
 			}
 		}
 

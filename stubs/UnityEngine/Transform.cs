@@ -62,19 +62,16 @@ namespace UnityEngine
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
 		}
 
 		public Vector3 right
 		{
 			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		}
 
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
 		public Transform parent
