@@ -75,3 +75,20 @@ class GameRun : IDisposable
 		Server.Stop();
 	}
 }
+
+// A run of the game from the host's first scene, past the tutorial (the selector's normal mode).
+sealed class Play : GameRun
+{
+	public Play(bool bNewData = true, Action<GameServer.Store> coServerData = null) : base(bNewData, coServerData)
+	{
+		SaveGame.ShowTutorial = (int)TutorialMode.Normal;
+	}
+
+	// The stage selector is up, after the scene's first frames (its objects' Start hides its dialogs).
+	public new DialogSelectStage Selector()
+	{
+		DialogSelectStage coSelect = base.Selector();
+		Frames(5);
+		return coSelect;
+	}
+}

@@ -8,23 +8,6 @@ using Xunit;
 
 public class OnlineJobs2Tests
 {
-	// A run of the game from the host's first scene, past the tutorial (the selector's normal mode).
-	sealed class Play : GameRun
-	{
-		public Play(bool bNewData, Action<Store> coServerData = null) : base(bNewData, coServerData)
-		{
-			SaveGame.ShowTutorial = (int)TutorialMode.Normal;
-		}
-
-		// The stage selector is up, after the scene's first frames (its objects' Start hides its dialogs).
-		public new DialogSelectStage Selector()
-		{
-			DialogSelectStage coSelect = base.Selector();
-			Frames(5);
-			return coSelect;
-		}
-	}
-
 	// The server tells of a game version newer than the player's (SystemVersion._SystemVersion 1.1).
 	static void NewVersionOnServer(Store coData)
 	{

@@ -7,24 +7,6 @@ using Xunit;
 
 public class ProgressMoneyJobsTests
 {
-	// A run of the game from the host's first scene (GameRun), as a player past the tutorial.
-	sealed class Play : GameRun
-	{
-		public Play(bool bIntroPlayed = true, bool bSameData = false) : base(!bSameData)
-		{
-			SaveGame.IsIntroPlayed = bIntroPlayed;
-			SaveGame.ShowTutorial = (int)TutorialMode.Normal;
-		}
-
-		// The stage selector is up, after the scene's first frames (its objects' Start).
-		public new DialogSelectStage Selector()
-		{
-			DialogSelectStage coSelect = base.Selector();
-			Frames(5);
-			return coSelect;
-		}
-	}
-
 	static GooglePurchase Purchase(string strProduct)
 	{
 		GooglePurchase coPurchase = new GooglePurchase();
@@ -218,7 +200,7 @@ public class ProgressMoneyJobsTests
 		}
 
 		// A new start on the same data (no sign-in at the start after a refused one).
-		using (Play play = new Play(true, true))
+		using (Play play = new Play(false))
 		{
 			List<string> vUnlocked = UnlockedOnService();
 			play.Selector();
