@@ -145,7 +145,7 @@ namespace UnityEngine
 		// Forgets the values in memory: the next use reads the file again, as a new run does.
 		internal static void Unload() { s_vValues = null; }
 
-		public static void Save()
+		static void Save()
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> p in Values)
@@ -213,8 +213,6 @@ namespace UnityEngine
 		internal TextAsset(byte[] bytes) { m_vBytes = bytes; }
 
 		public string text { get { return Encoding.UTF8.GetString(m_vBytes); } }
-
-		public byte[] bytes { get { return m_vBytes; } }
 	}
 
 	// Loads assets by path: objects in EngineLoop.Assets, the game's Resources files as text, else a blank placeholder of the asked type.

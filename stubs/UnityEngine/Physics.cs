@@ -269,8 +269,6 @@ namespace UnityEngine
 	public partial class GameObject
 	{
 		public Collider collider { get { return GetComponent<Collider>(); } }
-
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 	}
 
 	public partial class Component

@@ -528,7 +528,6 @@ namespace UnityEngine
 
 		public Vector2 mainTextureOffset
 		{
-			get { return GetTextureOffset("_MainTex"); }
 			set { SetTextureOffset("_MainTex", value); }
 		}
 
@@ -599,9 +598,6 @@ namespace UnityEngine
 			m_nHeight = Math.Max(height, 0);
 			m_vPixels = new Color32[m_nWidth * m_nHeight];
 		}
-
-		// Pixels are held as they are set: there is nothing to upload.
-		public void Apply() { }
 
 		public Color GetPixel(int x, int y)
 		{
