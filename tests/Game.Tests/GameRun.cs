@@ -10,8 +10,18 @@ class GameRun : IDisposable
 {
 	public readonly GameServer.Server Server = new GameServer.Server();
 
-	// A new run on an empty data folder (bNewData false: a restart on the same data).
-	public GameRun(bool bNewData = true, Action<GameServer.Store> coServerData = null)
+	// A new run on an empty data folder (bNewData false: a restart on the same data), from that scene.
+	public GameRun(bool bNewData = true, Action<GameServer.Store> coServerData = null, string strScene = Host.Scenes.FIRST_SCENE)
+	{
+		Server.Start();
+		if (coServerData != null)
+			coServerData(Server.Data);
+		Restart(bNewData, strScene);
+	}
+
+	// The game starts again as a new process, against the same server (up or down as the test left it): on the
+	// same data, or (bNewData) on an empty data folder, as on another device.
+	public void Restart(bool bNewData = false, string strScene = Host.Scenes.FIRST_SCENE)
 	{
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		if (bNewData)
@@ -19,14 +29,11 @@ class GameRun : IDisposable
 		else
 			TestGame.Restart();
 		SaveGame.IsIntroPlayed = true;
-		Server.Start();
-		if (coServerData != null)
-			coServerData(Server.Data);
 		EngineLoop.AddressMap.Clear();
 		foreach (string strHost in Host.Program.SERVER_HOSTS)
 			EngineLoop.AddressMap[strHost] = Server.BaseAddress;
-		EngineLoop.SceneBuilder = strScene => Host.Scenes.Build(strScene);
-		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
+		EngineLoop.SceneBuilder = Host.Scenes.Build;
+		Application.LoadLevel(strScene);
 	}
 
 	public static void Frames(int n)

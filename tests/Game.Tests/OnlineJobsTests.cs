@@ -3,62 +3,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using Prime31;
 using UnityEngine;
 using Xunit;
 
 public class OnlineJobsTests : IDisposable
 {
-	GameServer.Server m_Server;
-
-	// A fresh game on an empty data folder, its server up (or not), the first scene loaded.
-	void Start(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
-	{
-		TestGame.NewRun();
-		Begin(bServer, eSignIn);
-	}
-
-	// The game quits and starts again on the same data, against the same server.
-	void Restart()
-	{
-		Begin(false, PluginSignInResult.Succeed);
-		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
-		GameRun.Frames(30);
-	}
-
-	void Begin(bool bServer, PluginSignInResult eSignIn, string strScene = Host.Scenes.FIRST_SCENE)
-	{
-		// A new process on a device: the game's static state and the stand-ins' settings start anew.
-		TestGame.Restart();
-		PluginSettings.SignInResult = eSignIn;
-		PluginSettings.LocalPlayerName = "Pilot";
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-		NetConfig.GlobalPush = NetConfig.Wrecks = NetConfig.News = NetConfig.Statistics = false;
-		NetConfig.Scores = NetConfig.Counters = NetConfig.Tournaments = NetConfig.IDLeaderboards = false;
-		if (bServer)
-		{
-			EngineLoop.AddressMap.Clear();
-			m_Server = new GameServer.Server();
-			m_Server.Start();
-			foreach (string strHost in Host.Program.SERVER_HOSTS)
-			{
-				EngineLoop.AddressMap[strHost] = m_Server.BaseAddress;
-			}
-		}
-		EngineLoop.SceneBuilder = Host.Scenes.Build;
-		Application.LoadLevel(strScene);
-	}
+	GameRun m_Run;
 
 	public void Dispose()
 	{
-		EngineLoop.Reset();
-		EngineLoop.SceneBuilder = null;
-		EngineLoop.AddressMap.Clear();
-		if (m_Server != null)
-		{
-			m_Server.Stop();
-		}
+		m_Run.Dispose();
 	}
 
 	static IDServiceGameCenter Service
@@ -66,19 +21,25 @@ public class OnlineJobsTests : IDisposable
 		get { return TSingleton<IDServiceGameCenter>.singleton; }
 	}
 
-	// Started, and the game's own account logged in through the platform sign-in.
-	void StartLoggedIn()
+	// Started and played on to the stage selector, the server holding that data.
+	void StartToSelector(Action<GameServer.Store> coServerData = null)
 	{
-		Start();
-		Assert.True(GameRun.Until(() => TSingleton<IDServiceGameCenter>.IsSingletonCreated && Service.IsLoggedIn, 900), "logged in");
+		m_Run = new GameRun(true, coServerData);
+		ToSelector();
 	}
 
-	// Started and played on to the stage selector (a first run goes through the intro).
-	void StartToSelector(bool bServer = true, PluginSignInResult eSignIn = PluginSignInResult.Succeed)
+	// The stage selector is up, after the frames its start takes.
+	void ToSelector()
 	{
-		Start(bServer, eSignIn);
-		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000), "selector shown");
+		m_Run.Selector();
 		GameRun.Frames(30);
+	}
+
+	// The game quits and starts again on the same data, against the same server, on to the selector.
+	void Restart()
+	{
+		m_Run.Restart();
+		ToSelector();
 	}
 
 	// A dialog of the scene by its class.
@@ -101,7 +62,7 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void Server_ConfigScoresAndCounters_LandInTheGame()
 	{
-		Start();
+		m_Run = new GameRun();
 		Assert.True(GameRun.Until(() => NetConfig.IDLeaderboards && NetConfig.Counters && NetConfig.Statistics, 600), "config flags from get_config_android");
 		Assert.Equal("US", NetConfig.region);
 
@@ -110,7 +71,7 @@ public class OnlineJobsTests : IDisposable
 		List<IDServiceFriendData> vRead = null;
 		IDServiceGameCenter.EventRetrievePlayersScoreSuccess += (strLid, vScores) => { if (strLid == "Board_S1") vRead = vScores; };
 		Service.ReportScore("Board_S1", 250);
-		Assert.True(GameRun.Until(() => m_Server.Data.GetScore("Board_S1", strMe) == 250, 600), "score stored");
+		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetScore("Board_S1", strMe) == 250, 600), "score stored");
 		Service.RetrievePlayersScore("Board_S1", new string[] { strMe });
 		Assert.True(GameRun.Until(() => vRead != null, 600), "friends' board read back");
 		Assert.Single(vRead);
@@ -120,7 +81,7 @@ public class OnlineJobsTests : IDisposable
 
 		HerokuStatistics.CounterInc("counter:poll_level6");
 		HerokuStatistics.CounterInc("counter:poll_level6");
-		Assert.True(GameRun.Until(() => m_Server.Data.GetCounter("counter:poll_level6") == 2, 600), "counter incremented");
+		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetCounter("counter:poll_level6") == 2, 600), "counter incremented");
 		HerokuStatistics.singleton.CountersGet();
 		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetString("poll_level6", "") == "2", 600), "counter read back into prefs");
 	}
@@ -148,13 +109,13 @@ public class OnlineJobsTests : IDisposable
 		IDGameCenterWrapper coPlatform = TSingleton<IDGameCenterWrapper>.singleton;
 		Assert.True(coPlatform.PlatformIsLoggedIn);
 		string strMe = Service.PlayerId;
-		Assert.Equal("PILOT", Service.PlayerAlias.ToUpper());
+		Assert.Equal(PluginSettings.LocalPlayerName.ToUpper(), Service.PlayerAlias.ToUpper());
 
 		// A stage's high score (as a stage end keeps it); the summary reports the sum to both boards.
 		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 4321);
 		coPlatform.ReportScore(GlobalGameData.GlobalHiScore, "GlobalHS", true);
 		Service.ReportScore(IDServiceGameCenter.LID_GLOBAL_HS, GlobalGameData.GlobalHiScore);
-		Assert.True(GameRun.Until(() => m_Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321, 600), "game board");
+		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetScore(IDServiceGameCenter.LID_GLOBAL_HS, strMe) == 4321, 600), "game board");
 
 		// The selector's social button opens the friends' board: the player's row with the score.
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
@@ -182,11 +143,13 @@ public class OnlineJobsTests : IDisposable
 	[InlineData(PluginSignInResult.Cancel)]
 	public void J25_SignInFailedOrCancelled_LogInDialogSignsInLater(PluginSignInResult eResult)
 	{
-		StartToSelector(true, eResult);
+		m_Run = new GameRun();
+		PluginSettings.SignInResult = eResult;
+		ToSelector();
 		GameRun.Frames(30);
 		Assert.False(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 		Assert.False(Service.IsLoggedIn);
-		Assert.DoesNotContain("POST /create_idid", m_Server.Requests);
+		Assert.DoesNotContain("POST /create_idid", m_Run.Server.Requests);
 
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		DialogMobileRetrieveIDId coLogIn = null;
@@ -201,7 +164,9 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J25_ServerDown_AccountLogInEndsFailed()
 	{
-		StartToSelector(false);
+		m_Run = new GameRun();
+		m_Run.Server.Stop();
+		ToSelector();
 		Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
 		Assert.False(Service.IsLoggedIn);
 		Assert.False(Service.IsLoggingIn);
@@ -213,15 +178,15 @@ public class OnlineJobsTests : IDisposable
 	// a Facebook id, with a best score on the game's global board. Returns the idid.
 	string OtherPlayer(string strPlatformId, string strAlias, int nAvatar, string strFacebookId, int nScore)
 	{
-		string strReply = m_Server.Data.CreateIdid(Json.encode(new Hashtable { { "user_guid", strPlatformId }, { "user_data", new IDServiceFriendData(string.Empty, strAlias, nAvatar).Pack() } }));
+		string strReply = m_Run.Server.Data.CreateIdid(Json.encode(new Hashtable { { "user_guid", strPlatformId }, { "user_data", new IDServiceFriendData(string.Empty, strAlias, nAvatar).Pack() } }));
 		string strId = Json.decode<JsonObject>(strReply)["idid"].ToString();
 		if (strFacebookId != null)
 		{
-			m_Server.Data.RegisterFb(Json.encode(new Hashtable { { "user_fb", strFacebookId }, { "user_idid", strId } }));
+			m_Run.Server.Data.RegisterFb(Json.encode(new Hashtable { { "user_fb", strFacebookId }, { "user_idid", strId } }));
 		}
 		if (nScore > 0)
 		{
-			m_Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", nScore }, { "uid", strId }, { "lid", IDServiceGameCenter.LID_GLOBAL_HS } }));
+			m_Run.Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", nScore }, { "uid", strId }, { "lid", IDServiceGameCenter.LID_GLOBAL_HS } }));
 		}
 		return strId;
 	}
@@ -268,7 +233,7 @@ public class OnlineJobsTests : IDisposable
 		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
 		Buttons.Press(coAdd, "Btn_Facebook");
 		Assert.True(GameRun.Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn, 600), "Facebook session");
-		Assert.True(GameRun.Until(() => m_Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId, 600), "account linked");
+		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId, 600), "account linked");
 		Assert.True(GameRun.Until(() => Suggested().Count == 1, 600), "friend suggested");
 		SuggestedFriendScrollSlot coSlot = Suggested()[0];
 		Assert.Equal("BOB SMITH", coSlot._NotAddedFacebookAlias.text);
@@ -300,7 +265,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(GameRun.Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
 		GameRun.Frames(30);
 		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
-		Assert.DoesNotContain("POST /registerfb_idid", m_Server.Requests);
+		Assert.DoesNotContain("POST /registerfb_idid", m_Run.Server.Requests);
 		Assert.Empty(Suggested());
 	}
 
@@ -357,10 +322,10 @@ public class OnlineJobsTests : IDisposable
 		TypeFriendCode(coAdd, strWrong);
 		GameRun.Frames(30);
 		Assert.True(coAdd._TxtFriendNotFound.activeSelf);
-		Assert.DoesNotContain("POST /find_user_by_idid", m_Server.Requests);
+		Assert.DoesNotContain("POST /find_user_by_idid", m_Run.Server.Requests);
 
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
-		Assert.True(GameRun.Until(() => m_Server.Requests.Contains("POST /find_user_by_idid"), 600));
+		Assert.True(GameRun.Until(() => m_Run.Server.Requests.Contains("POST /find_user_by_idid"), 600));
 		GameRun.Frames(30);
 		Buttons.Press(coAdd, "BtnAdd");
 		Assert.False(Service.ContainAppFriend("77"));
@@ -374,14 +339,14 @@ public class OnlineJobsTests : IDisposable
 	{
 		StartToSelector();
 		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
-		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"1000\"}" } }));
+		m_Run.Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"1000\"}" } }));
 		Service.AddAppFriend(strCarol, "Carol", 2);
 
 		Restart();
 		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strCarol, -1) == 1000, 300), "friend's stars read");
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0));
 
-		m_Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"500\"}" } }));
+		m_Run.Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"SC\":\"500\"}" } }));
 		Restart();
 		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.GetInt("harvest_" + strCarol, 0) == 5, 300), "1% of 500 to harvest");
 	}
@@ -395,7 +360,7 @@ public class OnlineJobsTests : IDisposable
 		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
 		Service.AddAppFriend(strCarol, "Carol", 2);
 		// Carol adds the player too (her game leaves it in the server's cache): a real friend.
-		m_Server.Data.PushToCache(Json.encode(new Hashtable { { "fields", Json.encode(new List<string> { Service.PlayerId + ":FRIEND" }) }, { "values", Json.encode(new List<string> { "Friend." + strCarol }) }, { "expire", 8640000 } }));
+		m_Run.Server.Data.PushToCache(Json.encode(new Hashtable { { "fields", Json.encode(new List<string> { Service.PlayerId + ":FRIEND" }) }, { "values", Json.encode(new List<string> { "Friend." + strCarol }) }, { "expire", 8640000 } }));
 		PlayerPrefsWrapper.SetInt("harvest_" + strCarol, 5);
 		PlayerPrefsWrapper.SetIntSecure(GameSettings.GetShortStageNamePrefix(GameSettings.EStageType.NORMAL) + "1_HiS", 500);
 		// A player past the upgrade shop's tutorial (no harvesting before it), at a later start.
@@ -450,10 +415,7 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J28_TournamentOpensRunsAndRanks()
 	{
-		Start();
-		m_Server.Data.TournamentBoard = "Cup_T1";
-		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
-		GameRun.Frames(30);
+		StartToSelector(coData => coData.TournamentBoard = "Cup_T1");
 		Assert.True(Cup.IsReady);
 		Assert.Equal("Cup_T1", Cup.LeaderboardID());
 		TimeSpan tLeft = Cup.getTimeSpan();
@@ -471,21 +433,19 @@ public class OnlineJobsTests : IDisposable
 
 		// A tournament score goes to the global and the regional board.
 		Service.ReportTournamentScore(900, 0);
-		Assert.True(GameRun.Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900, 600));
+		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900 && m_Run.Server.Data.GetScore("Cup_T1:US", Service.PlayerId) == 900, 600));
 	}
 
 	// The tournaments button of the selector shows the boards: friends and the world, best first.
 	[Fact]
 	public void J28_TournamentRanking()
 	{
-		Start();
-		m_Server.Data.TournamentBoard = "Cup_T1";
-		StartToSelectorWait();
+		StartToSelector(coData => coData.TournamentBoard = "Cup_T1");
 		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 0);
 		Service.AddAppFriend(strCarol, "Carol", 2);
-		m_Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", 1200 }, { "uid", strCarol }, { "lid", "Cup_T1:GLOB" } }));
+		m_Run.Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", 1200 }, { "uid", strCarol }, { "lid", "Cup_T1:GLOB" } }));
 		Service.ReportTournamentScore(900, 0);
-		Assert.True(GameRun.Until(() => m_Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900, 600));
+		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900, 600));
 
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
 		DialogMobileTournamentGC coBoards = null;
@@ -512,21 +472,18 @@ public class OnlineJobsTests : IDisposable
 	[InlineData(-60, 3600, true)]
 	public void J28_TournamentPhases(int nStart, int nEnd, bool bActive)
 	{
-		Start();
-		m_Server.Data.TournamentBoard = "Cup_T1";
-		m_Server.Data.TournamentStart = nStart;
-		m_Server.Data.TournamentEnd = nEnd;
-		m_Server.Data.TournamentNext = nEnd + 600;
+		m_Run = new GameRun(true, coData =>
+		{
+			coData.TournamentBoard = "Cup_T1";
+			coData.TournamentStart = nStart;
+			coData.TournamentEnd = nEnd;
+			coData.TournamentNext = nEnd + 600;
+		});
 		Assert.True(GameRun.Until(() => Cup != null && Cup.IsReady, 300));
-		StartToSelectorWait();
+		ToSelector();
 		Assert.Equal(bActive, Dialog<DialogSelectStage>()._TournamentStages[0].IsTournamentActive);
 	}
 
-	static void StartToSelectorWait()
-	{
-		Assert.True(GameRun.Until(() => { DialogSelectStage co = UnityEngine.Object.FindObjectOfType<DialogSelectStage>(); return co != null && co.Visible; }, 3000));
-		GameRun.Frames(30);
-	}
 
 	// ---------------------------------------------------------------- J29 avatars
 
@@ -559,7 +516,7 @@ public class OnlineJobsTests : IDisposable
 		Buttons.Press(coAvatars, "BtnSelect");
 		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0, 600), "back on the board");
 		Assert.Equal(3, Service.PlayerAvatarId);
-		Assert.Contains("\"av\":\"3\"", m_Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
+		Assert.Contains("\"av\":\"3\"", m_Run.Server.Data.GetHashtableValue("idcenter:idid2userdata", Service.PlayerId));
 		Assert.StartsWith("IDService_Avatar_03", Rows(coBoard)[0].GetAvatar().name);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("UpdateAvatar", 0));
 	}
@@ -576,7 +533,7 @@ public class OnlineJobsTests : IDisposable
 		Buttons.Press(coAvatars, "BtnCancel");
 		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null, 600), "back on the board");
 		Assert.Equal(nOld, Service.PlayerAvatarId);
-		Assert.DoesNotContain("POST /idid_edituserdata", m_Server.Requests);
+		Assert.DoesNotContain("POST /idid_edituserdata", m_Run.Server.Requests);
 	}
 
 	// ---------------------------------------------------------------- J30 cloud save
@@ -584,7 +541,7 @@ public class OnlineJobsTests : IDisposable
 	// The player's cloud data as the game's server keeps it (a file named after the platform player); empty if none.
 	string CloudData()
 	{
-		string strReply = m_Server.Data.GetCloudFile(Json.encode(new Hashtable { { "filename", TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier } }));
+		string strReply = m_Run.Server.Data.GetCloudFile(Json.encode(new Hashtable { { "filename", TSingleton<IDGameCenterWrapper>.singleton.PlayerIdentifier } }));
 		return strReply.StartsWith("{") ? Json.decode<JsonObject>(strReply)["file"].ToString() : string.Empty;
 	}
 
@@ -616,12 +573,14 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J30_SignedOut_NothingSent()
 	{
-		StartToSelector(true, PluginSignInResult.Fail);
+		m_Run = new GameRun();
+		PluginSettings.SignInResult = PluginSignInResult.Fail;
+		ToSelector();
 		Assert.False(IDCloudWrapper.CloudEnabled);
 		PlayerPrefs.SetInt("Stage2Status", 3);
 		TSingleton<IDCloudManager>.singleton.SendDataToCloud();
 		GameRun.Frames(60);
-		Assert.DoesNotContain("POST /send_cloud_file", m_Server.Requests);
+		Assert.DoesNotContain("POST /send_cloud_file", m_Run.Server.Requests);
 	}
 
 	// ---------------------------------------------------------------- J31 online config, news and version
@@ -631,12 +590,13 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J31_ConfigNewsAndVersionNotice()
 	{
-		Start();
-		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
-		m_Server.Data.VersionGame = "2.5";
-		m_Server.Data.VersionNews = "1.1";
-		m_Server.Data.NewsData = "Big update";
-		StartToSelectorWait();
+		StartToSelector(coData =>
+		{
+			coData.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
+			coData.VersionGame = "2.5";
+			coData.VersionNews = "1.1";
+			coData.NewsData = "Big update";
+		});
 
 		Assert.True(SimpleConfigManager.Container.GiftsEnabled);
 		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
@@ -653,16 +613,14 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J31_ConfigKeptForAnOfflineStart_BadConfigIgnored()
 	{
-		Start();
-		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG.Replace("\"_TimeToGetGift\":5", "\"_TimeToGetGift\":0"));
-		StartToSelectorWait();
+		StartToSelector(coData => coData.SetFile(GameServer.Server.ConfigFilePath, CONFIG.Replace("\"_TimeToGetGift\":5", "\"_TimeToGetGift\":0")));
 		Assert.False(PlayerPrefsWrapper.HasKeySecure("Cfg_Container"));
 
-		m_Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
+		m_Run.Server.Data.SetFile(GameServer.Server.ConfigFilePath, CONFIG);
 		Restart();
 		Assert.True(GameRun.Until(() => PlayerPrefsWrapper.HasKeySecure("Cfg_Container"), 100));
 
-		m_Server.Stop();
+		m_Run.Server.Stop();
 		Restart();
 		Assert.Equal(5f, SimpleConfigManager.Container.TimeToGetGift);
 		Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
@@ -770,8 +728,7 @@ public class OnlineJobsTests : IDisposable
 	public void J33_SupportSendsProgress_GameAppliesItOnce()
 	{
 		// The support tool's build, on its own device: shield level 3, stage 2 unlocked, 5000 stars, sent for the player.
-		TestGame.NewRun();
-		Begin(true, PluginSignInResult.Succeed, Host.Scenes.SUPPORT_TOOL_SCENE);
+		m_Run = new GameRun(true, null, Host.Scenes.SUPPORT_TOOL_SCENE);
 		DialogRefund coTool = null;
 		Assert.True(GameRun.Until(() => (coTool = UnityEngine.Object.FindObjectOfType<DialogRefund>()) != null, 10), "the tool's scene");
 		UnityEngine.UI.Slider coShield = Control<UnityEngine.UI.Slider>(coTool, "PanelSettings/Upgrades/UpgradeShield");
@@ -786,9 +743,8 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(GameRun.Until(() => Control<UnityEngine.UI.Text>(coTool, "PanelSettings/Heroku/Status").text == "Status: Success.", 100), "sent");
 
 		// The player's game starts: the refund is fetched and applied.
-		TestGame.NewRun();
-		Begin(false, PluginSignInResult.Succeed);
-		StartToSelectorWait();
+		m_Run.Restart(true);
+		ToSelector();
 		Assert.Equal(3, SaveGame.UpgradeLevelShield);
 		Assert.Equal((int)StageData.EStageStatus.UNLOCKED, PlayerPrefs.GetInt("Stage2Status", 0));
 		int nStars = SaveGame.CurrentNumCollectedStars;
