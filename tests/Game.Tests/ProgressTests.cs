@@ -8,14 +8,13 @@ public class ProgressTests
 	public void J02_ProgressSurvivesARestart()
 	{
 		string dir = TestGame.NewRun();
-		TestGame.Restart(typeof(SaveGame));
 		SaveGame.CurrentNumCollectedStars = 120;
 		SaveGame.UpgradeLevelShield = 2;
 		SaveGame.UpgradeLevelShield = 1;	// an upgrade never goes down
 		SaveGame.CollectedNumLaser = 3;
 		PlayerPrefsWrapper.SetInt("Stage2Status", (int)StageData.EStageStatus.COMPLETED);
 
-		TestGame.Restart(typeof(SaveGame));
+		TestGame.Restart();
 
 		Assert.Equal(120, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(2, SaveGame.UpgradeLevelShield);

@@ -6,49 +6,47 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-public class ShellJobsTests
+public class ShellJobsTests : IDisposable
 {
 	// ---- helpers ----------------------------------------------------------------------------------
 
-	// The game-server stand-in the runs of these tests reach (ads placements, config).
-	static GameServer.Server s_Server;
+	// The run of the game these tests start, with the game-server stand-in it reaches (ads placements, config).
+	GameRun m_Run;
 
-	// A player who has played the intro and stage 1 is open; the game starts from its first scene and runs
-	// until the stage selector shows. tune sees each scene right after it is built (before any Start).
-	static DialogSelectStage ToSelector(int nStars, Action<string> tune = null, bool bNewData = true)
+	public void Dispose()
+	{
+		m_Run.Dispose();
+	}
+
+	// A new player's data, a new server: the intro played, stage 1 open, those stars, past the tutorial.
+	void NewPlayer(int nStars)
+	{
+		if (m_Run != null)
+			m_Run.Dispose();
+		m_Run = new GameRun();
+		PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);
+		PlayerPrefsWrapper.SetInt("Stage1Status", 1);
+		PlayerPrefsWrapper.SetIntSecure("PlayerXP", nStars);
+		PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
+	}
+
+	// That player (bNewData false: the saved one) starts the game from its first scene, which runs until the
+	// stage selector shows. tune sees each scene right after it is built (before any Start).
+	DialogSelectStage ToSelector(int nStars, Action<string> tune = null, bool bNewData = true)
 	{
 		if (bNewData)
+			NewPlayer(nStars);
+		m_Run.Restart();
+		if (tune != null)
 		{
-			TestGame.NewRun();
-			PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);
-			PlayerPrefsWrapper.SetInt("Stage1Status", 1);
-			PlayerPrefsWrapper.SetIntSecure("PlayerXP", nStars);
-			PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
-		}
-		TestGame.Restart();
-		PluginSettings.Reset();
-		Kit.Reset();
-		if (bNewData || s_Server == null)
-		{
-			// A new player: a server that knows nothing of the runs before.
-			if (s_Server != null)
-				s_Server.Stop();
-			s_Server = new GameServer.Server();
-			s_Server.Start();
-		}
-		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in Host.Program.SERVER_HOSTS)
-			EngineLoop.AddressMap[strHost] = s_Server.BaseAddress;
-		EngineLoop.SceneBuilder = strScene =>
-		{
-			Scenes.Build(strScene);
-			if (tune != null)
+			Action<string> coBuild = EngineLoop.SceneBuilder;
+			EngineLoop.SceneBuilder = strScene =>
+			{
+				coBuild(strScene);
 				tune(strScene);
-		};
-		Application.LoadLevel(Scenes.FIRST_SCENE);
-		for (int i = 0; i < 3000 && Application.loadedLevelName != "SelectStage"; i++)
-			GameRun.Frames(1);
-		Assert.Equal("SelectStage", Application.loadedLevelName);
+			};
+		}
+		Assert.True(GameRun.Until(() => Application.loadedLevelName == "SelectStage"));
 		EngineLoop.Run(60);
 		DialogSelectStage coSelector = UnityEngine.Object.FindObjectOfType<DialogSelectStage>();
 		Assert.True(coSelector.Visible);
@@ -126,7 +124,7 @@ public class ShellJobsTests
 	// ---- J03 --------------------------------------------------------------------------------------
 
 	// From the selector to the main menu and its options.
-	static DialogOptions ToOptions(out TextMesh coText)
+	DialogOptions ToOptions(out TextMesh coText)
 	{
 		DialogSelectStage coSelector = ToSelector(100);
 		Buttons.Press(coSelector, "BtnOptions");
@@ -187,7 +185,7 @@ public class ShellJobsTests
 		// Back saves the settings: they hold after a restart.
 		Buttons.Press(coOptions, "BtnBack");
 		Assert.True(GameRun.Until(() => coText.gameObject.activeInHierarchy, 900));
-		TestGame.Restart(typeof(GameSettings));
+		TestGame.Restart();
 		Assert.Equal(0.25f, GameSettings.SfxVolume);
 		Assert.Equal(0.5f, GameSettings.MusicVolume);
 		Assert.NotEqual(eControl, GameSettings.ControlType);
@@ -315,7 +313,7 @@ public class ShellJobsTests
 
 	// ---- J08 --------------------------------------------------------------------------------------
 
-	static DialogUpgradeShop ToShop(int nStars)
+	DialogUpgradeShop ToShop(int nStars)
 	{
 		DialogSelectStage coSelector = ToSelector(nStars);
 		Assert.True(GameRun.Until(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible, 900));
@@ -373,16 +371,9 @@ public class ShellJobsTests
 	// ---- rules ------------------------------------------------------------------------------------
 
 	// A saved player (the intro played, 100 stars) with more saved state, started anew.
-	static DialogSelectStage ToSelectorWith(Action coSaved)
+	DialogSelectStage ToSelectorWith(Action coSaved)
 	{
-		TestGame.NewRun();
-		if (s_Server != null)
-			s_Server.Stop();
-		s_Server = null;
-		PlayerPrefsWrapper.SetIntSecure("PlayedIntro", 1);
-		PlayerPrefsWrapper.SetInt("Stage1Status", 1);
-		PlayerPrefsWrapper.SetIntSecure("PlayerXP", 100);
-		PlayerPrefsWrapper.SetInt("ShowTutorial", (int)TutorialMode.Normal);
+		NewPlayer(100);
 		coSaved();
 		return ToSelector(100, null, false);
 	}

@@ -2,7 +2,6 @@
 // selector's tutorial steps, the upgrade shop's countdown with its hints, and the tutorial's step kept on disk.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,41 +9,16 @@ public class StageJobs5Tests
 {
 	// ---- helpers ----------------------------------------------------------------------------------
 
-	// The first launch on new data, as the host starts it (the intro not played); the scenes built, in order.
-	static List<string> FirstLaunch(GameServer.Server coServer)
-	{
-		TestGame.NewRun();
-		coServer.Start();
-		EngineLoop.AddressMap.Clear();
-		foreach (string strHost in Host.Program.SERVER_HOSTS)
-			EngineLoop.AddressMap[strHost] = coServer.BaseAddress;
-		List<string> vScenes = new List<string>();
-		EngineLoop.SceneBuilder = strScene =>
-		{
-			vScenes.Add(strScene);
-			Host.Scenes.Build(strScene);
-		};
-		Application.LoadLevel(Host.Scenes.FIRST_SCENE);
-		return vScenes;
-	}
-
 	// The selector up and at rest: started, its fade over, its navigation buttons shown by its animation.
-	static DialogSelectStage AtRest(Func<bool> coUntil, Action<int> coFrames)
+	static DialogSelectStage AtRest(Func<bool> coUntil = null)
 	{
 		DialogSelectStage coSelect = null;
 		Func<bool> bDone = () => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible
 			&& Time.timeSinceLevelLoad > 2f && coSelect._DialogInOut.IsActive && !FadeScreen.singleton.Visible && coSelect._NavigationButtons.Visible;
 		coUntil = coUntil ?? (() => true);
-		for (int i = 0; i < 3000 && !(coUntil() && bDone()); i++)
-			coFrames(1);
-		Assert.True(bDone());
-		coFrames(30);
+		Assert.True(GameRun.Until(() => coUntil() && bDone()));
+		GameRun.Frames(30);
 		return coSelect;
-	}
-
-	static DialogSelectStage AtRest(GameRun run)
-	{
-		return AtRest(null, GameRun.Frames);
 	}
 
 	// The selector's shop button pressed, until the shop is up.
@@ -76,18 +50,18 @@ public class StageJobs5Tests
 	[Fact]
 	public void J18_FirstLaunchPlaysTheIntroThenTheTutorialsSelectorKeptAfterARestart()
 	{
-		GameServer.Server coServer = new GameServer.Server();
-		try
+		using (GameRun run = new GameRun())
 		{
-			List<string> vScenes = FirstLaunch(coServer);
-			DialogSelectStage coSelect = AtRest(() => Application.loadedLevelName == "Stage_1_16_9", n =>
+			// The first launch: the intro not played; the scenes built, in order.
+			SaveGame.IsIntroPlayed = false;
+			List<string> vScenes = new List<string>();
+			Action<string> coBuild = EngineLoop.SceneBuilder;
+			EngineLoop.SceneBuilder = strScene =>
 			{
-				for (int i = 0; i < n; i++)
-				{
-					EngineLoop.Step();
-					Host.Kit.Tick();
-				}
-			});
+				vScenes.Add(strScene);
+				coBuild(strScene);
+			};
+			DialogSelectStage coSelect = AtRest(() => Application.loadedLevelName == "Stage_1_16_9");
 			Assert.Equal(new[] { "Loader", "TitleScreen", "Stage_0_16_9", "Stage_1_16_9" }, vScenes);
 			Assert.True(coSelect.Visible);
 			Assert.True(SaveGame.IsIntroPlayed);
@@ -98,16 +72,11 @@ public class StageJobs5Tests
 			Assert.False(coSelect._BtnOptions.Visible);
 			Assert.Null(GameObject.Find("FxTutorialPressBtn(Clone)"));
 		}
-		finally
-		{
-			EngineLoop.Reset();
-			coServer.Stop();
-		}
 
 		// The next start goes to the selector, still in the tutorial's first step.
 		using (GameRun run = new GameRun(false))
 		{
-			DialogSelectStage coSelect = AtRest(run);
+			DialogSelectStage coSelect = AtRest();
 			Assert.Equal("SelectStage", Application.loadedLevelName);
 			Assert.Equal((int)TutorialMode.TutorialUpgShop, SaveGame.ShowTutorial);
 			Assert.False(coSelect._BtnUpgradeShop.Visible);
@@ -122,7 +91,7 @@ public class StageJobs5Tests
 			// The tutorial's shop step: the selector offers the shop alone.
 			SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
 			SaveGame.CurrentNumCollectedStars = 500;
-			DialogSelectStage coSelect = AtRest(run);
+			DialogSelectStage coSelect = AtRest();
 			Assert.False(coSelect._BtnStartStage.Visible);
 			Assert.True(coSelect._BtnUpgradeShop.Visible);
 			// The press-here hint on the shop button, gone once it is pressed.
@@ -179,7 +148,7 @@ public class StageJobs5Tests
 			// Back in the selector: the whole of it.
 			Buttons.Press(coShop, coShop.GetDialogComponent("BtnClose"));
 			Assert.True(GameRun.Until(() => !coShop.Visible));
-			coSelect = AtRest(run);
+			coSelect = AtRest();
 			Assert.True(coSelect._BtnStartStage.Visible);
 			Assert.True(coSelect._BtnOptions.Visible);
 		}
@@ -187,7 +156,7 @@ public class StageJobs5Tests
 		// After a restart the tutorial stays over: a shield bought shows no countdown.
 		using (GameRun run = new GameRun(false))
 		{
-			DialogSelectStage coSelect = AtRest(run);
+			DialogSelectStage coSelect = AtRest();
 			Assert.Equal((int)TutorialMode.Normal, SaveGame.ShowTutorial);
 			Assert.True(coSelect._BtnUpgradeShop.Visible);
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
@@ -232,7 +201,7 @@ public class StageJobs5Tests
 		{
 			SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
 			SaveGame.CurrentNumCollectedStars = 500;
-			DialogSelectStage coSelect = AtRest(run);
+			DialogSelectStage coSelect = AtRest();
 			DialogUpgradeShop coShop = ToShop(run, coSelect);
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
 			// Another item first: no countdown.
@@ -264,7 +233,7 @@ public class StageJobs5Tests
 			// The shop left and opened again: the countdown is gone; the production's end ends the tutorial.
 			Buttons.Press(coShop, coShop.GetDialogComponent("BtnClose"));
 			Assert.True(GameRun.Until(() => !coShop.Visible));
-			coSelect = AtRest(run);
+			coSelect = AtRest();
 			coShop = ToShop(run, coSelect);
 			Assert.False(coTimer.gameObject.activeSelf);
 			EngineLoop.RunSeconds(UpgradeManager.singleton.GetProductionTimeLeft("Shield") + 1f);
@@ -280,7 +249,7 @@ public class StageJobs5Tests
 		{
 			SaveGame.ShowTutorial = (int)TutorialMode.HangarWaiting;
 			SaveGame.CurrentNumCollectedStars = 500;
-			DialogUpgradeShop coShop = ToShop(run, AtRest(run));
+			DialogUpgradeShop coShop = ToShop(run, AtRest());
 			TutorialDialogTimer coTimer = coShop._TutorialDialogTimer;
 			Buttons.Press(coShop, Slot(coShop, "Shield")._BtnPlus);
 			GameRun.Frames(70);

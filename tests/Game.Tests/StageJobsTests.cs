@@ -20,9 +20,6 @@ public class StageJobsTests
 	internal static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null, string strStageButton = null)
 	{
 		TestGame.NewRun();
-		TestGame.Restart(typeof(SaveGame));
-		PluginSettings.Reset();
-		Host.Kit.Reset();
 		SaveGame.IsIntroPlayed = true;
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
 		Application.LoadLevel(Host.Scenes.FIRST_SCENE);

@@ -22,8 +22,7 @@ public static class TestGame
 	// The game quits and starts again on the same data, as a new process: objects gone, prefs read from disk,
 	// every static of the game as the program starts it (fields back to their defaults, static initializers
 	// run again, so no handler is left on a static event), the stand-ins' settings back to their defaults.
-	// The classes named are among them.
-	public static void Restart(params Type[] staticClasses)
+	public static void Restart()
 	{
 		EngineLoop.Reset();
 		foreach (Type t in typeof(SaveGame).Assembly.GetTypes())
