@@ -2,7 +2,6 @@
 // run from the first scene with the host's scene builders.
 using System;
 using System.Reflection;
-using Host;
 using UnityEngine;
 using Xunit;
 
