@@ -443,10 +443,13 @@ namespace Host
 			coSet._PowerUpBtnsRoot = Kit.Child(coPanel.gameObject, "PowerUpBtns" + nSet).transform;
 			string[] vButtons = { "BtnLaser", "BtnMagaBomb", "BtnEnergyShield" };
 			string[] vSlots = { "lbar_", "bbar_", "sbar_" };
+			Vector3[] vPlaces = { new Vector3(0f, 2f, 0f), new Vector3(2f, 0f, 0f), new Vector3(-2f, 0f, 0f) };	// above, right and left of the ship
 			DialogFadeInOut[] vFades = new DialogFadeInOut[vButtons.Length];
 			for (int b = 0; b < vButtons.Length; b++)
 			{
 				TButton coButton = Kit.Part<TButton>(coSet._PowerUpBtnsRoot.gameObject, vButtons[b]);
+				coButton.transform.localPosition = vPlaces[b];
+				coButton._Collider = coButton.gameObject.AddComponent<BoxCollider>();
 				Kit.Part<MeshRenderer>(coButton.gameObject, "Circle");
 				Kit.Part<MeshRenderer>(coButton.gameObject, "Icon");
 				GameObject goBar = Kit.Child(coButton.gameObject, "bar");

@@ -41,11 +41,13 @@ public class StageJobs3Tests
 		GameRun.Frames(20);
 	}
 
-	// The finger goes down on the panel's button and stays there.
-	static void Hold(DialogGamePanel coPanel, TButton coButton)
+	// The finger goes down on the panel's button, where the GUI camera shows it, and stays there.
+	static void Hold(TButton coButton)
 	{
-		Buttons.Press(coPanel, coButton);
-		Touch(TouchPhase.Stationary);
+		Vector2 vButton = TSingleton<GUICamera>.singleton._GUICamera.WorldToScreenPoint(coButton.transform.position);
+		Input.SetTouches(new Touch(0, vButton, TouchPhase.Began));
+		GameRun.Frames(1);
+		Input.SetTouches(new Touch(0, vButton, TouchPhase.Stationary));
 	}
 
 	static void Release()
@@ -88,6 +90,14 @@ public class StageJobs3Tests
 		// No finger down: the slow motion comes back once its pause after the laser is over.
 		EngineLoop.RunSeconds(coPanel._DisableSlowMotionAfterLaserPressed);
 		Assert.Equal(0.1f, Time.timeScale, 3);
+
+		// A finger put down off the shown buttons ends the slow motion; the ship follows it.
+		Assert.Contains(coPanel._PowerUpBtnsSet, s => s._BtnLaser.Visible);
+		float fX = Player.singleton.transform.localPosition.x;
+		Input.SetTouches(new Touch(1, new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), TouchPhase.Began));
+		GameRun.Frames(20);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Player.singleton.transform.localPosition.x > fX + 1f, "follows: " + fX + " -> " + Player.singleton.transform.localPosition.x);
 	}
 
 	[Fact]
@@ -96,7 +106,7 @@ public class StageJobs3Tests
 		DialogGamePanel coPanel = PlayWithCharges(2, 0);
 		DialogGamePanel.PowerUpBtnsSet coSet = coPanel._PowerUpBtnsSet[0];
 		LiftFinger();
-		Hold(coPanel, coSet._BtnLaser);
+		Hold(coSet._BtnLaser);
 		GameRun.Frames(45);
 		Assert.Equal(0, SaveGame.CollectedNumLaser);
 		Assert.True(Laser().IsFiring);
@@ -124,7 +134,7 @@ public class StageJobs3Tests
 		Assert.False(coSet._BtnLaser.Visible, "no laser charge, no button");
 
 		// Held: a charge covers the ship in a wider sphere; the slow motion ends.
-		Hold(coPanel, coSet._BtnEnergyShield);
+		Hold(coSet._BtnEnergyShield);
 		Assert.Equal(1, SaveGame.CollectedNumEnergyShield);
 		Assert.True(coShield.IsActive);
 		Assert.Equal(coShield.SphereRadius, Player.singleton._ShipCollider.radius);
