@@ -1,7 +1,7 @@
 // What a normal stage scene (every Stage_N but the intro and the bonus stages) holds beyond the common
 // stage parts, in its plainest form along the flight: the camera's scroll, waves of armed units (one
-// leaving a card), a crate, a star source, a person to rescue, a friend's wreck, the boss with its
-// phases, and the stage's end.
+// carrying the single shot, one leaving a card), a crate (the other weapon pick-ups among its bonuses), a
+// star source, a person to rescue, a friend's wreck, the boss with its phases, and the stage's end.
 using UnityEngine;
 
 namespace Host
@@ -28,8 +28,10 @@ namespace Host
 			GameObject goWaves = coParts.Waves;
 			Bullet coShot = HostileBullet();
 
-			// Units in the ship's way, then a wave across whose last unit leaves a card.
-			UnitWave(goWaves, "Wave0", 40f, Unit("Unit", coShot), 3, PATH_DOWN);
+			// Units in the ship's way, one of them carrying the single shot, then a wave across whose last unit leaves a card.
+			Wave coSingleShot = UnitWave(goWaves, "Wave0", 40f, Unit("Unit", coShot), 3, PATH_DOWN);
+			coSingleShot.ZostawiaBonus = true;
+			coSingleShot.BonusType = eBonusType.WeaponSingleShoot;
 			Wave coCards = UnitWave(goWaves, "WaveCard", 60f, Unit("UnitCard", coShot), 2, PATH_DOWN);
 			coCards.ZostawiaBonus = true;
 			coCards.BonusType = eBonusType.Card;
@@ -41,7 +43,7 @@ namespace Host
 			coCrate.health = 4f;
 			coCrate.points = 20;
 			coCrate.damage = 0.1f;
-			coCrate._Bonuses = new eBonusType[] { eBonusType.ShieldForced, eBonusType.Magnet, eBonusType.MegaBomb };
+			coCrate._Bonuses = new eBonusType[] { eBonusType.ShieldForced, eBonusType.Magnet, eBonusType.MegaBomb, eBonusType.WeaponLaser, eBonusType.WeaponMissile };
 
 			// Stars lying on the way.
 			StarsGenerator coStars = Kit.Root("Stars").AddComponent<StarsGenerator>();

@@ -179,6 +179,11 @@ namespace Host
 			// Five levels of the weapon (its upgrade bands), each firing the weapon's bullet.
 			Bullet coBullet = BulletPrefab(eType);
 			Kit.Parts(coWeapon, goWeapon, 0, 5);
+			if (coWeapon is Weapon_SingleShot)
+			{
+				// A wave that carries the single shot drops it at every fire level below the top.
+				((Weapon_SingleShot)coWeapon)._UpgradeProbabilityCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+			}
 			FieldInfo coLevels = coWeapon.GetType().GetField("_WeaponLevels");
 			Array vLevels = (Array)coLevels.GetValue(coWeapon);
 			for (int i = 0; i < vLevels.Length; i++)

@@ -271,6 +271,7 @@ namespace Host
 			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;
 			coBonuses.Card = BonusPrefab<BonusCard>("BonusCard", eBonusType.Card);
 			coBonuses.PointsPopupPrefab = Kit.Prefab("PointsPopup");
+			coBonuses._BonusMarkerPrefab = Kit.Prefab("BonusMarker");	// on the unit that carries a pick-up
 		}
 
 		static GameObject BonusPrefab<T>(string strName, eBonusType eType) where T : Bonus

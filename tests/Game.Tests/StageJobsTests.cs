@@ -148,6 +148,12 @@ public class StageJobsTests
 		Assert.Equal(fFull - 4f, coUnit.health, 3);
 		Assert.Contains(vFlying, b => !b || !b.gameObject.activeInHierarchy);
 
+		// The wave's unit that carries the single shot drops it; the ship flies into it and its fire level rises.
+		WeaponPlayer coSingle = Player.singleton.GetWeaponOfType(eWeaponType.SingleShot);
+		int nFireLevel = coSingle.FireRateUpgradeLevel;
+		Assert.True(GameRun.Until(() => UnityEngine.Object.FindObjectOfType<BonusSingleShot>() != null, 300), "a single shot dropped");
+		Assert.True(GameRun.Until(() => coSingle.FireRateUpgradeLevel > nFireLevel, 300), "collected");
+
 		// A better weapon level fires faster.
 		Player.singleton.GetWeaponOfType(eWeaponType.SingleShot).SetLevel(2 * GlobalGameData.singleton._MaxUpgradeVal);
 		Assert.True(ShotsInASecond() > nLevel0 + 2);
