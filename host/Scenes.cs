@@ -498,6 +498,7 @@ namespace Host
 			coSelect.m_PollSectorText = LocalizedText(coSelect.gameObject, "PollSector");
 			coSelect.m_PollToGoText = LocalizedText(coSelect.gameObject, "PollToGo");
 			coSelect.m_PollPilotsText = LocalizedText(coSelect.gameObject, "PollPilots");
+			coSelect.m_PollBar = Kit.Part<MeshRenderer>(coSelect.gameObject, "PollBar").gameObject;	// the poll's bar is drawn: its percent text sits by its bounds
 			coSelect._NavigationButtons = FadeDialog(coSelect.gameObject, "NavigationButtons");	// its own part, not the dialog's fade
 			coSelect._StageLocalizationID = "ID_STAGE";
 			coSelect._BonusStageLocalizationID = "ID_BONUS_STAGE";
@@ -1036,8 +1037,8 @@ namespace Host
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
 		};
 
-		// The ids whose words hold a value the code puts in (string.Format): the friend code of the invite.
-		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY" };
+		// The ids whose words hold a value the code puts in (string.Format): the friend code of the invite, the poll's stage and counts.
+		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY", "ID_POLLPILOTS", "ID_POLLSECTOR", "ID_POLLTOGO" };
 
 		// The text table: a heading row (id, then the languages), then a row an id with its words in each
 		// language (the table's own words are not part of the sources: the id marked with its language,
