@@ -1878,6 +1878,7 @@ public class DialogSelectStage : TDialog
 		
 		if(TryUnlockStage(m_nPollSelectedStage))
 		{
+			++m_nUnlockedStages;
 			GetStage( m_nPollSelectedStage - 1, GameSettings.SelectedStageType ).Init( m_nPollSelectedStage, this, GameSettings.EStageType.NORMAL );
 		}
 	}

@@ -424,9 +424,11 @@ public class ShellJobsTests : IDisposable
 		Buttons.Press(coSelector, "BtnPollVoteYES");
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("poll_level6_voted", 0));
 		Assert.Equal("500", PlayerPrefsWrapper.GetString("poll_level6", ""));
-		// That vote reached the target: the poll's texts are set and the stage opens.
+		// That vote reached the target: the poll's texts are set, the stage opens, and a touch on it selects it.
 		Assert.Equal("ID_POLLSECTOR (ENGLISH) 6", coSelector.m_PollSectorText.text);
 		Assert.True(coSelector._Stages[5].Unlocked);
+		Buttons.Press(coSelector, "btnstage_6");
+		Assert.Equal(ButtonStartGame.EState.ACTIVE, coSelector._BtnStartStage.State);
 		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "500"); });
 		Assert.True(coSelector._Stages[5].Unlocked);
 	}
