@@ -536,10 +536,10 @@ namespace Host
 			coSelect._BtnStartStage.name = "BtnGO";
 			coSelect._BtnUpgradeShop.name = "BtnSHOP";
 			coSelect._BtnStartStage._ReactionType = TDialogComponent.EReactionType.OnTouchUp;
-			// The hangar's speed-up button and the buttons the tutorial's steps show and hide: each shows and hides
-			// its own object (not the dialog's fade).
+			// The hangar's speed-up button, the video-for-a-plane offer and the buttons the tutorial's steps show and
+			// hide: each shows and hides its own object (not the dialog's fade).
 			foreach (TButton coButton in new TButton[] { coSelect._BtnSpeedUpHangar, coSelect._BtnOptions, coSelect._BtnBestiary, coSelect._BtnLeaderboards,
-				coSelect._BtnStartStage, coSelect._BtnUpgradeShop, coSelect._BtnTournamentLeaderboards })
+				coSelect._BtnStartStage, coSelect._BtnUpgradeShop, coSelect._BtnTournamentLeaderboards, coSelect._BtnShowAds })
 			{
 				coButton._ComponentInOut = null;
 			}
@@ -563,11 +563,15 @@ namespace Host
 			coSelect._BtnTournamentLeaderboards.name = "BtnGCTournaments";
 			coSelect._BtnShowAds.name = "BtnAdsForShip";
 			coSelect._BtnStartStageCoop.name = "BtnCoopGO";
-			Button(coSelect.gameObject, "BtnAdsForShipNA");
+			// The offer's disabled state (offline, no video) is the button that tells why, hidden while the offer
+			// is enabled; the no-internet panel closes as the not-available one does.
+			ButtonOn(coSelect._BtnShowAds._GameObjectDisabled).name = "BtnAdsForShipNA";
+			coSelect._BtnShowAds._GameObjectDisabled.SetActive(false);
 			Button(coSelect._FullScreenAdsWatch, "BtnAdsShow");
 			Button(coSelect._FullScreenAdsWatch, "BtnAdsCancel");
 			Button(coSelect._FullScreenAdsThanks, "BtnAdsThanks");
 			Button(coSelect._FullScreenAdsNA, "BtnAdsNA");
+			Button(coSelect._FullScreenAdsNoInternet, "BtnAdsNA");
 			Button(coSelect._DialogAnimPoll.gameObject, "BtnPollVoteYES");
 			Button(coSelect._DialogQuitGame.gameObject, "BtnQuitGameCancel");
 			Button(coSelect._DialogQuitGame.gameObject, "BtnQuitGameOk");

@@ -46,7 +46,7 @@ public class ProgressMoney2Tests
 
 	// J24: placements downloaded on the first start are used from the second; the interstitial waits
 	// for a finished stage and stops at its limit; a rewarded video gives a plane once; remove-ads
-	// stops the interstitials.
+	// stops the interstitials; the video-for-a-plane offer shows only to a hangar out of planes.
 	[Fact]
 	public void J24_RewardedVideoGivesAPlaneOnce_InterstitialWithinItsLimit_RemoveAdsStopsThem()
 	{
@@ -58,6 +58,9 @@ public class ProgressMoney2Tests
 		{
 			DialogSelectStage coSelect = run.Selector();
 			GameRun.Frames(5);
+			// A full hangar: no video-for-a-plane offer.
+			TDialogComponent coOfferNA = coSelect.GetDialogComponent("BtnAdsForShipNA");
+			Assert.False(coSelect._BtnShowAds.Visible || coOfferNA.gameObject.activeInHierarchy);
 
 			// No stage finished yet: no interstitial.
 			Assert.False(IDAdsManager.IsAdvertAvailable("StageSelector"));
@@ -99,6 +102,29 @@ public class ProgressMoney2Tests
 			Buttons.Press(coSelect, "BtnAdsForShip");
 			GameRun.Frames(5);
 			Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
+		}
+		// A player out of planes comes back offline: the offer shows disabled, a touch on it tells why, and the
+		// no-internet panel's own button closes it.
+		Application.internetReachability = NetworkReachability.NotReachable;
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 0);
+				run.Restart();
+				DialogSelectStage coSelect = run.Selector();
+				GameRun.Frames(5);
+				TDialogComponent coOfferNA = coSelect.GetDialogComponent("BtnAdsForShipNA");
+				Assert.True(coSelect._BtnShowAds.Visible && coOfferNA.gameObject.activeInHierarchy);
+				Buttons.Press(coSelect, coOfferNA);
+				Assert.True(coSelect._FullScreenAdsNoInternet.activeSelf && coSelect._DialogFullScreenAds.Visible);
+				Buttons.Press(coSelect, coSelect._FullScreenAdsNoInternet.GetComponentInChildren<TDialogComponent>());
+				Assert.True(GameRun.Until(() => !coSelect._DialogFullScreenAds.Visible, 120));
+			}
+		}
+		finally
+		{
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 	}
 
