@@ -897,7 +897,7 @@ namespace Host
 		{
 			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
 			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC), typeof(DialogNews), typeof(DialogOptions), typeof(DialogQuitStage),
-			typeof(DialogStageSummary), typeof(DialogUpgradeShop), typeof(DialogLanguage), typeof(DialogEquipShip)
+			typeof(DialogStageSummary), typeof(DialogUpgradeShop), typeof(DialogLanguage), typeof(DialogEquipShip), typeof(DialogMobileStageFriendsToBeat)
 		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.

@@ -239,7 +239,9 @@ public class StageJobs2Tests
 		Buttons.Press(coSummary, "BtnNext");
 		TDialog coToBeat = TSingleton<DialogManager>.singleton.GetDialog("DialogMobileStageFriendsToBeat");
 		Assert.True(GameRun.Until(() => coToBeat.Visible, 600), "friends to beat");
-		GameRun.Frames(30);
+		// It stays up until its Next is pressed.
+		GameRun.Frames(90);
+		Assert.True(coToBeat.Visible, "friends to beat still shown");
 		Buttons.Press(coToBeat, "BtnNext");
 		DialogSelectStage coSelect = null;
 		Assert.True(GameRun.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900), "map");
