@@ -84,6 +84,7 @@ namespace Host
 
 			GUICamera coGUICamera = Kit.Part<GUICamera>(goSystem, "GUICamera");
 			coGUICamera._GUICamera = coGUICamera.gameObject.AddComponent<Camera>();
+			coGUICamera._GUICamera.orthographic = true;	// a flat view: a finger's drag over a dialog is measured in its plane
 			coGUICamera.transform.position = new Vector3(0f, 0f, -10f);	// in front of the dialogs
 			coGUICamera.gameObject.AddComponent<AudioListener>();
 			coGUICamera._Vignette = Kit.Child(coGUICamera.gameObject, "Vignette");
@@ -909,10 +910,20 @@ namespace Host
 			}
 			else if (coDialog is DialogMobileGameCenter)
 			{
-				// The board's rows scroll; the invite row shows the player's id in its "IDId" text.
+				// The board's rows scroll in a column; the invite row shows the player's id in its "IDId" text. A
+				// friend's row swiped aside slides its score away from its delete button.
 				DialogMobileGameCenter coBoard = (DialogMobileGameCenter)coDialog;
-				coBoard._FriendPrefab = SlotPrefab(typeof(GUIFriend), "FriendSlotGC");
-				coBoard._FriendPrefab.AddComponent<IDScrollableItem>();
+				IDScrollableListVertical coList = Kit.Part<IDScrollableListVertical>(coBoard.gameObject, "Scroll");
+				coList._Height = 4f;
+				coList._MinTotalScrollToDrag = 0.5f;
+				coList._Collider = coList.GetComponent<BoxCollider>();
+				((BoxCollider)coList._Collider).size = new Vector3(8f, 4f, 1f);
+				coBoard._Scroll = coList;
+				coBoard._FriendPrefab = SlotPrefab(typeof(GUILeaderboardEntryGC), "FriendSlotGC");
+				coBoard._FriendPrefab.AddComponent<IDScrollableItem>()._Size = new Vector2(8f, 1f);
+				GUILeaderboardEntryGC coRow = coBoard._FriendPrefab.GetComponent<GUILeaderboardEntryGC>();
+				coRow._Collider.size = new Vector3(8f, 1f, 1f);
+				coRow._AnimMoveScore._PositionTo = new Vector3(-2f, 0f, 0f);
 				coBoard._PanelSocialAndroid = Kit.Part<PanelMobileSocialsAndroid>(coBoard.gameObject, "PanelSocialAndroid");
 				Kit.Parts(coBoard._PanelSocialAndroid, coBoard._PanelSocialAndroid.gameObject, 2, 4);
 				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>();

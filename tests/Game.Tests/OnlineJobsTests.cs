@@ -281,6 +281,20 @@ public class OnlineJobsTests : IDisposable
 		GameRun.Frames(2);
 	}
 
+	// A finger on the screen, over those points of the dialogs: down at the first, moved through the others,
+	// lifted at the last.
+	static void Finger(params Vector3[] vPoints)
+	{
+		for (int i = 0; i < vPoints.Length; i++)
+		{
+			Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoints[i]);
+			Input.SetTouches(new Touch(0, vScreen, i == 0 ? TouchPhase.Began : i == vPoints.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved));
+			GameRun.Frames(1);
+		}
+		Input.SetTouches();
+		GameRun.Frames(1);
+	}
+
 	[Fact]
 	public void J27_FriendCodeAddKeptAndRemoved()
 	{
@@ -303,8 +317,22 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal("Carol", coCarol.Alias);
 		Assert.Equal(2, coCarol.AvatarId);
 
-		// Removed (the row's delete button), she is gone after another restart too.
-		Service.RemoveAppFriend(strCarol);
+		// On the board her row, swiped to the left, shows its delete button; touched, it removes her, and she is
+		// gone after another restart too.
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		GUIFriend coRow = null;
+		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null && !FadeScreen.singleton.Visible
+			&& (coRow = Rows(Dialog<DialogMobileGameCenter>()).Find(co => co.FriendID == strCarol)) != null, 600), "her row");
+		Vector3 vRow = coRow._Collider.transform.position;
+		Vector3[] vSwipe = new Vector3[9];
+		for (int i = 0; i < vSwipe.Length; i++)
+		{
+			vSwipe[i] = vRow + Vector3.right * (2f - 0.5f * i);
+		}
+		Finger(vSwipe);
+		GameRun.Frames(30);
+		Finger(vRow, vRow);
+		Assert.False(Service.ContainAppFriend(strCarol));
 		Restart();
 		Assert.True(GameRun.Until(() => Service.IsLoggedIn, 300));
 		Assert.False(Service.ContainAppFriend(strCarol));
