@@ -646,6 +646,9 @@ namespace Host
 		{
 			DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>(goGUI, "DialogUpgradeShop");
 			coShop._DialogInOut._HideOnAction = DialogInOut.EHideType.ON_START;
+			coShop._EquipTextID = "ID_EQUIP";
+			coShop._UpgradeTextID = "ID_UPGRADE";
+			coShop._FullTextID = "ID_FULL";
 			coShop._Slots = new ShopSlot[UPGRADES.Length];
 			for (int i = 0; i < UPGRADES.Length; i++)
 			{
@@ -741,6 +744,12 @@ namespace Host
 				if (coParts != null)
 				{
 					coParts(coDialog);
+				}
+				if (coDialog is DialogQuitStage)
+				{
+					// The pause's title: the stage's name and number.
+					((DialogQuitStage)coDialog)._StageLocalizationID = "ID_STAGE";
+					((DialogQuitStage)coDialog)._BonusStageLocalizationID = "ID_BONUS_STAGE";
 				}
 				if (coDialog is DialogMobileIAP)
 				{
@@ -1041,14 +1050,14 @@ namespace Host
 		// The ids the code and the scenes ask the text table for.
 		static readonly string[] TEXT_IDS =
 		{
-			"ID_BONUS_STAGE", "ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_GM_082",
+			"ID_BONUS_STAGE", "ID_EQUIP", "ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_FULL", "ID_GM_082",
 			"ID_IDSERVICE_FIND_FRIEND", "ID_IDSERVICE_YOUR_ID", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_BODY_A",
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
 			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
 			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
-			"ID_STATS_UNITS_DESTROYED", "ID_TITLEFRIENDS", "ID_TITLELOCAL", "ID_TITLEWORLD", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
+			"ID_STATS_UNITS_DESTROYED", "ID_TITLEFRIENDS", "ID_TITLELOCAL", "ID_TITLEWORLD", "ID_UPGRADE", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
 		};
 

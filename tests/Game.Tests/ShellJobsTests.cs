@@ -330,7 +330,9 @@ public class ShellJobsTests : IDisposable
 	[Fact]
 	public void J08_UpgradeShop()
 	{
-		DialogUpgradeShop coShop = ToShop(1000);
+		// The shop's buttons find their words in the text table.
+		DialogUpgradeShop coShop = null;
+		Assert.DoesNotContain("No Localized String ID", OnlineJobsTests.LogOf(() => coShop = ToShop(1000)));
 		ShopSlot coLaser = Slot(coShop, "Laser");
 		UpgradeManager coUpgrades = UpgradeManager.singleton;
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);

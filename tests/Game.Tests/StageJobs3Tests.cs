@@ -200,6 +200,8 @@ public class StageJobs3Tests
 			TDialog coDialog = Pause(coPanel);
 			Assert.Equal(1, nPaused);
 			Assert.True(coDialog.Visible);
+			// Its title names the stage played.
+			Assert.Equal("ID_STAGE (ENGLISH) 01", ((DialogQuitStage)coDialog)._TextStageName.text);
 			Assert.Equal(0f, Time.timeScale);
 			float fCameraZ = GameCamera.singleton.Position.z;
 			GameRun.Frames(10);
