@@ -386,6 +386,12 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
+			// As the engine: an inactive object starts no coroutine, and the log says so.
+			if (!gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+				return null;
+			}
 			Coroutine co = new Coroutine(this, routine, null);
 			m_vCoroutines.Add(co);
 			co.Resume();

@@ -129,6 +129,10 @@ public class OnlineJobsTests : IDisposable
 		Buttons.Press(coBoard, "BtnLogOutG+");
 		Assert.True(GameRun.Until(() => !Service.IsLoggedIn, 60), "logged out");
 		Assert.False(coPlatform.PlatformIsLoggedIn);
+		// The board stays, alone: the tournament board, never opened, stays hidden.
+		GameRun.Frames(60);
+		Assert.True(coBoard.Visible);
+		Assert.Null(Shown<DialogMobileTournamentGC>());
 
 		// Sign in again: the server knows the platform id, so the same account comes back.
 		Buttons.Press(coBoard, "BtnLogInG+");
@@ -491,6 +495,9 @@ public class OnlineJobsTests : IDisposable
 		// The pages list their rows: the world's and the friends' two each, the region's the player alone.
 		Assert.True(GameRun.Until(() => Rows(coBoards).Count == 5, 60), "rows listed: " + Rows(coBoards).Count);
 		Assert.Equal(2, Rows(coBoards).FindAll(co => co.FriendID == strCarol && co._FriendScore.text == "000 001 200").Count);
+		// The boards stay up on their first showing.
+		GameRun.Frames(60);
+		Assert.True(coBoards.Visible);
 	}
 
 	// Before its start and after its end a tournament is not active.
