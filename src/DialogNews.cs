@@ -2,9 +2,9 @@
  * The news screen between the stage selector and the stage. It shows what HerokuStatistics has
  * prepared: a statistic of the player against a friend, or a friend's news (stage completed with a
  * score). Shown without its Next button (the selector's start button was pressed), it stays for a
- * while once the fade has cleared and then fades over to the equipment dialog, whose start button
- * starts the stage. Shown with its Next button (the stage scene was loaded again after a run),
- * Next raises EventStartNewGame and fades back to the stage selector.
+ * while once the fade has cleared and then has the loading screen load the picked stage's own scene,
+ * whose selector (ShowStageSelector 0) shows it with its Next button. Next raises EventStartNewGame
+ * and fades over to the equipment dialog, whose start button starts the stage.
  */
 using System;
 using System.Collections;
@@ -16,7 +16,6 @@ public class DialogNews : TDialog
 
 	[Header("DialogNews")]
 	public GameObject	_BtnNext;
-	public string		_DialogSelectStage = "DialogSelectStage";
 	public string		_DialogEquipShip = "DialogEquipShip";
 	public float		_TimeToShowNews = 3.0f;
 	public float		_TimeToShowNoNews = 0.5f;
@@ -45,7 +44,7 @@ public class DialogNews : TDialog
 	public override void OnDestroy()
 	{
 		FadeScreen.EventEndShowing -= EvEndFadingToStage;
-		FadeScreen.EventEndShowing -= EvEndFadingToSelectStage;
+		FadeScreen.EventEndShowing -= EvEndFadingToEquipShip;
 
 		base.OnDestroy();
 	}
@@ -163,12 +162,10 @@ public class DialogNews : TDialog
 	{
 		FadeScreen.EventEndShowing -= EvEndFadingToStage;
 
-		HideDialog();
-		TSingleton<DialogManager>.singleton.ShowDialog(_DialogEquipShip);
-		TSingleton<FadeScreen>.singleton.Visible = false;
+		TSingleton<LevelLoadingScreen>.singleton.Visible = true;
 	}
 
-	// The way back to the stage selector after a run.
+	// The way on to the stage in its own scene.
 	void EvBtnNextPressed()
 	{
 		if (m_bLeaving)
@@ -178,17 +175,17 @@ public class DialogNews : TDialog
 		if (EventStartNewGame != null)
 			EventStartNewGame();
 
-		FadeScreen.EventEndShowing -= EvEndFadingToSelectStage;
-		FadeScreen.EventEndShowing += EvEndFadingToSelectStage;
+		FadeScreen.EventEndShowing -= EvEndFadingToEquipShip;
+		FadeScreen.EventEndShowing += EvEndFadingToEquipShip;
 		TSingleton<FadeScreen>.singleton.Visible = true;
 	}
 
-	void EvEndFadingToSelectStage()
+	void EvEndFadingToEquipShip()
 	{
-		FadeScreen.EventEndShowing -= EvEndFadingToSelectStage;
+		FadeScreen.EventEndShowing -= EvEndFadingToEquipShip;
 
 		HideDialog();
-		TSingleton<DialogManager>.singleton.ShowDialog(_DialogSelectStage);
+		TSingleton<DialogManager>.singleton.ShowDialog(_DialogEquipShip);
 		TSingleton<FadeScreen>.singleton.Visible = false;
 	}
 }

@@ -2324,7 +2324,7 @@ public class DialogSelectStage : TDialog
 
     void EvDialogStageFriendsToBeatEndFadingToSelectStage()
     {
-        EvEndFadingReinit();
+        ShowDialog();
         TSingleton<FadeScreen>.singleton.Visible = false;
     }
 

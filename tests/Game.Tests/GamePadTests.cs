@@ -75,8 +75,13 @@ public class GamePadTests
 			// The stage started with the pad takes its plane as a touch does.
 			Assert.Equal(nPlanes - 1, Hangar.singleton.NumPlanesInHangar);
 
+			// The news, then the stage's own scene: A on its news' Next, which has the focus.
+			DialogNews coNews = null;
+			Assert.True(GameRun.Until(() => (coNews = UnityEngine.Object.FindObjectOfType<DialogNews>()) != null && coNews.Visible && Focus(coNews) != null, 900));
+			Assert.Equal("BtnNext", Focus(coNews).name);
+			Key(run, PAD_A);
 			TDialog coEquip = Dialog("DialogEquipShip");
-			Assert.True(GameRun.Until(() => coEquip.Visible, 600));
+			Assert.True(GameRun.Until(() => coEquip.Visible && !FadeScreen.singleton.Visible, 600));
 			GameRun.Frames(30);
 			Assert.Equal("BtnClose", Focus(coEquip).name);
 			Key(run, PAD_Y);
@@ -192,8 +197,7 @@ public class GamePadTests
 		{
 			DialogSelectStage coSelect = Selector(run);
 			Buttons.Press(coSelect, "BtnCoopGO");
-			TDialog coEquip = Dialog("DialogEquipShip");
-			Assert.True(GameRun.Until(() => coEquip.Visible, 600));
+			TDialog coEquip = GameRun.ToEquipment();
 			GameRun.Frames(30);
 			Buttons.Press(coEquip, "BtnClose");
 			Player coSecond = Player.secondPlayer;

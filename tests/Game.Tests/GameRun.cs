@@ -57,6 +57,19 @@ class GameRun : IDisposable
 		return bDone();
 	}
 
+	// The map's GO was pressed: its news, then the picked stage's own scene, whose news' Next fades over to the
+	// equipment dialog (returned once it shows).
+	public static DialogEquipShip ToEquipment()
+	{
+		DialogNews coNews = null;
+		Assert.True(Until(() => (coNews = UnityEngine.Object.FindObjectOfType<DialogNews>()) != null && coNews.Visible && coNews._BtnNext.activeSelf, 900), "the picked stage's scene, its news");
+		Frames(5);
+		Buttons.Press(coNews, "BtnNext");
+		DialogEquipShip coEquip = UnityEngine.Object.FindObjectOfType<DialogEquipShip>();
+		Assert.True(Until(() => coEquip.Visible && !FadeScreen.singleton.Visible, 600), "equipment");
+		return coEquip;
+	}
+
 	// The stage selector is up.
 	public DialogSelectStage Selector()
 	{

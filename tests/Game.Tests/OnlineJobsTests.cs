@@ -403,8 +403,7 @@ public class OnlineJobsTests : IDisposable
 
 		// A stage: started from the selector, the ship lost, its summary; the summary's next dialog.
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGO");
-		TDialog coEquip = null;
-		Assert.True(GameRun.Until(() => (coEquip = Shown<DialogEquipShip>()) != null, 600), "equipment");
+		TDialog coEquip = GameRun.ToEquipment();
 		GameRun.Frames(30);
 		Buttons.Press(coEquip, "BtnClose");
 		Assert.True(GameRun.Until(() => Player.singleton != null && Player.singleton.IsFlying, 600), "flying");

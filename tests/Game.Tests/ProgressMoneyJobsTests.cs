@@ -261,8 +261,7 @@ public class ProgressMoneyJobsTests
 
 				// A stage flown a while, then left from the pause menu: the shots are counted, the quest completes.
 				Buttons.Press(coSelect, "BtnGO");
-				TDialog coEquip = Dialog<TDialog>("DialogEquipShip");
-				Assert.True(GameRun.Until(() => coEquip.Visible, 600), "equipment");
+				TDialog coEquip = GameRun.ToEquipment();
 				GameRun.Frames(30);
 				Buttons.Press(coEquip, "BtnClose");
 				Assert.True(GameRun.Until(() => Player.singleton.IsFlying && Stage.singleton._Stats_SingleShotBulletsFired >= 5, 600), "shots fired");

@@ -200,8 +200,7 @@ public class ShellJobsTests : IDisposable
 		Assert.True(GameRun.Until(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible, 900));
 		EngineLoop.Run(10);
 		Touch(coSelector, coSelector._BtnStartStage);
-		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
-		Assert.True(GameRun.Until(() => coEquip.Visible, 900));
+		GameRun.ToEquipment();
 	}
 
 	[Fact]
@@ -518,8 +517,9 @@ public class ShellJobsTests : IDisposable
 		Assert.Equal("MenuSong", Playing(coMenu));
 		Assert.Null(Playing(coStage));
 
-		// The stage starts: its song plays, the menu song goes.
+		// The stage starts in its own scene: its song plays, the menu song goes.
 		StartStage1(coSelector);
+		coStage = MusicManager.singleton;
 		Buttons.Press(Dialog<DialogEquipShip>("DialogEquipShip"), "BtnClose");
 		Assert.True(GameRun.Until(() => Playing(coStage) == "StageSong" && Playing(coMenu) == null, 900));
 

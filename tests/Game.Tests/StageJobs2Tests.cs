@@ -247,8 +247,7 @@ public class StageJobs2Tests
 		Assert.True(GameRun.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 900), "map");
 		GameRun.Frames(60);
 		Buttons.Press(coSelect, "BtnGO");
-		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		Assert.True(GameRun.Until(() => coEquip.Visible, 600), "second stage's equipment");
+		TDialog coEquip = GameRun.ToEquipment();
 		GameRun.Frames(30);
 		Buttons.Press(coEquip, "BtnClose");
 		Assert.True(GameRun.Until(() => Stage.singleton.isStarted() && !Stage.singleton.isGameCompleted() && Player.singleton.IsFlying, 300), "second stage flying");

@@ -8,39 +8,33 @@ using Xunit;
 public class StageJobs4Tests
 {
 	// The bonus stage as the player reaches it: the player picks bonus stage 1 (opened earlier) on the
-	// selector's map and starts it in the scene it stands in; the pause dialog's restart has the loading screen
-	// load the picked stage's own scene, whose selector starts it again. coTune sets the bomb's inspector
-	// values before the start.
+	// SelectStage scene's map; GO and the news take the player into its own scene, whose news leads on to the
+	// equipment dialog. coTune sets the bomb's inspector values before the start.
 	static Stage PlayBonusStage(Action<TimeBomb> coTune)
 	{
-		StageJobsTests.PlayStage(1, OpenBonusStage, null, null, "btnstage_b1");
+		TDialog coEquip = StageJobsTests.ToEquipment(OpenBonusStage, null, "btnstage_b1");
 		Assert.True(GameSettings.IsSelectedBonusStage);
-		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
-		Buttons.Press(coPanel, coPanel._BtnPause);
-		TDialog coPause = TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
-		Assert.True(GameRun.Until(() => coPause.Visible, 300));
-		Buttons.Press(coPause, coPause.GetDialogComponent("BtnRestart"));
-		Assert.True(GameRun.Until(() => Application.loadedLevelName == "Stage_Bonus1", 600));
+		Assert.Equal("Stage_Bonus1", Application.loadedLevelName);
 		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
 		Assert.NotNull(coBomb);
 		if (coTune != null)
 		{
 			coTune(coBomb);
 		}
-		StartFromTheSelector();
+		Buttons.Press(coEquip, "BtnClose");
+		Assert.True(GameRun.Until(() => Stage.singleton.isStarted(), 300));
 		return Stage.singleton;
 	}
 
-	// The selector of the scene just loaded: its start button, the news, then the equipment dialog's close
-	// button starts the stage.
+	// The selector of the scene just loaded: its start button, the news, the stage's own scene and its news,
+	// then the equipment dialog's close button starts the stage.
 	static void StartFromTheSelector()
 	{
 		DialogSelectStage coSelect = null;
 		Assert.True(GameRun.Until(() => (coSelect = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coSelect.Visible, 600));
 		GameRun.Frames(60);
 		Buttons.Press(coSelect, coSelect._BtnStartStage);
-		TDialog coEquip = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		Assert.True(GameRun.Until(() => coEquip.Visible, 600));
+		TDialog coEquip = GameRun.ToEquipment();
 		GameRun.Frames(30);
 		Buttons.Press(coEquip, coEquip.GetDialogComponent("BtnClose"));
 		Assert.True(GameRun.Until(() => Stage.singleton.isStarted(), 300));
@@ -238,6 +232,7 @@ public class StageJobs4Tests
 		RadioAvatarManager coAgain = null;
 		Assert.True(GameRun.Until(() => (coAgain = RadioAvatarManager.singleton) != coRadio && coAgain != null, 600));
 		StartFromTheSelector();
+		coAgain = RadioAvatarManager.singleton;
 		float fCamera = GameCamera.CameraPosition.z;
 		GameRun.Frames(90);
 		Assert.True(GameCamera.CameraPosition.z > fCamera + 1f);

@@ -19,6 +19,19 @@ public class StageJobsTests
 	// coEquip is what the player takes in the equipment dialog (charges).
 	internal static Stage PlayStage(int nStage, Action coProgress, Action<Player> coPrefabs, Action coEquip = null, string strStageButton = null)
 	{
+		TDialog coEquipDialog = ToEquipment(coProgress, coPrefabs, strStageButton);
+		if (coEquip != null)
+		{
+			coEquip();
+		}
+		Buttons.Press(coEquipDialog, "BtnClose");
+		GameRun.Frames(75);
+		return Stage.singleton;
+	}
+
+	// The start up to the picked stage's equipment dialog (its close button starts the stage).
+	internal static TDialog ToEquipment(Action coProgress, Action<Player> coPrefabs, string strStageButton)
+	{
 		TestGame.NewRun();
 		SaveGame.IsIntroPlayed = true;
 		EngineLoop.SceneBuilder = Host.Scenes.Build;
@@ -46,20 +59,10 @@ public class StageJobsTests
 			GameRun.Frames(60);
 		}
 		Buttons.Press(coSelect, coSelect._BtnStartStage);
-		// The news, then the ship's equipment; its close button starts the stage.
-		TDialog coEquipDialog = TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip");
-		for (int i = 0; i < 600 && !coEquipDialog.Visible; i++)
-		{
-			GameRun.Frames(1);
-		}
+		// The news, the stage's own scene and its news, then the ship's equipment.
+		TDialog coEquipDialog = GameRun.ToEquipment();
 		GameRun.Frames(30);
-		if (coEquip != null)
-		{
-			coEquip();
-		}
-		Buttons.Press(coEquipDialog, "BtnClose");
-		GameRun.Frames(75);
-		return Stage.singleton;
+		return coEquipDialog;
 	}
 
 	[Fact]
