@@ -445,6 +445,7 @@ public class Hangar : TSingleton<Hangar>
             {
                 m_fTimePassed = 0;
                 m_fLastRecordedTime = Time.realtimeSinceStartup;
+                m_fCurrentTimeProduction = TotalTimeProduction;
             }
             
             m_nNumPlanesInHangar = Mathf.Clamp(value, 0, MaxNumPlanesInHangar);

@@ -62,17 +62,16 @@ public class GamePadTests
 	[Fact]
 	public void J34_PadAndRemoteTakeThePlayerFromTheMapIntoTheStage()
 	{
-		// A hangar short of planes, its production time known (a full one gives its first plane back at once).
-		TestGame.NewRun();
-		PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 10);
-		using (GameRun run = new GameRun(false))
+		using (GameRun run = new GameRun())
 		{
 			DialogSelectStage coSelect = Selector(run);
 			Assert.Same(coSelect._BtnStartStage, Focus(coSelect));
+			// A full hangar at the start of the session.
 			int nPlanes = Hangar.singleton.NumPlanesInHangar;
+			Assert.Equal(Hangar.singleton.MaxNumPlanesInHangar, nPlanes);
 			Key(run, PAD_A);
 			Assert.Equal(1, GameSettings.SelectedStage);
-			// The stage started with the pad takes its plane as a touch does.
+			// The stage started with the pad takes its plane as a touch does; it is being built, not back.
 			Assert.Equal(nPlanes - 1, Hangar.singleton.NumPlanesInHangar);
 
 			// The news, then the stage's own scene: A on its news' Next, which has the focus.

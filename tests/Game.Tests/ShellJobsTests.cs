@@ -57,13 +57,15 @@ public class ShellJobsTests : IDisposable
 		return (T)TSingleton<DialogManager>.singleton.GetDialog(strName);
 	}
 
-	// A finger down and up on the button: the ray the dialog casts from the touch meets the button's collider.
+	// A finger down, held a frame, and up on the button: the ray the dialog casts from the touch meets the
+	// button's collider.
 	static void Touch(TDialog coDialog, TDialogComponent coButton)
 	{
 		MethodInfo coMethod = coDialog.GetType().GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic);
 		Action<TDialogComponent, int, Camera> coAction = (Action<TDialogComponent, int, Camera>)Delegate.CreateDelegate(typeof(Action<TDialogComponent, int, Camera>), coDialog, coMethod);
 		Ray coRay = new Ray(coButton._Collider.transform.position - Vector3.forward * 10f, Vector3.forward);
 		Assert.True(coButton.EvBtnDown(coRay, 0, Vector3.zero, Camera.main, coAction));
+		EngineLoop.Run(1);
 		coButton.EvBtnUp(coRay, 0, Vector3.zero, Camera.main, coAction);
 	}
 
