@@ -150,10 +150,9 @@ public class CardsTests
 	[Fact]
 	public void J08_SalePriceBeforeTheSaleIsTwiceThePriceShown()
 	{
-		using (GameRun run = new GameRun())
+		using (Play run = new Play())
 		{
 			DialogSelectStage coSelect = run.Selector();
-			GameRun.Frames(5);
 			SaveGame.UpgradeLevelLaserEnergy = 0;
 			SaveGame.CurrentNumCollectedStars = 1000;
 			Promocje.singleton.DiscountAll = true;

@@ -24,7 +24,7 @@ public class OnlineJobsTests : IDisposable
 	// Started and played on to the stage selector, the server holding that data.
 	void StartToSelector(Action<GameServer.Store> coServerData = null)
 	{
-		m_Run = new GameRun(true, coServerData);
+		m_Run = new Play(true, coServerData);
 		ToSelector();
 	}
 
@@ -62,7 +62,7 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void Server_ConfigScoresAndCounters_LandInTheGame()
 	{
-		m_Run = new GameRun();
+		m_Run = new Play();
 		Assert.True(GameRun.Until(() => NetConfig.IDLeaderboards && NetConfig.Counters && NetConfig.Statistics, 600), "config flags from get_config_android");
 		Assert.Equal("US", NetConfig.region);
 
@@ -147,7 +147,7 @@ public class OnlineJobsTests : IDisposable
 	[InlineData(PluginSignInResult.Cancel)]
 	public void J25_SignInFailedOrCancelled_LogInDialogSignsInLater(PluginSignInResult eResult)
 	{
-		m_Run = new GameRun();
+		m_Run = new Play();
 		PluginSettings.SignInResult = eResult;
 		ToSelector();
 		GameRun.Frames(30);
@@ -168,7 +168,7 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J25_ServerDown_AccountLogInEndsFailed()
 	{
-		m_Run = new GameRun();
+		m_Run = new Play();
 		m_Run.Server.Stop();
 		ToSelector();
 		Assert.True(TSingleton<IDGameCenterWrapper>.singleton.PlatformIsLoggedIn);
@@ -478,6 +478,8 @@ public class OnlineJobsTests : IDisposable
 		Service.ReportTournamentScore(900, 0);
 		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetScore("Cup_T1:GLOB", Service.PlayerId) == 900, 600));
 
+		// The tournament's stage picked on the map: its board's button shows in the friends' board's place.
+		Buttons.Press(Dialog<DialogSelectStage>(), "btnstage_tournament");
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGCTournaments");
 		DialogMobileTournamentGC coBoards = null;
 		List<IDGameCenterWrapper.GCFriend> vFriends = null;
@@ -506,7 +508,7 @@ public class OnlineJobsTests : IDisposable
 	[InlineData(-60, 3600, true)]
 	public void J28_TournamentPhases(int nStart, int nEnd, bool bActive)
 	{
-		m_Run = new GameRun(true, coData =>
+		m_Run = new Play(true, coData =>
 		{
 			coData.TournamentBoard = "Cup_T1";
 			coData.TournamentStart = nStart;
@@ -607,7 +609,7 @@ public class OnlineJobsTests : IDisposable
 	[Fact]
 	public void J30_SignedOut_NothingSent()
 	{
-		m_Run = new GameRun();
+		m_Run = new Play();
 		PluginSettings.SignInResult = PluginSignInResult.Fail;
 		ToSelector();
 		Assert.False(IDCloudWrapper.CloudEnabled);

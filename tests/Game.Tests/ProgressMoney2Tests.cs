@@ -77,21 +77,28 @@ public class ProgressMoney2Tests
 			Assert.True(IDAdsManager.IsLimitReached("StageSelector"));
 			Assert.False(IDAdsManager.IsAdvertAvailable("StageSelector"));
 
-			// Out of planes: the player watches a video for one.
-			Hangar.singleton.NumPlanesInHangar = 0;
+			// Out of planes (back the next time): the player watches a video for one.
+			PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 0);
+			run.Restart();
+			coSelect = run.Selector();
+			GameRun.Frames(5);
 			Buttons.Press(coSelect, "BtnAdsForShip");
 			Buttons.Press(coSelect, "BtnAdsShow");
 			GameRun.Frames(120);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 			GameRun.Frames(60);
 			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
+			Buttons.Press(coSelect, "BtnAdsThanks");
 
-			// No video to be had: nothing is given.
+			// No video to be had: the offer tells so and gives nothing.
+			Hangar.singleton.NumPlanesInHangar = 0;
 			PluginSettings.AdsAvailable = false;
-			Buttons.Press(coSelect, "BtnAdsForShip");
-			Buttons.Press(coSelect, "BtnAdsShow");
+			GameRun.Frames(5);
+			Buttons.Press(coSelect, "BtnAdsForShipNA");
+			Assert.True(coSelect._FullScreenAdsNA.activeSelf);
+			Buttons.Press(coSelect, coSelect._FullScreenAdsNA.GetComponentInChildren<TDialogComponent>());
 			GameRun.Frames(120);
-			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
+			Assert.Equal(0, Hangar.singleton.NumPlanesInHangar);
 
 			// Remove-ads paid (only a test makes the store pay): interstitials stay off even after
 			// another finished stage, and the plane comes without a video.
@@ -101,7 +108,7 @@ public class ProgressMoney2Tests
 			Assert.False(IDAdsAdapter.InterstitialEnabled);
 			Buttons.Press(coSelect, "BtnAdsForShip");
 			GameRun.Frames(5);
-			Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
+			Assert.Equal(1, Hangar.singleton.NumPlanesInHangar);
 		}
 		// A player out of planes comes back offline: the offer shows disabled, a touch on it tells why, and the
 		// no-internet panel's own button closes it.

@@ -16,7 +16,7 @@ public class ServicesTests
 			run.Selector();
 			GameRun.Frames(30);
 		}
-		using (GameRun run = new GameRun(false, coConfig))
+		using (GameRun run = new Play(false, coConfig))
 		{
 			run.Selector();
 			GiftsManager coGifts = TSingleton<GiftsManager>.singleton;

@@ -232,24 +232,24 @@ public class ShellJobsTests : IDisposable
 		Assert.InRange(SaveGame.CurrentNumCollectedStars, 5, 6);
 		Assert.Equal(coHangar.MaxNumPlanesInHangar, coHangar.NumPlanesInHangar);
 
-		// A plane for a rewarded video, offered when the hangar runs low (two planes left): the offer,
-		// then the video watched to its end brings one plane.
-		PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 2);
+		// A plane for a rewarded video, offered when the hangar is empty: the offer, then the video watched to
+		// its end brings one plane.
+		PlayerPrefsWrapper.SetIntSecure("HangarNumPlanes", 0);
 		coSelector = ToSelector(100, null, false);
 		coHangar = Hangar.singleton;
-		Assert.Equal(2, coHangar.NumPlanesInHangar);
+		Assert.Equal(0, coHangar.NumPlanesInHangar);
 		Buttons.Press(coSelector, "BtnAdsForShip");
 		Buttons.Press(coSelector, "BtnAdsShow");
-		Assert.True(GameRun.Until(() => coHangar.NumPlanesInHangar == 3, 120));
+		Assert.True(GameRun.Until(() => coHangar.NumPlanesInHangar == 1, 120));
 		EngineLoop.Run(30);
-		Assert.Equal(3, coHangar.NumPlanesInHangar);
+		Assert.Equal(1, coHangar.NumPlanesInHangar);
 
 		// A returning player whose shield is upgraded: the start (the hangar's production time counts the
 		// upgrades) and the start button throw nothing, and the stage takes its plane.
 		PlayerPrefsWrapper.SetIntSecure("UShield", 3);
 		string strLog = OnlineJobsTests.LogOf(() => StartStage1(coSelector = ToSelector(100, null, false)));
 		Assert.DoesNotContain("Exception", strLog);
-		Assert.Equal(2, Hangar.singleton.NumPlanesInHangar);
+		Assert.Equal(0, Hangar.singleton.NumPlanesInHangar);
 		Assert.True(Hangar.singleton.TotalTimeProduction > Hangar.singleton._PlaneTimeProdution);
 	}
 

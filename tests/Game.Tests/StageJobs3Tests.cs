@@ -31,7 +31,7 @@ public class StageJobs3Tests
 	}
 
 	// The finger steers and lifts: the game slows down and shows the power-up buttons beside the ship.
-	static void LiftFinger()
+	internal static void LiftFinger()
 	{
 		Touch(TouchPhase.Began);
 		GameRun.Frames(3);
@@ -42,7 +42,7 @@ public class StageJobs3Tests
 	}
 
 	// The finger goes down on the panel's button, where the GUI camera shows it, and stays there.
-	static void Hold(TButton coButton)
+	internal static void Hold(TButton coButton)
 	{
 		Vector2 vButton = TSingleton<GUICamera>.singleton._GUICamera.WorldToScreenPoint(coButton.transform.position);
 		Input.SetTouches(new Touch(0, vButton, TouchPhase.Began));
@@ -50,7 +50,7 @@ public class StageJobs3Tests
 		Input.SetTouches(new Touch(0, vButton, TouchPhase.Stationary));
 	}
 
-	static void Release()
+	internal static void Release()
 	{
 		Touch(TouchPhase.Ended);
 		GameRun.Frames(1);
@@ -115,8 +115,8 @@ public class StageJobs3Tests
 		Assert.False(Laser().IsFiring);
 		Assert.False(coSet._BtnLaser.Visible, "the last charge spent hides the button");
 
-		// A press with no charge left fires nothing.
-		Buttons.Press(coPanel, coSet._BtnLaser);
+		// A finger where the hidden button was fires nothing.
+		Hold(coSet._BtnLaser);
 		GameRun.Frames(2);
 		Assert.False(Laser().IsFiring);
 		Assert.Equal(0, SaveGame.CollectedNumLaser);
@@ -150,8 +150,9 @@ public class StageJobs3Tests
 		Assert.False(coShield.IsActive);
 		Assert.Equal(fRadius, Player.singleton._ShipCollider.radius);
 
-		// A press with no charge left: no shield.
-		Buttons.Press(coPanel, coSet._BtnEnergyShield);
+		// No charge left: the button hides; a finger where it was gives no shield.
+		Assert.False(coSet._BtnEnergyShield.Visible);
+		Hold(coSet._BtnEnergyShield);
 		Release();
 		Assert.False(coShield.IsActive);
 		Assert.Equal(fRadius, Player.singleton._ShipCollider.radius);

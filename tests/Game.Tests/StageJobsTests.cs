@@ -171,15 +171,20 @@ public class StageJobsTests
 
 		TButton coBomb = coPanel._PowerUpBtnsSet[0]._BtnMegaBomb;
 
-		// The mega-bomb: a wave goes out from the ship and ends at its range; the charge is spent.
-		Buttons.Press(coPanel, coBomb);
+		// The finger lifted shows the mega-bomb's button; touched, a wave goes out from the ship and ends at its
+		// range; the charge is spent.
+		StageJobs3Tests.LiftFinger();
+		StageJobs3Tests.Hold(coBomb);
+		StageJobs3Tests.Release();
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 		GameRun.Frames(60);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 
-		// No charge left: the button fires nothing.
-		Buttons.Press(coPanel, coBomb);
+		// No charge left: the button hides; a finger where it was fires nothing.
+		Assert.False(coBomb.Visible);
+		StageJobs3Tests.Hold(coBomb);
+		StageJobs3Tests.Release();
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}
