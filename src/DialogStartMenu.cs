@@ -24,6 +24,14 @@ public class DialogStartMenu : TDialog
 		base.OnDestroy();
 	}
 
+	// The menu comes in under the fade of the scene that loaded it.
+	protected override void Start()
+	{
+		base.Start();
+
+		TSingleton<FadeScreen>.singleton.Visible = false;
+	}
+
 	public override void ShowDialog()
 	{
 		base.ShowDialog();

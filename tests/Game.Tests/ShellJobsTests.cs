@@ -131,7 +131,8 @@ public class ShellJobsTests : IDisposable
 		Buttons.Press(coSelector, "BtnOptions");
 		Assert.True(GameRun.Until(() => Application.loadedLevelName == "MainMenu", 900));
 		DialogStartMenu coStart = UnityEngine.Object.FindObjectOfType<DialogStartMenu>();
-		Assert.True(GameRun.Until(() => coStart.Visible, 900));
+		// The menu shows, no longer under the fade that left the selector.
+		Assert.True(GameRun.Until(() => coStart.Visible && !FadeScreen.singleton.Visible, 900), "the main menu under the fade");
 		coText = coStart.GetComponentInChildren<LocalizationTextMesh>().GetComponent<TextMesh>();
 		Buttons.Press(coStart, "BtnOptions");
 		DialogOptions coOptions = Dialog<DialogOptions>("DialogOptions");
