@@ -907,7 +907,8 @@ namespace Host
 		{
 			typeof(DialogMobileAddFriend), typeof(DialogMobileGameCenter), typeof(DialogMobileIAP), typeof(DialogMobileRetrieveIDId),
 			typeof(DialogMobileSelectAvatar), typeof(DialogMobileTournamentGC), typeof(DialogNews), typeof(DialogOptions), typeof(DialogQuitStage),
-			typeof(DialogStageSummary), typeof(DialogUpgradeShop), typeof(DialogLanguage), typeof(DialogEquipShip), typeof(DialogMobileStageFriendsToBeat)
+			typeof(DialogStageSummary), typeof(DialogUpgradeShop), typeof(DialogLanguage), typeof(DialogEquipShip), typeof(DialogMobileStageFriendsToBeat),
+			typeof(DialogHelp), typeof(DialogCredits)
 		};
 
 		// The prefabs of the rows the social dialogs copy for each friend.

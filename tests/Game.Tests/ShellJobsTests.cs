@@ -174,14 +174,14 @@ public class ShellJobsTests : IDisposable
 		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
 		Assert.Equal(LocalizationManager.singleton.GetFontData(LocalizationManager.ELanguageID.RUSSIAN)._Font, coText.font);
 
-		// Help and credits, each back to the options.
+		// Help and credits stay shown once the fade is gone, each back to the options.
 		Buttons.Press(coOptions, "BtnHelp");
 		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp");
-		Assert.True(GameRun.Until(() => coHelp.Visible, 900));
+		Assert.True(GameRun.Until(() => coHelp.Visible && !FadeScreen.singleton.Visible, 900));
 		BackToOptions(coHelp, coOptions);
 		Buttons.Press(coOptions, "BtnCredits");
 		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
-		Assert.True(GameRun.Until(() => coCredits.Visible, 900));
+		Assert.True(GameRun.Until(() => coCredits.Visible && !FadeScreen.singleton.Visible, 900));
 		BackToOptions(coCredits, coOptions);
 
 		// Back saves the settings: they hold after a restart.
