@@ -212,6 +212,25 @@ namespace Host
 			HoldButtons(coStart);
 			LocalizedText(coStart.gameObject, "M_014");
 			HiddenDialogs(goGUI, OPTION_DIALOGS, Options);
+			foreach (TDialog coDialog in goGUI.GetComponentsInChildren<TDialog>(true))
+			{
+				Apart(coDialog._Components);
+			}
+		}
+
+		// Buttons apart on the screen, in columns of seven from its top left (a touch finds the one under it);
+		// sliders keep the rows their knobs slide along.
+		static void Apart(TDialogComponent[] vButtons)
+		{
+			int n = 0;
+			foreach (TDialogComponent coButton in vButtons)
+			{
+				if (!(coButton is TSlider))
+				{
+					coButton.transform.localPosition = new Vector3(-6f + 3f * (n / 7), 4f - 1.2f * (n % 7), 0f);
+					n++;
+				}
+			}
 		}
 
 		// The options' two volume sliders, and a button a language in the language dialog.
@@ -220,8 +239,8 @@ namespace Host
 			if (coDialog is DialogOptions)
 			{
 				DialogOptions coOptions = (DialogOptions)coDialog;
-				coOptions._SliderSfx = Kit.Part<SliderHorizontal>(coOptions.gameObject, "SliderSfx");
-				coOptions._SliderMusic = Kit.Part<SliderHorizontal>(coOptions.gameObject, "SliderMusic");
+				coOptions._SliderSfx = Slider(coOptions.gameObject, "SliderSfx", 4f);
+				coOptions._SliderMusic = Slider(coOptions.gameObject, "SliderMusic", 2.8f);
 			}
 			else if (coDialog is DialogLanguage)
 			{
@@ -237,6 +256,16 @@ namespace Host
 					coLanguage._Languages[i - 1] = coEntry;
 				}
 			}
+		}
+
+		// A slider on its row, right of the buttons: its knob (with the collider a finger drags) slides 10 along it.
+		static SliderHorizontal Slider(GameObject goParent, string strName, float fY)
+		{
+			GameObject goRow = Kit.Child(goParent, strName + "Row");
+			goRow.transform.localPosition = new Vector3(-2f, fY, 0f);
+			SliderHorizontal coSlider = Kit.Part<SliderHorizontal>(goRow, strName);
+			coSlider._Collider = coSlider.gameObject.AddComponent<BoxCollider>();
+			return coSlider;
 		}
 
 		static readonly KeyValuePair<string, Type>[] OPTION_DIALOGS =

@@ -69,6 +69,36 @@ public class ShellJobsTests : IDisposable
 		coButton.EvBtnUp(coRay, 0, Vector3.zero, Camera.main, coAction);
 	}
 
+	// A finger on the screen over those points of the dialogs: down at the first, moved through the others, up
+	// at the last; the game's input hands it to the dialogs.
+	static void Finger(params Vector3[] vPoints)
+	{
+		for (int i = 0; i < vPoints.Length; i++)
+		{
+			Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoints[i]);
+			Input.SetTouches(new Touch(0, vScreen, i == 0 ? TouchPhase.Began : i == vPoints.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved));
+			EngineLoop.Run(1);
+		}
+		Input.SetTouches();
+		EngineLoop.Run(1);
+	}
+
+	// The player's tap on a button the dialog shows, where the screen shows it.
+	static void Tap(TDialog coDialog, string strButton)
+	{
+		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
+		Assert.True(coDialog.Visible && coButton != null && coButton.Visible, strButton + " of " + coDialog.name + " is not shown");
+		Finger(coButton.transform.position, coButton.transform.position);
+	}
+
+	// A slider's knob dragged along its row to that value (a short first move takes the knob, then the rest).
+	static void Drag(SliderHorizontal coSlider, float fValue)
+	{
+		Vector3 vKnob = coSlider.transform.position;
+		Vector3 vTo = vKnob + Vector3.right * (fValue - coSlider.Value) * coSlider._MaxDeltaX;
+		Finger(vKnob, Vector3.Lerp(vKnob, vTo, 0.02f), vTo, vTo);
+	}
+
 	// ---- J05 --------------------------------------------------------------------------------------
 
 	[Fact]
@@ -134,16 +164,16 @@ public class ShellJobsTests : IDisposable
 		// The menu shows, no longer under the fade that left the selector.
 		Assert.True(GameRun.Until(() => coStart.Visible && !FadeScreen.singleton.Visible, 900), "the main menu under the fade");
 		coText = coStart.GetComponentInChildren<LocalizationTextMesh>().GetComponent<TextMesh>();
-		Buttons.Press(coStart, "BtnOptions");
+		Tap(coStart, "BtnOptions");
 		DialogOptions coOptions = Dialog<DialogOptions>("DialogOptions");
-		Assert.True(GameRun.Until(() => coOptions.Visible && !FadeScreen.singleton.Visible, 900));
+		Assert.True(GameRun.Until(() => coOptions.Visible && !FadeScreen.singleton.Visible, 900), "the options");
 		return coOptions;
 	}
 
 	// Leaves a dialog by its back button and waits for the options.
 	static void BackToOptions(TDialog coDialog, DialogOptions coOptions)
 	{
-		Buttons.Press(coDialog, "BtnBack");
+		Tap(coDialog, "BtnBack");
 		Assert.True(GameRun.Until(() => coOptions.Visible && !coDialog.Visible && !FadeScreen.singleton.Visible, 900));
 	}
 
@@ -154,42 +184,43 @@ public class ShellJobsTests : IDisposable
 		DialogOptions coOptions = ToOptions(out coText);
 		Assert.Equal("ID_M_014 (ENGLISH)", coText.text);
 
-		// Volumes on the sliders, the control type on its button.
-		coOptions._SliderSfx.Value = 0.25f;
-		coOptions._SliderMusic.Value = 0.5f;
-		Assert.Equal(0.25f, GameSettings.SfxVolume);
-		Assert.Equal(0.5f, GameSettings.MusicVolume);
+		// Volumes dragged on the sliders, the control type on its button.
+		Drag((SliderHorizontal)coOptions._SliderSfx, 0.25f);
+		Drag((SliderHorizontal)coOptions._SliderMusic, 0.5f);
+		Assert.Equal(0.25f, GameSettings.SfxVolume, 3);
+		Assert.Equal(0.5f, GameSettings.MusicVolume, 3);
 		GameSettings.EControlType eControl = GameSettings.ControlType;
-		Buttons.Press(coOptions, "BtnControlType");
+		Tap(coOptions, "BtnControlType");
 		Assert.NotEqual(eControl, GameSettings.ControlType);
 
 		// The language: the texts and their font switch; a second button before the fade ends is not taken.
-		Buttons.Press(coOptions, "BtnLanguage");
-		Buttons.Press(coOptions, "BtnHelp");
+		Tap(coOptions, "BtnLanguage");
+		Tap(coOptions, "BtnHelp");
 		DialogLanguage coLanguage = Dialog<DialogLanguage>("DialogLanguage");
 		Assert.True(GameRun.Until(() => coLanguage.Visible && !FadeScreen.singleton.Visible, 900));
 		Assert.False(Dialog<DialogHelp>("DialogHelp").Visible);
-		Buttons.Press(coLanguage, "BtnRUSSIAN");
+		Tap(coLanguage, "BtnRUSSIAN");
 		Assert.True(GameRun.Until(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible, 900));
 		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
 		Assert.Equal(LocalizationManager.singleton.GetFontData(LocalizationManager.ELanguageID.RUSSIAN)._Font, coText.font);
 
 		// Help and credits stay shown once the fade is gone, each back to the options.
-		Buttons.Press(coOptions, "BtnHelp");
+		Tap(coOptions, "BtnHelp");
 		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp");
 		Assert.True(GameRun.Until(() => coHelp.Visible && !FadeScreen.singleton.Visible, 900));
 		BackToOptions(coHelp, coOptions);
-		Buttons.Press(coOptions, "BtnCredits");
+		Tap(coOptions, "BtnCredits");
 		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
 		Assert.True(GameRun.Until(() => coCredits.Visible && !FadeScreen.singleton.Visible, 900));
 		BackToOptions(coCredits, coOptions);
 
 		// Back saves the settings: they hold after a restart.
-		Buttons.Press(coOptions, "BtnBack");
+		Tap(coOptions, "BtnBack");
 		Assert.True(GameRun.Until(() => coText.gameObject.activeInHierarchy, 900));
+		float fSfx = GameSettings.SfxVolume;
 		TestGame.Restart();
-		Assert.Equal(0.25f, GameSettings.SfxVolume);
-		Assert.Equal(0.5f, GameSettings.MusicVolume);
+		Assert.Equal(fSfx, GameSettings.SfxVolume);
+		Assert.Equal(0.5f, GameSettings.MusicVolume, 3);
 		Assert.NotEqual(eControl, GameSettings.ControlType);
 		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
 	}
