@@ -245,6 +245,9 @@ namespace Host
 			else if (coDialog is DialogLanguage)
 			{
 				DialogLanguage coLanguage = (DialogLanguage)coDialog;
+				// The languages' names drawn, the chosen one marked.
+				coLanguage._TextNotSelected = Color.white;
+				coLanguage._TextSelected = Color.yellow;
 				Array vLanguages = Enum.GetValues(typeof(LocalizationManager.ELanguageID));
 				coLanguage._Languages = new DialogLanguage.LanguageData[vLanguages.Length - 1];
 				for (int i = 1; i < vLanguages.Length; i++)

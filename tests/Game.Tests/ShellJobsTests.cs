@@ -199,6 +199,9 @@ public class ShellJobsTests : IDisposable
 		DialogLanguage coLanguage = Dialog<DialogLanguage>("DialogLanguage");
 		Assert.True(GameRun.Until(() => coLanguage.Visible && !FadeScreen.singleton.Visible, 900));
 		Assert.False(Dialog<DialogHelp>("DialogHelp").Visible);
+		// Each language's name is drawn, the one in use marked.
+		Assert.All(coLanguage._Languages, l => Assert.True(l._Button.color.a > 0f, l._Language + " not drawn"));
+		Assert.NotEqual(coLanguage._Languages[1]._Button.color, coLanguage._Languages[0]._Button.color);
 		Tap(coLanguage, "BtnRUSSIAN");
 		Assert.True(GameRun.Until(() => coOptions.Visible && !coLanguage.Visible && !FadeScreen.singleton.Visible, 900));
 		Assert.Equal("ID_M_014 (RUSSIAN)", coText.text);
