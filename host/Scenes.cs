@@ -746,6 +746,7 @@ namespace Host
 			Kit.Parts(coClose, coClose.gameObject, 1, 4);
 			coClose._ComponentInOut = null;
 			coEquip._Components = new TDialogComponent[] { coEquip._LaserSlot._BtnPlus, coEquip._EnergyShieldSlot._BtnPlus, coEquip._MegabombSlot._BtnPlus, coClose };
+			Apart(coEquip._Components);
 		}
 
 		// A slot with the stars each further charge costs (one price a charge, GlobalGameData's maximum).

@@ -314,36 +314,43 @@ public class ShellJobsTests : IDisposable
 	[Fact]
 	public void J07_EquipTheShip()
 	{
-		// A player with the laser bought in the shop (the energy shield not), 15 stars.
-		ToSelector(15);
+		// A player with the laser and the mega-bomb bought in the shop (the energy shield not), 35 stars.
+		ToSelector(35);
 		PlayerPrefsWrapper.SetIntSecure("ULaser", 0);
-		DialogSelectStage coSelector = ToSelector(15, null, false);
+		PlayerPrefsWrapper.SetIntSecure("UMBomb", 0);
+		DialogSelectStage coSelector = ToSelector(35, null, false);
 		StartStage1(coSelector);
 		DialogEquipShip coEquip = Dialog<DialogEquipShip>("DialogEquipShip");
 		Assert.True(coEquip._LaserSlot._BtnPlus.Enabled);
 		Assert.False(coEquip._EnergyShieldSlot._BtnPlus.Visible);
 		Assert.True(coEquip._EnergyShieldSlot._IconLocked.activeSelf);
 
-		// One laser charge for 10 stars; the next costs 15: shown as too dear, and a press takes nothing.
-		Buttons.Press(coEquip, "plus_laser");
+		// A mega-bomb for 20 stars, then one laser charge for 10, each by a tap on its own button; the next laser
+		// costs 15: shown as too dear, and a tap takes nothing.
+		Tap(coEquip, "plus_mega_bomb");
+		Assert.Equal(15, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, SaveGame.CollectedNumMegaBomb);
+		Assert.Equal(0, SaveGame.CollectedNumLaser);
+		Tap(coEquip, "plus_laser");
 		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 		Assert.False(coEquip._LaserSlot._BtnPlus.Enabled);
 		Assert.True(coEquip._LaserSlot._PriceDisabledRoot.activeSelf);
 		Assert.Equal("15\u00b1", coEquip._LaserSlot._PriceDisabledRoot.GetComponentInChildren<TextMesh>().text);
-		Buttons.Press(coEquip, "plus_laser");
+		Tap(coEquip, "plus_laser");
 		Assert.Equal(5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
 
-		// Start: the dialog goes and the stage begins with the charge.
+		// Start: the dialog goes and the stage begins with the charges.
 		bool bStarted = false;
 		Action coStarted = () => bStarted = true;
 		DialogEquipShip.EventStartStagePressed += coStarted;
-		Buttons.Press(coEquip, "BtnClose");
+		Tap(coEquip, "BtnClose");
 		DialogEquipShip.EventStartStagePressed -= coStarted;
 		Assert.True(bStarted);
 		Assert.True(GameRun.Until(() => !coEquip.Visible, 900));
 		Assert.Equal(1, SaveGame.CollectedNumLaser);
+		Assert.Equal(1, SaveGame.CollectedNumMegaBomb);
 	}
 
 	// ---- J08 --------------------------------------------------------------------------------------
