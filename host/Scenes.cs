@@ -696,6 +696,10 @@ namespace Host
 					coSlot._LvlUpgradeQuad[q] = Kit.Part<MeshRenderer>(coSlot.gameObject, "Quad" + q);
 				}
 				Kit.Parts(coSlot, coSlot.gameObject, 2, 4);
+				// A row a slot, its buttons side by side, right of the shop's own buttons.
+				coSlot.transform.localPosition = new Vector3(-3f, 4f - 1.1f * i, 0f);
+				coSlot._BtnPlusNow.transform.localPosition = new Vector3(1.5f, 0f, 0f);
+				coSlot._BtnInfo.transform.localPosition = new Vector3(3f, 0f, 0f);
 				coShop._Slots[i] = coSlot;
 			}
 			// The button that closes the shop (the dialog knows it by name).
@@ -704,6 +708,7 @@ namespace Host
 			Kit.Parts(coClose, coClose.gameObject, 1, 4);
 			coClose._ComponentInOut = null;
 			coShop._Components = new TDialogComponent[] { coClose, Button(coShop.gameObject, "BtnIAP") };
+			Apart(coShop._Components);
 			coShop._TutorialDialogTimer = TutorialTimer(coShop.gameObject);
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
 		}

@@ -86,8 +86,13 @@ public class ShellJobsTests : IDisposable
 	// The player's tap on a button the dialog shows, where the screen shows it.
 	static void Tap(TDialog coDialog, string strButton)
 	{
-		TDialogComponent coButton = coDialog.GetDialogComponent(strButton);
-		Assert.True(coDialog.Visible && coButton != null && coButton.Visible, strButton + " of " + coDialog.name + " is not shown");
+		Tap(coDialog, coDialog.GetDialogComponent(strButton));
+	}
+
+	static void Tap(TDialog coDialog, TDialogComponent coButton)
+	{
+		Assert.True(coButton != null && Array.IndexOf(coDialog._Components, coButton) >= 0, coDialog.name + " does not hold that button");
+		Assert.True(coDialog.Visible && coButton.Visible, coButton.name + " of " + coDialog.name + " is not shown");
 		Finger(coButton.transform.position, coButton.transform.position);
 	}
 
@@ -380,11 +385,11 @@ public class ShellJobsTests : IDisposable
 		UpgradeManager coUpgrades = UpgradeManager.singleton;
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
 
-		// Buying the laser (100 stars) starts its production (60 s); a second press meanwhile does nothing.
-		Buttons.Press(coShop, coLaser._BtnPlus);
+		// A tap on the laser's plus buys it (100 stars) and starts its production (60 s); a second tap meanwhile does nothing.
+		Tap(coShop, coLaser._BtnPlus);
 		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
 		Assert.True(coUpgrades.IsUpgradeCounterEnabled("Laser"));
-		Buttons.Press(coShop, coLaser._BtnPlus);
+		Tap(coShop, coLaser._BtnPlus);
 		Assert.Equal(900, SaveGame.CurrentNumCollectedStars);
 		EngineLoop.RunSeconds(30f);
 		Assert.Equal(-1, SaveGame.UpgradeLevelLaserEnergy);
@@ -394,11 +399,11 @@ public class ShellJobsTests : IDisposable
 
 		// The next level, finished now: the rest of the production paid in stars.
 		int nPrice = coLaser.GetUpgradePrice(0);
-		Buttons.Press(coShop, coLaser._BtnPlus);
+		Tap(coShop, coLaser._BtnPlus);
 		Assert.Equal(900 - nPrice, SaveGame.CurrentNumCollectedStars);
 		int nNow = coUpgrades.GetCostUpgradeNow("Laser");
 		Assert.True(nNow > 0);
-		Buttons.Press(coShop, coLaser._BtnPlusNow);
+		Tap(coShop, coLaser._BtnPlusNow);
 		Assert.Equal(900 - nPrice - nNow, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(1, SaveGame.UpgradeLevelLaserEnergy);
 		Assert.False(coUpgrades.IsUpgradeCounterEnabled("Laser"));
@@ -408,7 +413,7 @@ public class ShellJobsTests : IDisposable
 		Promocje.singleton.DiscountAll = true;
 		Assert.Equal(nFull / 2, coLaser.GetUpgradePrice(1));
 		int nStars = SaveGame.CurrentNumCollectedStars;
-		Buttons.Press(coShop, coLaser._BtnPlus);
+		Tap(coShop, coLaser._BtnPlus);
 		Assert.Equal(nStars - nFull / 2, SaveGame.CurrentNumCollectedStars);
 	}
 
