@@ -291,6 +291,8 @@ namespace Host
 			coBonuses.WeaponLaserPrefab = BonusPrefab<BonusLaser>("BonusLaser", eBonusType.WeaponLaser);
 			coBonuses.WeaponMegaBombPrefab = BonusPrefab<BonusMegaBomb>("BonusMegaBomb", eBonusType.MegaBomb);
 			coBonuses.ShieldPrefab = BonusPrefab<BonusShield>("BonusShield", eBonusType.Shield);
+			coBonuses.ShieldPrefab.GetComponent<BonusShield>().Shields = 5;	// of the ship's 11; its points at full shield
+			coBonuses.ShieldPrefab.GetComponent<BonusShield>()._Points = 100;
 			coBonuses.LifePrefab = BonusPrefab<BonusLife>("BonusLife", eBonusType.Shield);
 			coBonuses.MagnetPrefab = BonusPrefab<BonusMagnet>("BonusMagnet", eBonusType.Magnet);
 			coBonuses.EnergyShieldPrefab = BonusPrefab<BonusEnergyShield>("BonusEnergyShield", eBonusType.EnergyShield);

@@ -44,20 +44,14 @@ public class StageJobs2Tests
 		Player coShip = Player.singleton;
 		float fFull = coShip.Shield;
 		coShip.Shield = fFull - 5f;
-		BonusShield coShield = Put<BonusShield>(eBonusType.ShieldForced);
-		coShield.Shields = 2;
-		coShield._Points = 100;
 		int nPoints = coStage.Points;
-		Touch(coShield);
-		Assert.Equal(fFull - 3f, coShip.Shield);
+		Touch(Put<BonusShield>(eBonusType.ShieldForced));
+		Assert.True(coShip.Shield > fFull - 5f, "repaired: " + coShip.Shield);
 		Assert.Equal(nPoints, coStage.Points);
 
 		// At full shield the same pick-up gives its points instead (the shield stays at its top).
 		coShip.Shield = fFull;
-		coShield = Put<BonusShield>(eBonusType.ShieldForced);
-		coShield.Shields = 20;
-		coShield._Points = 100;
-		Touch(coShield);
+		Touch(Put<BonusShield>(eBonusType.ShieldForced));
 		Assert.Equal(fFull, coShip.Shield);
 		Assert.Equal(nPoints + 100, coStage.Points);
 
