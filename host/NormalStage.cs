@@ -43,7 +43,7 @@ namespace Host
 			coCrate.health = 4f;
 			coCrate.points = 20;
 			coCrate.damage = 0.1f;
-			coCrate._Bonuses = new eBonusType[] { eBonusType.ShieldForced, eBonusType.Magnet, eBonusType.MegaBomb, eBonusType.WeaponLaser, eBonusType.WeaponMissile };
+			coCrate._Bonuses = new eBonusType[] { eBonusType.ShieldForced, eBonusType.Magnet, eBonusType.MegaBomb, eBonusType.EnergyShield, eBonusType.WeaponLaser, eBonusType.WeaponMissile };
 
 			// Stars lying on the way.
 			StarsGenerator coStars = Kit.Root("Stars").AddComponent<StarsGenerator>();

@@ -81,15 +81,24 @@ public class StageJobs2Tests
 	}
 
 	[Fact]
-	public void J13_MegaBombPickUpAddsAChargeUpToItsLimit()
+	public void J13_MegaBombAndEnergyShieldPickUpsOfTheCrateAddAChargeUpToTheirLimit()
 	{
 		StageJobsTests.PlayStage(1);
+		EnemyBox coCrate = UnityEngine.Object.FindObjectOfType<EnemyBox>();
+		Assert.Contains(eBonusType.MegaBomb, coCrate._Bonuses);
+		Assert.Contains(eBonusType.EnergyShield, coCrate._Bonuses);
 		int nMax = TSingleton<GlobalGameData>.singleton._MaxNumCollectedMegaBomb;
 		SaveGame.CollectedNumMegaBomb = nMax - 1;
 		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
 		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
 		Touch(Put<BonusMegaBomb>(eBonusType.MegaBomb));
 		Assert.Equal(nMax, SaveGame.CollectedNumMegaBomb);
+		nMax = TSingleton<GlobalGameData>.singleton._MaxNumCollectedEnergyShield;
+		SaveGame.CollectedNumEnergyShield = nMax - 1;
+		Touch(Put<BonusEnergyShield>(eBonusType.EnergyShield));
+		Assert.Equal(nMax, SaveGame.CollectedNumEnergyShield);
+		Touch(Put<BonusEnergyShield>(eBonusType.EnergyShield));
+		Assert.Equal(nMax, SaveGame.CollectedNumEnergyShield);
 	}
 
 	[Fact]
