@@ -6,8 +6,9 @@ namespace Host
 {
 	static partial class Scenes
 	{
-		// Length of a terrain tile of the bonus stage along the flight.
-		const float BONUS_TILE = 6f;
+		// Length of a terrain tile of the bonus stage along the flight: the loop is longer than the 20 behind the
+		// camera at which the looper brings a wave round, so that it comes round ahead.
+		const float BONUS_TILE = 10f;
 
 		// A bonus stage: a stage whose camera turns over a looping terrain, the waves under their looper
 		// and the time bomb; its units all destroyed end it, the bomb going off ends the ship.
@@ -29,7 +30,8 @@ namespace Host
 			coMap._UpdateInterval = 0.5f;
 			coMap._BossTileTranslation = new Vector3(0f, 0f, BONUS_TILE);
 
-			// The waves, each of two units, under the looper that brings them round again.
+			// The waves, each of two units, under the looper that brings them round again; they spawn well ahead of
+			// the ship (they fly slower than the scroll).
 			WaveLooper coLooper = coParts.Waves.AddComponent<WaveLooper>();
 			coLooper._Map = coMap;
 			coLooper._CameraPivot = coParts.Camera._Pivot;
@@ -45,14 +47,14 @@ namespace Host
 			for (int i = 0; i < 2; i++)
 			{
 				GameObject goWave = Kit.Child(coParts.Waves, "Wave" + i);
-				goWave.transform.position = new Vector3(i * 2f - 1f, 0f, 4f + i * 2f);
+				goWave.transform.position = new Vector3(i * 2f - 1f, 0f, 10f + i * 2f);
 				Wave coWave = goWave.AddComponent<Wave>();
 				coWave.EnemyPrefab = goUnit;
 				coWave.Trajectory = new TextAsset("0 0 0\n0 0 4\n4 0 4\n4 0 0\n0 0 0\n");
 				coWave.trajectoryWrapMode = Trajektoria.eTrajectoryWrapMode.Loop;
 				coWave.EnemiesNo = 2;
 				coWave.SpawnTime = 0.2f;
-				coWave.SpawnDistance = 3f;
+				coWave.SpawnDistance = 10f;
 				coWave.PrzyklejonaDoEkranu = false;
 			}
 

@@ -118,22 +118,37 @@ public class StageJobs4Tests
 		return (Enemy[])UnityEngine.Object.FindObjectsOfType(typeof(Enemy));
 	}
 
-	[Fact]
-	public void J17_AllUnitsDestroyedBeforeTheBlastCompleteTheStageAndStopTheBomb()
+	// The player keeps the ship's guns under the nearest unit ahead.
+	static void SteerAtTheNearestUnit(bool bFirst)
 	{
-		Stage coStage = PlayBonusStage(ShortFuse);
+		Enemy coNear = null;
+		foreach (Enemy coUnit in Units())
+		{
+			if (coUnit.transform.position.z > Player.singleton.Position.z + 1.2f && (coNear == null || coUnit.transform.position.z < coNear.transform.position.z))
+				coNear = coUnit;
+		}
+		if (coNear != null)
+		{
+			Vector3 vTouch = GameCamera.singleton._MainCamera.WorldToScreenPoint(new Vector3(coNear.transform.position.x, Player.singleton.Position.y, Player.singleton.Position.z));
+			Input.SetTouches(new Touch(1, new Vector2(vTouch.x, vTouch.y), bFirst ? TouchPhase.Began : TouchPhase.Moved));
+		}
+	}
+
+	[Fact]
+	public void J17_AllUnitsShotDownBeforeTheBlastCompleteTheStageAndStopTheBomb()
+	{
+		Stage coStage = PlayBonusStage(coTimeBomb => coTimeBomb._DetonationTime = 30f);
 		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Assert.True(GameRun.Until(() => Units().Length == coStage._Stats_UnitsTotal, 90));
 		Assert.Equal(4, coStage._Stats_UnitsTotal);
-		GameRun.Frames(10);
-		foreach (Enemy coUnit in Units())
+		// The ship's fire shoots them down one after the other as the player steers at them.
+		for (int i = 0; i < 900 && !coStage.isGameCompleted(); i++)
 		{
-			Assert.False(coStage.isGameCompleted());
-			coUnit.TakeDamage(coUnit.MaxHealth, coUnit.transform.position);
+			SteerAtTheNearestUnit(i == 0);
+			GameRun.Frames(1);
 		}
-		GameRun.Frames(1);
-		Assert.True(coStage.isGameCompleted());
+		Assert.True(coStage.isGameCompleted(), "shot down " + coStage._Stats_UnitsDestroyed);
 		string strLeft = coPanel._TimeBombCounter.text;
 
 		// The bomb's time passes: it stays still and never goes off; the ship keeps its life.
@@ -169,6 +184,8 @@ public class StageJobs4Tests
 			GameRun.Frames(1);
 			Assert.False(coFirstPass);
 			Assert.True(GameRun.Until(() => coWave.GetComponentInChildren<Enemy>() != null, 300));
+			// Well ahead of the ship, as on the first pass, where its guns reach them before they reach it.
+			Assert.True(coWave.GetComponentInChildren<Enemy>().transform.position.z > Player.singleton.Position.z + 5f, "ahead of the ship " + (coWave.GetComponentInChildren<Enemy>().transform.position.z - Player.singleton.Position.z));
 		}
 		finally
 		{
