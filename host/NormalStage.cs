@@ -1,7 +1,8 @@
 // What a normal stage scene (every Stage_N but the intro and the bonus stages) holds beyond the common
-// stage parts, in its plainest form along the flight: the camera's scroll, waves of armed units (one
-// carrying the single shot, one leaving a card), a crate (the other weapon pick-ups among its bonuses), a
-// star source, a person to rescue, a friend's wreck, the boss with its phases, and the stage's end.
+// stage parts, in its plainest form along the flight: the camera's scroll, a wave for the combo, waves of
+// armed units (one carrying the single shot, one leaving a card), a crate (the other weapon pick-ups among
+// its bonuses), a star source, a person to rescue, a friend's wreck, the boss with its phases, and the
+// stage's end.
 using UnityEngine;
 
 namespace Host
@@ -27,6 +28,17 @@ namespace Host
 			goCoop.transform.localPosition = new Vector3(2f, 5f, 0f);
 			GameObject goWaves = coParts.Waves;
 			Bullet coShot = HostileBullet();
+
+			// Ten units that fly in and wait ahead of the ship until they are shot down: ten kills in a row, the
+			// combo's first level.
+			GameObject goTarget = Kit.Prefab("UnitCombo");
+			Enemy coTarget = Body<Enemy>(goTarget, 0.6f);
+			coTarget.health = 4f;
+			coTarget.points = 20;
+			coTarget.Speed = 3f;
+			Wave coCombo = UnitWave(goWaves, "WaveCombo", 15f, goTarget, 10, "0 0 0\n0 0 -7\n");
+			coCombo.PrzyklejonaDoEkranu = true;
+			coCombo.trajectoryWrapMode = Trajektoria.eTrajectoryWrapMode.Clamp;
 
 			// Units in the ship's way, one of them carrying the single shot, then a wave across whose last unit leaves a card.
 			Wave coSingleShot = UnitWave(goWaves, "Wave0", 40f, Unit("Unit", coShot), 3, PATH_DOWN);

@@ -385,6 +385,12 @@ namespace Host
 			coParts.Stage = strName == "Stage_0" ? goStage.AddComponent<StageIntro>() : goStage.AddComponent<Stage>();
 			coParts.Stage._GameCamera = coParts.Camera.transform;
 			Kit.Leaves(coParts.Stage, goStage);
+			// The combo's popups, one a level.
+			coParts.Stage.PornoPopups = new GameObject[10];
+			for (int i = 0; i < coParts.Stage.PornoPopups.Length; i++)
+			{
+				coParts.Stage.PornoPopups[i] = Kit.Prefab("ComboPopup" + (i + 1));
+			}
 			coParts.Stage.LevelEnder = null;	// the intro and bonus stages have no end to fly to
 
 			coParts.Waves = Kit.Root("Wave");

@@ -44,14 +44,17 @@ public class StageJobs2Tests
 		Player coShip = Player.singleton;
 		float fFull = coShip.Shield;
 		coShip.Shield = fFull - 5f;
+		BonusShield coShield = Put<BonusShield>(eBonusType.ShieldForced);
 		int nPoints = coStage.Points;
-		Touch(Put<BonusShield>(eBonusType.ShieldForced));
+		Touch(coShield);
 		Assert.True(coShip.Shield > fFull - 5f, "repaired: " + coShip.Shield);
 		Assert.Equal(nPoints, coStage.Points);
 
 		// At full shield the same pick-up gives its points instead (the shield stays at its top).
 		coShip.Shield = fFull;
-		Touch(Put<BonusShield>(eBonusType.ShieldForced));
+		coShield = Put<BonusShield>(eBonusType.ShieldForced);
+		nPoints = coStage.Points;
+		Touch(coShield);
 		Assert.Equal(fFull, coShip.Shield);
 		Assert.Equal(nPoints + 100, coStage.Points);
 
@@ -209,6 +212,8 @@ public class StageJobs2Tests
 				GameRun.Frames(1);
 			}
 			Assert.True(coStage.isGameCompleted(), "camera " + GameCamera.singleton.Position.z + " end " + fEnd);
+			// On the way, ten units shot down in a row reached the combo's first level and its points.
+			Assert.True(coStage.CollectedPornoPoints >= 100, "combo points " + coStage.CollectedPornoPoints);
 			Assert.True(coPanel._BtnNext.Visible);
 			Buttons.Press(coPanel, coPanel._BtnNext);
 			TDialog coSummary = TSingleton<DialogManager>.singleton.GetDialog("DialogSummaryStage");
