@@ -137,7 +137,7 @@ public class StageJobs4Tests
 	[Fact]
 	public void J17_AllUnitsShotDownBeforeTheBlastCompleteTheStageAndStopTheBomb()
 	{
-		Stage coStage = PlayBonusStage(coTimeBomb => coTimeBomb._DetonationTime = 30f);
+		Stage coStage = PlayBonusStage(null);
 		TimeBomb coBomb = UnityEngine.Object.FindObjectOfType<TimeBomb>();
 		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 		Assert.True(GameRun.Until(() => Units().Length == coStage._Stats_UnitsTotal, 90));
