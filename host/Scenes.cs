@@ -227,7 +227,7 @@ namespace Host
 			{
 				if (!(coButton is TSlider))
 				{
-					coButton.transform.localPosition = new Vector3(-6f + 3f * (n / 7), 4f - 1.2f * (n % 7), 0f);
+					coButton.transform.position = new Vector3(-6f + 3f * (n / 7), 4f - 1.2f * (n % 7), 0f);
 					n++;
 				}
 			}
@@ -623,6 +623,20 @@ namespace Host
 			Button(coSelect._PopUpStageDetails._PopUpTournament.gameObject, "BtnTournamentAddFriend");
 			// The dialog's buttons, as its "Set Components" lists them in the scene.
 			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
+			// On the screen: the stages' buttons in a row along the foot of the map, under the catcher of their touches
+			// while the intro plays (it shows and hides its own object); every other button on a spot of its own above
+			// them (the offer's not-available button stays on the offer; the pad's switchers take no touch).
+			TDialogComponent coCatcher = coSelect._DialogSelectStageAnimation._BtnCaptureInputFromStages;
+			coCatcher._ComponentInOut = null;
+			coCatcher.transform.position = new Vector3(0f, -4.4f, 0f);
+			((BoxCollider)coCatcher._Collider).size = new Vector3(18f, 1f, 1f);
+			List<TDialogComponent> vStages = new List<TDialogComponent>(coSelect._GamePadStageSwitcher._StageButtons) { coSelect._BonusStages[0]._Button, coSelect._TournamentStages[0]._Button };
+			for (int i = 0; i < vStages.Count; i++)
+			{
+				vStages[i].transform.position = new Vector3(-8f + 1.6f * i, -4.4f, 0f);
+			}
+			Apart(Array.FindAll(coSelect._Components, c => c._Collider != null && c != coCatcher && !vStages.Contains(c) && c.gameObject != coSelect._BtnShowAds._GameObjectDisabled
+				&& !(c is GamePadStageSwitcher) && !(c is GamePadDifficultySwitcher)));
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);

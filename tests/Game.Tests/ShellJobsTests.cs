@@ -112,16 +112,18 @@ public class ShellJobsTests : IDisposable
 		DialogSelectStage coSelector = ToSelector(100);
 		Assert.True(coSelector._Stages[0].Unlocked);
 		Assert.False(coSelector._Stages[1].Unlocked);
+		// The map's intro is over (its buttons shown); then the player's taps.
+		Assert.True(GameRun.Until(() => coSelector._NavigationButtons.Visible, 900));
 
 		// A locked stage can be looked at but not started.
-		Buttons.Press(coSelector, "btnstage_2");
+		Tap(coSelector, "btnstage_2");
 		EngineLoop.Run(10);
 		Assert.Equal(ButtonStartGame.EState.NOT_AVAILABLE, coSelector._BtnStartStage.State);
 
-		Buttons.Press(coSelector, "btnstage_1");
+		Tap(coSelector, "btnstage_1");
 		EngineLoop.Run(10);
 		Assert.Equal(ButtonStartGame.EState.ACTIVE, coSelector._BtnStartStage.State);
-		Buttons.Press(coSelector, "BtnGO");
+		Tap(coSelector, "BtnGO");
 		DialogNews coNews = Dialog<DialogNews>("DialogNews");
 		Assert.True(GameRun.Until(() => coNews.Visible, 900));
 		Assert.Equal(1, GameSettings.SelectedStage);
@@ -138,21 +140,22 @@ public class ShellJobsTests : IDisposable
 			PlayerPrefsWrapper.SetIntSecure(GameSettings.ShortStageNamePrefix + "2_HiS", 1234);
 		});
 		TDifficultyMover coMover = coSelector._PopUpStageDetails._DifficultyMover;
-		Buttons.Press(coSelector, "btnstage_1");
+		Assert.True(GameRun.Until(() => coSelector._NavigationButtons.Visible, 900));
+		Tap(coSelector, "btnstage_1");
 		Assert.True(GameRun.Until(() => coMover.Visible && !string.IsNullOrEmpty(coMover._Pages[0]._MissionsDetails[0]._Description.text), 900));
-		Buttons.Press(coSelector, "BtnDificulty_R");
+		Tap(coSelector, "BtnDificulty_R");
 		Assert.Equal(EGameDifficulty.Hard, GameSettings.SelectedDifficulty);
 		Assert.False(string.IsNullOrEmpty(coMover._Pages[1]._MissionsDetails[0]._Description.text));
-		Buttons.Press(coSelector, "Dot_1");
+		Tap(coSelector, "Dot_1");
 		Assert.Equal(EGameDifficulty.Easy, GameSettings.SelectedDifficulty);
-		Buttons.Press(coSelector, "BtnDificulty_R");
-		Buttons.Press(coSelector, "BtnDificulty_L");
+		Tap(coSelector, "BtnDificulty_R");
+		Tap(coSelector, "BtnDificulty_L");
 		Assert.Equal(EGameDifficulty.Easy, GameSettings.SelectedDifficulty);
 
 		// Stage 2 (open): its own score; stage 3 (locked): what it asks for.
-		Buttons.Press(coSelector, "btnstage_2");
+		Tap(coSelector, "btnstage_2");
 		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._DetailsStageScore[0].text == "000 001 234", 900));
-		Buttons.Press(coSelector, "btnstage_3");
+		Tap(coSelector, "btnstage_3");
 		Assert.True(GameRun.Until(() => !string.IsNullOrEmpty(coSelector._BonusStageLockedText.text), 900));
 		Assert.StartsWith("ID_M_090", coSelector._BonusStageLockedText.text);	// stage 2 to finish first
 	}
@@ -163,7 +166,7 @@ public class ShellJobsTests : IDisposable
 	DialogOptions ToOptions(out TextMesh coText)
 	{
 		DialogSelectStage coSelector = ToSelector(100);
-		Buttons.Press(coSelector, "BtnOptions");
+		Tap(coSelector, "BtnOptions");
 		Assert.True(GameRun.Until(() => Application.loadedLevelName == "MainMenu", 900));
 		DialogStartMenu coStart = UnityEngine.Object.FindObjectOfType<DialogStartMenu>();
 		// The menu shows, no longer under the fade that left the selector.
@@ -278,8 +281,8 @@ public class ShellJobsTests : IDisposable
 		coSelector = ToSelector(100, null, false);
 		coHangar = Hangar.singleton;
 		Assert.Equal(0, coHangar.NumPlanesInHangar);
-		Buttons.Press(coSelector, "BtnAdsForShip");
-		Buttons.Press(coSelector, "BtnAdsShow");
+		Tap(coSelector, "BtnAdsForShip");
+		Tap(coSelector, "BtnAdsShow");
 		Assert.True(GameRun.Until(() => coHangar.NumPlanesInHangar == 1, 120));
 		EngineLoop.Run(30);
 		Assert.Equal(1, coHangar.NumPlanesInHangar);
@@ -364,7 +367,7 @@ public class ShellJobsTests : IDisposable
 	{
 		DialogSelectStage coSelector = ToSelector(nStars);
 		Assert.True(GameRun.Until(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible, 900));
-		Buttons.Press(coSelector, "BtnSHOP");
+		Tap(coSelector, "BtnSHOP");
 		DialogUpgradeShop coShop = Dialog<DialogUpgradeShop>("DialogUpgradeShop");
 		Assert.True(GameRun.Until(() => coShop.Visible && !FadeScreen.singleton.Visible, 900));
 		return coShop;
@@ -467,17 +470,17 @@ public class ShellJobsTests : IDisposable
 		Assert.True(coSelector._Stages[5]._ProgressRoot.activeSelf);
 		Assert.Equal("99%", coSelector._Stages[5]._ProgressPercent.text);
 		// The player looks at stage 6: the poll shows; a vote yes is counted once.
-		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._DifficultyMover.Visible, 900));
-		Buttons.Press(coSelector, "btnstage_6");
+		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._DifficultyMover.Visible && coSelector._NavigationButtons.Visible, 900));
+		Tap(coSelector, "btnstage_6");
 		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._FadePoll.Visible, 900));
-		Buttons.Press(coSelector, "BtnPollVoteYES");
-		Buttons.Press(coSelector, "BtnPollVoteYES");
+		Tap(coSelector, "BtnPollVoteYES");
+		Tap(coSelector, "BtnPollVoteYES");
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("poll_level6_voted", 0));
 		Assert.Equal("500", PlayerPrefsWrapper.GetString("poll_level6", ""));
 		// That vote reached the target: the poll's texts are set, the stage opens, and a touch on it selects it.
 		Assert.Equal("ID_POLLSECTOR (ENGLISH) 6", coSelector.m_PollSectorText.text);
 		Assert.True(coSelector._Stages[5].Unlocked);
-		Buttons.Press(coSelector, "btnstage_6");
+		Tap(coSelector, "btnstage_6");
 		Assert.Equal(ButtonStartGame.EState.ACTIVE, coSelector._BtnStartStage.State);
 		coSelector = ToSelectorWith(() => { coToStage5(); PlayerPrefsWrapper.SetString("poll_level6", "500"); });
 		Assert.True(coSelector._Stages[5].Unlocked);
