@@ -425,6 +425,7 @@ namespace Host
 
 			GamePanel(coParts.GUI);
 			HiddenDialogs(coParts.GUI, STAGE_DIALOGS);
+			Apart(coParts.GUI.GetComponentInChildren<DialogQuitStage>(true)._Components);
 			if (bSelector)
 			{
 				Selector(coParts.GUI);
@@ -471,6 +472,7 @@ namespace Host
 			coPanel._BtnNext._ComponentInOut = null;
 			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
 			HoldButtons(coPanel);
+			Apart(new TDialogComponent[] { coPanel._BtnPause, coPanel._BtnScreenshot, coPanel._BtnNext });
 		}
 
 		// Charge slots a power-up button shows.

@@ -84,12 +84,12 @@ public class ShellJobsTests : IDisposable
 	}
 
 	// The player's tap on a button the dialog shows, where the screen shows it.
-	static void Tap(TDialog coDialog, string strButton)
+	internal static void Tap(TDialog coDialog, string strButton)
 	{
 		Tap(coDialog, coDialog.GetDialogComponent(strButton));
 	}
 
-	static void Tap(TDialog coDialog, TDialogComponent coButton)
+	internal static void Tap(TDialog coDialog, TDialogComponent coButton)
 	{
 		Assert.True(coButton != null && Array.IndexOf(coDialog._Components, coButton) >= 0, coDialog.name + " does not hold that button");
 		Assert.True(coDialog.Visible && coButton.Visible, coButton.name + " of " + coDialog.name + " is not shown");

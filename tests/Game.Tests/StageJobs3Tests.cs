@@ -176,10 +176,10 @@ public class StageJobs3Tests
 		Assert.True(coShipPanel._LaserData.activeSelf);
 	}
 
-	// The pause button (its name in the scene) pressed; the pause dialog once time stands still.
+	// The pause button (its name in the scene) tapped; the pause dialog once time stands still.
 	static TDialog Pause(DialogGamePanel coPanel)
 	{
-		Buttons.Press(coPanel, coPanel._BtnPause);
+		ShellJobsTests.Tap(coPanel, coPanel._BtnPause);
 		GameRun.Frames(30);
 		return TSingleton<DialogManager>.singleton.GetDialog("DialogQuitGame");
 	}
@@ -209,7 +209,7 @@ public class StageJobs3Tests
 			Assert.Equal(fCameraZ, GameCamera.singleton.Position.z);
 
 			// Resume: the dialog goes, the slow motion is back; a touch brings the normal speed.
-			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnResume"));
+			ShellJobsTests.Tap(coDialog, "BtnResume");
 			GameRun.Frames(20);
 			Assert.False(coDialog.Visible);
 			Assert.Equal(0.1f, Time.timeScale, 3);
@@ -222,7 +222,7 @@ public class StageJobs3Tests
 
 			// Quit: the stage's scene goes (its bullets in flight with it) and the stage selector shows again.
 			coDialog = Pause(coPanel);
-			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnQuit"));
+			ShellJobsTests.Tap(coDialog, "BtnQuit");
 			GameRun.Frames(120);
 			Assert.Equal(1, nQuit);
 			Assert.Equal(1f, Time.timeScale);
@@ -248,8 +248,8 @@ public class StageJobs3Tests
 		{
 			// Restart, and main menu pressed while the screen fades out: the first press stands.
 			TDialog coDialog = Pause(UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
-			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnRestart"));
-			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
+			ShellJobsTests.Tap(coDialog, "BtnRestart");
+			ShellJobsTests.Tap(coDialog, "BtnMainMenu");
 			GameRun.Frames(120);
 			Assert.Equal(0, nMainMenu);
 			Assert.Equal(GameSettings.SelectedStageFileName, Application.loadedLevelName);
@@ -263,7 +263,7 @@ public class StageJobs3Tests
 			StageJobsTests.PlayStage(1);
 			DialogQuitStage.EventBtnMainMenuPressed += coMainMenu;
 			coDialog = Pause(UnityEngine.Object.FindObjectOfType<DialogGamePanel>());
-			Buttons.Press(coDialog, coDialog.GetDialogComponent("BtnMainMenu"));
+			ShellJobsTests.Tap(coDialog, "BtnMainMenu");
 			GameRun.Frames(60);
 			Assert.Equal(1, nMainMenu);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -286,7 +286,7 @@ public class StageJobs3Tests
 		string strSecond = Path.Combine(Application.persistentDataPath, "SF_00002.jpg");
 
 		// Time stands still under the flash while the picture is saved; then the slow motion goes on.
-		Buttons.Press(coPanel, coPanel._BtnScreenshot);
+		ShellJobsTests.Tap(coPanel, coPanel._BtnScreenshot);
 		GameRun.Frames(3);
 		Assert.True(coPanel._PhotoFlash.Visible);
 		Assert.Equal(0f, Time.timeScale);
@@ -297,7 +297,7 @@ public class StageJobs3Tests
 		Assert.Equal(0.1f, Time.timeScale, 3);
 
 		// The next picture takes the next number and the one before is removed.
-		Buttons.Press(coPanel, coPanel._BtnScreenshot);
+		ShellJobsTests.Tap(coPanel, coPanel._BtnScreenshot);
 		GameRun.Frames(33);
 		Assert.True(File.Exists(strSecond));
 		Assert.False(File.Exists(strFirst));
