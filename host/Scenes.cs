@@ -819,6 +819,18 @@ namespace Host
 					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
 				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
+				if (coDialog is DialogMobileIAP)
+				{
+					// Each buy button on its slot's buyable side (hidden once the product is owned); the stars pack's text,
+					// which the dialog words (its font follows the language).
+					DialogMobileIAP coIAP = (DialogMobileIAP)coDialog;
+					Button(coIAP._SlotBuyStars._RootActive, "BtnBuyStars");
+					Button(coIAP._Slot2X._RootActive, "BtnBuy2X");
+					Button(coIAP._SlotAdsRemoval._RootActive, "BtnBuyAdsRemoval");
+					Button(coIAP._SlotPlaneGenerator._RootActive, "BtnBuyPlaneGenerator");
+					coIAP._PreciousCargoTextID = "ID_PRECIOUS_CARGO";
+					coIAP._PreciousCargoText.UpdateTextOnLanguageChange = false;
+				}
 				if (coDialog is DialogMobileSelectAvatar)
 				{
 					AvatarParts((DialogMobileSelectAvatar)coDialog);
@@ -1118,14 +1130,15 @@ namespace Host
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
 			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
-			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE", "ID_STAGE_UNLOCKED",
+			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PRECIOUS_CARGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
 			"ID_STATS_UNITS_DESTROYED", "ID_TITLEFRIENDS", "ID_TITLELOCAL", "ID_TITLEWORLD", "ID_UPGRADE", "MISSION_MissionCollectStarsPercent", "MISSION_MissionDestroyObjectsPercent",
 			"MISSION_MissionSaveAllHumans", "MISSION_MissionTakeNoDamage"
 		};
 
-		// The ids whose words hold a value the code puts in (string.Format): the friend code of the invite, the poll's stage and counts.
-		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY", "ID_POLLPILOTS", "ID_POLLSECTOR", "ID_POLLTOGO" };
+		// The ids whose words hold a value the code puts in (string.Format): the friend code of the invite, the poll's stage and counts,
+		// the stars of the shop's pack.
+		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY", "ID_POLLPILOTS", "ID_POLLSECTOR", "ID_POLLTOGO", "ID_PRECIOUS_CARGO" };
 
 		// The text table: a heading row (id, then the languages), then a row an id with its words in each
 		// language (the table's own words are not part of the sources: the id marked with its language,

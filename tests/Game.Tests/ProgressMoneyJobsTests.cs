@@ -28,7 +28,9 @@ public class ProgressMoneyJobsTests
 		{
 			// The store prices remove-ads only.
 			PluginSettings.StorePrices["removeads"] = "4,99 EUR";
-			DialogMobileIAP coShop = OpenShop(play);
+			DialogMobileIAP coShop = null;
+			Assert.DoesNotContain("No Localized String ID", OnlineJobsTests.LogOf(() => coShop = OpenShop(play)));
+			Assert.Contains(">5000<", coShop._PreciousCargoText.Text);
 
 			// The product list; the store's price on its slot, the product config's own price where the store gives none.
 			Assert.Equal(4, IDInAppManager.singleton.GetAllInAppsID().Length);
@@ -42,12 +44,13 @@ public class ProgressMoneyJobsTests
 			Assert.False(BillingManager.IAPRemoveAds);
 			Assert.True(coShop._SlotAdsRemoval._RootActive.activeSelf);
 
-			// The store pays for it: ads go, the slot shows as owned.
+			// The store pays for it: ads go, the slot shows as owned, its buy button gone.
 			GameRun.Raise(typeof(GoogleIABManager), "purchaseSucceededEvent", Purchase("removeads"));
 			Assert.True(BillingManager.IAPRemoveAds);
 			Assert.False(IDAdsManager.AdsEnabled);
 			Assert.False(coShop._SlotAdsRemoval._RootActive.activeSelf);
 			Assert.True(coShop._SlotAdsRemoval._RootNotActive.activeSelf);
+			Assert.False(coShop.GetDialogComponent("BtnBuyAdsRemoval").gameObject.activeInHierarchy);
 		}
 	}
 
