@@ -642,6 +642,7 @@ namespace Host
 
 			DialogNews coNews = Dialog<DialogNews>(goGUI, "DialogNews");
 			Kit.Parts(coNews, coNews.gameObject, 3, 4);
+			coNews._NewsStageCompletedTextID = "ID_NEWS_STAGE_COMPLETED";
 			HoldButtons(coNews);
 
 			UpgradeShop(goGUI);
@@ -1128,7 +1129,7 @@ namespace Host
 			"ID_BONUS_STAGE", "ID_EQUIP", "ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_FULL", "ID_GM_082",
 			"ID_IDSERVICE_FIND_FRIEND", "ID_IDSERVICE_YOUR_ID", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_BODY_A",
 			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
-			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_PERM_CANCEL",
+			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NEWS_STAGE_COMPLETED", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
 			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PRECIOUS_CARGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
@@ -1137,8 +1138,9 @@ namespace Host
 		};
 
 		// The ids whose words hold a value the code puts in (string.Format): the friend code of the invite, the poll's stage and counts,
-		// the stars of the shop's pack.
-		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY", "ID_POLLPILOTS", "ID_POLLSECTOR", "ID_POLLTOGO", "ID_PRECIOUS_CARGO" };
+		// the stars of the shop's pack, the stage of a friend's news and of the deaths statistic.
+		static readonly string[] TEXT_FORMATS = { "ID_FRIEND_INVITE_BODY", "ID_POLLPILOTS", "ID_POLLSECTOR", "ID_POLLTOGO", "ID_PRECIOUS_CARGO",
+			"ID_NEWS_STAGE_COMPLETED", "ID_STATS_DEATHS_STAGE" };
 
 		// The text table: a heading row (id, then the languages), then a row an id with its words in each
 		// language (the table's own words are not part of the sources: the id marked with its language,

@@ -93,8 +93,9 @@ public class DialogNews : TDialog
 
 	void InitNews()
 	{
-		bool bStats = HerokuStatistics.stats_friend != null;
-		bool bNews = !bStats && HerokuStatistics.news != null;
+		// A friend's news first: preparing it (after the statistic) puts its friend in the left alias.
+		bool bNews = HerokuStatistics.news != null && TSingleton<IDServiceGameCenter>.singleton.GetAppFriend(HerokuStatistics.news.uid) != null;
+		bool bStats = !bNews && HerokuStatistics.stats_friend != null;
 
 		if (_NewsRoot != null)
 			_NewsRoot.SetActive(bStats || bNews);

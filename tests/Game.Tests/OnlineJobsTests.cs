@@ -662,6 +662,38 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
 	}
 
+	// The map's GO: the news screen on the way to the stage.
+	static DialogNews NewsOnTheWay()
+	{
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGO");
+		DialogNews coNews = null;
+		Assert.True(GameRun.Until(() => (coNews = Shown<DialogNews>()) != null, 600), "news");
+		return coNews;
+	}
+
+	// On the way to a stage the news screen shows the player against a friend (the stats both sent), and a
+	// friend's news once her game told of a stage she completed.
+	[Fact]
+	public void J31_StatisticAndFriendsNewsOnTheWayToAStage()
+	{
+		StartToSelector();
+		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 0);
+		Service.AddAppFriend(strCarol, "Carol", 2);
+		m_Run.Server.Data.SendStats(Json.encode(new Hashtable { { "uid", strCarol }, { "stats", "{\"PL_S1\":\"5\"}" } }));
+		m_Run.Server.Data.SendStats(Json.encode(new Hashtable { { "uid", Service.PlayerId }, { "stats", "{\"PL_S1\":\"3\"}" } }));
+		Restart();
+		DialogNews coNews = NewsOnTheWay();
+		Assert.Equal("ID_STATS_DEATHS_STAGE (ENGLISH) 1", coNews._TextTitle.text);
+		Assert.Equal(new[] { Service.PlayerAlias, "3", "Carol", "5" }, new[] { coNews._TextAliasLeft.text, coNews._TextValueLeft.text, coNews._TextAliasRight.text, coNews._TextValueRight.text });
+
+		m_Run.Server.Data.PushToCache(Json.encode(new Hashtable { { "fields", Json.encode(new List<string> { Service.PlayerId + ":NEWS" }) },
+			{ "values", Json.encode(new List<string> { "{\"uid\":\"" + strCarol + "\",\"typ\":0,\"s\":3,\"d\":0,\"n\":1234}" }) }, { "expire", 8640000 } }));
+		Restart();
+		Assert.DoesNotContain("No Localized String ID", LogOf(() => coNews = NewsOnTheWay()));
+		Assert.Equal("ID_NEWS_STAGE_COMPLETED (ENGLISH) 03", coNews._TextTitle.text);
+		Assert.Equal(new[] { "Carol", "1234" }, new[] { coNews._TextAliasLeft.text, coNews._TextValueLeft.text });
+	}
+
 	// ---------------------------------------------------------------- J32 native helpers
 
 	// What the game's log says while the action runs (the plugin stand-ins log their native calls).
