@@ -41,8 +41,9 @@ namespace Host
 				TCard coCard = (TCard)Kit.Prefab("Card" + (i + 1)).AddComponent(CARD_TYPES[i]);
 				coCard._CardID = "CCard" + (i + 1);
 				coCard._CardNumber = i + 1;
-				// Its icon, its chance on each difficulty, and every stage it may drop in (the last card is the gold one).
+				// Its icon and description, its chance on each difficulty, and every stage it may drop in (the last card is the gold one).
 				coCard._IconID = i + 1;
+				coCard._DescriptionID = "ID_" + coCard._CardID.ToUpperInvariant();
 				coCard._Gold = i + 1 == CARD_TYPES.Length;
 				coCard._ProbNormal = coCard._ProbHard = coCard._ProbInsine = coCard._ProbNightmare = 0.2f;
 				coCard._StageAvailable = new TCard.Availability[GlobalGameData.TOTAL_NUM_STAGES];

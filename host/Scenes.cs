@@ -1128,8 +1128,8 @@ namespace Host
 		{
 			"ID_BONUS_STAGE", "ID_EQUIP", "ID_ERROR", "ID_FRIEND_INVITE_BODY", "ID_FRIEND_INVITE_TITLE", "ID_FULL", "ID_GM_082",
 			"ID_IDSERVICE_FIND_FRIEND", "ID_IDSERVICE_YOUR_ID", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_BODY_A",
-			"ID_INVITE_EMAIL_TITLE", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
-			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NEWS_STAGE_COMPLETED", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_PERM_CANCEL",
+			"ID_INVITE_EMAIL_TITLE", "ID_LABEL", "ID_LOG_IN_TO_GC_POPUP", "ID_M_014", "ID_M_028", "ID_M_029", "ID_M_060", "ID_M_074",
+			"ID_M_076", "ID_M_077", "ID_M_078", "ID_M_083", "ID_M_090", "ID_M_091", "ID_M_092", "ID_MAX_NUM_PLANES", "ID_NAMEFRIENDS", "ID_NAMELOCAL", "ID_NAMEWORLD", "ID_NEWS_STAGE_COMPLETED", "ID_PERM_CANCEL",
 			"ID_PERM_OK", "ID_PERM_SSHOT_DESC", "ID_PERM_STORAGE_TITLE", "ID_PERM_SYSTEM", "ID_POLLPILOTS",
 			"ID_POLLSECTOR", "ID_POLLTOGO", "ID_PRECIOUS_CARGO", "ID_PUSH_SCORE", "ID_RADIO_BOSS_01", "ID_RADIO_GIRL_01", "ID_SHOPGIFT_DESC_IAP", "ID_STAGE", "ID_STAGE_UNLOCKED",
 			"ID_STATS_DEATHS_STAGE", "ID_STATS_DEATHS_STAGE2", "ID_STATS_HUMAN_RESCUED", "ID_STATS_STARS_COLLECTED",
@@ -1147,16 +1147,19 @@ namespace Host
 		// and the place of the value the code puts in).
 		static LocalizationManager.Row[] TextTable(Array vLanguages)
 		{
-			LocalizationManager.Row[] vRows = new LocalizationManager.Row[TEXT_IDS.Length + 1];
+			// The ids above and each card's description.
+			List<string> vIds = new List<string>(TEXT_IDS);
+			vIds.AddRange(Array.ConvertAll(Prefabs.Cards, c => c._DescriptionID));
+			LocalizationManager.Row[] vRows = new LocalizationManager.Row[vIds.Count + 1];
 			for (int r = 0; r < vRows.Length; r++)
 			{
 				vRows[r] = new LocalizationManager.Row();
 				vRows[r]._Columns = new string[vLanguages.Length + 1];
-				vRows[r]._Columns[0] = r == 0 ? "ID" : TEXT_IDS[r - 1];
+				vRows[r]._Columns[0] = r == 0 ? "ID" : vIds[r - 1];
 				for (int l = 0; l < vLanguages.Length; l++)
 				{
 					string strLanguage = vLanguages.GetValue(l).ToString();
-					vRows[r]._Columns[l + 1] = r == 0 ? strLanguage : TEXT_IDS[r - 1] + " (" + strLanguage + ")" + (Array.IndexOf(TEXT_FORMATS, TEXT_IDS[r - 1]) >= 0 ? " {0}" : "");
+					vRows[r]._Columns[l + 1] = r == 0 ? strLanguage : vIds[r - 1] + " (" + strLanguage + ")" + (Array.IndexOf(TEXT_FORMATS, vIds[r - 1]) >= 0 ? " {0}" : "");
 				}
 			}
 			return vRows;

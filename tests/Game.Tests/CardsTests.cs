@@ -45,6 +45,7 @@ public class CardsTests
 		CollectedCardRotator coShown = UnityEngine.Object.FindObjectOfType<CollectedCardRotator>();
 		Assert.NotNull(coShown);
 		Assert.Equal("01", coShown._Number.text);
+		Assert.Equal("ID_CCARD1 (ENGLISH)", coShown._Label.text);
 		Assert.Equal(1, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard1", 0));
 		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
@@ -115,7 +116,7 @@ public class CardsTests
 	}
 
 	// J20: the album opened from the selector shows the cards the player owns (kept from earlier games), each
-	// with its count; a card not owned shows only its number.
+	// with its count and description; a card not owned shows only its number.
 	[Fact]
 	public void J20_AlbumShowsTheCardsOwned()
 	{
@@ -127,9 +128,12 @@ public class CardsTests
 			DialogSelectStage coSelect = run.Selector();
 			GameRun.Frames(5);
 			Assert.True(coSelect._BtnBestiary.Visible);
-			Buttons.Press(coSelect, "BtnBestiary");
-			Assert.True(GameRun.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
-			GameRun.Frames(5);
+			Assert.DoesNotContain("No Localized String ID", OnlineJobsTests.LogOf(() =>
+			{
+				Buttons.Press(coSelect, "BtnBestiary");
+				Assert.True(GameRun.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
+				GameRun.Frames(5);
+			}));
 
 			BestiaryCard[] vCards = UnityEngine.Object.FindObjectsOfType<BestiaryCard>();
 			Assert.Equal(24, vCards.Length);
@@ -138,6 +142,7 @@ public class CardsTests
 			BestiaryCard coSecond = Array.Find(vCards, c => c._Number.text == "02");
 			Assert.True(coFirst._Card.enabled);
 			Assert.Equal("01", coFirst._CardsNo.text);
+			Assert.Equal("ID_CCARD1 (ENGLISH)", coFirst._Label.text);
 			Assert.True(coFifth._Card.enabled);
 			Assert.Equal("02", coFifth._CardsNo.text);
 			Assert.True(coFifth._BackgroundMulti1.enabled);
