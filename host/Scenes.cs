@@ -189,6 +189,11 @@ namespace Host
 			Kit.Leaves(coCard, goCard);
 			coAlbum.EmptyCardZoom0 = goCard;
 			Kit.Parts(coAlbum, goAlbum, 1, 0);
+			// Its cameras look flat at the cards from in front (a touch lands on the card under it); the back button in a corner.
+			coAlbum.Cam.orthographic = coAlbum.FrontCam.orthographic = true;
+			coAlbum.Cam.orthographicSize = coAlbum.FrontCam.orthographicSize = coAlbum._OrthoSize0;
+			coAlbum.Cam.transform.position = coAlbum.FrontCam.transform.position = new Vector3(0f, 0f, -10f);
+			coAlbum._BackButton.transform.position = new Vector3(-15f, 8f, 0f);
 		}
 
 		// The title: splash, "tap to start" and the loading icon.

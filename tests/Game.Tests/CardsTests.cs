@@ -147,7 +147,32 @@ public class CardsTests
 			Assert.Equal("02", coFifth._CardsNo.text);
 			Assert.True(coFifth._BackgroundMulti1.enabled);
 			Assert.False(coSecond._Card.enabled);
+
+			// A tap on the fifth card zooms to it, another turns it over; the back button zooms out, then leaves for the map.
+			BestiaryLandscape coAlbum = UnityEngine.Object.FindObjectOfType<BestiaryLandscape>();
+			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
+			Assert.Equal(coFifth.transform.position.x, coAlbum.Cam.transform.position.x, 1);
+			Assert.Equal(coFifth.transform.position.y, coAlbum.Cam.transform.position.y, 1);
+			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
+			Assert.True(coFifth._Rewers.activeSelf);
+			Vector3 vBack = coAlbum.FrontCam.WorldToScreenPoint(coAlbum._BackButton.transform.position);
+			Action coBack = () => { Input.SetMouse(vBack, true); GameRun.Frames(1); Input.SetMouse(vBack, false); GameRun.Frames(30); };
+			coBack();
+			Assert.Equal(coAlbum._OrthoSize0, coAlbum.Cam.orthographicSize, 1);
+			coBack();
+			run.Selector();
 		}
+	}
+
+	// A finger's quick tap at that point of the screen.
+	static void Tap(Vector3 vScreen)
+	{
+		Input.SetTouches(new Touch(0, new Vector2(vScreen.x, vScreen.y), TouchPhase.Began));
+		GameRun.Frames(1);
+		Input.SetTouches(new Touch(0, new Vector2(vScreen.x, vScreen.y), TouchPhase.Ended));
+		GameRun.Frames(1);
+		Input.SetTouches();
+		GameRun.Frames(30);
 	}
 
 	// Issue 11: in a sale the struck-through price is twice the price shown, for the level the slot shows
