@@ -150,18 +150,20 @@ namespace Host
 			coCards._PrefabMovingCollectedCard = Kit.Prefab("MovingCollectedCard");
 			coCards._PrefabSfxCollecedCard = SfxPrefab("SfxCollectedCard");
 
-			// The showcase: its own camera, and the card that turns over on a swipe.
+			// The showcase: its own camera, and the card that turns over (its faces on the turning part) at a touch.
 			GameObject goShow = Kit.Prefab("ShowingCollectedCard");
 			CollectedCardIntro coIntro = goShow.AddComponent<CollectedCardIntro>();
 			coIntro._Camera = Kit.Part<Camera>(goShow, "Camera");
 			coIntro._MovingObject = Kit.Child(goShow, "Card").transform;
 			CollectedCardRotator coRotator = Kit.Part<CollectedCardRotator>(coIntro._MovingObject.gameObject, "Rotator");
 			coRotator.gameObject.AddComponent<AudioSource>();
-			coRotator._Card = Kit.Part<MeshRenderer>(coRotator.gameObject, "Face").gameObject;
-			coRotator._Frame = Kit.Part<MeshRenderer>(coRotator.gameObject, "Frame").gameObject;
-			coRotator._Rewers = Kit.Part<MeshRenderer>(coRotator.gameObject, "Rewers").gameObject;
-			coRotator._Icon = Kit.Part<MeshRenderer>(coRotator.gameObject, "Icon").gameObject;
-			coRotator._Label = LocalizedText(coRotator.gameObject, "Label");
+			GameObject goTurn = Kit.Child(coRotator.gameObject, "RotatedObject");
+			coRotator._RotatedObject = goTurn.transform;
+			coRotator._Card = Kit.Part<MeshRenderer>(goTurn, "Face").gameObject;
+			coRotator._Frame = Kit.Part<MeshRenderer>(goTurn, "Frame").gameObject;
+			coRotator._Rewers = Kit.Part<MeshRenderer>(goTurn, "Rewers").gameObject;
+			coRotator._Icon = Kit.Part<MeshRenderer>(goTurn, "Icon").gameObject;
+			coRotator._Label = LocalizedText(goTurn, "Label");
 			coRotator._Trails = new Renderer[] { Kit.Part<MeshRenderer>(coRotator.gameObject, "Trail") };
 			coRotator._Camera = coIntro._Camera;
 			Kit.Leaves(coRotator, coRotator.gameObject);
@@ -427,6 +429,9 @@ namespace Host
 			Kit.Leaves(coWind, coWind.gameObject);
 
 			coParts.GUI = DialogRoot();
+			// The card shown after the stage: its showing clip's event lets the player turn it over.
+			Kit.At(0f, () => UnityEngine.Object.FindObjectOfType<CollectedCardRotator>() != null,
+				() => Kit.At(0.5f, null, () => UnityEngine.Object.FindObjectOfType<CollectedCardRotator>().SendMessage("EvAnimationShowingCompleted")));
 
 			GamePanel(coParts.GUI);
 			HiddenDialogs(coParts.GUI, STAGE_DIALOGS);
@@ -475,6 +480,11 @@ namespace Host
 			coPanel._BtnScreenshot.name = "BtnScreenShot";
 			coPanel._BtnNext.name = "BtnCollect";
 			coPanel._BtnNext._ComponentInOut = null;
+			// The pause and screenshot buttons in the top corners, the collect button low: the middle of the screen is
+			// the ship's and, after the stage, the card's shown there.
+			coPanel._BtnPause.transform.localPosition = new Vector3(7.5f, 4f, 0f);
+			coPanel._BtnScreenshot.transform.localPosition = new Vector3(-7.5f, 4f, 0f);
+			coPanel._BtnNext.transform.localPosition = new Vector3(0f, -4f, 0f);
 			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
 			HoldButtons(coPanel);
 			Apart(new TDialogComponent[] { coPanel._BtnPause, coPanel._BtnScreenshot, coPanel._BtnNext });

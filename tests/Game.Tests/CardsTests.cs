@@ -49,6 +49,14 @@ public class CardsTests
 		Assert.Equal(1, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 		Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard1", 0));
 		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
+		// A touch on the card shown turns it over; the collect button stays.
+		Vector3 vCard = coShown._Camera.WorldToScreenPoint(coShown._Collider.transform.position);
+		Input.SetMouse(vCard, true);
+		GameRun.Frames(1);
+		Input.SetMouse(vCard, false);
+		GameRun.Frames(60);
+		Assert.Equal(180f, coShown._RotatedObject.localRotation.eulerAngles.z, 0);
+		Assert.True(coPanel._BtnNext.Visible);
 
 		// In another game, the ship shot down with the card: the card drops again where the ship was.
 		coStage = StageJobsTests.PlayStage(1, () => OnlyCard("CCard2"), null);
