@@ -51,6 +51,7 @@ namespace Host
 			// A crate on the way with the pick-ups it may hold.
 			GameObject goCrate = Kit.Child(goWaves, "Crate");
 			goCrate.transform.position = new Vector3(0f, 0f, 50f);
+			goCrate.tag = "Box";
 			EnemyBox coCrate = Body<EnemyBox>(goCrate, 1f);
 			coCrate.health = 4f;
 			coCrate.points = 20;
@@ -108,6 +109,7 @@ namespace Host
 		static GameObject Unit(string strName, Bullet coShot)
 		{
 			GameObject goUnit = Kit.Prefab(strName);
+			goUnit.tag = "Plane";	// an aircraft, as the quests count the units destroyed by their tags
 			Enemy coUnit = Body<Enemy>(goUnit, 0.6f);
 			coUnit.health = 8f;
 			coUnit.points = 50;

@@ -232,8 +232,9 @@ public class ProgressMoneyJobsTests
 		((Action<Prime31.GPGQuest>)coField.GetValue(null))(coQuest);
 	}
 
-	// J22: a quest the service offers, accepted from the board's quests button; the stage's single shots fired,
-	// counted by the game's event, reach its milestone; the service completes it and the map pays its stars.
+	// J22: quests the service offers, accepted from the board's quests button; the stage's single shots fired and
+	// an aircraft destroyed, counted by the game's events, reach their milestones; the service completes them and
+	// the map pays their stars.
 	[Fact]
 	public void J22_QuestAcceptedOnTheBoardPaysItsRewardOnceAStagesEventReachesItsMilestone()
 	{
@@ -246,6 +247,14 @@ public class ProgressMoneyJobsTests
 			coQuest.Count = 5;
 			coQuest.RewardData = "{\"reward\":\"Stars\",\"type\":\"\",\"value\":500,\"time\":0}";
 			PluginSettings.Quests.Add(coQuest);
+			// And one for an aircraft destroyed (the game's SFE_16, counted by the unit's tag).
+			PluginQuest coAircraft = new PluginQuest();
+			coAircraft.Id = "quest.aircraft";
+			coAircraft.Name = "Aircraft";
+			coAircraft.EventId = "CgkIqLeu8pkYEAIQRw";
+			coAircraft.Count = 1;
+			coAircraft.RewardData = "{\"reward\":\"Stars\",\"type\":\"\",\"value\":300,\"time\":0}";
+			PluginSettings.Quests.Add(coAircraft);
 			int nAccepted = 0, nCompleted = 0;
 			Action<Prime31.GPGQuest> coAccepted = q => nAccepted++, coCompleted = q => nCompleted++;
 			Prime31.GPGManager.questListLauncherAcceptedQuestEvent += coAccepted;
@@ -258,6 +267,8 @@ public class ProgressMoneyJobsTests
 				Assert.True(GameRun.Until(() => coBoard.Visible && !FadeScreen.singleton.Visible, 600), "board");
 				Buttons.Press(coBoard, "BtnQuests");
 				Assert.True(GameRun.Until(() => nAccepted == 1, 120), "quest accepted");
+				Buttons.Press(coBoard, "BtnQuests");
+				Assert.True(GameRun.Until(() => nAccepted == 2, 120), "second quest accepted");
 				Buttons.Press(coBoard, "BtnBack");
 				Assert.True(GameRun.Until(() => coSelect.Visible && !FadeScreen.singleton.Visible, 600), "map");
 				GameRun.Frames(30);
@@ -267,7 +278,7 @@ public class ProgressMoneyJobsTests
 				TDialog coEquip = GameRun.ToEquipment();
 				GameRun.Frames(30);
 				Buttons.Press(coEquip, "BtnClose");
-				Assert.True(GameRun.Until(() => Player.singleton.IsFlying && Stage.singleton._Stats_SingleShotBulletsFired >= 5, 600), "shots fired");
+				Assert.True(GameRun.Until(() => Player.singleton.IsFlying && Stage.singleton._Stats_SingleShotBulletsFired >= 5 && Stage.singleton._Stats_UnitsDestroyed >= 1, 900), "shots fired, a unit down");
 				Assert.Equal(0, nCompleted);
 				DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
 				Buttons.Press(coPanel, "BtnQuit");
@@ -276,11 +287,11 @@ public class ProgressMoneyJobsTests
 				GameRun.Frames(30);
 				int nStars = SaveGame.CurrentNumCollectedStars;
 				Buttons.Press(coPause, "BtnQuit");
-				Assert.True(GameRun.Until(() => nCompleted == 1, 300), "quest completed");
+				Assert.True(GameRun.Until(() => nCompleted == 2, 300), "quests completed");
 				DialogSelectStage coMap = null;
 				Assert.True(GameRun.Until(() => (coMap = UnityEngine.Object.FindObjectOfType<DialogSelectStage>()) != null && coMap.Visible, 900), "back on the map");
 				GameRun.Frames(10);
-				Assert.Equal(nStars + 500, SaveGame.CurrentNumCollectedStars);
+				Assert.Equal(nStars + 800, SaveGame.CurrentNumCollectedStars);
 			}
 			finally
 			{
