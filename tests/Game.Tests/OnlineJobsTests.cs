@@ -778,7 +778,7 @@ public class OnlineJobsTests : IDisposable
 	// ---------------------------------------------------------------- J33 support tool
 
 	// The support tool's control at that path, as the host's scene of the tool holds it.
-	static T Control<T>(DialogRefund coTool, string strPath) where T : Component
+	internal static T Control<T>(DialogRefund coTool, string strPath) where T : Component
 	{
 		Transform t = coTool.transform.Find(strPath);
 		T co = t != null ? t.GetComponent<T>() : null;
@@ -787,7 +787,7 @@ public class OnlineJobsTests : IDisposable
 	}
 
 	// The player's id as the game's credits show it (the one support is given).
-	static string RefundId()
+	internal static string RefundId()
 	{
 		return (string)typeof(IDRefundator).GetProperty("PlayerUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 	}

@@ -6,33 +6,32 @@ using Xunit;
 
 public class ProgressMoney2Tests
 {
-	// J20: a card the support's refund hands over (stored, then told as IDRefundator tells it) gives its
+	// J20: a card the support tool sends for the player comes to the player's game at its start and gives its
 	// permanent effect: a card of hangar space makes room for one more plane, and stays after a restart.
 	[Fact]
 	public void J20_CardFromTheCloudGivesItsPermanentHangarSpace()
 	{
-		int nMax;
-		using (GameRun run = new GameRun())
+		using (GameRun run = new GameRun(true, null, Host.Scenes.SUPPORT_TOOL_SCENE))
 		{
-			run.Selector();
-			GameRun.Frames(5);
-			nMax = Hangar.singleton.MaxNumPlanesInHangar;
-			// A key the game does not know changes nothing.
-			PlayerPrefsWrapper.SetIntSecure("CCard99", 1);
-			GameRun.Raise(typeof(IDRefundator), "EventCardFromCloud", "CCard99");
-			Assert.Equal(nMax, Hangar.singleton.MaxNumPlanesInHangar);
+			// The support tool's build: one card of the first kind (hangar space), sent for the player's id.
+			DialogRefund coTool = null;
+			Assert.True(GameRun.Until(() => (coTool = UnityEngine.Object.FindObjectOfType<DialogRefund>()) != null, 10), "the tool's scene");
+			OnlineJobsTests.Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Cards/BtnPlusCard").onClick.Invoke();
+			UnityEngine.UI.InputField coPlayerId = OnlineJobsTests.Control<UnityEngine.UI.InputField>(coTool, "PanelSettings/Heroku/InputField");
+			coPlayerId.text = OnlineJobsTests.RefundId();
+			coPlayerId.onEndEdit.Invoke(coPlayerId.text);
+			OnlineJobsTests.Control<UnityEngine.UI.Button>(coTool, "PanelSettings/Heroku/BtnSend").onClick.Invoke();
+			Assert.True(GameRun.Until(() => OnlineJobsTests.Control<UnityEngine.UI.Text>(coTool, "PanelSettings/Heroku/Status").text == "Status: Success.", 100), "sent");
 
-			PlayerPrefsWrapper.SetIntSecure("CCard1", 1);
-			GameRun.Raise(typeof(IDRefundator), "EventCardFromCloud", "CCard1");
+			// The player's game starts: the card is counted, with its hangar space, and kept at the next start.
+			run.Restart(true);
+			run.Selector();
 			Assert.Equal(1, CardsManager.singleton.GetNumCollectedCards("CCard1"));
 			Assert.True(CardsManager.singleton.HasCollectedAnyCard);
-			Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
-		}
-		using (GameRun run = new GameRun(false))
-		{
+			Assert.Equal(Hangar.singleton._MaxNUmPlanesInhangar + 1, Hangar.singleton.MaxNumPlanesInHangar);
+			run.Restart();
 			run.Selector();
-			GameRun.Frames(5);
-			Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
+			Assert.Equal(Hangar.singleton._MaxNUmPlanesInhangar + 1, Hangar.singleton.MaxNumPlanesInHangar);
 		}
 	}
 
