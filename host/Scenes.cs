@@ -885,7 +885,7 @@ namespace Host
 			}
 		}
 
-		// The avatar buttons, by number: the four free ones and one more bought with stars; the confirm
+		// The avatar buttons, by number, in a row: the four free ones and one more bought with stars; the confirm
 		// panel's price and star texts hold their formats. The dialog shows and hides its whole object (it
 		// leaves under the fade screen, so it has no fade of its own).
 		static void AvatarParts(DialogMobileSelectAvatar coSelect)
@@ -899,6 +899,7 @@ namespace Host
 			for (int i = 0; i < vAvatars.Count; i++)
 			{
 				vAvatars[i]._AvatarID = i;
+				vAvatars[i].transform.localPosition = new Vector3((i - 2) * 2f, 2f, 0f);	// in a row above the dialog's buttons
 			}
 			coSelect._Avatars = vAvatars.ToArray();
 			PanelPurchaseAvatarConfirm coPanel = coSelect._PanelConfirm;

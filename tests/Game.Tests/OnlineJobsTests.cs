@@ -536,10 +536,15 @@ public class OnlineJobsTests : IDisposable
 		return coAvatars;
 	}
 
-	// The player taps an avatar.
+	// The player taps an avatar, where the GUI camera shows it.
 	internal static void Tap(ButtonMobileSelectAvatar coAvatar)
 	{
-		typeof(ButtonMobileSelectAvatar).GetMethod("FireEventAvatarPressed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(coAvatar, null);
+		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
+		Vector3 vScreen = TSingleton<GUICamera>.singleton._GUICamera.WorldToScreenPoint(coAvatar._Collider.transform.position);
+		Input.SetMouse(vScreen, true);
+		GameRun.Frames(1);
+		Input.SetMouse(vScreen, false);
+		GameRun.Frames(1);
 	}
 
 	[Fact]
