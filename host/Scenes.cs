@@ -751,6 +751,11 @@ namespace Host
 			Apart(coShop._Components);
 			coShop._TutorialDialogTimer = TutorialTimer(coShop.gameObject);
 			Kit.Parts(coShop, coShop.gameObject, 3, 4);
+			// The shop's stars count up to the stars a pack or a gift brought, with their sound.
+			StarsCounterFromIAP coCounter = coShop._TextNumStars.gameObject.AddComponent<StarsCounterFromIAP>();
+			coCounter._Text = coShop._TextNumStars;
+			coCounter._Sfx = coCounter.gameObject.AddComponent<AudioSource>();
+			coCounter._AnimCurve = Kit.Linear();
 		}
 
 		// The tutorial's countdown over the shop, hidden until the tutorial's shield is bought: its time and

@@ -83,12 +83,15 @@ public class ProgressMoneyJobsTests
 			Assert.False(coShop.Visible);
 			Assert.True(Dialog<DialogUpgradeShop>("DialogUpgradeShop").Visible);
 
-			// Paid: a consumable is granted only once the store has consumed it.
+			// Paid: a consumable is granted only once the store has consumed it; the shop's stars count up to it.
 			GameRun.Raise(typeof(GoogleIABManager), "purchaseSucceededEvent", Purchase("stars.pack1"));
 			GameRun.Frames(2);
 			Assert.Equal(nStars, SaveGame.CurrentNumCollectedStars);
 			GameRun.Raise(typeof(GoogleIABManager), "consumePurchaseSucceededEvent", Purchase("stars.pack1"));
 			Assert.Equal(nStars + 5000, SaveGame.CurrentNumCollectedStars);
+			TextMesh coStars = Dialog<DialogUpgradeShop>("DialogUpgradeShop")._TextNumStars;
+			Assert.True(GameRun.Until(() => int.Parse(coStars.text) > nStars && int.Parse(coStars.text) < nStars + 5000, 300), "counting up");
+			Assert.True(GameRun.Until(() => coStars.text == (nStars + 5000).ToString(), 300), "counted");
 		}
 	}
 
