@@ -487,7 +487,6 @@ namespace Host
 			coPanel._BtnNext.transform.localPosition = new Vector3(0f, -4f, 0f);
 			coPanel._BtnNext.gameObject.SetActive(false);	// shown when the stage ends
 			HoldButtons(coPanel);
-			Apart(new TDialogComponent[] { coPanel._BtnPause, coPanel._BtnScreenshot, coPanel._BtnNext });
 		}
 
 		// Charge slots a power-up button shows.
