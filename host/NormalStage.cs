@@ -32,6 +32,7 @@ namespace Host
 			// Ten units that fly in and wait ahead of the ship until they are shot down: ten kills in a row, the
 			// combo's first level.
 			GameObject goTarget = Kit.Prefab("UnitCombo");
+			goTarget.tag = "Plane";
 			Enemy coTarget = Body<Enemy>(goTarget, 0.6f);
 			coTarget.health = 4f;
 			coTarget.points = 20;
