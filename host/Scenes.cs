@@ -624,19 +624,29 @@ namespace Host
 			// is enabled; the no-internet panel closes as the not-available one does.
 			ButtonOn(coSelect._BtnShowAds._GameObjectDisabled).name = "BtnAdsForShipNA";
 			coSelect._BtnShowAds._GameObjectDisabled.SetActive(false);
+			// The ads offer's panels, each shown alone in the offer's dialog.
+			foreach (GameObject goPanel in new[] { coSelect._FullScreenAdsWatch, coSelect._FullScreenAdsThanks, coSelect._FullScreenAdsNA, coSelect._FullScreenAdsNoInternet })
+			{
+				goPanel.transform.parent = coSelect._DialogFullScreenAds.transform;
+			}
 			Button(coSelect._FullScreenAdsWatch, "BtnAdsShow");
 			Button(coSelect._FullScreenAdsWatch, "BtnAdsCancel");
 			Button(coSelect._FullScreenAdsThanks, "BtnAdsThanks");
 			Button(coSelect._FullScreenAdsNA, "BtnAdsNA");
 			Button(coSelect._FullScreenAdsNoInternet, "BtnAdsNA");
-			Button(coSelect._DialogAnimPoll.gameObject, "BtnPollVoteYES");
+			Button(coSelect._PopUpStageDetails._FadePoll.gameObject, "BtnPollVoteYES");	// on the details' poll, which the map shows
 			Button(coSelect._DialogQuitGame.gameObject, "BtnQuitGameCancel");
 			Button(coSelect._DialogQuitGame.gameObject, "BtnQuitGameOk");
 			Button(coSelect._DialogCloudSync.gameObject, "BtnCloudSyncCancel");
 			Button(coSelect._DialogCloudSync.gameObject, "BtnCloudSyncOk");
 			Button(coSelect._DialogNightmareUnlocked.gameObject, "BtnNightmareUnlocked");
-			Button(coSelect._PopUpStageDetails._PopUpTournament.gameObject, "BtnTournamentLogIn");
-			Button(coSelect._PopUpStageDetails._PopUpTournament.gameObject, "BtnTournamentAddFriend");
+			// The map's panels wait hidden (inactive) until the map shows them.
+			foreach (DialogInOut coPanel in new DialogInOut[] { coSelect._DialogAnimPoll, coSelect._DialogQuitGame, coSelect._DialogCloudSync, coSelect._DialogNightmareUnlocked, coSelect._DialogFullScreenAds })
+			{
+				coPanel.gameObject.SetActive(false);
+			}
+			Button(coSelect._PopUpStageDetails._PopUpTournament._Fade.gameObject, "BtnTournamentLogIn");
+			Button(coSelect._PopUpStageDetails._PopUpTournament._Fade.gameObject, "BtnTournamentAddFriend");
 			// The dialog's buttons, as its "Set Components" lists them in the scene.
 			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 			// On the screen: the stages' buttons in a row along the foot of the map, under the catcher of their touches

@@ -20,10 +20,12 @@ namespace UnityEngine
 
 		public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
 
-		// Casts the ray against this collider only (enabled or not, as the engine does).
+		// Casts the ray against this collider only; a disabled collider or one of an inactive object is not hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
+			if (!enabled || !gameObject.activeInHierarchy)
+				return false;
 			// In the collider's local space (rotation and scale of the transform).
 			Vector3 o = transform.InverseTransformPoint(ray.origin);
 			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;

@@ -115,6 +115,14 @@ public class ShellJobsTests : IDisposable
 		// The map's intro is over (its buttons shown); then the player's taps.
 		Assert.True(GameRun.Until(() => coSelector._NavigationButtons.Visible, 900));
 
+		// A tap where no button is shown presses none of the hidden panels' buttons (here the quit panel's OK).
+		int nQuit = 0;
+		Action coQuit = () => nQuit++;
+		DialogSelectStage.EventQuitGame += coQuit;
+		Finger(coSelector.GetDialogComponent("BtnQuitGameOk").transform.position, coSelector.GetDialogComponent("BtnQuitGameOk").transform.position);
+		DialogSelectStage.EventQuitGame -= coQuit;
+		Assert.Equal(0, nQuit);
+
 		// A locked stage can be looked at but not started.
 		Tap(coSelector, "btnstage_2");
 		EngineLoop.Run(10);
