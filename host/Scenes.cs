@@ -896,6 +896,11 @@ namespace Host
 					}
 				}
 				HoldButtons(coDialog);
+				if (coDialog is DialogMobileGameCenter || coDialog is DialogMobileAddFriend || coDialog is DialogMobileStageFriendsToBeat || coDialog is DialogMobileTournamentGC || coDialog is DialogMobileRetrieveIDId)
+				{
+					// The social dialogs' buttons apart; the lists, their rows and the ranking's mover stay where the game puts them.
+					Apart(Array.FindAll(coDialog._Components, c => !(c is IDScrollableList) && !(c is DialogCOScrollerOpt) && !(c is RankingMover) && c.GetComponent<IDScrollableItem>() == null));
+				}
 			}
 		}
 

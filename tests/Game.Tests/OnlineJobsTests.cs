@@ -126,7 +126,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal("000 004 321", coRow._FriendScore.text);
 
 		// Sign out from the board's switch: the platform and the game's account are out.
-		Buttons.Press(coBoard, "BtnLogOutG+");
+		Tap(coBoard, "BtnLogOutG+");
 		Assert.True(GameRun.Until(() => !Service.IsLoggedIn, 60), "logged out");
 		Assert.False(coPlatform.PlatformIsLoggedIn);
 		// The board stays, alone: the tournament board, never opened, stays hidden.
@@ -135,7 +135,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Null(Shown<DialogMobileTournamentGC>());
 
 		// Sign in again: the server knows the platform id, so the same account comes back.
-		Buttons.Press(coBoard, "BtnLogInG+");
+		Tap(coBoard, "BtnLogInG+");
 		Assert.True(GameRun.Until(() => Service.IsLoggedIn, 300), "logged in again");
 		Assert.Equal(strMe, Service.PlayerId);
 	}
@@ -160,7 +160,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.True(GameRun.Until(() => (coLogIn = Shown<DialogMobileRetrieveIDId>()) != null && coLogIn._FadeStateNotLoggedInToGC.Visible, 600), "log-in dialog");
 
 		PluginSettings.SignInResult = PluginSignInResult.Succeed;
-		Buttons.Press(coLogIn, "BtnLogInToGC");
+		Tap(coLogIn, "BtnLogInToGC");
 		Assert.True(GameRun.Until(() => Service.IsLoggedIn && Shown<DialogMobileGameCenter>() != null, 600), "signed in, board shown");
 	}
 
@@ -215,7 +215,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard = null;
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null, 600), "board");
-		Buttons.Press(coBoard, "BtnInvite");
+		Tap(coBoard, "BtnInvite");
 		DialogMobileAddFriend coAdd = null;
 		Assert.True(GameRun.Until(() => (coAdd = Shown<DialogMobileAddFriend>()) != null && !Service.IsFindingFriends, 600), "add-friend dialog");
 		GameRun.Frames(5);
@@ -235,7 +235,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Empty(Suggested());
 
 		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
-		Buttons.Press(coAdd, "Btn_Facebook");
+		Tap(coAdd, "Btn_Facebook");
 		Assert.True(GameRun.Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn, 600), "Facebook session");
 		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId, 600), "account linked");
 		Assert.True(GameRun.Until(() => Suggested().Count == 1, 600), "friend suggested");
@@ -246,7 +246,7 @@ public class OnlineJobsTests : IDisposable
 
 		// Add him and go back: the board lists him with his score and avatar.
 		Buttons.Press(coAdd, coSlot._BtnAdd);
-		Buttons.Press(coAdd, "BtnBack");
+		Tap(coAdd, "BtnBack");
 		Assert.True(Service.ContainAppFriend(strBob));
 		DialogMobileGameCenter coBoard = null;
 		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count == 2, 600), "board with the friend");
@@ -264,8 +264,8 @@ public class OnlineJobsTests : IDisposable
 		StartToSelector();
 		DialogMobileAddFriend coAdd = OpenAddFriend();
 		PluginSettings.SignInResult = PluginSignInResult.Cancel;
-		Buttons.Press(coAdd, "Btn_Facebook");
-		Buttons.Press(coAdd, "Btn_Facebook");
+		Tap(coAdd, "Btn_Facebook");
+		Tap(coAdd, "Btn_Facebook");
 		Assert.True(GameRun.Until(() => coAdd._BtnLogInToFB.Visible, 60), "button offered again");
 		GameRun.Frames(30);
 		Assert.False(TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn);
@@ -278,7 +278,7 @@ public class OnlineJobsTests : IDisposable
 	// The player types a friend code on the add-friend dialog's keyboard.
 	static void TypeFriendCode(DialogMobileAddFriend coAdd, string strCode)
 	{
-		Buttons.Press(coAdd, "BtnAlias");
+		Tap(coAdd, "BtnAlias");
 		TouchScreenKeyboard.last.text = strCode;
 		GameRun.Frames(2);
 		TouchScreenKeyboard.last.done = true;
@@ -309,7 +309,7 @@ public class OnlineJobsTests : IDisposable
 		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum(strCarol));
 		Assert.True(GameRun.Until(() => coAdd._TxtFriendNameSuccess.text == "Carol", 600), "code found");
-		Buttons.Press(coAdd, "BtnAdd");
+		Tap(coAdd, "BtnAdd");
 		Assert.True(Service.ContainAppFriend(strCarol));
 
 		// The friends list is kept: after a restart she is there with her id, alias and avatar.
@@ -359,7 +359,7 @@ public class OnlineJobsTests : IDisposable
 		TypeFriendCode(coAdd, Service.GetIDWithChecksum("77"));
 		Assert.True(GameRun.Until(() => m_Run.Server.Requests.Contains("POST /find_user_by_idid"), 600));
 		GameRun.Frames(30);
-		Buttons.Press(coAdd, "BtnAdd");
+		Tap(coAdd, "BtnAdd");
 		Assert.False(Service.ContainAppFriend("77"));
 		Assert.Single(Service.GetAppFriends());
 	}
@@ -534,6 +534,20 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileSelectAvatar coAvatars = null;
 		Assert.True(GameRun.Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null, 600), "avatar dialog");
 		return coAvatars;
+	}
+
+	// The player taps a dialog's button where the GUI camera shows it on the screen, once the fade is gone.
+	static void Tap(TDialog coDialog, string strButton)
+	{
+		Tap(coDialog, coDialog.GetDialogComponent(strButton));
+	}
+
+	static void Tap(TDialog coDialog, TDialogComponent coButton)
+	{
+		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
+		Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(coButton.transform.position);
+		Assert.True(vScreen.x >= 0 && vScreen.x <= Screen.width && vScreen.y >= 0 && vScreen.y <= Screen.height, coButton.name + " is off the screen");
+		ShellJobsTests.Tap(coDialog, coButton);
 	}
 
 	// The player taps an avatar, where the GUI camera shows it.
