@@ -901,6 +901,14 @@ namespace Host
 					// The social dialogs' buttons apart; the lists, their rows and the ranking's mover stay where the game puts them.
 					Apart(Array.FindAll(coDialog._Components, c => !(c is IDScrollableList) && !(c is DialogCOScrollerOpt) && !(c is RankingMover) && c.GetComponent<IDScrollableItem>() == null));
 				}
+				if (coDialog is DialogMobileStageFriendsToBeat)
+				{
+					// Its list: four rows a unit high on the screen, from its top.
+					DialogCOScrollerOpt coScroll = ((DialogMobileStageFriendsToBeat)coDialog)._Scroll;
+					coScroll._ScrollHeight = 4f;
+					coScroll._ItemExt = new Vector2(8f, 1f);
+					coScroll._NumVisibleSlots = 4;
+				}
 			}
 		}
 

@@ -429,10 +429,10 @@ public class OnlineJobsTests : IDisposable
 
 		// The row's harvest button, among the dialog's buttons by the row's number.
 		Assert.True(GameRun.Until(() => coToBeat.GetDialogComponent("0") == coCarol._HarvestButton, 300), "harvest button");
-		Buttons.Press(coToBeat, "0");
+		Tap(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strCarol, -1));
-		Buttons.Press(coToBeat, "0");
+		Tap(coToBeat, "0");
 		Assert.Equal(nStars + 5, SaveGame.CurrentNumCollectedStars);
 	}
 
