@@ -976,11 +976,12 @@ namespace Host
 			coDialog._Components = vButtons.ToArray();
 		}
 
-		// The names each dialog's ButtonPressed (or the handler it hands to) knows, as its scene names its buttons.
+		// The names each dialog's ButtonPressed (or the handler it hands to) knows, as its scene names its buttons
+		// (the options' sliders first, above them in the pad's column).
 		static readonly Dictionary<Type, string[]> BUTTONS = new Dictionary<Type, string[]>
 		{
 			{ typeof(DialogStartMenu), new[] { "BtnPlay", "BtnIntro", "BtnOptions" } },
-			{ typeof(DialogOptions), new[] { "BtnControlType", "BtnLanguage", "BtnHelp", "BtnCredits", "BtnBack" } },
+			{ typeof(DialogOptions), new[] { "SliderSfx", "SliderMusic", "BtnControlType", "BtnLanguage", "BtnHelp", "BtnCredits", "BtnBack" } },
 			{ typeof(DialogHelp), new[] { "BtnBack" } },
 			{ typeof(DialogCredits), new[] { "BtnBack" } },
 			{ typeof(DialogGifts), new[] { "BtnBack" } },

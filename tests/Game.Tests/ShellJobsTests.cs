@@ -186,6 +186,15 @@ public class ShellJobsTests : IDisposable
 		return coOptions;
 	}
 
+	// One press of a pad's or remote's key.
+	static void Key(KeyCode eKey)
+	{
+		Input.SetKey(eKey, true);
+		GameRun.Frames(1);
+		Input.SetKey(eKey, false);
+		GameRun.Frames(1);
+	}
+
 	// Leaves a dialog by its back button and waits for the options.
 	static void BackToOptions(TDialog coDialog, DialogOptions coOptions)
 	{
@@ -232,6 +241,13 @@ public class ShellJobsTests : IDisposable
 		DialogCredits coCredits = Dialog<DialogCredits>("DialogCredits");
 		Assert.True(GameRun.Until(() => coCredits.Visible && !FadeScreen.singleton.Visible, 900));
 		BackToOptions(coCredits, coOptions);
+		// J34: the remote's up from Back reaches the music slider, its right raises the music.
+		for (int i = 0; i < 5; i++)
+		{
+			Key(KeyCode.UpArrow);
+		}
+		Key(KeyCode.RightArrow);
+		Assert.Equal(0.6f, GameSettings.MusicVolume, 3);
 
 		// Back saves the settings: they hold after a restart.
 		Tap(coOptions, "BtnBack");
@@ -239,7 +255,7 @@ public class ShellJobsTests : IDisposable
 		float fSfx = GameSettings.SfxVolume;
 		TestGame.Restart();
 		Assert.Equal(fSfx, GameSettings.SfxVolume);
-		Assert.Equal(0.5f, GameSettings.MusicVolume, 3);
+		Assert.Equal(0.6f, GameSettings.MusicVolume, 3);
 		Assert.NotEqual(eControl, GameSettings.ControlType);
 		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
 	}
