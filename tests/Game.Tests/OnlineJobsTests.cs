@@ -285,20 +285,6 @@ public class OnlineJobsTests : IDisposable
 		GameRun.Frames(2);
 	}
 
-	// A finger on the screen, over those points of the dialogs: down at the first, moved through the others,
-	// lifted at the last.
-	static void Finger(params Vector3[] vPoints)
-	{
-		for (int i = 0; i < vPoints.Length; i++)
-		{
-			Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoints[i]);
-			Input.SetTouches(new Touch(0, vScreen, i == 0 ? TouchPhase.Began : i == vPoints.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved));
-			GameRun.Frames(1);
-		}
-		Input.SetTouches();
-		GameRun.Frames(1);
-	}
-
 	[Fact]
 	public void J27_FriendCodeAddKeptAndRemoved()
 	{
@@ -333,9 +319,9 @@ public class OnlineJobsTests : IDisposable
 		{
 			vSwipe[i] = vRow + Vector3.right * (2f - 0.5f * i);
 		}
-		Finger(vSwipe);
+		ShellJobsTests.Finger(vSwipe);
 		GameRun.Frames(30);
-		Finger(vRow, vRow);
+		ShellJobsTests.Finger(vRow, vRow);
 		Assert.False(Service.ContainAppFriend(strCarol));
 		Restart();
 		Assert.True(GameRun.Until(() => Service.IsLoggedIn, 300));

@@ -71,16 +71,16 @@ public class ShellJobsTests : IDisposable
 
 	// A finger on the screen over those points of the dialogs: down at the first, moved through the others, up
 	// at the last; the game's input hands it to the dialogs.
-	static void Finger(params Vector3[] vPoints)
+	internal static void Finger(params Vector3[] vPoints)
 	{
 		for (int i = 0; i < vPoints.Length; i++)
 		{
 			Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoints[i]);
 			Input.SetTouches(new Touch(0, vScreen, i == 0 ? TouchPhase.Began : i == vPoints.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved));
-			EngineLoop.Run(1);
+			GameRun.Frames(1);
 		}
 		Input.SetTouches();
-		EngineLoop.Run(1);
+		GameRun.Frames(1);
 	}
 
 	// The player's tap on a button the dialog shows, where the screen shows it.
