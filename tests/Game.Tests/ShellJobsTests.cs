@@ -1,7 +1,6 @@
 // Jobs J03-J08: settings, music, the stage selector, the hangar, equipping the ship and the upgrade shop,
 // run from the first scene with the host's scene builders.
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -55,18 +54,6 @@ public class ShellJobsTests : IDisposable
 	static T Dialog<T>(string strName) where T : TDialog
 	{
 		return (T)TSingleton<DialogManager>.singleton.GetDialog(strName);
-	}
-
-	// A finger down, held a frame, and up on the button: the ray the dialog casts from the touch meets the
-	// button's collider.
-	static void Touch(TDialog coDialog, TDialogComponent coButton)
-	{
-		MethodInfo coMethod = coDialog.GetType().GetMethod("ButtonPressed", BindingFlags.Instance | BindingFlags.NonPublic);
-		Action<TDialogComponent, int, Camera> coAction = (Action<TDialogComponent, int, Camera>)Delegate.CreateDelegate(typeof(Action<TDialogComponent, int, Camera>), coDialog, coMethod);
-		Ray coRay = new Ray(coButton._Collider.transform.position - Vector3.forward * 10f, Vector3.forward);
-		Assert.True(coButton.EvBtnDown(coRay, 0, Vector3.zero, Camera.main, coAction));
-		EngineLoop.Run(1);
-		coButton.EvBtnUp(coRay, 0, Vector3.zero, Camera.main, coAction);
 	}
 
 	// A finger on the screen over those points of the dialogs: down at the first, moved through the others, up
@@ -268,7 +255,7 @@ public class ShellJobsTests : IDisposable
 		Buttons.Press(coSelector, "btnstage_1");
 		Assert.True(GameRun.Until(() => coSelector._DialogInOut.IsActive && !FadeScreen.singleton.Visible, 900));
 		EngineLoop.Run(10);
-		Touch(coSelector, coSelector._BtnStartStage);
+		Tap(coSelector, coSelector._BtnStartStage);
 		GameRun.ToEquipment();
 	}
 
