@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's input: Input (touches, mouse, keys, axes, accelerometer), Touch, TouchPhase
 // and KeyCode. Nothing is read from a device: the host or a test sets the values, and the frame loop turns
-// presses and releases into the one-frame Down and Up states.
+// presses and releases into the one-frame Down and Up states. As on a device (simulateMouseWithTouches, on by
+// default), the first three fingers also drive the mouse buttons of their index, and the mouse follows the first.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -57,6 +58,7 @@ namespace UnityEngine
 		static readonly bool[] s_vMouseFrameHeld = new bool[3];
 		static readonly bool[] s_vMouseFrameDown = new bool[3];
 		static readonly bool[] s_vMouseFrameUp = new bool[3];
+		static readonly bool[] s_vTouchMouse = new bool[3];
 		static readonly Dictionary<string, float> s_vAxes = new Dictionary<string, float>();
 
 		// Device lying flat, screen up.
@@ -114,7 +116,7 @@ namespace UnityEngine
 			s_vFrameDown.Clear();
 			s_vFrameUp.Clear();
 			for (int i = 0; i < 3; i++)
-				s_vMouseHeld[i] = s_vMousePressed[i] = s_vMouseReleased[i] = s_vMouseFrameHeld[i] = s_vMouseFrameDown[i] = s_vMouseFrameUp[i] = false;
+				s_vMouseHeld[i] = s_vMousePressed[i] = s_vMouseReleased[i] = s_vMouseFrameHeld[i] = s_vMouseFrameDown[i] = s_vMouseFrameUp[i] = s_vTouchMouse[i] = false;
 			s_vAxes.Clear();
 			acceleration = new Vector3(0f, 0f, -1f);
 			mousePosition = Vector3.zero;
@@ -153,7 +155,16 @@ namespace UnityEngine
 				s_vMouseFrameDown[i] = s_vMousePressed[i];
 				s_vMouseFrameUp[i] = s_vMouseReleased[i];
 				s_vMousePressed[i] = s_vMouseReleased[i] = false;
+
+				// A finger down from its Began frame to the frame before its Ended one.
+				bool bTouch = i < s_vTouches.Length && s_vTouches[i].phase != TouchPhase.Ended && s_vTouches[i].phase != TouchPhase.Canceled;
+				s_vMouseFrameHeld[i] |= bTouch;
+				s_vMouseFrameDown[i] |= bTouch && !s_vTouchMouse[i];
+				s_vMouseFrameUp[i] |= !bTouch && s_vTouchMouse[i];
+				s_vTouchMouse[i] = bTouch;
 			}
+			if (s_vTouches.Length > 0)
+				mousePosition = s_vTouches[0].position;
 		}
 
 		public static Touch[] touches { get { return (Touch[])s_vTouches.Clone(); } }

@@ -208,13 +208,20 @@ public class StageJobs4Tests
 	public void J19_RadioMessagesAtTheirDistancesShowTheFaceAndWordsOneAfterTheOtherThenGoAway()
 	{
 		// The stage's first message is reached as the ship flies in: the girl, her face and her words
-		// written out a letter at a time.
-		StageJobsTests.PlayStage(1);
+		// written out a letter at a time; set up in slow motion, the stage slows down while she speaks.
+		StageJobsTests.PlayStage(1, null, null, () => RadioAvatarManager.singleton._Avatars[0]._SlowMode = true);
 		RadioAvatarManager coRadio = RadioAvatarManager.singleton;
 		TextMesh coGirlText = coRadio._TextMeshes[(int)RadioAvatarData.ERadioPerson.GIRL];
 		TextMesh coBossText = coRadio._TextMeshes[(int)RadioAvatarData.ERadioPerson.BOSS];
 		Assert.True(coRadio.IsShowing);
 		Assert.True(coRadio._FaceRenderer.enabled);
+		Assert.StartsWith("Girl_", Face(coRadio));
+		Assert.True(Time.timeScale < 0.2f);
+
+		// A tap (a finger drives the mouse, as on a device) lets the stage run on while she still speaks.
+		StageJobs3Tests.LiftFinger();
+		Assert.True(GameRun.Until(() => Time.timeScale > 0.95f, 60));
+		Assert.True(coRadio.IsShowing);
 		Assert.StartsWith("Girl_", Face(coRadio));
 		Assert.True(GameRun.Until(() => coGirlText.text.Length > 0, 60));
 		Assert.StartsWith(coGirlText.text, Words("ID_RADIO_GIRL_01"));

@@ -35,16 +35,6 @@ public class StageJobs5Tests
 		return Array.Find(coShop._Slots, s => s._UpgradeName == strName);
 	}
 
-	// A click on the button seen through the GUI camera.
-	static void Click(GameRun run, TButton coButton)
-	{
-		Camera coCamera = TSingleton<GUICamera>.singleton._GUICamera;
-		Input.SetMouse(coCamera.WorldToScreenPoint(coButton.transform.position), true);
-		GameRun.Frames(1);
-		Input.SetMouse(Input.mousePosition, false);
-		GameRun.Frames(1);
-	}
-
 	// ---- J18 --------------------------------------------------------------------------------------
 
 	[Fact]
@@ -130,7 +120,8 @@ public class StageJobs5Tests
 			TutorialDialogTimer.EventCounterFinished += coFinished;
 			try
 			{
-				Click(run, coTimer._SpeedUpBtn);
+				// A finger's tap where the screen shows it (the hint reads the mouse, which a finger drives on a device).
+				ShellJobsTests.Finger(coTimer._SpeedUpBtn.transform.position, coTimer._SpeedUpBtn.transform.position);
 				Assert.Equal(1, SaveGame.UpgradeLevelShield);
 				Assert.Equal((int)TutorialMode.Normal, PlayerPrefsWrapper.GetInt("ShowTutorial", -1));
 				Assert.False(coTimer._Info2.activeSelf);
