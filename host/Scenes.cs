@@ -305,12 +305,10 @@ namespace Host
 			coBonuses.EnergyShieldPrefab = BonusPrefab<BonusEnergyShield>("BonusEnergyShield", eBonusType.EnergyShield);
 			coBonuses.WeaponSingleShootPrefab = BonusPrefab<BonusSingleShot>("BonusSingleShot", eBonusType.WeaponSingleShoot);
 			coBonuses.WeaponDoubleShotPrefab = BonusPrefab<BonusSingleShot>("BonusDoubleShot", eBonusType.WeaponDoubleShoot);
-			coBonuses.StarPrefab = BonusPrefab<BonusStar>("BonusStar", eBonusType.Star);
-			coBonuses.StarPrefab.GetComponent<BonusStar>()._PrefabSfxOnCollected = s_goSfxStar;
-			coBonuses.StarPrefab.GetComponent<BonusStar>().Points = 10;
-			coBonuses.Star2Prefab = coBonuses.StarPrefab;
-			coBonuses.StarNoPointsPrefab = coBonuses.StarPrefab;
-			coBonuses.Star2NoPointsPrefab = coBonuses.StarPrefab;
+			coBonuses.StarPrefab = StarPrefab("BonusStar", eBonusType.Star, 10);
+			coBonuses.Star2Prefab = StarPrefab("BonusStar2", eBonusType.Star2x, 50);	// a bag of five stars, their points
+			coBonuses.StarNoPointsPrefab = StarPrefab("BonusStarNoPoints", eBonusType.Star, 0);
+			coBonuses.Star2NoPointsPrefab = StarPrefab("BonusStar2NoPoints", eBonusType.Star2x, 0);
 			coBonuses.Card = BonusPrefab<BonusCard>("BonusCard", eBonusType.Card);
 			coBonuses.PointsPopupPrefab = Kit.Prefab("PointsPopup");
 			coBonuses._BonusMarkerPrefab = Kit.Prefab("BonusMarker");	// on the unit that carries a pick-up
@@ -321,6 +319,15 @@ namespace Host
 			GameObject go = Kit.Prefab(strName);
 			go.AddComponent<SphereCollider>().isTrigger = true;
 			go.AddComponent<T>().Type = eType;
+			return go;
+		}
+
+		// A star pick-up (one star or a bag of five) with its points and the star's collect sound.
+		static GameObject StarPrefab(string strName, eBonusType eType, int nPoints)
+		{
+			GameObject go = BonusPrefab<BonusStar>(strName, eType);
+			go.GetComponent<BonusStar>()._PrefabSfxOnCollected = s_goSfxStar;
+			go.GetComponent<BonusStar>().Points = nPoints;
 			return go;
 		}
 

@@ -35,6 +35,27 @@ public class StageJobs2Tests
 		Assert.Equal(1, coStage._Stats_StarsCollected);
 		Assert.Equal(nPoints + 10, coStage.Points);
 		Assert.False(coStar.gameObject.activeInHierarchy);
+
+		// Two more, then a finger held: the ship flies into the stars the star source lays on its way. The run's
+		// draws are fixed; on this path the source's five come as a bag, which counts as five.
+		Touch(Put<BonusStar>(eBonusType.Star));
+		Touch(Put<BonusStar>(eBonusType.Star));
+		Vector3 vFinger = GameCamera.singleton._MainCamera.WorldToScreenPoint(Player.singleton.Position);
+		Input.SetTouches(new Touch(1, new Vector2(vFinger.x, vFinger.y), TouchPhase.Began));
+		GameRun.Frames(1);
+		Input.SetTouches(new Touch(1, new Vector2(vFinger.x, vFinger.y), TouchPhase.Stationary));
+		StarsGenerator coSource = UnityEngine.Object.FindObjectOfType<StarsGenerator>();
+		Vector3 vSource = coSource.transform.position;
+		int nEmitted = coSource.GetStartNo();
+		int nObjects = 0;
+		Action<BonusStar> coCreated = s => nObjects += s.transform.position == vSource ? 1 : 0;
+		BonusStar.EventStarCreated += coCreated;
+		int nCounted = 0;
+		Assert.True(GameRun.Until(() => { nCounted = coStage._Stats_StarsCollected; nStars = SaveGame.CurrentNumCollectedStars; return !coSource; }, 900));
+		GameRun.Frames(45);
+		Assert.True(nObjects > 0 && nObjects < nEmitted, nObjects + " objects for " + nEmitted + " stars");
+		Assert.Equal(nCounted + nEmitted, coStage._Stats_StarsCollected);
+		Assert.Equal(nStars + nEmitted, SaveGame.CurrentNumCollectedStars);
 	}
 
 	[Fact]
