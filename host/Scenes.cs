@@ -916,6 +916,17 @@ namespace Host
 					coScroll._ItemExt = new Vector2(8f, 1f);
 					coScroll._NumVisibleSlots = 4;
 				}
+				if (coDialog is DialogMobileAddFriend)
+				{
+					// Its list: rows a unit high, four on the screen from its top (the friend code's, the found friend's, the
+					// suggested friends' title and rows, the Facebook log-in's).
+					DialogMobileAddFriend coAdd = (DialogMobileAddFriend)coDialog;
+					coAdd._Scroll._Height = 4f;
+					foreach (IDScrollableItem coItem in new[] { coAdd._SIFirstElement, coAdd._SIAddSelectedFriend, coAdd._SIPeopleYouMayKnow, coAdd._SIInviteMoreFriends, coAdd._SIBtnFacebook, coAdd._ScrollSuggestedFriend.GetComponent<IDScrollableItem>() })
+					{
+						coItem._Size = new Vector2(8f, 1f);
+					}
+				}
 			}
 		}
 

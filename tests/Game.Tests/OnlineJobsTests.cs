@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Prime31;
 using UnityEngine;
 using Xunit;
@@ -234,8 +235,10 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileAddFriend coAdd = OpenAddFriend();
 		Assert.Empty(Suggested());
 
-		// The dialog's Facebook button: the session opens, the account is linked, the friends who play show.
-		Tap(coAdd, "Btn_Facebook");
+		// The dialog's Facebook button, the finger lifted after the input pause (0.25 s) that its press starts, as a
+		// player's is: the session opens, the account is linked, the friends who play show.
+		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
+		ShellJobsTests.Finger(Enumerable.Repeat(coAdd._BtnLogInToFB.transform.position, 12).ToArray());
 		Assert.True(GameRun.Until(() => TSingleton<IDFacebookWrapper>.singleton.IsLoggedIn, 600), "Facebook session");
 		Assert.True(GameRun.Until(() => m_Run.Server.Data.GetHashtableValue("idcenter:fb2idid", PluginSettings.LocalPlayerId) == Service.PlayerId, 600), "account linked");
 		Assert.True(GameRun.Until(() => Suggested().Count == 1, 600), "friend suggested");
@@ -245,7 +248,7 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(2, TSingleton<IDFacebookWrapper>.singleton.NumFriends);
 
 		// Add him and go back: the board lists him with his score and avatar.
-		Buttons.Press(coAdd, coSlot._BtnAdd);
+		Tap(coAdd, coSlot._BtnAdd);
 		Tap(coAdd, "BtnBack");
 		Assert.True(Service.ContainAppFriend(strBob));
 		DialogMobileGameCenter coBoard = null;
