@@ -855,6 +855,26 @@ namespace Host
 					// The thanks panel inside the shop fades on its own (not with the shop).
 					((DialogMobileIAP)coDialog)._PanelAdsThanks = FadeDialog(coDialog.gameObject, "PanelAdsThanks");
 				}
+				if (coDialog is DialogMobileTournamentGC)
+				{
+					// The ranking's three pages side by side, a screen's width apart, on the mover's root (which it moves to
+					// bring the selected page to its middle); each page's rows in a column, four on the screen from its top.
+					RankingMover coMover = Kit.Part<RankingMover>(coDialog.gameObject, "RankingMover");
+					coMover._Root = Kit.Child(coMover.gameObject, "Root").transform;
+					coMover._Pages = new RankingMover.PageData[3];
+					for (int i = 0; i < coMover._Pages.Length; i++)
+					{
+						coMover._Pages[i] = new RankingMover.PageData();
+						coMover._Pages[i]._Root = Kit.Child(coMover._Root.gameObject, "Page" + (i + 1)).transform;
+						coMover._Pages[i]._Root.localPosition = new Vector3(18f * i, 0f, 0f);
+						IDScrollableListVertical coList = Kit.Part<IDScrollableListVertical>(coMover._Pages[i]._Root.gameObject, "Scroll");
+						coList._Height = 4f;
+						coList._Collider = coList.GetComponent<BoxCollider>();
+						coMover._Pages[i]._Scroll = coList;
+					}
+					Kit.Parts(coMover, coMover.gameObject, 2, 4);
+					((DialogMobileTournamentGC)coDialog)._RankingMover = coMover;
+				}
 				Kit.Parts(coDialog, coDialog.gameObject, 3, 4);
 				if (coDialog is DialogMobileIAP)
 				{
@@ -879,9 +899,9 @@ namespace Host
 				}
 				if (coDialog is DialogMobileTournamentGC)
 				{
-					// The ranking's pages (world, region, friends) copy one scrolling row a player.
+					// The ranking's pages (world, region, friends) copy one scrolling row a player, a unit high.
 					GameObject goRow = SlotPrefab(typeof(GUIFriend), "FriendSlotTournament");
-					goRow.AddComponent<IDScrollableItem>();
+					goRow.AddComponent<IDScrollableItem>()._Size = new Vector2(8f, 1f);
 					foreach (RankingMover.PageData coPage in ((DialogMobileTournamentGC)coDialog)._RankingMover._Pages)
 					{
 						coPage._FriendPrefab = goRow;

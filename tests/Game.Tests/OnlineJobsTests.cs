@@ -488,6 +488,14 @@ public class OnlineJobsTests : IDisposable
 		// The boards stay up on their first showing.
 		GameRun.Frames(60);
 		Assert.True(coBoards.Visible);
+
+		// The second page's dot brings the region's page to the screen: its row (the player's) shows, the world's and the
+		// friends' pages (with Carol's rows) are off the screen.
+		Tap(coBoards, "Dot_2");
+		GameRun.Frames(60);
+		List<GUIFriend> vShown = Rows(coBoards).FindAll(co => OnScreen(co.transform.position));
+		Assert.Single(vShown);
+		Assert.Equal(Service.PlayerId, vShown[0].FriendID);
 	}
 
 	// Before its start and after its end a tournament is not active.
@@ -534,9 +542,15 @@ public class OnlineJobsTests : IDisposable
 	static void Tap(TDialog coDialog, TDialogComponent coButton)
 	{
 		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
-		Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(coButton.transform.position);
-		Assert.True(vScreen.x >= 0 && vScreen.x <= Screen.width && vScreen.y >= 0 && vScreen.y <= Screen.height, coButton.name + " is off the screen");
+		Assert.True(OnScreen(coButton.transform.position), coButton.name + " is off the screen");
 		ShellJobsTests.Tap(coDialog, coButton);
+	}
+
+	// Whether the GUI camera shows that point on the screen.
+	static bool OnScreen(Vector3 vPoint)
+	{
+		Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoint);
+		return vScreen.x >= 0 && vScreen.x <= Screen.width && vScreen.y >= 0 && vScreen.y <= Screen.height;
 	}
 
 	// The player taps an avatar, where the GUI camera shows it.
