@@ -1077,8 +1077,9 @@ namespace Host
 			}
 			else if (coDialog is DialogMobileGameCenter)
 			{
-				// The board's rows scroll in a column; the invite row shows the player's id in its "IDId" text. A
-				// friend's row swiped aside slides its score away from its delete button.
+				// The board's rows scroll in a column; the invite row, a row's size after the friends' (its collider over
+				// it alone), shows the player's id in its "IDId" text. A friend's row swiped aside slides its score away
+				// from its delete button.
 				DialogMobileGameCenter coBoard = (DialogMobileGameCenter)coDialog;
 				IDScrollableListVertical coList = Kit.Part<IDScrollableListVertical>(coBoard.gameObject, "Scroll");
 				coList._Height = 4f;
@@ -1093,7 +1094,8 @@ namespace Host
 				coRow._AnimMoveScore._PositionTo = new Vector3(-2f, 0f, 0f);
 				coBoard._PanelSocialAndroid = Kit.Part<PanelMobileSocialsAndroid>(coBoard.gameObject, "PanelSocialAndroid");
 				Kit.Parts(coBoard._PanelSocialAndroid, coBoard._PanelSocialAndroid.gameObject, 2, 4);
-				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>();
+				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>()._Size = new Vector2(8f, 1f);
+				((BoxCollider)coBoard._PanelSocialAndroid._BtnInvite._Collider).size = new Vector3(8f, 1f, 1f);
 				Kit.Part<TextMesh>(coBoard._PanelSocialAndroid._BtnInvite.gameObject, "IDId");
 			}
 			else if (coDialog is DialogMobileAddFriend)

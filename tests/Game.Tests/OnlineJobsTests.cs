@@ -293,6 +293,9 @@ public class OnlineJobsTests : IDisposable
 	{
 		StartToSelector();
 		string strCarol = OtherPlayer("g-carol", "Carol", 2, null, 800);
+		// Eryk, a friend already, and the player score above her.
+		Service.AddAppFriend(OtherPlayer("g-eryk", "Eryk", 1, null, 900), "Eryk", 1);
+		m_Run.Server.Data.SetHighscore(Json.encode(new Hashtable { { "score", 850 }, { "uid", Service.PlayerId }, { "lid", IDServiceGameCenter.LID_GLOBAL_HS } }));
 		DialogMobileAddFriend coAdd = OpenAddFriend();
 
 		// Carol's code (checksum digit and zeros before her id) finds her; the add button adds her.
@@ -310,12 +313,13 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal("Carol", coCarol.Alias);
 		Assert.Equal(2, coCarol.AvatarId);
 
-		// On the board her row, swiped to the left, shows its delete button; touched, it removes her, and she is
-		// gone after another restart too.
+		// On the board her row, the last of three (Eryk's, the player's, hers), swiped to the left, shows its delete
+		// button; touched, it removes her, and she is gone after another restart too.
 		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
 		GUIFriend coRow = null;
-		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null && !FadeScreen.singleton.Visible
+		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null && !FadeScreen.singleton.Visible && Rows(Dialog<DialogMobileGameCenter>()).Count == 3
 			&& (coRow = Rows(Dialog<DialogMobileGameCenter>()).Find(co => co.FriendID == strCarol)) != null, 600), "her row");
+		Assert.True(Rows(Dialog<DialogMobileGameCenter>()).TrueForAll(co => co.transform.position.y >= coRow.transform.position.y), "her row last");
 		Vector3 vRow = coRow._Collider.transform.position;
 		Vector3[] vSwipe = new Vector3[9];
 		for (int i = 0; i < vSwipe.Length; i++)
