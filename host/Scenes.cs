@@ -225,16 +225,16 @@ namespace Host
 			}
 		}
 
-		// Buttons apart on the screen, in columns of seven from its top left (a touch finds the one under it);
-		// sliders keep the rows their knobs slide along.
-		static void Apart(TDialogComponent[] vButtons)
+		// Buttons apart on the screen, in columns of seven from its top left, fColumns apart (a touch finds the one
+		// under it); sliders keep the rows their knobs slide along.
+		static void Apart(TDialogComponent[] vButtons, float fColumns = 3f)
 		{
 			int n = 0;
 			foreach (TDialogComponent coButton in vButtons)
 			{
 				if (!(coButton is TSlider))
 				{
-					coButton.transform.position = new Vector3(-6f + 3f * (n / 7), 4f - 1.2f * (n % 7), 0f);
+					coButton.transform.position = new Vector3(-6f + fColumns * (n / 7), 4f - 1.2f * (n % 7), 0f);
 					n++;
 				}
 			}
@@ -925,8 +925,9 @@ namespace Host
 				HoldButtons(coDialog);
 				if (coDialog is DialogMobileGameCenter || coDialog is DialogMobileAddFriend || coDialog is DialogMobileStageFriendsToBeat || coDialog is DialogMobileTournamentGC || coDialog is DialogMobileRetrieveIDId)
 				{
-					// The social dialogs' buttons apart; the lists, their rows and the ranking's mover stay where the game puts them.
-					Apart(Array.FindAll(coDialog._Components, c => !(c is IDScrollableList) && !(c is DialogCOScrollerOpt) && !(c is RankingMover) && c.GetComponent<IDScrollableItem>() == null));
+					// The social dialogs' buttons apart, in columns on both sides of the rows (8 wide in the middle); the lists,
+					// their rows and the ranking's mover stay where the game puts them.
+					Apart(Array.FindAll(coDialog._Components, c => !(c is IDScrollableList) && !(c is DialogCOScrollerOpt) && !(c is RankingMover) && c.GetComponent<IDScrollableItem>() == null), 12f);
 				}
 				if (coDialog is DialogMobileStageFriendsToBeat)
 				{

@@ -572,8 +572,14 @@ public class OnlineJobsTests : IDisposable
 	public void J29_ChooseAvatar_SentAndShown()
 	{
 		StartToSelector();
-		DialogMobileGameCenter coBoard;
-		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
+		// The player's own row on the board, tapped on its left part, opens the avatars.
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && !FadeScreen.singleton.Visible && Rows(coBoard).Count > 0, 600), "board");
+		Vector3 vRow = Rows(coBoard)[0]._Collider.transform.position + Vector3.left * 3f;
+		ShellJobsTests.Finger(vRow, vRow);
+		DialogMobileSelectAvatar coAvatars = null;
+		Assert.True(GameRun.Until(() => (coAvatars = Shown<DialogMobileSelectAvatar>()) != null, 600), "avatar dialog");
 		Tap(coAvatars._Avatars[3]);
 		Buttons.Press(coAvatars, "BtnSelect");
 		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null && Rows(coBoard).Count > 0, 600), "back on the board");
