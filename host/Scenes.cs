@@ -1093,6 +1093,9 @@ namespace Host
 				GUILeaderboardEntryGC coRow = coBoard._FriendPrefab.GetComponent<GUILeaderboardEntryGC>();
 				coRow._Collider.size = new Vector3(8f, 1f, 1f);
 				coRow._AnimMoveScore._PositionTo = new Vector3(-2f, 0f, 0f);
+				// Its sign-in switch below the rows: signed in, its knob a unit to the right.
+				coBoard._AndroidSwitcherGPlus = Slider(coBoard.gameObject, "AndroidSwitcherGPlus", -4.2f);
+				coBoard._AndroidSwitcherGPlus._MaxDeltaX = 1f;
 				coBoard._PanelSocialAndroid = Kit.Part<PanelMobileSocialsAndroid>(coBoard.gameObject, "PanelSocialAndroid");
 				Kit.Parts(coBoard._PanelSocialAndroid, coBoard._PanelSocialAndroid.gameObject, 2, 4);
 				coBoard._PanelSocialAndroid._BtnInvite.gameObject.AddComponent<IDScrollableItem>()._Size = new Vector2(8f, 1f);

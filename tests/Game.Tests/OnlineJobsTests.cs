@@ -126,8 +126,8 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(strMe, coRow.FriendID);
 		Assert.Equal("000 004 321", coRow._FriendScore.text);
 
-		// Sign out from the board's switch: the platform and the game's account are out.
-		Tap(coBoard, "BtnLogOutG+");
+		// Sign out from the board's switch, tapped where the screen shows it: the platform and the game's account are out.
+		Tap(coBoard, coBoard._AndroidSwitcherGPlus);
 		Assert.True(GameRun.Until(() => !Service.IsLoggedIn, 60), "logged out");
 		Assert.False(coPlatform.PlatformIsLoggedIn);
 		// The board stays, alone: the tournament board, never opened, stays hidden.
