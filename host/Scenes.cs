@@ -712,6 +712,7 @@ namespace Host
 				coMover._Pages[i] = coPage;
 			}
 			Kit.Parts(coMover, coMover.gameObject, 2, 4);
+			coMover._DotDist_for_2 = coMover._DotDist_for_3 = 1f;	// the dots a unit apart, on the screen
 			coDetails._DifficultyMover = coMover;
 			Button(coDetails.gameObject, "BtnDificulty_L");
 			Button(coDetails.gameObject, "BtnDificulty_R");
@@ -923,6 +924,11 @@ namespace Host
 					}
 				}
 				HoldButtons(coDialog);
+				if (coDialog is DialogMobileIAP || coDialog is DialogMobileSelectAvatar)
+				{
+					// The in-app shop's and the avatar dialog's buttons apart (the avatars stand above them).
+					Apart(Array.FindAll(coDialog._Components, c => !(c is ButtonMobileSelectAvatar)));
+				}
 				if (coDialog is DialogMobileGameCenter || coDialog is DialogMobileAddFriend || coDialog is DialogMobileStageFriendsToBeat || coDialog is DialogMobileTournamentGC || coDialog is DialogMobileRetrieveIDId)
 				{
 					// The social dialogs' buttons apart, in columns on both sides of the rows (8 wide in the middle); the lists,

@@ -59,7 +59,8 @@ public class OnlineJobs2Tests
 			Assert.Equal("500", coPanel._PriceAvailable.text);
 			Assert.Equal("800", coPanel._CurrentNumStars.text);
 			Assert.True(coPanel._BtnYes.Enabled);
-			coAvatars.EvGamePadGUIButtonSelected(coPanel._BtnYes);
+			Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
+			ShellJobsTests.Tap(coAvatars, coPanel._BtnYes);
 			Assert.Equal(300, SaveGame.CurrentNumCollectedStars);
 			Assert.True(coLocked.IsUnlocked);
 			Assert.True(coLocked.IsSelected);

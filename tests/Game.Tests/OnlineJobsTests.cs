@@ -497,7 +497,7 @@ public class OnlineJobsTests : IDisposable
 		// friends' pages (with Carol's rows) are off the screen.
 		Tap(coBoards, "Dot_2");
 		GameRun.Frames(60);
-		List<GUIFriend> vShown = Rows(coBoards).FindAll(co => OnScreen(co.transform.position));
+		List<GUIFriend> vShown = Rows(coBoards).FindAll(co => ShellJobsTests.OnScreen(co.transform.position));
 		Assert.Single(vShown);
 		Assert.Equal(Service.PlayerId, vShown[0].FriendID);
 	}
@@ -546,15 +546,7 @@ public class OnlineJobsTests : IDisposable
 	static void Tap(TDialog coDialog, TDialogComponent coButton)
 	{
 		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
-		Assert.True(OnScreen(coButton.transform.position), coButton.name + " is off the screen");
 		ShellJobsTests.Tap(coDialog, coButton);
-	}
-
-	// Whether the GUI camera shows that point on the screen.
-	static bool OnScreen(Vector3 vPoint)
-	{
-		Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoint);
-		return vScreen.x >= 0 && vScreen.x <= Screen.width && vScreen.y >= 0 && vScreen.y <= Screen.height;
 	}
 
 	// The player taps an avatar, where the GUI camera shows it.
@@ -598,7 +590,7 @@ public class OnlineJobsTests : IDisposable
 		DialogMobileGameCenter coBoard;
 		DialogMobileSelectAvatar coAvatars = OpenAvatars(out coBoard);
 		Tap(coAvatars._Avatars[(nOld + 1) % 4]);
-		Buttons.Press(coAvatars, "BtnCancel");
+		Tap(coAvatars, "BtnCancel");
 		Assert.True(GameRun.Until(() => Shown<DialogMobileGameCenter>() != null, 600), "back on the board");
 		Assert.Equal(nOld, Service.PlayerAvatarId);
 		Assert.DoesNotContain("POST /idid_edituserdata", m_Run.Server.Requests);

@@ -38,9 +38,10 @@ public class ProgressMoneyJobsTests
 			Assert.Equal("$0.99", coShop._SlotBuyStars._TxtPrice.text);
 			Assert.Equal("$1.99", coShop._Slot2X._TxtPrice.text);
 
-			// Remove-ads: billing answers unpaid, so nothing is granted and the slot stays buyable.
-			Buttons.Press(coShop, "BtnBuyAdsRemoval");
+			// Remove-ads, tapped: billing answers unpaid, so nothing is granted and the slot stays buyable in the shop.
+			ShellJobsTests.Tap(coShop, "BtnBuyAdsRemoval");
 			GameRun.Frames(30);
+			Assert.True(coShop.Visible);
 			Assert.False(BillingManager.IAPRemoveAds);
 			Assert.True(coShop._SlotAdsRemoval._RootActive.activeSelf);
 

@@ -80,7 +80,15 @@ public class ShellJobsTests : IDisposable
 	{
 		Assert.True(coButton != null && Array.IndexOf(coDialog._Components, coButton) >= 0, coDialog.name + " does not hold that button");
 		Assert.True(coDialog.Visible && coButton.Visible, coButton.name + " of " + coDialog.name + " is not shown");
+		Assert.True(OnScreen(coButton.transform.position), coButton.name + " is off the screen");
 		Finger(coButton.transform.position, coButton.transform.position);
+	}
+
+	// Whether the GUI camera shows that point on the screen.
+	internal static bool OnScreen(Vector3 vPoint)
+	{
+		Vector3 vScreen = GUICamera.singleton._GUICamera.WorldToScreenPoint(vPoint);
+		return vScreen.x >= 0 && vScreen.x <= Screen.width && vScreen.y >= 0 && vScreen.y <= Screen.height;
 	}
 
 	// A slider's knob dragged along its row to that value (a short first move takes the knob, then the rest).
