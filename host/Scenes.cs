@@ -658,7 +658,8 @@ namespace Host
 			coSelect._Components = coSelect.GetComponentsInChildren<TDialogComponent>(true);
 			// On the screen: the stages' buttons in a row along the foot of the map, under the catcher of their touches
 			// while the intro plays (it shows and hides its own object); every other button on a spot of its own above
-			// them (the offer's not-available button stays on the offer; the pad's switchers take no touch).
+			// them (the offer's not-available button stays on the offer; the pad's switchers, last in the dialog's list,
+			// stay in the middle).
 			TDialogComponent coCatcher = coSelect._DialogSelectStageAnimation._BtnCaptureInputFromStages;
 			coCatcher._ComponentInOut = null;
 			coCatcher.transform.position = new Vector3(0f, -4.4f, 0f);
