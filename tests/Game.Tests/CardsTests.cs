@@ -50,11 +50,8 @@ public class CardsTests
 		Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard1", 0));
 		Assert.Equal(nMax + 1, Hangar.singleton.MaxNumPlanesInHangar);
 		// A touch on the card shown turns it over; the collect button stays.
-		Vector3 vCard = coShown._Camera.WorldToScreenPoint(coShown._Collider.transform.position);
-		Input.SetMouse(vCard, true);
-		GameRun.Frames(1);
-		Input.SetMouse(vCard, false);
-		GameRun.Frames(60);
+		Tap(coShown._Camera.WorldToScreenPoint(coShown._Collider.transform.position));
+		GameRun.Frames(30);
 		Assert.Equal(180f, coShown._RotatedObject.localRotation.eulerAngles.z, 0);
 		Assert.True(coPanel._BtnNext.Visible);
 
@@ -164,10 +161,9 @@ public class CardsTests
 			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
 			Assert.True(coFifth._Rewers.activeSelf);
 			Vector3 vBack = coAlbum.FrontCam.WorldToScreenPoint(coAlbum._BackButton.transform.position);
-			Action coBack = () => { Input.SetMouse(vBack, true); GameRun.Frames(1); Input.SetMouse(vBack, false); GameRun.Frames(30); };
-			coBack();
+			Tap(vBack);
 			Assert.Equal(coAlbum._OrthoSize0, coAlbum.Cam.orthographicSize, 1);
-			coBack();
+			Tap(vBack);
 			run.Selector();
 		}
 	}

@@ -553,11 +553,7 @@ public class OnlineJobsTests : IDisposable
 	internal static void Tap(ButtonMobileSelectAvatar coAvatar)
 	{
 		Assert.True(GameRun.Until(() => !FadeScreen.singleton.Visible, 300), "fade");
-		Vector3 vScreen = TSingleton<GUICamera>.singleton._GUICamera.WorldToScreenPoint(coAvatar._Collider.transform.position);
-		Input.SetMouse(vScreen, true);
-		GameRun.Frames(1);
-		Input.SetMouse(vScreen, false);
-		GameRun.Frames(1);
+		ShellJobsTests.Finger(coAvatar._Collider.transform.position, coAvatar._Collider.transform.position);
 	}
 
 	[Fact]
