@@ -388,6 +388,8 @@ public class AchievementsManager : TSingleton<AchievementsManager> {
 	/// <param name="coDialogSelectStage">Co dialog select stage.</param>
 	private void EvAnimationAwardMedalsCompleted(DialogSelectStage coDialogSelectStage)
 	{
+		m_nNumCollectedMedals = coDialogSelectStage.NumTotalMedals;
+
 		//check if achievements are succeeded
 		if( !m_tAchievementsStatus[6] && coDialogSelectStage.NumTotalMedals >= _NumMedals1 )
 		{
