@@ -29,15 +29,15 @@ public class AvatarsManager : TSingleton<AvatarsManager> {
     }
     
     public Texture2D GetAvatar( int nID ) {
-        // Ids outside 0..35 fall back to 0. D2 pads to two digits, so 7 loads IDService_Avatar_07,
+        // Ids outside 0..35 and 40..51 fall back to 0. D2 pads to two digits, so 7 loads IDService_Avatar_07,
         // while 36 or -1 loads IDService_Avatar_00.
-        if( nID < 0 || nID > MAX_AVATAR_ID )
+        if( nID < 0 || ( nID > MAX_AVATAR_ID && ( nID < NATIONAL_AVATAR_START_ID || nID > 51 ) ) )
             nID = 0;
         return Resources.Load< Texture2D >( "Avatars/IDService_Avatar_" + nID.ToString( "D2" ) );
     }
 
     public GameObject GetAvatarPrefab( int nID ) {
-        if( nID < 0 || nID > MAX_AVATAR_ID )
+        if( nID < 0 || ( nID > MAX_AVATAR_ID && ( nID < NATIONAL_AVATAR_START_ID || nID > 51 ) ) )
             nID = 0;
         GameObject prefab = Resources.Load< GameObject >( "Avatars/Prefabs/IDService_Avatar_" + nID.ToString( "D2" ) );
         // Returns a new instance each call, or null when the prefab is missing.
