@@ -120,7 +120,7 @@ public class BestiaryCard : MonoBehaviour
             Rewers_org.a = master_alpha;
             _CardRewers.color = Rewers_org;
 
-            CardNo_org.a = master_size;
+            CardNo_org.a = master_size * master_alpha;
             _CardsNo.color = CardNo_org;
             _CardsNoIcon.color = CardNo_org;
 
@@ -190,7 +190,7 @@ public class BestiaryCard : MonoBehaviour
 		cards_no = card._NumCollected;
         _CardsNo.text = cards_no.ToString("00");
 
-		if( cards_no >= 1 )
+		if( cards_no > 1 )
 		{		
         	_CardsNo.gameObject.SetActive(true);
         	_CardsNoIcon.gameObject.SetActive(true);
