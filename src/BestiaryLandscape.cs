@@ -268,7 +268,7 @@ public class BestiaryLandscape : MonoBehaviour
       var touch_pos     = Cam.ScreenToWorldPoint( rec.touchLocation() );
       int touch_page    = CardCast( touch_pos );
 
-      if ( zoom2_page == touch_page && zoom2_clicked_card.Flip() )
+      if ( zoom2_page == touch_page && zoom2_clicked_card != null && zoom2_clicked_card.Flip() )
       {
         AudioSource.PlayClipAtPoint( _CardFlipSound, Vector3.zero, GameSettings.SfxVolume );
       }
@@ -437,7 +437,7 @@ public class BestiaryLandscape : MonoBehaviour
     //hack
     if ( ZoomLevel == 2 )
     {
-      if ( pinch_zoom0to1 > 0.5f )
+      if ( pinch_zoom0to1 > 0.5f && zoom2_page != -1 )
       {
         //ok jest
         camera_target           = Cards[zoom2_page].transform.position;
