@@ -28,7 +28,7 @@ public class BestiarySelector : MonoBehaviour
         {
             m_fTimer            -= Time.deltaTime;
 
-            float fAlpha        = Mathf.Lerp( m_fAlpha, m_fTargetAlpha, _FadeAnim.Evaluate( Mathf.Clamp01( 1 - m_fTimer ) / _FadeTime ) );
+            float fAlpha        = Mathf.Lerp( m_fAlpha, m_fTargetAlpha, _FadeAnim.Evaluate( Mathf.Clamp01( 1 - m_fTimer / _FadeTime ) ) );
 
             for ( int i = 0; i < _Sprites.Length; ++i )
             {
@@ -45,6 +45,8 @@ public class BestiarySelector : MonoBehaviour
     
     void EvBestiarySetZoom( int nZoom )
     {
+        if ( _Sprites.Length > 0 )
+            m_fAlpha            = _Sprites[0].color.a;
         m_fTargetAlpha          = nZoom == 0 ? 1 : 0;
         m_fTimer                = _FadeTime;
     }
