@@ -210,12 +210,12 @@ public class BorderedGUI : MonoBehaviour
 				break;
 
 			case eZaczepienie.LewyDolny:
-				NPozycja.y += Wymiary.y;
+				NPozycja.y -= Wymiary.y;
 				break;
 
 			case eZaczepienie.PrawyDolny:
 				NPozycja.x -= Wymiary.x;
-				NPozycja.y += Wymiary.y;
+				NPozycja.y -= Wymiary.y;
 				break;
 
 
