@@ -46,7 +46,7 @@ public class Boss : Enemy
 		bossStageUnits = new List<Enemy>();
 		currentStage = 0;
 		CreateTowers(currentStage);
-		rigidbody.detectCollisions = false;
+		rigidbody.detectCollisions = bossStageUnits.Count == 0;
 		m_Colliders = gameObject.GetComponentsInChildren<Collider>(true);
 
 		Enemy.onKilledEvent += EventEnemyKilled;
