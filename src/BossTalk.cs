@@ -104,6 +104,7 @@ public class BossTalk : MonoBehaviour
 	
 	void PlayerFails()
 	{
+		StagePlayCount ++;
 		StageStatus = 0;
 	}
 	
