@@ -154,6 +154,7 @@ public class Bullet : MonoBehaviour
                     TSingleton<FXManager>.singleton.HitFX(onTimeUpFxIdx - 1, this);
                 Stage.EventGameOver -= EvGameOver;
                 DestroyBullet(false);
+                return;
             }
         }
         else
@@ -163,7 +164,10 @@ public class Bullet : MonoBehaviour
                 if (!bIsOnScreen)
                 {
                     if (m_fOffscreenTtl <= 0)
+                    {
                         DestroyBullet(false);
+                        return;
+                    }
 
                     if (projectedByPlayer && CoCollider != null && CoCollider.enabled)
                     {
