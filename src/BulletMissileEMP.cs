@@ -152,10 +152,13 @@ public class BulletMissileEMP : Bullet
 			targetDir.Normalize();
 
 			// выравниваем
-			m_COTransform.LookAt(targetDir);
+			m_COTransform.LookAt(m_COTransform.position + targetDir);
 		}
 
-		targetDir = (target.position-m_COTransform.position).normalized;
+		if(target != null)
+		{
+			targetDir = (target.position-m_COTransform.position).normalized;
+		}
 
 		targetDir = Vector3.Lerp(m_COTransform.forward, targetDir, 0.3f);
 
