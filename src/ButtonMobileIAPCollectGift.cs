@@ -30,6 +30,8 @@ public class ButtonMobileIAPCollectGift : TButtonSFR
 	public TextMesh _TextDescription;
 	public string _LID_IAPBoughtDescription = "ID_SHOPGIFT_DESC_IAP";
 
+	private Coroutine m_coDelayedRefresh;
+
 	protected override void		Awake()
 	{
 		base.Awake();
@@ -295,7 +297,7 @@ public class ButtonMobileIAPCollectGift : TButtonSFR
 		StopAllCoroutines();
 		if( gameObject.activeInHierarchy )
 		{
-			StartCoroutine( DelayedRefreshStatus() );
+			m_coDelayedRefresh = StartCoroutine( DelayedRefreshStatus() );
 		}
 	}
 
@@ -306,7 +308,11 @@ public class ButtonMobileIAPCollectGift : TButtonSFR
 	
 	void EvVideoLoaded( IDAdsAdapter coAdapter )
 	{
-		StopCoroutine( DelayedRefreshStatus() );
+		if( m_coDelayedRefresh != null )
+		{
+			StopCoroutine( m_coDelayedRefresh );
+			m_coDelayedRefresh = null;
+		}
 
 		RefreshStatus();
 	}
