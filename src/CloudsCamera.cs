@@ -67,7 +67,10 @@ public class CloudsCamera : MonoBehaviour
 
     void OnRenderImage(RenderTexture src, RenderTexture dst)
     {
-        Graphics.Blit(src, dst, cameraFxMaterial);
+        if (cameraFxMaterial)
+            Graphics.Blit(src, dst, cameraFxMaterial);
+        else
+            Graphics.Blit(src, dst);
     }
 
     void CreatePlane()
