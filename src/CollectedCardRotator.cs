@@ -72,7 +72,7 @@ public class CollectedCardRotator : MonoBehaviour
 		
 		Vector2 vOffset = Vector2.zero;
 		vOffset.x = 1.0f - Mathf.Clamp01( m_fAngle / 100.0f );
-		for( int nI = 0; nI < m_TrailMaterials.Length; ++nI )
+		for( int nI = 0; m_TrailMaterials != null && nI < m_TrailMaterials.Length; ++nI )
 		{
 			m_TrailMaterials[ nI ].mainTextureOffset = vOffset * _TrailTextureOffset;
 		}
