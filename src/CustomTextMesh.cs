@@ -44,7 +44,7 @@ public class CustomTextMesh : MonoBehaviour
 		
 		textMesh = gameObject.GetComponent<TextMesh>();
 		
-		if(renderer.sharedMaterial.HasProperty("_DirtTex") )
+		if(renderer.sharedMaterial && renderer.sharedMaterial.HasProperty("_DirtTex") )
 		{
 			textureDirt = renderer.sharedMaterial.GetTexture( "_DirtTex" );
 		}
@@ -109,7 +109,7 @@ public class CustomTextMesh : MonoBehaviour
 	{
 		if(!meshFilter)
 		{	
-			text_local = defaultText;
+			if(text_local == null) text_local = defaultText;
 			meshFilter = GetComponent<MeshFilter>();
 		}
 		
