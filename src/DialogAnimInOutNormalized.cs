@@ -114,6 +114,8 @@ public class DialogAnimInOutNormalized : DialogInOut
 	{
 		yield return new WaitForEndOfFrame();
 		yield return new WaitForEndOfFrame();
+		if ( m_eState != EState.HIDE_GLOW )
+			yield break;
 		gameObject.SetActive( false );
 		
 		if ( _EvEndHiding != null )
