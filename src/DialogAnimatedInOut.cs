@@ -118,6 +118,8 @@ public class DialogAnimatedInOut : DialogInOut {
 
     public override void SetVisible(bool bVisible)
     {
+        CancelInvoke( "AnimEndShowing" );
+        CancelInvoke( "AnimEndHiding" );
         if (bVisible == true)
         {
             m_eState = EState.ACTIVE;
@@ -150,6 +152,7 @@ public class DialogAnimatedInOut : DialogInOut {
 
     public void AnimEndShowing()
     {
+        CancelInvoke( "AnimEndShowing" );
         if( _Animation.isPlaying )
         {
             if( _Animation[ _Animation.clip.name ].speed > 0.0f )
@@ -182,6 +185,7 @@ public class DialogAnimatedInOut : DialogInOut {
 
     public void AnimEndHiding()
     {
+        CancelInvoke( "AnimEndHiding" );
         if( _Animation.isPlaying )
         {
             if( _Animation[ _Animation.clip.name ].speed > 0.0f )
@@ -220,7 +224,7 @@ public class DialogAnimatedInOut : DialogInOut {
         {
             AnimEndShowing();
         }
-        else
+        else if (m_eState == EState.MOVE_OUT)
         {
             AnimEndHiding();
         }
