@@ -20,6 +20,7 @@ public class DialogEquipShip : TDialog
 		public GameObject			_PriceDisabledRoot;
 		
 		private int					m_nNumActiveQuads = 0;
+		private Material[]			m_aInactiveMaterials = null;
 
 		public bool					CanBuyUpgrade( int nCurrentUpgrade, int nCurrentNum, int nMaxNum, int nNumStars ) { return CanShowButton( nCurrentUpgrade, nCurrentNum, nMaxNum) && GetBuyPrice( nCurrentNum ) <= nNumStars; }
 		public bool					CanShowButton( int nCurrentUpgrade, int nCurrentNum, int nMaxNum ) { return nCurrentUpgrade > -1 && nCurrentNum < nMaxNum; }
@@ -30,7 +31,20 @@ public class DialogEquipShip : TDialog
 		}
 		
 		public void					SetNumQuadsActive( int nNumQuadsActive, Material coMaterialActive , DialogFadeInOut _Fade ) {
+			if( m_aInactiveMaterials == null )
+			{
+				m_aInactiveMaterials = new Material[_Quads.Length];
+				for( int i=0;i<_Quads.Length; ++i )
+					m_aInactiveMaterials[i] = _Quads[i].sharedMaterial;
+			}
+			
 			m_nNumActiveQuads = Mathf.Clamp( nNumQuadsActive, 0, _Quads.Length );
+			
+			for( int i=m_nNumActiveQuads;i<_Quads.Length; ++i )
+			{
+				_Quads[i].sharedMaterial = m_aInactiveMaterials[i];
+				_Fade.SetMaxAlpha( _Quads[i], m_aInactiveMaterials[i].color.a );
+			}
 			
 			Color colMaterial = coMaterialActive.color;
 			colMaterial.a = 1.0f;
