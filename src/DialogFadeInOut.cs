@@ -45,6 +45,7 @@ public class DialogFadeInOut : DialogInOut
         {
             m_COTextMesh    = coText;
             m_vColor        = m_COTextMesh.color;
+            MaxAlpha        = m_vColor.a;
         }
 
         public ColorData(SpriteRenderer coSprite)
@@ -385,7 +386,7 @@ public class DialogFadeInOut : DialogInOut
     {
         if (bVisible)
         {
-            SetBlend(Evaluate(1));
+            SetBlend(1);
             m_eState = EState.ACTIVE_GLOW;
             gameObject.SetActive(true);
             m_fTimer = _FadeInOutTime;
@@ -516,8 +517,8 @@ public class DialogFadeInOut : DialogInOut
         {
             if (vRenderers[i].sharedMaterial == null ||
                 ( vRenderers[i].sharedMaterial.HasProperty(_ColorID) == false && 
-                vRenderers[i].sharedMaterial.HasProperty("_Color") &&
-                vRenderers[i].sharedMaterial.HasProperty("_TintColor")))
+                vRenderers[i].sharedMaterial.HasProperty("_Color") == false &&
+                vRenderers[i].sharedMaterial.HasProperty("_TintColor") == false))
             {
                 vRenderers.RemoveAt(i);
             }
@@ -541,7 +542,7 @@ public class DialogFadeInOut : DialogInOut
         }
 
         m_vColorData = vColorsList.ToArray();
-        SetBlend( Alpha );
+        SetBlend( CurrentTime );
     }
     public void RemoveGameObject(GameObject go)
     {
@@ -566,8 +567,8 @@ public class DialogFadeInOut : DialogInOut
         {
             if (vRenderers[i].sharedMaterial == null ||
                 (vRenderers[i].sharedMaterial.HasProperty(_ColorID) == false &&
-                vRenderers[i].sharedMaterial.HasProperty("_Color") &&
-                vRenderers[i].sharedMaterial.HasProperty("_TintColor")))
+                vRenderers[i].sharedMaterial.HasProperty("_Color") == false &&
+                vRenderers[i].sharedMaterial.HasProperty("_TintColor") == false))
             {
                 vRenderers.RemoveAt(i);
             }
@@ -681,8 +682,8 @@ public class DialogFadeInOut : DialogInOut
         {
             if (vRenderers[i].sharedMaterial == null ||
                (vRenderers[i].sharedMaterial.HasProperty(_ColorID) == false &&
-               vRenderers[i].sharedMaterial.HasProperty("_Color") &&
-               vRenderers[i].sharedMaterial.HasProperty("_TintColor")))
+               vRenderers[i].sharedMaterial.HasProperty("_Color") == false &&
+               vRenderers[i].sharedMaterial.HasProperty("_TintColor") == false))
             {
                 vRenderers.RemoveAt(i);
             }
