@@ -1095,8 +1095,8 @@ public class			DialogGamePanel
 	}
 
 	/// <summary>
-	/// Formats the remaining time as minutes and seconds: 125.4 gives floor(125.4 / 60) = 2 and
-	/// round(5.4) = 5, shown as "02:05". When bShow is false the counter is blank but the bar still
+	/// Formats the remaining time as minutes and seconds: 125.4 rounds to 125, giving 125 / 60 = 2
+	/// and 125 % 60 = 5, shown as "02:05". When bShow is false the counter is blank but the bar still
 	/// updates.
 	/// </summary>
 	void				EvTimeBombUpdated(float fPercent, float fTime, Color color, bool bShow)
@@ -1109,7 +1109,7 @@ public class			DialogGamePanel
 		_TimeBombCounter.color					= color;
 		if (bShow)
 		{
-			_TimeBombCounter.text					= Mathf.FloorToInt(fTime / 60.0f).ToString("00") + ":" + Mathf.RoundToInt(fTime % 60.0f).ToString("00");
+			_TimeBombCounter.text					= (Mathf.RoundToInt(fTime) / 60).ToString("00") + ":" + (Mathf.RoundToInt(fTime) % 60).ToString("00");
 		}
 		else
 		{
