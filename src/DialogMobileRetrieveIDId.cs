@@ -32,6 +32,11 @@ public class DialogMobileRetrieveIDId : TDialog
 	/// </summary>
 	bool m_bStartPerformed = false;
 
+	/// <summary>
+	/// True between ShowDialog and HideDialog.
+	/// </summary>
+	bool m_bDialogShown = false;
+
 
 	// EVENT
 	public static event System.Action EventEndFadingToDialogSelectStage;
@@ -73,7 +78,7 @@ public class DialogMobileRetrieveIDId : TDialog
 	{
 		// Runs only on resume (bPause false), since the connection or platform sign-in may have
 		// changed while the app was in the background.
-		if ( !bPause && m_bStartPerformed )
+		if ( !bPause && m_bStartPerformed && m_bDialogShown )
 		{
 			UpdateDialogState();
 		}
@@ -128,6 +133,8 @@ public class DialogMobileRetrieveIDId : TDialog
 	public override void ShowDialog()
 	{
 		base.ShowDialog();
+		m_bDialogShown = true;
+		RegisterEvents();
 
 		// All four panels start hidden before the state check picks one of them.
 		_FadeStatePleaseWait				.SetVisible( false );
@@ -138,12 +145,12 @@ public class DialogMobileRetrieveIDId : TDialog
 		_FadeStateRegister._EvEndShowing	+= EvEndShowingStateRegister;
 
 		UpdateDialogState();
-		RegisterEvents();
 	}
 
 	public override void HideDialog()
 	{
 		base.HideDialog();
+		m_bDialogShown = false;
 
 		HideAllStates();
 		UnregisterEvents();
@@ -327,8 +334,8 @@ public class DialogMobileRetrieveIDId : TDialog
 
 	void EvDialogSSMBtnGameCenterPressed( DialogSelectStage coDialog )
 	{
-		ShowDialog();
 		TSingleton<FadeScreen>.singleton.Visible = false;
+		ShowDialog();
 	}
 
 	void EvEndFadingToLeaderboards()
