@@ -340,6 +340,11 @@ public class DialogMobileStageFriendsToBeat : TDialog
 		IDAdsManager.EventInterstitialDidFinish -= EvInterstitialDidFinish;
 
 		FadeScreen.EventEndShowing -= EvEndFadingToDialogComparePlayers;	
+		FadeScreen.EventEndShowing -= EvEndFadingToDialogSelectStage;
+		FadeScreen.EventEndHiding -= EvFadeScreenEndHiding;
+
+		IDServiceGameCenter.EventLogInSuccess -= EvLoggedToIDServiceSuccess;
+		IDGameCenterWrapper.EventPlatformLogInFailed -= EvLoggedToGCFailed;
 
 		base.OnDestroy();
 	}
@@ -759,6 +764,11 @@ public class DialogMobileStageFriendsToBeat : TDialog
 			m_nEndAnimIndex = -1;
 			m_fUpdateMovingTimer = 0.0f;
 			enabled = false;
+			
+			IDServiceGameCenter.EventLogInSuccess -= EvLoggedToIDServiceSuccess;
+			IDGameCenterWrapper.EventPlatformLogInFailed -= EvLoggedToGCFailed;
+			IDServiceGameCenter.EventLogInSuccess += EvLoggedToIDServiceSuccess;
+			IDGameCenterWrapper.EventPlatformLogInFailed += EvLoggedToGCFailed;
 			
 			TSingleton<IDGameCenterWrapper>.singleton.PlatformLogIn();
 		}
