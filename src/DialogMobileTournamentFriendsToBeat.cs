@@ -58,6 +58,7 @@ public class DialogMobileTournamentFriendsToBeat : DialogMobileStageFriendsToBea
     }
     else
     {
+      m_bRetrievingFriends = false;
       ShowError(TSingleton<LocalizationManager>.singleton.GetText(_LIDErrorUnknown));
     }
   }
