@@ -628,6 +628,7 @@ public partial class DialogMobileGameCenter : TDialog
     // Ask if player wants to receive notifications
     private void EvShowNotificationDialog()
     {
+        FadeScreen.EventEndHiding -= EvShowNotificationDialog;
         EvBtnActivatePushPressed();
     }
 

@@ -556,13 +556,13 @@ public class DialogMobileTournamentGC : TDialog
 
     private void EvRetrieveRegionalSurroundingScoresCompleted(JsonArray regionalSurroundingScores, ref Dictionary<string, IDGameCenterWrapper.GCFriend> vAllPlayers)
     {
+        m_vLocalLeaderboardsSurroundingDictionary.Clear();
+        m_vLocalLeaderboardsSurroundingList.Clear();
+
         if(regionalSurroundingScores != null)
         {
             int nIndex = 0;
             string strPlayerID = string.Empty;
-
-            m_vLocalLeaderboardsSurroundingDictionary.Clear();
-            m_vLocalLeaderboardsSurroundingList.Clear();
 
             foreach(object cItem in (regionalSurroundingScores as List<object>))
             {
@@ -606,13 +606,13 @@ public class DialogMobileTournamentGC : TDialog
 
     private void EvRetrieveWorldScoresCompleted(JsonArray globalScores, ref Dictionary<string, IDGameCenterWrapper.GCFriend> vAllPlayers)
     {
+        m_vWorldLeaderboardsDictionary.Clear();
+        m_vWorldLeaderboardsList.Clear();
+
         if(globalScores != null)
         {
             int nIndex = 0;
             string strPlayerID = string.Empty;
-
-            m_vWorldLeaderboardsDictionary.Clear();
-            m_vWorldLeaderboardsList.Clear();
 
             foreach(object cItem in (globalScores as List<object>))
             {
@@ -728,6 +728,7 @@ public class DialogMobileTournamentGC : TDialog
 
     private void EvShowNotificationDialog()
     {
+        FadeScreen.EventEndHiding -= EvShowNotificationDialog;
         EvBtnActivatePushPressed();
     }
 
