@@ -2200,8 +2200,6 @@ public class DialogSelectStage : TDialog
 		
 		int.TryParse(PlayerPrefsWrapper.GetString("poll_level" + m_nPollSelectedStage, "1"), out nVotesDone);
 		
-        EvBtnPollVoteYESPressed();
-		
 		float nFillAmount = Mathf.Max(0.01f, Mathf.InverseLerp(0, nNumVotes, Mathf.Min (nVotesDone, nNumVotesToUnlock)));
 		nFillAmount = Mathf.Clamp(nFillAmount, 0.15f, 1.0f);
 		m_PollBar.transform.localScale = new Vector3(1.0f, nFillAmount, 1.0f);
