@@ -36,6 +36,6 @@ public class FlurryWrapper {
     }
 
     public static void SetUserID( string userID ) {
-        Prime31.FlurryAnalytics.endTimedEvent( userID );
+        Prime31.FlurryAnalytics.setUserID( userID );
     }
 }

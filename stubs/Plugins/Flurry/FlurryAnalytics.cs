@@ -29,5 +29,10 @@ namespace Prime31
 		{
 			Debug.Log("Flurry: end of timed event " + eventName);
 		}
+
+		public static void setUserID(string userID)
+		{
+			Debug.Log("Flurry: user " + userID);
+		}
 	}
 }
