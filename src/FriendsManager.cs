@@ -525,14 +525,9 @@ public class FriendsManager : TSingleton<FriendsManager> {
 				
 				int nRank = 1 ;
 				
-				for( int i = 0; i <  vResult.Count - 1; ++i )
+				for( int i = 0; i <  vResult.Count; ++i )
 				{
-					if( vResult[i]._Rank > vResult[i+1]._Rank )
-					{
-						nRank = vResult[i]._Rank;
-						vResult[i]._Rank = vResult[i+1]._Rank;
-						vResult[i+1]._Rank = nRank;
-					}
+					vResult[i]._Rank = nRank + i;
 				}
 			}
 		}
@@ -609,6 +604,8 @@ public class FriendsManager : TSingleton<FriendsManager> {
 		m_vCachedSortedAllAppFriends.Clear();
 		m_vCachedSortedTournamentFriends.Clear();
 		m_vAppFriends.Clear ();
+		m_vCachedRealFriendRequests.Clear();
+		PlayerPrefsWrapper.SetString( PP_REALFRIENDREQUESTS, Prime31.Json.encode( m_vCachedRealFriendRequests ) );
 	}
 
 	private void EvRemovedFriend (string obj)
