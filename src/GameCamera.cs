@@ -809,12 +809,14 @@ public class GameCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The elapsed time and start speed are left as they are, so the ramp's progress carries over.
+	/// Starts a new ramp from the current speed, with elapsed time reset to zero.
 	/// </summary>
 	private void SetScrollSpeed(float speed, float smoothTime = 1f)
 	{
 		m_fTargetSpeed = speed;
 		m_fSmoothTime = smoothTime;
+		m_fSmoothTimeLerping = 0f;
+		m_fSmoothSpeedAtStart = m_fCurrentSpeed;
 	}
 
 	/// <summary>
