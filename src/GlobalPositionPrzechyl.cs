@@ -15,6 +15,7 @@ public class GlobalPositionPrzechyl : MonoBehaviour {
 	public float MaxPrzechyl =15;
 
 	void Start () {
+		prev_pos = transform.position;
 	}
 
 	// Update is called once per frame
