@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class Glyph2Font : MonoBehaviour {
@@ -41,28 +42,28 @@ public class Glyph2Font : MonoBehaviour {
 				f++;
 				f++;
 				f++;
-				uvTopLeft.x = float.Parse(fields[f]);
+				uvTopLeft.x = float.Parse(fields[f], CultureInfo.InvariantCulture);
 				f++;
 				f++;
-				uvTopLeft.y = float.Parse(fields[f]);
-				f++;
-				f++;
-				f++;
-				f++;
-				f++;
-				uvBottomRight.x = float.Parse(fields[f]);
-				f++;
-				f++;
-				uvBottomRight.y = float.Parse(fields[f]);
+				uvTopLeft.y = float.Parse(fields[f], CultureInfo.InvariantCulture);
 				f++;
 				f++;
 				f++;
 				f++;
 				f++;
-				glyphSize.x = float.Parse(fields[f]);
+				uvBottomRight.x = float.Parse(fields[f], CultureInfo.InvariantCulture);
 				f++;
 				f++;
-				glyphSize.y = float.Parse(fields[f]);
+				uvBottomRight.y = float.Parse(fields[f], CultureInfo.InvariantCulture);
+				f++;
+				f++;
+				f++;
+				f++;
+				f++;
+				glyphSize.x = float.Parse(fields[f], CultureInfo.InvariantCulture);
+				f++;
+				f++;
+				glyphSize.y = float.Parse(fields[f], CultureInfo.InvariantCulture);
 				f++;
 				f++;
 				f++;
