@@ -1885,7 +1885,7 @@ public class DialogSelectStage : TDialog
 	
 	private void EvNewPlaneFromAd(string strLocation, bool bSuccess)
 	{
-		if(strLocation == "AdsForShip")
+		if(strLocation == "AdsForShip" && bSuccess)
 		{
 			_FullScreenAdsNoInternet.SetActive(false);
 			_FullScreenAdsNA.SetActive(false);

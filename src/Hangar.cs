@@ -25,6 +25,8 @@ public class Hangar : TSingleton<Hangar>
 
     // Speed Up Product
     private float m_fProductionSpeedUpValue = 1f;               // From CardHangarSpeedUpPrudction, to velocity up the planes production time
+
+    private bool m_bInitialised;                                // Set once Init has loaded the saved hangar state
     
     //
     // Events
@@ -104,7 +106,7 @@ public class Hangar : TSingleton<Hangar>
             PlayerPrefsWrapper.SetFloatSecure("HangarTimePassed", m_fTimePassed);
             PlayerPrefsWrapper.SetFloatSecure("HangarTotalTimeProd", m_fCurrentTimeProduction);
         }
-        else
+        else if (m_bInitialised)
         {
             m_fLastRecordedTime = Time.realtimeSinceStartup;
             m_fTimePassed += (float)Util.GetPassedTime(Util.LoadTime("HangarExitTime"), DateTime.Now).TotalSeconds;
@@ -131,6 +133,8 @@ public class Hangar : TSingleton<Hangar>
     // Inits the game on intial Start
     private void Init()
     {
+        m_bInitialised = true;
+
         // Init by Upgrades
         if (BillingManager.IAPHangarUpgrade)
         {
@@ -329,7 +333,7 @@ public class Hangar : TSingleton<Hangar>
 
     private void EvNewPlaneFromAd(string strLocation, bool bSuccess)
     {
-        if (strLocation == "AdsForShip")
+        if (strLocation == "AdsForShip" && bSuccess)
         {
             NumPlanesInHangar++; 
 
