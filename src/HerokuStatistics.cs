@@ -289,7 +289,7 @@ public class HerokuStatistics : MonoBehaviour {
 				player_stat_list.Remove("GT");
 			}
 			
-			for (int i = 0, count = Mathf.Min(player_stat_list.Count, friend_stat_list.Count); i != count; i++)
+			for (int i = 0, count = player_stat_list.Count; i != count; i++)
 			{
 				if (friend_stat_list.Contains(player_stat_list[i]))
 					common_stats.Add(player_stat_list[i]);
