@@ -80,6 +80,7 @@ public class Human : MonoBehaviour
     public Renderer replaceInRenderer;
     public string[] _IdleAnimNames;
     private bool m_bHumanVisible = true;
+    private Material m_TextBubbleMaterial;
 
     private void Start()
     {			
@@ -108,6 +109,7 @@ public class Human : MonoBehaviour
         Stage.EventGameOver += new System.Action(this.EvMissionEnd);
         this.TextBubble.renderer.material = new Material(this.TextBubble.renderer.material);
         this.TextBubble.renderer.material.hideFlags = HideFlags.HideAndDontSave;
+        this.m_TextBubbleMaterial = this.TextBubble.renderer.material;
         this.m_fTextBubbleTimer = -UnityEngine.Random.Range(this._TextBubbleDelayMinMax.x, this._TextBubbleDelayMinMax.y) - 1f;
         this.m_fTextBubbleVisibilityTime = UnityEngine.Random.Range(this._TextBubbleVisibilityTimeMinMax.x, this._TextBubbleVisibilityTimeMinMax.y);
         this.m_fTextBubbleAngryTime = UnityEngine.Random.Range(this._TextBubbleAgryTimeMinMax.x, this._TextBubbleAgryTimeMinMax.y);
@@ -130,6 +132,10 @@ public class Human : MonoBehaviour
         Stage.EventStartGame -= new System.Action(this.EvStartGame);
         Stage.EventGameCompleted -= new System.Action(this.EvMissionEnd);
         Stage.EventGameOver -= new System.Action(this.EvMissionEnd);
+        if (this.m_TextBubbleMaterial)
+        {
+            UnityEngine.Object.Destroy(this.m_TextBubbleMaterial);
+        }
     }
 
     private void PulseRing()
@@ -442,7 +448,10 @@ public class Human : MonoBehaviour
         {
             this.m_bHumanVisible = bShow;
             this._Human.gameObject.SetActive(this.m_bHumanVisible);
-            ring.SetActive(m_bHumanVisible);
+            if (ring)
+            {
+                ring.SetActive(m_bHumanVisible);
+            }
         }
     }
 
