@@ -151,8 +151,10 @@ public class IDEtceteraWrapperAndroid
             using( AndroidJavaObject res = currentActivity.Call<AndroidJavaObject>("getResources") )
             using( AndroidJavaObject config = res.Call<AndroidJavaObject>("getConfiguration") )
             {
-                AndroidJavaObject locale = config.Get<AndroidJavaObject>("locale");
-                sLocaleNow = locale.Call<string>("getCountry");
+                using( AndroidJavaObject locale = config.Get<AndroidJavaObject>("locale") )
+                {
+                    sLocaleNow = locale.Call<string>("getCountry");
+                }
             }
         }
         catch (System.Exception e)
@@ -175,9 +177,11 @@ public class IDEtceteraWrapperAndroid
             using( AndroidJavaObject res = currentActivity.Call<AndroidJavaObject>("getResources") )
             using( AndroidJavaObject config = res.Call<AndroidJavaObject>("getConfiguration") )
             {
-                AndroidJavaObject locale = config.Get<AndroidJavaObject>("locale");
-                // Java's Locale.toString gives forms like "en_US", which become "en-US".
-                sLocaleNow = locale.Call<string>("toString").Replace('_','-');
+                using( AndroidJavaObject locale = config.Get<AndroidJavaObject>("locale") )
+                {
+                    // Java's Locale.toString gives forms like "en_US", which become "en-US".
+                    sLocaleNow = locale.Call<string>("toString").Replace('_','-');
+                }
             }
         }
         catch (System.Exception e)
