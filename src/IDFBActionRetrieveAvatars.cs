@@ -134,19 +134,19 @@ public class IDFBActionRetrieveAvatars : IDFBAction
 
             // A download counts only when there is no error, a texture exists and the ID is not
             // empty. Otherwise the cached file is tried.
-            if (string.IsNullOrEmpty(www.error) && www.texture && !string.IsNullOrEmpty(strPlayerID))
+            if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(strPlayerID) && (tex = www.texture))
             {
-                tex = www.texture;
 
                 m_vSocialUsers[m_nCurrentUserIndex].Avatar = tex;
                 string image_storage_path = m_strStoragePath + strPlayerID + ".jpg";
                 try
                 {
-                    // The path is recorded before the write. If writing throws, the exception is
-                    // logged, the loop continues and the texture already assigned stays on the
-                    // user.
-                    m_vSocialUsers[m_nCurrentUserIndex]._AvatarPath = (image_storage_path);
+                    // The folder is created if missing and the path is recorded after the write.
+                    // If writing throws, the exception is logged, the loop continues and the
+                    // texture already assigned stays on the user.
+                    Directory.CreateDirectory(m_strStoragePath);
                     File.WriteAllBytes(image_storage_path, www.bytes);
+                    m_vSocialUsers[m_nCurrentUserIndex]._AvatarPath = (image_storage_path);
                 }
                 catch (Exception e)
                 {
@@ -165,6 +165,7 @@ public class IDFBActionRetrieveAvatars : IDFBAction
                 m_vSocialUsers[m_nCurrentUserIndex].Avatar = tex;
             }
 
+            www.Dispose();
             ++m_nCurrentUserIndex;
         }
 

@@ -49,6 +49,9 @@ namespace UnityEngine
 
 		public bool isDone { get { return true; } }
 
+		// Nothing to release: the request ended in the constructor.
+		public void Dispose() { }
+
 		public string error { get { return m_strError; } }
 
 		public byte[] bytes { get { return m_vBytes; } }
