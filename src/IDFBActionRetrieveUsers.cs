@@ -25,7 +25,7 @@ public class IDFBActionRetrieveUsers : IDFBAction
     /// </summary>
     protected IDFBActionRetrieveAvatars m_ActionRetrieveAvatar = null;
     /// <summary>
-    /// Collects the parsed users. The same instance goes to the child action and to listeners.
+    /// Collects the parsed users. The same instance goes to the child action; listeners get a copy.
     /// </summary>
     protected List<IDSocialUserData> m_vUsers = new List<IDSocialUserData>();
     
@@ -130,7 +130,7 @@ public class IDFBActionRetrieveUsers : IDFBAction
         {
             if (EventSuccess != null)
             {
-                EventSuccess(m_vUsers);
+                EventSuccess(new List<IDSocialUserData>(m_vUsers));
             }
 
             EvCompleted();
@@ -188,7 +188,7 @@ public class IDFBActionRetrieveUsers : IDFBAction
     {
         if (EventSuccess != null)
         {
-            EventSuccess(m_vUsers);
+            EventSuccess(new List<IDSocialUserData>(m_vUsers));
         }
         EvCompleted();
     }
@@ -205,7 +205,7 @@ public class IDFBActionRetrieveUsers : IDFBAction
         // pictures.
         if (EventSuccess != null)
         {
-            EventSuccess(m_vUsers);
+            EventSuccess(new List<IDSocialUserData>(m_vUsers));
         }
         EvCompleted();
     }
@@ -264,8 +264,8 @@ public class IDFBActionRetrieveUsers : IDFBAction
             m_ActionRetrieveAvatar = null;
         }
 
-        // The list is shared with the child and with listeners, so clearing it also empties any
-        // reference they still hold.
+        // The list is shared with the child, so clearing it also empties the child's reference.
+        // Listeners hold their own copies.
         if (m_vUsers != null)
         {
             m_vUsers.Clear();
