@@ -293,12 +293,14 @@ public class IDFacebookBinding : MonoBehaviour
 		{
             if (completionHandler != null)
             {
-				// parameters must hold an "ids" entry that is a comma-separated string. Without
-				// it, the dictionary lookup or Split throws before the callback is reached.
+				// parameters should hold an "ids" entry that is a comma-separated string. Without
+				// it, the request succeeds with an empty result.
 				Dictionary<string, IDSocialUserData> all_users = LoadUsersDictionaryFromFile("FB_Friends.txt");
 				// No trimming is done. "a,b" splits into "a" and "b", but "a, b" yields " b",
 				// which matches no file entry.
-				string[] ids = (parameters["ids"] as string).Split(new char[] {','});
+				object ids_value = null;
+				string ids_text = (parameters != null && parameters.TryGetValue("ids", out ids_value)) ? ids_value as string : null;
+				string[] ids = ids_text != null ? ids_text.Split(new char[] {','}) : new string[0];
 				Dictionary<string, Dictionary<string, string>> result = new Dictionary<string, Dictionary<string, string>>();
 				for(int i=0; i<ids.Length; i++)
 				{
