@@ -557,9 +557,9 @@ public class IDFacebookWrapper : TSingleton<IDFacebookWrapper> {
     }
 
     public void SaveCachedAppFriends( ) {
-        // Runs only when m_vAppFriends holds more than one entry. It then writes
+        // Runs only when m_vAppFriends holds at least one entry. It then writes
         // m_vCachedAppFriends as Prime31 JSON, and any exception is logged instead of thrown.
-        if( m_vAppFriends.Count > 1 ) {
+        if( m_vAppFriends.Count > 0 ) {
             try {
                 PlayerPrefsWrapper.SetString( "CashedFBAppFriends", Prime31.Json.encode( m_vCachedAppFriends ) ); 
             }
@@ -619,6 +619,8 @@ public class IDFacebookWrapper : TSingleton<IDFacebookWrapper> {
         }
         if( EventRetrieveLocalUserAvatarSuccess != null )
             EventRetrieveLocalUserAvatarSuccess( m_LocalPlayer.Avatar );
+
+        m_FBActionRetrieveLocalUserAvatar = null;
     }
 
     private void EvRetrieveLocalUserAvatarFailed( IDFBError.EErrorCode eError, IDFBActionRetrieveAvatars action ) {
@@ -630,6 +632,8 @@ public class IDFacebookWrapper : TSingleton<IDFacebookWrapper> {
         }
         if( EventRetrieveLocalUserAvatarFailed != null )
             EventRetrieveLocalUserAvatarFailed( eError );
+
+        m_FBActionRetrieveLocalUserAvatar = null;
     }
 
     public virtual void RetrieveUserScore( 
