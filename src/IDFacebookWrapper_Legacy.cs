@@ -248,6 +248,7 @@ public class IDFacebookWrapper_Legacy : TSingleton<IDFacebookWrapper_Legacy>
 			List<object> list = dict ["data"] as List<object>;
 			leaderboardTotal = list.Count;
 			leaderboardCount = 0;
+			++leaderboardGeneration;
 			for (int i = 0; i < list.Count; ++i)
 			{
 				Dictionary<string, object> contactFbAppData = list [i] as Dictionary<string, object>;
@@ -277,6 +278,8 @@ public class IDFacebookWrapper_Legacy : TSingleton<IDFacebookWrapper_Legacy>
 				
 			if (EventLeaderboardLoadedSuccess != null)
 				EventLeaderboardLoadedSuccess (m_vFriends);		
+			if (list.Count == 0 && EventAllAvatarsLoaded != null)
+				EventAllAvatarsLoaded (m_vFriends);
 		} else
 		{
 			if (EventLeaderboardLoadedFailed != null)
@@ -286,9 +289,11 @@ public class IDFacebookWrapper_Legacy : TSingleton<IDFacebookWrapper_Legacy>
 
 	protected int leaderboardTotal = 0;
 	protected int leaderboardCount = 0;
+	private int leaderboardGeneration = 0;
 
 	protected IEnumerator LoadAvatar(IDGameCenterWrapper.GCFriend cFbFriend)
 	{
+		int generation = leaderboardGeneration;
 		WWW www = new WWW(cFbFriend._AvatarPath);
 
 		// Wait for download to complete
@@ -304,12 +309,14 @@ public class IDFacebookWrapper_Legacy : TSingleton<IDFacebookWrapper_Legacy>
 			yield return null;
        	}
 
-		cFbFriend._Avatar = www.texture;
+		bool loaded = www.isDone && string.IsNullOrEmpty(www.error);
+		if (loaded)
+			cFbFriend._Avatar = www.texture;
 		
-		if (EventAvatarLoaded != null)
+		if (loaded && EventAvatarLoaded != null)
 			EventAvatarLoaded(cFbFriend);
 
-		if (++leaderboardCount >= leaderboardTotal)
+		if (generation == leaderboardGeneration && ++leaderboardCount >= leaderboardTotal)
 		{
 			if (EventAllAvatarsLoaded != null)
 				EventAllAvatarsLoaded(m_vFriends);
