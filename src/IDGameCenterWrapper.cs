@@ -157,7 +157,7 @@ public class IDGameCenterWrapper : TSingleton<IDGameCenterWrapper>
 						_AvatarPath = pListValues[2] ;
 						_Category = pListValues[3] ;
 						_AvatarId = int.Parse(pListValues[4]) ;
-						_Value = int.Parse(pListValues[5]) ;
+						_Value = long.Parse(pListValues[5]) ;
 						_Rank = int.Parse(pListValues[6]) ;
 					}
 				}
@@ -441,6 +441,8 @@ public class IDGameCenterWrapper : TSingleton<IDGameCenterWrapper>
 		}
 
 		m_LoginCallback = null;
+		m_LoginCallback_string = null;
+		m_strLoginCallback_val = string.Empty;
 
 		m_bIsLoggingIn = false;
 
