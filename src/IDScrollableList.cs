@@ -284,7 +284,7 @@ public class IDScrollableList : TDialogComponent
 		}
 		
 		// Hide scrollbar if visible on touch
-		if (_ScrollbarVisibleOnTouchDown || _ScrollbarVisibleOnMove)
+		if (_Scrollbar != null && (_ScrollbarVisibleOnTouchDown || _ScrollbarVisibleOnMove))
 		{
 			_Scrollbar.SetVisible(false);
 		}
@@ -348,7 +348,7 @@ public class IDScrollableList : TDialogComponent
 			m_vTotalDragDistance = Vector3.zero;
 			m_vCurrentDragDistance = Vector2.zero;
 			
-			if (_ScrollbarVisibleOnTouchDown)
+			if (_Scrollbar != null && _ScrollbarVisibleOnTouchDown)
 			{
 				_Scrollbar.Visible = true;
 			}
@@ -382,7 +382,7 @@ public class IDScrollableList : TDialogComponent
 				SetAutoFocus();
 			}
 			
-			if (_ScrollbarVisibleOnTouchDown)
+			if (_Scrollbar != null && _ScrollbarVisibleOnTouchDown)
 			{
 				_Scrollbar.Visible = false;
 			}
@@ -440,7 +440,7 @@ public class IDScrollableList : TDialogComponent
 	protected virtual void MoveItems(float fDelta)
 	{
 		// Show scrollbar if wanted
-		if (_ScrollbarVisibleOnMove)
+		if (_Scrollbar != null && _ScrollbarVisibleOnMove)
 		{
 			_Scrollbar.Visible = m_fCurrentScroll != m_fDestinationScroll;
 		}
