@@ -271,7 +271,7 @@ public class IDScrollableListHorizontal : IDScrollableList
     }
 
     /// <summary>
-    /// Ignores out-of-range indices. Each later item is shifted by the removed item's width, and
+    /// Ignores out-of-range indices. Each earlier item is shifted by the removed item's width, and
     /// m_fCurrentScroll is raised by the same amount before the range shrinks; the range check then
     /// animates back if needed. The item is not reparented and is only handed to the ItemRemoved
     /// event.
@@ -281,7 +281,7 @@ public class IDScrollableListHorizontal : IDScrollableList
         if (nIndex >= 0 && nIndex < m_vItems.Count)
         {
             float fWidth = m_vItems[nIndex].Size.x;
-            for (int i = nIndex + 1; i < m_vItems.Count; i++)
+            for (int i = 0; i < nIndex; i++)
             {
                 m_vItems[i].MoveItemHorizontal(fWidth);
             }
@@ -320,7 +320,7 @@ public class IDScrollableListHorizontal : IDScrollableList
 
     /// <summary>
     /// Uses the same centring target as SetAnimatedFocusOnItem but applies it at once through
-    /// MoveItems; here the clamp keeps m_fCurrentScroll + fDelta between 0 and m_fMaxScroll.
+    /// MoveItems; here the clamp keeps m_fCurrentScroll + fDelta between -m_fMaxScroll and 0.
     /// </summary>
     public sealed override void SetFocusOnItem(int nIndex)
     {
@@ -328,13 +328,13 @@ public class IDScrollableListHorizontal : IDScrollableList
         {
             float fDelta = -m_vItems[nIndex].LocalPosition.x;
 
-            if (m_fCurrentScroll + fDelta < 0.0f)
+            if (m_fCurrentScroll + fDelta > 0.0f)
             {
                 fDelta = -m_fCurrentScroll;
             }
-            else if (m_fCurrentScroll + fDelta > m_fMaxScroll)
+            else if (m_fCurrentScroll + fDelta < -m_fMaxScroll)
             {
-                fDelta = m_fMaxScroll - m_fCurrentScroll;
+                fDelta = -m_fMaxScroll - m_fCurrentScroll;
             }
 
             MoveItems(fDelta);
