@@ -52,10 +52,12 @@ public class IDScrollableListScrollbar : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Only the move handler is detached here.
+        // The move and item-added handlers are detached here.
         if (m_COScroll != null)
         {
             m_COScroll.EventItemsMoved -= EvItemsMoved;
+            m_COScroll.EventItemAdded -= EvItemAdded;
+            m_COScroll.EventItemsAdded -= EvItemsAdded;
         }
     }
 
