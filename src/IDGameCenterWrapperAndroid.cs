@@ -694,6 +694,7 @@ public class IDGameCenterWrapperAndroid : IDGameCenterWrapper
 	public override void RetrieveUsersScores(string[] strPlayerIdArray, string strLeaderboardId)
 	{
 		Debug.LogError("Android -> RetrieveUsersScores -> Not Implemented!");
+		FireEventRetrieveUsersScoresFailed("Not Implemented");
 	}
 
 	public override void RevealAchievement(string strAchievementID)

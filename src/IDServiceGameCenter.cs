@@ -256,6 +256,7 @@ public class IDServiceGameCenter : TSingleton<IDServiceGameCenter> {
 			IDGameCenterWrapper.EventPlatformRetrievedNewFriends				-= EvRetrievedNewFriendsFromGC;
 			
 			IDGameCenterWrapper.EventPlatformRetrieveScoresForPlayerIdLoaded	-= EvRetrieveFriendsScoresSuccessToInit;
+			IDGameCenterWrapper.EventPlatformRetrieveUsersScoresFailed			-= EvRetrieveFriendsScoresFailedToInit;
 			IDGameCenterWrapper.EventPlatformRetrieveFriendsSuccess 			-= EvRetrieveFindFriendsFromGCToInitSuccess;
 			IDGameCenterWrapper.EventPlatformRetrieveFriendsFailed				-= EvRetrieveFindFriendsFromGCToInitFailed;
 		}
@@ -1498,7 +1499,9 @@ public class IDServiceGameCenter : TSingleton<IDServiceGameCenter> {
 		if (vFriends.Count > 0) {
 			
 			IDGameCenterWrapper.EventPlatformRetrieveScoresForPlayerIdLoaded		-= EvRetrieveFriendsScoresSuccessToInit;
+			IDGameCenterWrapper.EventPlatformRetrieveUsersScoresFailed				-= EvRetrieveFriendsScoresFailedToInit;
 			IDGameCenterWrapper.EventPlatformRetrieveScoresForPlayerIdLoaded		+= EvRetrieveFriendsScoresSuccessToInit;
+			IDGameCenterWrapper.EventPlatformRetrieveUsersScoresFailed				+= EvRetrieveFriendsScoresFailedToInit;
 			
 			TSingleton<IDGameCenterWrapper>.singleton.RetrieveUsersScores(new List<string>(vFriends.Keys).ToArray(), "GlobalHS");
 			
@@ -1518,7 +1521,7 @@ public class IDServiceGameCenter : TSingleton<IDServiceGameCenter> {
 	
 	/// <summary>
 	/// Sends each friend's platform score, cast to int, to the server, and starts the platform
-	/// search only after that reply arrives.
+	/// search only after that reply arrives. With no scores, the search starts at once.
 	/// </summary>
 	protected void EvRetrieveFriendsScoresSuccessToInit(List<IDGameCenterWrapper.GCFriend> vScores) {
 		
@@ -1537,6 +1540,8 @@ public class IDServiceGameCenter : TSingleton<IDServiceGameCenter> {
 			HerokuStatistics.IDID_EmergencyScoreSubmit(vPlayersID, vPlayersScores, (bool success) => {
 				FindFriendsInGC();
 			});
+		} else {
+			FindFriendsInGC();
 		}
 	}
 	
