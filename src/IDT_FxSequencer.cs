@@ -168,6 +168,8 @@ public class IDT_FxSequencer : MonoBehaviour
             _AnimationCrossFadeTime = source._AnimationCrossFadeTime;
             _ActivationType = source._ActivationType;
             _Loops = source._Loops;
+            _Rotation = source._Rotation;
+            _Script = source._Script;
         }
     }
 
@@ -200,13 +202,16 @@ public class IDT_FxSequencer : MonoBehaviour
     /// performed.
     /// </summary>
     private bool m_ResetSequence;
+    /// <summary>
+    /// True while ExecuteAction performs the current action.
+    /// </summary>
+    private bool m_ExecutingAction;
 
     public void ResetSequence()
     {
-        // An enabled component or a pending Invoke counts as a running sequence: pending calls are
-        // dropped and the restart is left to the flag, which ExecuteAction reads once it finishes
-        // the current action.
-        if (enabled || IsInvoking())
+        // A call made while ExecuteAction performs an action drops pending calls and leaves the
+        // restart to the flag, which ExecuteAction reads once it finishes the current action.
+        if (m_ExecutingAction)
         {
             CancelInvoke();
             m_ResetSequence = true;
@@ -214,9 +219,10 @@ public class IDT_FxSequencer : MonoBehaviour
         else
         {
             // cold start
+            CancelInvoke();
             m_nActionIndex = 0;
-            // When the component is disabled and nothing is pending, as after the last action, the
-            // sequence starts directly from the first action and its delay.
+            // Otherwise any pending call is dropped and the sequence starts directly from the
+            // first action and its delay.
             Invoke("ExecuteAction", _Actions[0]._Time);
         }
     }
@@ -230,9 +236,9 @@ public class IDT_FxSequencer : MonoBehaviour
             return;
         }
 
-        // Marks the sequence as running, which ResetSequence relies on to choose between setting
-        // the flag and a cold start.
+        // Marks the sequence as running.
         enabled = true;
+        m_ExecutingAction = true;
 
         switch (_Actions[m_nActionIndex]._ActionType)
         {
@@ -341,6 +347,7 @@ public class IDT_FxSequencer : MonoBehaviour
                     !_Actions[m_nActionIndex]._Script.enabled;
                 break;
         }
+        m_ExecutingAction = false;
 
         // A reset requested while this action ran restarts from index 0 before any loop or index
         // bookkeeping, so the current action's repeat count is not used up.
