@@ -26,6 +26,7 @@ public class IDT_QuadSpriteAnimations : ZALNORIA_SpriteAnimations
 	protected override void Start()
 	{
 		base.Start();
+		GenerateQuad();
 	}
 
 	void OnDestroy()
