@@ -67,6 +67,7 @@ public class IDT_RNSRider : MonoBehaviour
 			case IDT_Enums.ERNSRiderState.STOPPED:
 				m_fCurrentRelativePosition = 0;
 				m_EState = IDT_Enums.ERNSRiderState.PLAYING;
+				enabled = true;
 				break;
 
 			case IDT_Enums.ERNSRiderState.PAUSED:
