@@ -148,6 +148,9 @@ public class IDT_Recorder : MonoBehaviour
 
 	private string GetObjectPath(Transform obj)
 	{
+		if (obj == transform)
+			return "";
+
 		string _path = obj.name;
 		
 		Transform parent = obj.parent;
