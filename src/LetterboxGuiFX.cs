@@ -108,7 +108,7 @@ public class LetterboxGuiFX : MonoBehaviour
 	{
 		if( Mathf.Abs( m_fFadeSpeed ) > float.Epsilon )
 		{
-			m_fTimer += m_fFadeSpeed * Time.deltaTime / Time.timeScale;
+			m_fTimer += ( Time.timeScale > 0.0f ) ? m_fFadeSpeed * Time.deltaTime / Time.timeScale : 0.0f;
 			if( m_fFadeSpeed > 0.0f )
 			{
 				if( m_fTimer >= 1.0f )
