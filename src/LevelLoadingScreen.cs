@@ -83,7 +83,8 @@ public class LevelLoadingScreen : TSingleton<LevelLoadingScreen>
 		_BgrFade._EvEndShowing -= EvDialogItemsEndHiding;
 		Deactivate();
 		
-		_LoadingMenuIcon.Reset();
+		if (_LoadingMenuIcon != null)
+			_LoadingMenuIcon.Reset();
 		
 		if (GameSettings.SelectedStage != 0)
 		{	
