@@ -52,6 +52,7 @@ public class LocalizationManager: TSingleton<LocalizationManager>
             for (int i = 0; i < _LocalizedTextures.Length; ++i)
             {
                 _LocalizedTextures[i] = new LocalizedTexture();
+                _LocalizedTextures[i].Texture = vRow[i];
             }
         }
         public TextureRow()
