@@ -29,7 +29,14 @@ public class LocalizationTextMesh : MonoBehaviour
 		set
 		{
 			_TextMesh.text = value;
-			UpdateCharacterSize();
+			if(gameObject.activeInHierarchy)
+			{
+				UpdateCharacterSize();
+			}
+			else
+			{
+				m_bUpdateScale = true;
+			}
 		}
 	}
 
@@ -175,7 +182,7 @@ public class LocalizationTextMesh : MonoBehaviour
 
 		if(_TextMesh.text.Length > 0)
 		{
-			if(gameObject.activeSelf)
+			if(gameObject.activeInHierarchy)
 			{
 				UpdateCharacterSize();
 			}
