@@ -16,6 +16,8 @@ public class LocalizationTexture : MonoBehaviour
 	void OnDestroy()
 	{
 		LocalizationManager.EventNewLanguageLoaded -= EvNewLanguageLoaded;
+		if (m_COMaterial != null)
+			Destroy(m_COMaterial);
 	}
 	
 	void Start()
