@@ -578,6 +578,10 @@ public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
             {
                 m_COAudioSource.clip = coClip;
                 FadeIn();
+                if (!m_COAudioSource.isPlaying)
+                {
+                    m_COAudioSource.Play();
+                }
             }
         }
 
