@@ -76,7 +76,7 @@ public class MiniBossDeathSequence : MonoBehaviour
 			m_EStage = WreckStage.AnimationBeforeLighthouse;
 			_EngineSoundFade.Fade(0,1.75f,8);
 		}
-		else if(m_CoTransform.position.z > _LighthouseFallMaxZ)
+		else
 		{
 			_WreckAnimation.Play("MiniBoss_Stage_1");
 			m_EStage = WreckStage.AnimationAfterLighthouse;
