@@ -21,7 +21,7 @@ public class MiniBossWreckAutoPath : MonoBehaviour
 	{
 		m_CoTransform = transform;
 
-		m_vGlobalVelocity = m_CoTransform.TransformDirection(m_CoTransform.forward*_StartVelocity);
+		m_vGlobalVelocity = m_CoTransform.forward*_StartVelocity;
 		
 		m_StartRotation = m_CoTransform.rotation;
 	}
