@@ -19,6 +19,7 @@ public class MusicManager : TSingleton<MusicManager>
 
     private MusicSlot[] m_tMusicSlots;
     private int m_nCurrentMusicSlot = 0;
+    private Coroutine m_coBossMusic = null;
 
     /* Methods ************************************************************************ */
     #region SHARED
@@ -239,7 +240,8 @@ public class MusicManager : TSingleton<MusicManager>
         if (m_nNumBossesOnStage == 1)
         {
             FadeOut();
-            StartCoroutine(DelayPlayBossMusic(delay));
+            if (m_coBossMusic != null) StopCoroutine(m_coBossMusic);
+            m_coBossMusic = StartCoroutine(DelayPlayBossMusic(delay));
         }
     }
 
@@ -297,7 +299,8 @@ public class MusicManager : TSingleton<MusicManager>
             if (m_nNumBossesOnStage == 1)
             {
                 FadeOut();
-                StartCoroutine(DelayPlayBossMusic(_DelayToPlayBossSong));
+                if (m_coBossMusic != null) StopCoroutine(m_coBossMusic);
+                m_coBossMusic = StartCoroutine(DelayPlayBossMusic(_DelayToPlayBossSong));
             }
         }
     }
@@ -350,6 +353,7 @@ public class MusicManager : TSingleton<MusicManager>
     private void EvQuitStage()
     {
         FadeOut(0.5f);
+        m_nNumBossesOnStage = 0;
     }
 
 
@@ -695,6 +699,7 @@ public class MusicManager : TSingleton<MusicManager>
         {
             if (m_eState == EState.STOP || m_eState == EState.PAUSE || m_eState == EState.FADE_OUT)
             {
+                Stop();
                 m_COAudioSource.clip = coClip;
                 FadeIn();
             }
