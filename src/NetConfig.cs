@@ -89,8 +89,11 @@ public class NetConfig : TSingleton<NetConfig> {
         }
 
         if(JSON == null) {
+            config_requested = false;
             return;
         }
+
+        GlobalPush = Wrecks = News = Statistics = Scores = Counters = Tournaments = IDLeaderboards = false;
 
         for(int i = 0; i != JSON.Count; i++) {
             string name = JSON[i].ToString();
