@@ -153,7 +153,7 @@ public class ObjectFadeInOut : ObjectInOut {
 
 	public override void SetVisible(bool bVisible) {
 		if(bVisible) {
-			SetBlend(_Animation.Evaluate(1.0f));
+			SetBlend(1.0f);
 			m_eState        = EState.ACTIVE_GLOW;
 			gameObject.SetActive(true);
 			m_fTimer        = _FadeInOutTime;
@@ -314,7 +314,8 @@ public class ObjectFadeInOut : ObjectInOut {
 			}
 			else
 			if(m_COTextMesh != null) {
-				m_COTextMesh.SetColorKeepAlpha(m_vColor);
+				m_vColor	= vColor;
+				m_COTextMesh.color	= m_vColor;
 			}
 			else
 			if(m_COSpriteRenderer != null) {
@@ -399,7 +400,7 @@ public class ObjectFadeInOut : ObjectInOut {
 			renderers.Remove(sprites[i].GetComponent<Renderer>());
 		}
 		for(var i = renderers.Count-1; i >= 0; --i) {
-			if(renderers[i].sharedMaterial == null || (!renderers[i].sharedMaterial.HasProperty(_ColorID) && renderers[i].sharedMaterial.HasProperty("_Color") && renderers[i].sharedMaterial.HasProperty("_TintColor"))) {
+			if(renderers[i].sharedMaterial == null || (!renderers[i].sharedMaterial.HasProperty(_ColorID) && !renderers[i].sharedMaterial.HasProperty("_Color") && !renderers[i].sharedMaterial.HasProperty("_TintColor"))) {
 				print("material " + renderers[i].name + " nie ma materialu z colorem o ID " + _ColorID);
 				renderers.RemoveAt(i);
 			}
@@ -416,7 +417,7 @@ public class ObjectFadeInOut : ObjectInOut {
 		}
 		m_vColorData = clist.ToArray();
 		
-		SetBlend(Alpha);
+		SetBlend(CurrentTime);
     }
 
 	public void RemoveGameObject(GameObject go) {
@@ -433,7 +434,7 @@ public class ObjectFadeInOut : ObjectInOut {
 			renderers.Remove(sprites[i].GetComponent<Renderer>());
 		}
 		for(var i = renderers.Count-1; i >= 0; --i) {
-			if(renderers[i].sharedMaterial == null || (!renderers[i].sharedMaterial.HasProperty(_ColorID) && renderers[i].sharedMaterial.HasProperty("_Color") && renderers[i].sharedMaterial.HasProperty("_TintColor"))) {
+			if(renderers[i].sharedMaterial == null || (!renderers[i].sharedMaterial.HasProperty(_ColorID) && !renderers[i].sharedMaterial.HasProperty("_Color") && !renderers[i].sharedMaterial.HasProperty("_TintColor"))) {
 				print("material " + renderers[i].name + " nie ma materialu z colorem o ID " + _ColorID);
 				renderers.RemoveAt(i);
 			}
