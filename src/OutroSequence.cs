@@ -56,6 +56,7 @@ public class OutroSequence : MonoBehaviour
             _SkipProgressRing.SetProgress(m_fSkipPhase);
             if (m_fSkipPhase >= 1)
             {
+                m_bSkipPressed = false;
                 _SkipButton.gameObject.SetActive(false);
                                 
                 SetState(eOutroSequenceState.FadeOutStart);
