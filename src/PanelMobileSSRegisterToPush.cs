@@ -40,7 +40,7 @@ public class PanelMobileSSRegisterToPush : TDialog {
 		HideDialogNow();
 	}
 	public IEnumerator DelayedShowDialog(float fDelay) {
-		yield return new WaitForSeconds(_DelayToShowPanel);
+		yield return new WaitForSeconds(fDelay);
 
 		GameInput.IsActive	= true;
 		ShowDialog();
