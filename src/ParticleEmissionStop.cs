@@ -5,6 +5,7 @@ public class ParticleEmissionStop : MonoBehaviour
 	public bool	_FixUpOrientation;
 
 	private Vector3 m_vLastPos;
+	private bool m_bHasLastPos;
 	private Transform m_CoTransform;
 
 	void Start()
@@ -14,13 +15,14 @@ public class ParticleEmissionStop : MonoBehaviour
 
 	void LateUpdate()
 	{
-		if( m_CoTransform.position == m_vLastPos )
+		if( m_bHasLastPos && m_CoTransform.position == m_vLastPos )
 		{
 			particleSystem.enableEmission = false;
 			enabled = false;
 		}
 
 		m_vLastPos = m_CoTransform.position;
+		m_bHasLastPos = true;
 
 		if( _FixUpOrientation )
 		{
