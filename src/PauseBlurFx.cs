@@ -39,6 +39,7 @@ public class PauseBlurFx : MonoBehaviour
 
     void Awake()
     {
+        DialogGamePanel.EventPauseFadeVisible += EvPauseFadeVisible;
     }
 
     void OnDisable()
@@ -50,6 +51,14 @@ public class PauseBlurFx : MonoBehaviour
         if (m_Material)
         {
             DestroyImmediate(m_Material);
+        }
+        if (m_rtBlured)
+        {
+            DestroyImmediate(m_rtBlured);
+        }
+        if (m_BlurMaterial)
+        {
+            DestroyImmediate(m_BlurMaterial);
         }
     }
 
@@ -75,8 +84,12 @@ public class PauseBlurFx : MonoBehaviour
         int width = src.width / 2;
         int height = src.height / 2;
 
-        if (!m_rtBlured)
+        if (!m_rtBlured || m_rtBlured.width != width || m_rtBlured.height != height)
         {
+            if (m_rtBlured)
+            {
+                DestroyImmediate(m_rtBlured);
+            }
             m_rtBlured = new RenderTexture(width, height, 0, RenderTextureFormat.Default);
             m_rtBlured.Create();
             m_rtBlured.hideFlags = HideFlags.HideAndDontSave;
