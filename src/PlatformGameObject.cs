@@ -8,6 +8,7 @@ public class PlatformGameObject : MonoBehaviour
 
 	void Awake()
 	{
+#if !UNITY_ANDROID
 		if(_iOS!=null)
 		{
 			_iOS.SetActive(false);
@@ -20,6 +21,7 @@ public class PlatformGameObject : MonoBehaviour
 		{
 			_Standalone.SetActive(true);
 		}
+#else
 		if(_iOS!=null)
 		{
 			_iOS.SetActive(false);
@@ -32,5 +34,6 @@ public class PlatformGameObject : MonoBehaviour
 		{
 			_Standalone.SetActive(false);
 		}
+#endif
 	}
 }
