@@ -1240,7 +1240,7 @@ public class Player : MonoBehaviour {
 	
 	public int GetSingleShotFireRate()
 	{
-		return weapons_dictionary[eWeaponType.DoubleShot].FireRateUpgradeLevel + 1;
+		return weapons_dictionary[eWeaponType.SingleShot].FireRateUpgradeLevel + 1;
 	}
 	
 	public int GetMissilesFireRate()
