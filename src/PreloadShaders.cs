@@ -48,6 +48,14 @@ public class PreloadShaders : MonoBehaviour
 
             RenderTexture.active = null;
             RenderTexture.ReleaseTemporary(rtTmp);
+
+            for (int i = 0; i < m_ShaderCacheMaterials.Length; ++i)
+            {
+                if (m_ShaderCacheMaterials[i] != null)
+                {
+                    Destroy(m_ShaderCacheMaterials[i]);
+                }
+            }
        }
 
         m_bCached = true;
