@@ -135,10 +135,10 @@ public class RadioAvatarManager : MonoBehaviour
 		{
 		case EAvatarState.ShowDelay:
 			
-			m_CurrentAvatar._ShowDelay -= Time.deltaTime * m_fTimeFactor;
+			m_fStateTimer -= Time.deltaTime * m_fTimeFactor;
 			_FaceRenderer.enabled = false;
 			
-			if(m_CurrentAvatar._ShowDelay <= 0f)
+			if(m_fStateTimer <= 0f)
 			{
 				m_fStateTimer = _AnimationPivot["RadioAvatarShow_" + m_CurrentAvatar._Person.ToString()].length;
 
@@ -341,7 +341,11 @@ public class RadioAvatarManager : MonoBehaviour
 			_AnimationPivot.Play("RadioAvatarShow_" + m_CurrentAvatar._Person.ToString());
 			m_EState = EAvatarState.Show;
 		}
-		else m_EState = EAvatarState.ShowDelay;
+		else
+		{
+			m_fStateTimer = m_CurrentAvatar._ShowDelay;
+			m_EState = EAvatarState.ShowDelay;
+		}
 		
 		if(m_CurrentAvatar._BlockStartButton)
 			((GenericButton)TSingleton<DialogManager>.singleton.GetDialog("DialogEquipShip")._Components[1]).gameObject.SetActive(false);
