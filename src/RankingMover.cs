@@ -248,7 +248,7 @@ public class RankingMover : TDialogComponent {
 			m_vDeltaMove.y = m_vDeltaMove.z = 0.0f;
 			if(!m_bDragging)
 			{
-				m_bDragging = Mathf.Abs(m_vDeltaMove.x / Screen.width) > _MinPercentToStartDrag;
+				m_bDragging = Mathf.Abs((cInputData.vPos.x - m_vPrevPosition.x) / Screen.width) > _MinPercentToStartDrag;
 				if(m_bDragging)
 				{
 					m_vPrevPosition = cInputData.vPos;
