@@ -189,6 +189,7 @@ public class ScoreCounter : MonoBehaviour {
 	public void FastForward(float fSpeed) {
 		m_fTime /= fSpeed;
 		_Delay = 0;
+		m_fDelay = 0;
 	}
 
 	private void EvAnimationCompleted()
