@@ -80,12 +80,18 @@ public class SfxStage : MonoBehaviour
 
 	public void Stop()
 	{
-		m_CoAudio.Stop();
+		if( m_CoAudio )
+		{
+			m_CoAudio.Stop();
+		}
 	}
 
 	public void SetVolume( float volume )
 	{
-		m_CoAudio.volume = volume * m_fVolume;
+		if( m_CoAudio )
+		{
+			m_CoAudio.volume = volume * m_fVolume;
+		}
 	}
 
 	void EvSfxMaxVolumeChanged( float fMaxVolume )
