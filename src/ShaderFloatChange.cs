@@ -24,6 +24,14 @@ public class ShaderFloatChange : MonoBehaviour
 		m_MaterialCopy.SetFloat( _PropertyName, _Value );
 	}
 
+	void OnDestroy()
+	{
+		if( m_MaterialCopy != null )
+		{
+			Destroy( m_MaterialCopy );
+		}
+	}
+
 	[ContextMenu( "GetRenderersInChildren" )]
 	void GetRenderers()
 	{
