@@ -110,13 +110,22 @@ public class ShadowProjector : MonoBehaviour
 		m_ShadowReceiverMaterial = null;
 		CustomDestroy(m_ShadowClearMaterial);
 		m_ShadowClearMaterial = null;
+		ClearObjects(ref m_ShadowCasters);
+		ClearObjects(ref m_ShadowReceivers);
 	}
 
 	private void CustomDestroy(UnityEngine.Object obj)
 	{
 		if (obj != null)
 		{
-			UnityEngine.Object.Destroy(obj);
+			if (Application.isPlaying)
+			{
+				UnityEngine.Object.Destroy(obj);
+			}
+			else
+			{
+				UnityEngine.Object.DestroyImmediate(obj);
+			}
 		}
 	}
 
@@ -241,7 +250,7 @@ public class ShadowProjector : MonoBehaviour
 		if (CoCamera.orthographic)
 		{
 			float num = CoCamera.orthographicSize * 0.5f;
-			matrix4x = Matrix4x4.Ortho(0f - num * CoCamera.fieldOfView, num * CoCamera.fieldOfView, 0f - num, num, CoCamera.nearClipPlane, CoCamera.farClipPlane);
+			matrix4x = Matrix4x4.Ortho(0f - num * CoCamera.aspect, num * CoCamera.aspect, 0f - num, num, CoCamera.nearClipPlane, CoCamera.farClipPlane);
 		}
 		else
 		{
@@ -271,6 +280,7 @@ public class ShadowProjector : MonoBehaviour
 	{
 		if (!m_RenderTexture || m_RenderTexture.width != ShadowResolution)
 		{
+			CustomDestroy(m_RenderTexture);
 			m_RenderTexture = new RenderTexture(ShadowResolution, ShadowResolution, 16, RenderTextureFormat.Default);
 			m_RenderTexture.useMipMap = false;
 			m_RenderTexture.Create();
@@ -279,6 +289,7 @@ public class ShadowProjector : MonoBehaviour
 		}
 		if (!m_ShadowTexture || m_ShadowTexture.width != ShadowResolution)
 		{
+			CustomDestroy(m_ShadowTexture);
 			m_ShadowTexture = new RenderTexture(ShadowResolution, ShadowResolution, 0, RenderTextureFormat.Default);
 			m_ShadowTexture.useMipMap = false;
 			m_ShadowTexture.hideFlags = HideFlags.HideAndDontSave;
@@ -355,6 +366,7 @@ public class ShadowProjector : MonoBehaviour
 		foreach (ShadowObject shadowObject in objects)
 		{
 			UnityEngine.Object.DestroyImmediate(shadowObject._Material);
+			CustomDestroy(shadowObject._Material2);
 		}
 		objects.Clear();
 	}
