@@ -201,7 +201,11 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 		m_nNumActvieSlots = nCollectedNum;
 
 		if(m_ShieldEnabled)
+		{
 			Destroy(m_ShieldEnabled.gameObject);
+			if(m_COMaterialEnergyLeft)
+				Destroy(m_COMaterialEnergyLeft);
+		}
 
 		int nSelectedShieldModelIndx = nStartIndex;
 		if(nUpgradeLvl % TSingleton<GlobalGameData>.singleton._MaxUpgradeVal == 0 && nUpgradeLvl >= TSingleton<GlobalGameData>.singleton._MaxUpgradeVal)
