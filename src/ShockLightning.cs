@@ -26,6 +26,7 @@ public class ShockLightning : MonoBehaviour
 
 	public void Init( Transform startPos, Transform endPos )
 	{
+		CancelInvoke( "TurnOff" );
 		m_Anchors = new Transform[] {
 			startPos,
 			endPos
