@@ -10,6 +10,7 @@ public class ShurikenSim : MonoBehaviour
 	int m_nSimCounter;
 	bool m_ShowControls;
 	bool m_PauseNextFrame;
+	int m_PauseRequestFrame;
 	bool m_InitialPause;
 
 	void Awake()
@@ -38,7 +39,7 @@ public class ShurikenSim : MonoBehaviour
 	{
 		if( m_ShowControls )
 		{
-			if( m_PauseNextFrame )
+			if( m_PauseNextFrame && Time.frameCount > m_PauseRequestFrame )
 			{
 				m_ParticleSystem.Pause();
 				m_PauseNextFrame = false;
@@ -66,6 +67,7 @@ public class ShurikenSim : MonoBehaviour
 			if( GUILayout.Button( ">>", GUILayout.Height( 32 ), GUILayout.Width( 48 ) ) )
 			{
 				m_PauseNextFrame = true;
+				m_PauseRequestFrame = Time.frameCount;
 				m_ParticleSystem.Play();
 			}
 
