@@ -59,7 +59,7 @@ public class SliderHorizontal : TSlider
 		
 		if (_ValueBar)
 		{	
-			_ValueBar.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			_ValueBar.localScale = new Vector3(Mathf.Clamp01(m_fValue), 1.0f, 1.0f);
 		}
 
 		IsSelected = false;
