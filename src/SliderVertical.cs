@@ -56,7 +56,7 @@ public class SliderVertical : TSlider
 		m_COTransform.localPosition = new Vector3(0.0f, m_vInitPos.y + m_fValue * _MaxDeltaY, 0.0f);
 
         if (_ValueBar)
-            _ValueBar.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            _ValueBar.localScale = new Vector3(1.0f, Mathf.Clamp01(m_fValue), 1.0f);
 
         IsSelected = false;
     }
