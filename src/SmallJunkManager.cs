@@ -39,7 +39,7 @@ public class SmallJunkManager : MonoBehaviour
 
 				if( distance < _CollectRange )
 				{
-					m_JunkPositions.RemoveAt( i );
+					m_JunkPositions.RemoveAt( i-- );
 				}
 			}
 		}
