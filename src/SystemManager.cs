@@ -189,7 +189,7 @@ public class SystemManager : MonoBehaviour
 		}
 		float version = 0.0f;
 		float tmp_version = 0.0f;
-		if (float.TryParse (tstr, out tmp_version)) 
+		if (float.TryParse (tstr, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tmp_version)) 
 		{
 			version = tmp_version;
 		}
