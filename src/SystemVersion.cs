@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Prime31;
 
 
@@ -136,13 +137,13 @@ public class SystemVersion : TSingleton<SystemVersion>
 			return;
 		}
 		
-		if (!results.ContainsKey("version_game") || (float.TryParse(results["version_game"] as string, out m_fDownloadedGameVersion) == false))
+		if (!results.ContainsKey("version_game") || (float.TryParse(results["version_game"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out m_fDownloadedGameVersion) == false))
 		{
 			RetrieveGameVersionFailed("RetrieveGameVersionSuccess FAILED -> Problem With Key = version_game !");
 			return;
 		}
 		
-		if (!results.ContainsKey("version_news") || (float.TryParse(results["version_news"] as string, out m_fDownloadedNewsVersion) == false))
+		if (!results.ContainsKey("version_news") || (float.TryParse(results["version_news"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out m_fDownloadedNewsVersion) == false))
 		{
 			RetrieveGameVersionFailed("RetrieveNewsVersionSuccess FAILED -> Problem With Key = version_news !");
 			return;
