@@ -36,7 +36,7 @@ public class TButton : TDialogComponent
         get { return m_bEnabled; }
         set
         {
-            if (m_bEnabled != value && Visible)
+            if (m_bEnabled != value)
             {
                 m_bEnabled = value;
 
