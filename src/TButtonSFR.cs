@@ -324,7 +324,7 @@ public class TButtonSFR : TDialogComponent
 
     public virtual void EnableFxOnTouchDown(bool bEnabled, bool bClear = false)
     {
-        if (_FxOnTouchDown != null && Enabled)
+        if (_FxOnTouchDown != null && (Enabled || !bEnabled))
         {
             for (int i = 0; i < _FxOnTouchDown.Length; i++)
             {
