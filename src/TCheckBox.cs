@@ -74,6 +74,7 @@ public class TCheckBox : TDialogComponent
 
                 if (_ReactionType == TDialogComponent.EReactionType.OnTouchDown && performAction != null)
                 {
+                    Selected = !m_bSelected;
                     performAction(this, nID, coCamera);
 
                     if (_SfxOnPerformAction)
@@ -125,6 +126,7 @@ public class TCheckBox : TDialogComponent
 		{
             if (_ReactionType == TDialogComponent.EReactionType.OnClick && performAction != null)
             {
+                Selected = !m_bSelected;
                 performAction(this, nID, coCamera);
                 if (_SfxOnPerformAction)
                     PlayAudio(_SfxOnPerformAction);
