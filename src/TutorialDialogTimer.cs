@@ -46,6 +46,7 @@ public class TutorialDialogTimer : MonoBehaviour
              if( m_fSeconds <= 0 )
              {
                 m_fSeconds = 0;
+                GameInput.EventGamePadButtonPressed -= EventGamePadButtonPressed;
  				_Info1.SetActive( false );
  				_Info2.SetActive( false );
  				_Info3.SetActive( true );
@@ -105,6 +106,7 @@ public class TutorialDialogTimer : MonoBehaviour
     void EvBtnSpeedUpPressed() 
     {
         m_fSeconds = 0;
+        GameInput.EventGamePadButtonPressed -= EventGamePadButtonPressed;
         
         _Info1.SetActive( false );
  		_Info2.SetActive( false );
