@@ -116,6 +116,7 @@ public class Wave : MonoBehaviour
         wave_spawned = false;
         enemies_destroyed = 0;
         m_nNumEnemiesDestroyedByEnergyShield = 0;
+        wave_no_perfect = false;
         if (Trajectory != null)
         {
             trajektoria = new Trajektoria(Trajectory.text, transform.position, m_vTrajectoryScale);
