@@ -121,7 +121,8 @@ public class WeaponPlayer : Weapon {
 		else
 		{	
 			m_nCurrentWeaponUpgradeIdx = -1;
-			m_nCurrentWeaponUpgradeIdx = 0;
+			m_nCurrentWeaponLevelIdx = 0;
+			m_nBaseWeaponLevelIdx = 0;
 			m_nNextWeaponLevelIdx = 0;
 		}
 	}
