@@ -119,6 +119,6 @@ public class Weapon_HostileLaser : WeaponHostile {
     {
         EnableLaser(false);
 
-        base.EvGameOver();
+        base.EvGameCompleted();
     }
 }
