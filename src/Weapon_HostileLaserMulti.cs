@@ -122,6 +122,6 @@ public class Weapon_HostileLaserMulti : WeaponHostile {
     {
         EnableLaser(false);
 
-        base.EvGameOver();
+        base.EvGameCompleted();
     }
 }
