@@ -160,6 +160,7 @@ public class Weapon_Laser : WeaponPlayer
 		CurrentWeaponLevel._Damage = Mathf.Lerp(clCurrWeaponLevel._Damage, clNextWeaponLevel._Damage, t);
 
 		CurrentWeaponLevel._MaxEnergy = Mathf.Lerp(clCurrWeaponLevel._MaxEnergy, clNextWeaponLevel._MaxEnergy, t);
+		_MaxEnergy = CurrentWeaponLevel._MaxEnergy;
 
 		InstantiateLaser();
 	}
