@@ -95,9 +95,9 @@ public class Wrecked : MonoBehaviour
 				
 				angles += angularVelocity * dt;
 				angularVelocity += angularAcceleration * dt;
-				angularVelocity.x = Mathf.Clamp(angularVelocity.x, -targetAngularVelocity.x, targetAngularVelocity.x);
-				angularVelocity.y = Mathf.Clamp(angularVelocity.y, -targetAngularVelocity.y, targetAngularVelocity.y);
-				angularVelocity.z = Mathf.Clamp(angularVelocity.z, -targetAngularVelocity.z, targetAngularVelocity.z);
+				angularVelocity.x = Mathf.Clamp(angularVelocity.x, -Mathf.Abs(targetAngularVelocity.x), Mathf.Abs(targetAngularVelocity.x));
+				angularVelocity.y = Mathf.Clamp(angularVelocity.y, -Mathf.Abs(targetAngularVelocity.y), Mathf.Abs(targetAngularVelocity.y));
+				angularVelocity.z = Mathf.Clamp(angularVelocity.z, -Mathf.Abs(targetAngularVelocity.z), Mathf.Abs(targetAngularVelocity.z));
 				
 				m_Transform.rotation = m_qRotation * Quaternion.Euler(angles);
 				
