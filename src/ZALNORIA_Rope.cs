@@ -191,8 +191,8 @@ public class ZALNORIA_Rope : MonoBehaviour {
 		rot = new Quaternion();
 		rot.SetFromToRotation(Vector3.up,slope);
 		
-		// Each ring is a circle in the X–Z plane around position, its radius the curve value times
-		// Grubosc.
+		// Each ring is a circle perpendicular to the slope around position, its radius the curve
+		// value times Grubosc.
 		for (int i=0; i!=Resolution+1;i++)
 		{
 			float i_float = i;
@@ -200,7 +200,7 @@ public class ZALNORIA_Rope : MonoBehaviour {
 			vtx.x = Mathf.Cos(i_float*Mathf.PI*2)*radius*Grubosc;
 			vtx.y = 0;
 			vtx.z = Mathf.Sin(i_float*Mathf.PI*2)*radius*Grubosc;
-			vtx += position;
+			vtx = rot*vtx + position;
 			
 			vertices[vertices_no] = vtx;
 			
