@@ -82,10 +82,10 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour {
             {
                 ++_CurrentFrameIndex;
 
-                if (_CurrentFrameIndex >= _Clips[_ClipIndex]._Frames.Length - 1)
-                    ++_ClipLoop;
-
                 _CurrentFrameIndex %= _Clips[_ClipIndex]._Frames.Length;
+
+                if (_CurrentFrameIndex == _Clips[_ClipIndex]._Frames.Length - 1)
+                    ++_ClipLoop;
             }
             else
             {
@@ -135,6 +135,12 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour {
         float ScaleY = _CurrentFrame / _FramesX % _FramesY * _ScaleY;
 
         renderer.material.mainTextureOffset = new Vector2(ScaleX, ScaleY);
+	}
+	
+	private void OnDestroy()
+	{
+		if (renderer != null)
+			Destroy(renderer.material);
 	}
 	
 	public void Play()
