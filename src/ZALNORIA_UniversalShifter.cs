@@ -128,5 +128,8 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
                     DestroyImmediate(Data.m_Material);
             }
         }
+
+        if (m_Mesh)
+            DestroyImmediate(m_Mesh);
     }
 }
