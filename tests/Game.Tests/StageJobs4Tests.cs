@@ -84,6 +84,22 @@ public class StageJobs4Tests
 		Assert.False(Player.singleton.gameObject.activeSelf);
 	}
 
+	// A bomb set a little over a minute: as it passes the minute the counter shows 01:00, then 00:59, never 00:60.
+	[Fact]
+	public void J17_TimeBombCounterPassesTheMinuteWithoutSixtySeconds()
+	{
+		PlayBonusStage(coBomb => { ShortFuse(coBomb); coBomb._DetonationTime = 60.2f; });
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		bool bSeen59 = false;
+		for (int i = 0; i < 60; i++)
+		{
+			GameRun.Frames(1);
+			Assert.InRange(Seconds(coPanel), 0, 59);
+			bSeen59 |= coPanel._TimeBombCounter.text == "00:59";
+		}
+		Assert.True(bSeen59, coPanel._TimeBombCounter.text);
+	}
+
 	// The seconds the bomb's counter shows.
 	static int Seconds(DialogGamePanel coPanel)
 	{
