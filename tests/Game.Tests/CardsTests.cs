@@ -168,6 +168,56 @@ public class CardsTests
 		}
 	}
 
+	// J20: in the album zoomed on a card, a finger drags the column half-way to the next card and a second
+	// finger joins to pinch the view out; letting go leaves the album zoomed out, and a tap zooms to a card again.
+	[Fact]
+	public void J20_AlbumPinchAfterDraggingBetweenCards()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SaveGame.ShowTutorial = (int)TutorialMode.Normal;
+			PlayerPrefsWrapper.SetIntSecure("CCard5", 1);
+			DialogSelectStage coSelect = run.Selector();
+			GameRun.Frames(5);
+			Buttons.Press(coSelect, "BtnBestiary");
+			Assert.True(GameRun.Until(() => Application.loadedLevelName == "Bestiary_16_9", 600));
+			GameRun.Frames(5);
+			BestiaryLandscape coAlbum = UnityEngine.Object.FindObjectOfType<BestiaryLandscape>();
+			BestiaryCard coFifth = Array.Find(UnityEngine.Object.FindObjectsOfType<BestiaryCard>(), c => c._Number.text == "05");
+			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
+			Assert.Equal(coFifth.transform.position.y, coAlbum.Cam.transform.position.y, 1);
+
+			// The drag: half the distance between two cards, held until the camera has followed.
+			Vector2 vFinger = new Vector2(Screen.width * 0.5f, Screen.height * 0.3f);
+			Input.SetTouches(new Touch(0, vFinger, TouchPhase.Began));
+			GameRun.Frames(1);
+			float fStep = Screen.width * 0.05f;
+			for (int i = 0; i < 40 && Mathf.Abs(coAlbum.Cam.transform.position.y - coFifth.transform.position.y) < coAlbum.DistanceYZoom2 * 0.5f; i++)
+			{
+				vFinger.y += fStep;
+				Input.SetTouches(new Touch(0, vFinger, TouchPhase.Moved));
+				GameRun.Frames(3);
+			}
+			Assert.True(Mathf.Abs(coAlbum.Cam.transform.position.y - coFifth.transform.position.y) >= coAlbum.DistanceYZoom2 * 0.5f, "between two cards");
+			// The second finger, then the two close in and let go.
+			Vector2 vSecond = vFinger + new Vector2(Screen.width * 0.2f, 0f);
+			Input.SetTouches(new Touch(0, vFinger, TouchPhase.Stationary), new Touch(1, vSecond, TouchPhase.Began));
+			GameRun.Frames(1);
+			vSecond.x -= Screen.width * 0.05f;
+			Input.SetTouches(new Touch(0, vFinger, TouchPhase.Stationary), new Touch(1, vSecond, TouchPhase.Moved));
+			GameRun.Frames(1);
+			Input.SetTouches(new Touch(0, vFinger, TouchPhase.Ended), new Touch(1, vSecond, TouchPhase.Ended));
+			GameRun.Frames(1);
+			Input.SetTouches();
+			GameRun.Frames(30);
+
+			Assert.Equal(coAlbum._OrthoSize0, coAlbum.Cam.orthographicSize, 1);
+			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
+			Assert.Equal(coFifth.transform.position.x, coAlbum.Cam.transform.position.x, 1);
+			Assert.Equal(coFifth.transform.position.y, coAlbum.Cam.transform.position.y, 1);
+		}
+	}
+
 	// A finger's quick tap at that point of the screen.
 	static void Tap(Vector3 vScreen)
 	{
