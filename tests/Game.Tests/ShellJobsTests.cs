@@ -492,6 +492,8 @@ public class ShellJobsTests : IDisposable
 		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._DifficultyMover.Visible && coSelector._NavigationButtons.Visible, 900));
 		Tap(coSelector, "btnstage_6");
 		Assert.True(GameRun.Until(() => coSelector._PopUpStageDetails._FadePoll.Visible, 900));
+		// Looking at the poll casts no vote; only the button does.
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("poll_level6_voted", 0));
 		Tap(coSelector, "BtnPollVoteYES");
 		Tap(coSelector, "BtnPollVoteYES");
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("poll_level6_voted", 0));
