@@ -141,6 +141,40 @@ public class OnlineJobsTests : IDisposable
 		Assert.Equal(strMe, Service.PlayerId);
 	}
 
+	// Another platform account signs in on the device while the platform's board holds a score: its first
+	// import of platform friends (whose scores Android cannot read) ends and the log-in completes.
+	[Fact]
+	public void J25_AnotherAccountSignsIn_LogInCompletes()
+	{
+		StartToSelector();
+		IDGameCenterWrapper coPlatform = TSingleton<IDGameCenterWrapper>.singleton;
+		coPlatform.ReportScore(1234, "GlobalHS", true);
+		GameRun.Frames(30);
+		string strFirst = Service.PlayerId;
+
+		Buttons.Press(Dialog<DialogSelectStage>(), "BtnGameCenter");
+		DialogMobileGameCenter coBoard = null;
+		Assert.True(GameRun.Until(() => (coBoard = Shown<DialogMobileGameCenter>()) != null && Rows(coBoard).Count > 0, 600), "board shown");
+		Tap(coBoard, coBoard._AndroidSwitcherGPlus);
+		Assert.True(GameRun.Until(() => !Service.IsLoggedIn, 60), "logged out");
+
+		PluginSettings.LocalPlayerId = "1000002";
+		PluginSettings.LocalPlayerName = "Other";
+		bool bLogInSuccess = false;
+		Action coLogIn = () => bLogInSuccess = true;
+		IDServiceGameCenter.EventLogInSuccess += coLogIn;
+		try
+		{
+			Tap(coBoard, "BtnLogInG+");
+			Assert.True(GameRun.Until(() => Service.IsLoggedIn && Service.PlayerId != strFirst, 300), "other account");
+			Assert.True(GameRun.Until(() => bLogInSuccess, 300), "log-in completed");
+		}
+		finally
+		{
+			IDServiceGameCenter.EventLogInSuccess -= coLogIn;
+		}
+	}
+
 	// A failed or cancelled sign-in leaves the game without its account; the social button then leads to the
 	// log-in dialog, whose button signs in and goes on to the board.
 	[Theory]
