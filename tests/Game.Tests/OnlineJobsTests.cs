@@ -716,6 +716,23 @@ public class OnlineJobsTests : IDisposable
 		Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
 	}
 
+	// The server is down when the game starts; once it is back, the game's resume asks again and the
+	// features the config turns on are on.
+	[Fact]
+	public void J31_ConfigFailedAtStart_LoadedOnResume()
+	{
+		m_Run = new Play();
+		m_Run.Server.Stop();
+		ToSelector();
+		Assert.False(NetConfig.Tournaments);
+
+		m_Run.Server.Start();
+		foreach (string strHost in Host.Program.SERVER_HOSTS)
+			EngineLoop.AddressMap[strHost] = m_Run.Server.BaseAddress;
+		TSingleton<NetConfig>.singleton.SendMessage("OnApplicationPause", false);
+		Assert.True(GameRun.Until(() => NetConfig.Tournaments && NetConfig.IDLeaderboards, 600), "config after the resume");
+	}
+
 	// The map's GO: the news screen on the way to the stage.
 	static DialogNews NewsOnTheWay()
 	{
