@@ -1,6 +1,7 @@
 // Online jobs, what issue 15 left: J29 an avatar bought with stars, J31 the new version notice, J32 the
 // review prompt; through the scenes the host builds (GameRun), as a player past the tutorial.
 using System;
+using System.Globalization;
 using System.Reflection;
 using GameServer;
 using UnityEngine;
@@ -100,6 +101,30 @@ public class OnlineJobs2Tests
 			GameRun.Frames(120);
 			Assert.True(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
 			Assert.Null(Notice());
+		}
+	}
+
+	// A device whose language writes decimals with a comma (German) reads the server's "1.1" as the player's
+	// own version 1.1: no newer version, no notice.
+	[Fact]
+	public void J31_SameVersionOnACommaDevice_NoNotice()
+	{
+		CultureInfo coCulture = CultureInfo.CurrentCulture;
+		try
+		{
+			using (Play run = new Play(true, coData => { coData.VersionGame = "1.1"; coData.VersionNews = "1.1"; coData.NewsData = "News"; }))
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				run.Selector();
+				GameRun.Frames(120);
+				Assert.Null(Notice());
+				Assert.False(TSingleton<SystemVersion>.singleton.IsNewVersionInAppStore);
+				Assert.Equal(1.1f, TSingleton<SystemVersion>.singleton.DownloadedGameVersion);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = coCulture;
 		}
 	}
 
