@@ -40,19 +40,19 @@ public class ShipEqipmentPrice : MonoBehaviour
 			else
 			if(_InterpolateValues)
 			{
-				int uladevAmount = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
+				int nUpgradeLvlMax = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
 				int maxIndex = _LvlUpgradePrice.Length - 1;
-				nIndex = Mathf.Clamp(nIndex + 1, 0, maxIndex * uladevAmount);
+				nIndex = Mathf.Clamp(nIndex + 1, 0, maxIndex * nUpgradeLvlMax);
 				
-				int startIndx = nIndex / uladevAmount;
+				int startIndx = nIndex / nUpgradeLvlMax;
 				int endIndx = Mathf.Clamp(startIndx + 1, 0, maxIndex);
 				
-				nIndex = nIndex % uladevAmount;
+				nIndex = nIndex % nUpgradeLvlMax;
 				
 				
-				float positionInUlademve = Mathf.Clamp01((float)nIndex / (float)uladevAmount);
+				float fT = Mathf.Clamp01((float)nIndex / (float)nUpgradeLvlMax);
 				
-				nResult = Mathf.RoundToInt(Mathf.Lerp(_LvlUpgradePrice[startIndx], _LvlUpgradePrice[endIndx], positionInUlademve));
+				nResult = Mathf.RoundToInt(Mathf.Lerp(_LvlUpgradePrice[startIndx], _LvlUpgradePrice[endIndx], fT));
 			}
 			else
 			{

@@ -11,18 +11,18 @@ public class ShipEqipmentTime : MonoBehaviour
     {
         int nResult = 0;
 
-        int uladevAmount = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
+        int nUpgradeLvlMax = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
         int maxIndex = _LvlUpgradeTime.Length - 1;
-        nIndex = Mathf.Clamp(nIndex + 1, 0, maxIndex * uladevAmount);
+        nIndex = Mathf.Clamp(nIndex + 1, 0, maxIndex * nUpgradeLvlMax);
 
-        int startIndx = nIndex / uladevAmount;
+        int startIndx = nIndex / nUpgradeLvlMax;
         int endIndx = Mathf.Clamp(startIndx + 1, 0, maxIndex);
 
-        nIndex = nIndex % uladevAmount;
+        nIndex = nIndex % nUpgradeLvlMax;
 		
-        float positionInUlademve = Mathf.Clamp01((float)nIndex / (float)uladevAmount);
+        float fT = Mathf.Clamp01((float)nIndex / (float)nUpgradeLvlMax);
 
-        nResult = Mathf.RoundToInt(Mathf.Lerp(_LvlUpgradeTime[startIndx], _LvlUpgradeTime[endIndx], positionInUlademve));
+        nResult = Mathf.RoundToInt(Mathf.Lerp(_LvlUpgradeTime[startIndx], _LvlUpgradeTime[endIndx], fT));
 
         return nResult;
     }
