@@ -23,19 +23,19 @@ public class IKSolver : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 position = this._Joint0.position;
-		Vector3 position2 = this._Target.position;
-		this._Joint0.eulerAngles = Vector3.up * Mathf.Atan2(position.x - position2.x, position.z - position2.z) * 57.29578f;
-		float sqrMagnitude = (position2 - this._Joint1.position).sqrMagnitude;
-		float num = Mathf.Acos((this._Length2 * this._Length2 - this._Length1 * this._Length1 - sqrMagnitude) / (-2f * this._Length1 * Mathf.Sqrt(sqrMagnitude))) * 57.29578f;
-		float num2 = Mathf.Acos((sqrMagnitude - this._Length1 * this._Length1 - this._Length2 * this._Length2) / (-2f * this._Length1 * this._Length2)) * 57.29578f;
-		Vector3 vector = this._Joint1.position - position2;
-		float num3 = Mathf.Asin(vector.y / vector.magnitude) * 57.29578f;
-		if (float.IsNaN(num) || float.IsNaN(num2) || float.IsNaN(num3))
+		Vector3 joint0Position = this._Joint0.position;
+		Vector3 targetPosition = this._Target.position;
+		this._Joint0.eulerAngles = Vector3.up * Mathf.Atan2(joint0Position.x - targetPosition.x, joint0Position.z - targetPosition.z) * 57.29578f;
+		float sqrMagnitude = (targetPosition - this._Joint1.position).sqrMagnitude;
+		float joint1Angle = Mathf.Acos((this._Length2 * this._Length2 - this._Length1 * this._Length1 - sqrMagnitude) / (-2f * this._Length1 * Mathf.Sqrt(sqrMagnitude))) * 57.29578f;
+		float joint2Angle = Mathf.Acos((sqrMagnitude - this._Length1 * this._Length1 - this._Length2 * this._Length2) / (-2f * this._Length1 * this._Length2)) * 57.29578f;
+		Vector3 targetToJoint1 = this._Joint1.position - targetPosition;
+		float joint1Elevation = Mathf.Asin(targetToJoint1.y / targetToJoint1.magnitude) * 57.29578f;
+		if (float.IsNaN(joint1Angle) || float.IsNaN(joint2Angle) || float.IsNaN(joint1Elevation))
 		{
 			return;
 		}
-		this._Joint1.localEulerAngles = Vector3.right * (num - num3);
-		this._Joint2.localEulerAngles = Vector3.right * num2;
+		this._Joint1.localEulerAngles = Vector3.right * (joint1Angle - joint1Elevation);
+		this._Joint2.localEulerAngles = Vector3.right * joint2Angle;
 	}
 }

@@ -67,8 +67,8 @@ public class IKTargetJump : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = base.transform.position - this._Target.position;
-		if (Mathf.Abs(vector.x) > this._MinDistance || Mathf.Abs(vector.y) > this._MinDistance || Mathf.Abs(vector.z) > this._MinDistance)
+		Vector3 vFromTarget = base.transform.position - this._Target.position;
+		if (Mathf.Abs(vFromTarget.x) > this._MinDistance || Mathf.Abs(vFromTarget.y) > this._MinDistance || Mathf.Abs(vFromTarget.z) > this._MinDistance)
 		{
 			this.m_vInitialPosition = this.m_CoTransform.position;
 			this.m_vRandomOffset.y = 0f;

@@ -39,11 +39,11 @@ public class PlayRandomSounds : MonoBehaviour
 		TSingleton<SfxManager>.singleton.Play(_SfxPrefabs[UnityEngine.Random.Range(0, _SfxPrefabs.Length)], UnityEngine.Random.Range(_MinVolume, _MaxVolume), UnityEngine.Random.Range(_MinPitch, _MaxPitch));
 		if (_TotalTime > 0f)
 		{
-			float num = UnityEngine.Random.Range(_MinInterval, _MaxInterval);
-			Invoke("PlayRandomSound", num);
+			float interval = UnityEngine.Random.Range(_MinInterval, _MaxInterval);
+			Invoke("PlayRandomSound", interval);
 			// The budget drops only after the next call is scheduled, so a budget of 1 with 0.75
 			// intervals plays three times.
-			_TotalTime -= num;
+			_TotalTime -= interval;
 		}
 	}
 }

@@ -7,23 +7,23 @@ public class StoreParticles : MonoBehaviour
 		if (particles != null && particles.Length > 0)
 		{
 			int num = particles.Length;
-			ParticleSystem.Particle[] array = new ParticleSystem.Particle[num];
+			ParticleSystem.Particle[] restoredParticles = new ParticleSystem.Particle[num];
 			for (int i = 0; i < num; i++)
 			{
 				ParticleSave particleSave = particles[i];
-				array[i] = default(ParticleSystem.Particle);
-				array[i].angularVelocity = particleSave.angularVelocity;
-				array[i].color = particleSave.color;
-				array[i].lifetime = particleSave.lifetime;
-				array[i].position = particleSave.position;
-				array[i].randomSeed = particleSave.randomSeed;
-				array[i].rotation = particleSave.rotation;
-				array[i].size = particleSave.size;
-				array[i].startLifetime = particleSave.startLifetime;
-				array[i].velocity = particleSave.velocity;
+				restoredParticles[i] = default(ParticleSystem.Particle);
+				restoredParticles[i].angularVelocity = particleSave.angularVelocity;
+				restoredParticles[i].color = particleSave.color;
+				restoredParticles[i].lifetime = particleSave.lifetime;
+				restoredParticles[i].position = particleSave.position;
+				restoredParticles[i].randomSeed = particleSave.randomSeed;
+				restoredParticles[i].rotation = particleSave.rotation;
+				restoredParticles[i].size = particleSave.size;
+				restoredParticles[i].startLifetime = particleSave.startLifetime;
+				restoredParticles[i].velocity = particleSave.velocity;
 			}
 			base.particleSystem.loop = false;
-			base.particleSystem.SetParticles(array, num);
+			base.particleSystem.SetParticles(restoredParticles, num);
 		}
 	}
 

@@ -41,17 +41,17 @@ public class StormFX : MonoBehaviour
 
 	private void OnRenderImage(RenderTexture src, RenderTexture dst)
 	{
-		int num = 2;
+		int downsample = 2;
 		if (Screen.dpi > 250f)
 		{
-			num *= 2;
+			downsample *= 2;
 		}
-		RenderTexture temporary = RenderTexture.GetTemporary(src.width / num, src.height / num);
-		material.SetTexture("_MainTex", temporary);
-		material.SetTexture("_BlurTex", temporary);
-		Graphics.Blit(src, temporary, material, 0);
+		RenderTexture blurTexture = RenderTexture.GetTemporary(src.width / downsample, src.height / downsample);
+		material.SetTexture("_MainTex", blurTexture);
+		material.SetTexture("_BlurTex", blurTexture);
+		Graphics.Blit(src, blurTexture, material, 0);
 		Graphics.Blit(src, dst, material, 1);
-		RenderTexture.ReleaseTemporary(temporary);
+		RenderTexture.ReleaseTemporary(blurTexture);
 	}
 
 	[ContextMenu("Thunder")]
