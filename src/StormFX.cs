@@ -68,10 +68,10 @@ public class StormFX : MonoBehaviour
 	{
 		if (_ThunderSfx.Length > 0)
 		{
-			GameObject gameObject = _ThunderSfx[Random.Range(0, _ThunderSfx.Length)];
+			GameObject sfxPrefab = _ThunderSfx[Random.Range(0, _ThunderSfx.Length)];
 			float pitch = Random.Range(_ThunderSfxPitchMinMax.x, _ThunderSfxPitchMinMax.y);
 			float volume = Random.Range(_ThunderSfxVolumeMinMax.x, _ThunderSfxVolumeMinMax.y);
-			TSingleton<SfxManager>.singleton.PlayForced(gameObject, volume, pitch);
+			TSingleton<SfxManager>.singleton.PlayForced(sfxPrefab, volume, pitch);
 		}
 	}
 
