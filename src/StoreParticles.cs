@@ -6,9 +6,8 @@ public class StoreParticles : MonoBehaviour
 	{
 		if (particles != null && particles.Length > 0)
 		{
-			int num = particles.Length;
-			ParticleSystem.Particle[] restoredParticles = new ParticleSystem.Particle[num];
-			for (int i = 0; i < num; i++)
+			ParticleSystem.Particle[] restoredParticles = new ParticleSystem.Particle[particles.Length];
+			for (int i = 0; i < particles.Length; i++)
 			{
 				ParticleSave particleSave = particles[i];
 				restoredParticles[i] = default(ParticleSystem.Particle);
@@ -23,7 +22,7 @@ public class StoreParticles : MonoBehaviour
 				restoredParticles[i].velocity = particleSave.velocity;
 			}
 			base.particleSystem.loop = false;
-			base.particleSystem.SetParticles(restoredParticles, num);
+			base.particleSystem.SetParticles(restoredParticles, particles.Length);
 		}
 	}
 
