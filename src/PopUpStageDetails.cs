@@ -36,22 +36,22 @@ public class PopUpStageDetails : MonoBehaviour
 	{
 		_DifficultyMover._EventEndHiding+=EvEndHiding;
 		_DifficultyMover._EventEndShowing+=EvEndShowing;
-		if((bool)_FadeCommingSoon)
+		if(_FadeCommingSoon)
 		{
 			_FadeCommingSoon._EvEndHiding+=EvEndHiding;
 			_FadeCommingSoon._EvEndShowing+=EvEndShowing;
 		}
-		if((bool)_FadeFinishPrevStage)
+		if(_FadeFinishPrevStage)
 		{
 			_FadeFinishPrevStage._EvEndHiding+=EvEndHiding;
 			_FadeFinishPrevStage._EvEndShowing+=EvEndShowing;
 		}
-		if((bool)_FadePoll)
+		if(_FadePoll)
 		{
 			_FadePoll._EvEndHiding+=EvEndHiding;
 			_FadePoll._EvEndShowing+=EvEndShowing;
 		}
-		if((bool)_PopUpTournament)
+		if(_PopUpTournament)
 		{
 			_PopUpTournament._Fade._EvEndHiding+=EvEndHiding;
 			_PopUpTournament._Fade._EvEndShowing+=EvEndShowing;
@@ -111,19 +111,19 @@ public class PopUpStageDetails : MonoBehaviour
 			_DifficultyMover.DisableFxJustCompleted();
 			_DifficultyMover.Visible=false;
 		}
-		if((bool)_FadeCommingSoon && _FadeCommingSoon.Visible)
+		if(_FadeCommingSoon && _FadeCommingSoon.Visible)
 		{
 			_FadeCommingSoon.Visible=false;
 		}
-		if((bool)_FadeFinishPrevStage && _FadeFinishPrevStage.Visible)
+		if(_FadeFinishPrevStage && _FadeFinishPrevStage.Visible)
 		{
 			_FadeFinishPrevStage.Visible=false;
 		}
-		if((bool)_FadePoll && _FadePoll.Visible)
+		if(_FadePoll && _FadePoll.Visible)
 		{
 			_FadePoll.Visible=false;
 		}
-		if((bool)_PopUpTournament)
+		if(_PopUpTournament)
 		{
 			_PopUpTournament.Hide();
 		}
@@ -137,19 +137,19 @@ public class PopUpStageDetails : MonoBehaviour
 			_DifficultyMover.DisableFxJustCompleted();
 		}
 
-		if((bool)_FadeCommingSoon)
+		if(_FadeCommingSoon)
 		{
 			_FadeCommingSoon.Visible=(eType==EPopUpType.COMMING_SOON);
 		}
-		if((bool)_FadeFinishPrevStage)
+		if(_FadeFinishPrevStage)
 		{
 			_FadeFinishPrevStage.Visible=(eType==EPopUpType.UNLOCK_PREV_STAGE);
 		}
-		if((bool)_FadePoll)
+		if(_FadePoll)
 		{
 			_FadePoll.Visible=(eType==EPopUpType.POLL);
 		}
-		if((bool)_PopUpTournament)
+		if(_PopUpTournament)
 		{
 			if(eType==EPopUpType.TOURNAMENT)
 			{
@@ -169,19 +169,19 @@ public class PopUpStageDetails : MonoBehaviour
 		{
 			_DifficultyMover.DisableFxJustCompleted();
 		}
-		if((bool)_FadeCommingSoon)
+		if(_FadeCommingSoon)
 		{
 			_FadeCommingSoon.SetVisible(eType==EPopUpType.COMMING_SOON);
 		}
-		if((bool)_FadeFinishPrevStage)
+		if(_FadeFinishPrevStage)
 		{
 			_FadeFinishPrevStage.SetVisible(eType==EPopUpType.UNLOCK_PREV_STAGE);
 		}
-		if((bool)_FadePoll)
+		if(_FadePoll)
 		{
 			_FadePoll.SetVisible(eType==EPopUpType.POLL);
 		}
-		if((bool)_PopUpTournament)
+		if(_PopUpTournament)
 		{
 			_PopUpTournament.SetVisible(eType==EPopUpType.TOURNAMENT);
 		}

@@ -33,7 +33,7 @@ public class StormFX : MonoBehaviour
 	private void OnDestroy()
 	{
 		CancelInvoke();
-		if ((bool)m_StormMaterial)
+		if (m_StormMaterial)
 		{
 			UnityEngine.Object.DestroyImmediate(m_StormMaterial);
 		}
