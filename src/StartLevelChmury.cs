@@ -65,7 +65,7 @@ public class StartLevelChmury : MonoBehaviour
     {
         for (int nIndexWarstwy = 0; nIndexWarstwy != Warstwy.Length; ++nIndexWarstwy)
         {
-            Vector3 pos = Warstwy[nIndexWarstwy].Chmura.transform.transform.localPosition;
+            Vector3 pos = Warstwy[nIndexWarstwy].Chmura.transform.localPosition;
 
             pos.z -= speed * Warstwy[nIndexWarstwy].speed_multiplier * Time.deltaTime;
 
@@ -73,7 +73,7 @@ public class StartLevelChmury : MonoBehaviour
 			    !close)
                 pos.z = start;
 
-            Warstwy[nIndexWarstwy].Chmura.transform.transform.localPosition = pos;
+            Warstwy[nIndexWarstwy].Chmura.transform.localPosition = pos;
         }
     }
 	
