@@ -60,7 +60,7 @@ public class TDialogComponent : MonoBehaviour
     public PadData _PadData = null;
     public bool _LockInput = true;
     protected const int INVALID_TOUCH = -1;
-    protected int m_nTouchID = -1;
+    protected int m_nTouchID = INVALID_TOUCH;
 
     public virtual bool IsSelected
     {
@@ -143,7 +143,7 @@ public class TDialogComponent : MonoBehaviour
 
     public virtual bool EvBtnDown(Ray coRay, int nID, Vector3 vPos, Camera coCamera, Action<TDialogComponent, int, Camera> performAction)
     {
-        m_nTouchID = -1;
+        m_nTouchID = INVALID_TOUCH;
 
         RaycastHit hitInfo;
         if (IsActive && _Collider != null && _Collider.Raycast(coRay, out hitInfo, Mathf.Infinity))
@@ -154,7 +154,7 @@ public class TDialogComponent : MonoBehaviour
                 performAction(this, nID, coCamera);
             }
         }
-        return (m_nTouchID != -1);
+        return (m_nTouchID != INVALID_TOUCH);
     }
 
     public virtual void EvBtn(TDialog.InputData cInputData) { }
@@ -163,7 +163,7 @@ public class TDialogComponent : MonoBehaviour
     {
         if (m_nTouchID == nID)
         {
-            m_nTouchID = -1;
+            m_nTouchID = INVALID_TOUCH;
 
             RaycastHit hitInfo;
             if (_ReactionType == EReactionType.OnTouchUp && performAction != null && _Collider.Raycast(coRay, out hitInfo, Mathf.Infinity))
