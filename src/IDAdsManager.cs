@@ -491,7 +491,7 @@ public class IDAdsManager : TSingleton<IDAdsManager>
                                             // passes 30 seconds later.
                                             float fShowTime = Time.realtimeSinceStartup - location.RefreshTime;
                                             if (!location._ManualInitialization)
-                                                fShowTime += location._Banner ? 0 : (float)30;
+                                                fShowTime += location._Banner ? 0 : 30f;
                                             location._AdShowTime = fShowTime;
 
                                             AdsNode[] adapters = location._Adapters;

@@ -32,7 +32,7 @@ public class ScreenManager : TSingleton<ScreenManager>
         {
             if (m_fAspectMultiplier < 0)
             {
-                float w = (float)0.5625 / ((float)ScreenWidth / (float)ScreenHeight);
+                float w = 0.5625f / ((float)ScreenWidth / (float)ScreenHeight);
                 m_fAspectMultiplier = Mathf.Max(w * 0.915f, 1);
             }
             return m_fAspectMultiplier;
