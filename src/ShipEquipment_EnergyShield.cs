@@ -186,17 +186,17 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	
 	public void SetUpgradeLvl(int nUpgradeLvl, int nCollectedNum)
 	{
-		int uladamiem = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
+		int nUpgradeLvlMax = TSingleton<GlobalGameData>.singleton._MaxUpgradeVal;
 		int maxIndex = _ShieldLevels.Length - 1;
 		nUpgradeLvl = Mathf.Clamp(nUpgradeLvl, 0, UpgradeManager._MaxUpgradeEnergyShieldLvl);
 		
-		int nStartIndex = nUpgradeLvl / uladamiem;
+		int nStartIndex = nUpgradeLvl / nUpgradeLvlMax;
 		int nEndIndex = Mathf.Clamp(nStartIndex + 1, 0, maxIndex);
 		
-		float positionInUlademve = (float)(nUpgradeLvl % TSingleton<GlobalGameData>.singleton._MaxUpgradeVal) / (float)uladamiem;
+		float fT = (float)(nUpgradeLvl % TSingleton<GlobalGameData>.singleton._MaxUpgradeVal) / (float)nUpgradeLvlMax;
 
-		m_CurrentShieldLevel._ActiveTime = Mathf.Lerp(_ShieldLevels[nStartIndex]._ActiveTime, _ShieldLevels[nEndIndex]._ActiveTime, positionInUlademve) * TSingleton<CardsManager>.singleton.EnergyShieldTimeModificator;
-		m_CurrentShieldLevel._SphereRadius = Mathf.Lerp(_ShieldLevels[nStartIndex]._SphereRadius, _ShieldLevels[nEndIndex]._SphereRadius, positionInUlademve);
+		m_CurrentShieldLevel._ActiveTime = Mathf.Lerp(_ShieldLevels[nStartIndex]._ActiveTime, _ShieldLevels[nEndIndex]._ActiveTime, fT) * TSingleton<CardsManager>.singleton.EnergyShieldTimeModificator;
+		m_CurrentShieldLevel._SphereRadius = Mathf.Lerp(_ShieldLevels[nStartIndex]._SphereRadius, _ShieldLevels[nEndIndex]._SphereRadius, fT);
 
 		m_nNumActvieSlots = nCollectedNum;
 
