@@ -309,8 +309,7 @@ public class GameCamera : MonoBehaviour
 		m_TerrainDir = GameObject.Find("Terrain");
 		// Static, so CameraPosition points at the camera of the last instance that ran Awake.
 		mainCameraTransform = _MainCamera.transform;
-		float fSpeed = (m_fCurrentSpeed = Speed);
-		m_fTargetSpeed = fSpeed;
+		m_fTargetSpeed = m_fCurrentSpeed = Speed;
 		// This flag comes from the scene name, unlike the GameSettings flag above and
 		// Stage._BonusStage read in Start.
 		bool bBonusStage = Application.loadedLevelName.ToLower().Contains("bonus");
@@ -330,8 +329,7 @@ public class GameCamera : MonoBehaviour
 			localPosition.y = 14.4604f;
 			mainCameraTransform.localPosition = localPosition;
 		}
-		Vector3 vector = (m_vCameraStartPos = mainCameraTransform.position);
-		Vector3 vector2 = vector;
+		m_vCameraStartPos = mainCameraTransform.position;
 		// Example: a 1080x1920 portrait screen has aspect 0.5625, so num is 1.333 and the camera
 		// rises 1.667; at aspect 0.75 num is 1 and there is no offset.
 		float num = 0.75f / ((float)Screen.width / (float)Screen.height);
@@ -342,9 +340,7 @@ public class GameCamera : MonoBehaviour
 			num = 4f / 3f;
 			m_vCameraOffset.y = (num - 1f) * 5f;
 			m_vCameraOffset.z = (num - 1f) * -1.5f;
-			float num2 = m_vCameraOffset.z;
-			vector = MainCameraTransform.localPosition;
-			m_vCameraOffset.z = num2 + vector.z;
+			m_vCameraOffset.z += MainCameraTransform.localPosition.z;
 			MainCamera.fieldOfView *= ScreenManager.AspectMultiplier;
 			m_vCameraOffset.z -= MainCameraTransform.localPosition.z;
 		}
@@ -361,8 +357,7 @@ public class GameCamera : MonoBehaviour
 		_CubeFontsCamera.farClipPlane = _MainCamera.farClipPlane;
 		m_fStartFOV = _MainCamera.fieldOfView;
 		m_fTargetFOV = m_fStartFOV;
-		vector2 = m_vCameraStartPos + m_vCameraOffset;
-		MainCameraTransform.position = vector2;
+		MainCameraTransform.position = m_vCameraStartPos + m_vCameraOffset;
 		// Outside bonus scenes the follow width grows with the cube of num; 4/3 makes it about
 		// 2.37 times larger.
 		if (!bBonusStage)
@@ -378,11 +373,10 @@ public class GameCamera : MonoBehaviour
 		wideFrustrumPlanes = new Plane[2];
 		int num3 = 0;
 		int num4 = 0;
-		Plane[] array = planes;
 		// Planes facing mostly along z fill both arrays. Planes facing mostly along x go only into
 		// frustrumPlanes, with their distance raised by one so points up to one unit outside still
 		// pass. No more than four are kept.
-		foreach (Plane plane in array)
+		foreach (Plane plane in planes)
 		{
 			float num5 = Vector3.Dot(plane.normal, Vector3.forward);
 			if (Mathf.Abs(num5) > 0.5f && num3 < 4)
@@ -498,9 +492,7 @@ public class GameCamera : MonoBehaviour
 		if (!m_bBonusStage && deltaTime > 0.01f && !m_bGameOver)
 		{
 			float x = position.x;
-			float x2 = position.x;
-			Vector3 position2 = Position;
-			float num = x2 + position2.x;
+			float num = x + Position.x;
 			Vector3 moveTarget = Player.singleton.MoveTarget;
 			float num2 = (num + moveTarget.x) * 0.5f;
 			float x3 = Player.singleton.MoveTargetOffset.x;
@@ -517,17 +509,15 @@ public class GameCamera : MonoBehaviour
 			m_fTargetFOV = m_fStartFOV * Mathf.Lerp(1f, _BonusMinFovMultiplier, num3);
 			float num4 = _MainCamera.fieldOfView;
 			num4 = Mathf.SmoothDamp(num4, m_fTargetFOV, ref m_fFovChangeVelocity, m_fFovChangeSmoothTime);
-			Camera bulletsCamera = _BulletsCamera;
-			num4 = (_MainCamera.fieldOfView = num4);
-			bulletsCamera.fieldOfView = num4;
+			_MainCamera.fieldOfView = num4;
+			_BulletsCamera.fieldOfView = num4;
 		}
 		else if (Mathf.Abs(m_fTargetFOV - m_fStartFOV) > 0.01f || Mathf.Abs(m_fTargetFOV - _MainCamera.fieldOfView) > 0.01f)
 		{
 			float num5 = _MainCamera.fieldOfView;
 			num5 = ((!(m_fFovChangeSmoothTime > 0.01f)) ? m_fTargetFOV : Mathf.SmoothDamp(num5, m_fTargetFOV, ref m_fFovChangeVelocity, m_fFovChangeSmoothTime));
-			Camera bulletsCamera2 = _BulletsCamera;
-			num5 = (_MainCamera.fieldOfView = num5);
-			bulletsCamera2.fieldOfView = num5;
+			_MainCamera.fieldOfView = num5;
+			_BulletsCamera.fieldOfView = num5;
 		}
 		// Before the stage starts, or during a bonus fly-in, there is no forward scroll and x
 		// follows the player scaled by fly-in progress. The early return skips the speed ramp, box
@@ -632,8 +622,7 @@ public class GameCamera : MonoBehaviour
 		bool result = true;
 		float num = CoTransform.position.z - frustrumOffset;
 		point.z -= num;
-		Plane[] array = wideFrustrumPlanes;
-		foreach (Plane plane in array)
+		foreach (Plane plane in wideFrustrumPlanes)
 		{
 			if (plane.GetDistanceToPoint(point) < 0f)
 			{
@@ -669,8 +658,7 @@ public class GameCamera : MonoBehaviour
 		{
 			array = wideFrustrumPlanes;
 		}
-		Plane[] array2 = array;
-		foreach (Plane plane in array2)
+		foreach (Plane plane in array)
 		{
 			if (plane.GetDistanceToPoint(point) < 0f - radius)
 			{
@@ -778,7 +766,7 @@ public class GameCamera : MonoBehaviour
 		float num = ResizeViewport.Width * margin;
 		vector2.x = Mathf.Clamp(vector2.x, ResizeViewport.Left + num, ResizeViewport.Right - num);
 		vector2.y = Mathf.Clamp(vector2.y, (float)ScreenManager.Height * margin, (float)ScreenManager.Height * (1f - margin));
-		return pos = _MainCamera.ScreenToWorldPoint(vector2);
+		return _MainCamera.ScreenToWorldPoint(vector2);
 	}
 
 	/// <summary>
