@@ -330,23 +330,23 @@ public class GameCamera : MonoBehaviour
 			mainCameraTransform.localPosition = localPosition;
 		}
 		m_vCameraStartPos = mainCameraTransform.position;
-		// Example: a 1080x1920 portrait screen has aspect 0.5625, so num is 1.333 and the camera
-		// rises 1.667; at aspect 0.75 num is 1 and there is no offset.
-		float num = 0.75f / ((float)Screen.width / (float)Screen.height);
-		// On this branch num is fixed at 4/3, which gives y 1.667 and z -0.5. Adding the local z
-		// and then subtracting it cancels, because nothing moves the camera in between.
+		// Example: a 1080x1920 portrait screen has aspect 0.5625, so fAspectScale is 1.333 and the
+		// camera rises 1.667; at aspect 0.75 fAspectScale is 1 and there is no offset.
+		float fAspectScale = 0.75f / ((float)Screen.width / (float)Screen.height);
+		// On this branch fAspectScale is fixed at 4/3, which gives y 1.667 and z -0.5. Adding the
+		// local z and then subtracting it cancels, because nothing moves the camera in between.
 		if (ScreenManager.AspectMultiplier > 1.02f)
 		{
-			num = 4f / 3f;
-			m_vCameraOffset.y = (num - 1f) * 5f;
-			m_vCameraOffset.z = (num - 1f) * -1.5f;
+			fAspectScale = 4f / 3f;
+			m_vCameraOffset.y = (fAspectScale - 1f) * 5f;
+			m_vCameraOffset.z = (fAspectScale - 1f) * -1.5f;
 			m_vCameraOffset.z += MainCameraTransform.localPosition.z;
 			MainCamera.fieldOfView *= ScreenManager.AspectMultiplier;
 			m_vCameraOffset.z -= MainCameraTransform.localPosition.z;
 		}
 		else
 		{
-			m_vCameraOffset.y = (num - 1f) * 5f;
+			m_vCameraOffset.y = (fAspectScale - 1f) * 5f;
 		}
 		// Copied after the FOV changes so the overlay cameras line up with the main camera.
 		_BulletsCamera.fieldOfView = _MainCamera.fieldOfView;
@@ -358,12 +358,12 @@ public class GameCamera : MonoBehaviour
 		m_fStartFOV = _MainCamera.fieldOfView;
 		m_fTargetFOV = m_fStartFOV;
 		MainCameraTransform.position = m_vCameraStartPos + m_vCameraOffset;
-		// Outside bonus scenes the follow width grows with the cube of num; 4/3 makes it about
-		// 2.37 times larger.
+		// Outside bonus scenes the follow width grows with the cube of fAspectScale; 4/3 makes it
+		// about 2.37 times larger.
 		if (!bBonusStage)
 		{
-			LevelWidth *= num * num * num;
-			range.z *= num;
+			LevelWidth *= fAspectScale * fAspectScale * fAspectScale;
+			range.z *= fAspectScale;
 		}
 		m_vScreenSize = new Vector2(ScreenManager.Width, ScreenManager.Height);
 		// On other stages the component stays disabled until EvStartGame enables it.
@@ -371,29 +371,29 @@ public class GameCamera : MonoBehaviour
 		Plane[] planes = GeometryUtility.CalculateFrustumPlanes(_MainCamera);
 		frustrumPlanes = new Plane[4];
 		wideFrustrumPlanes = new Plane[2];
-		int num3 = 0;
-		int num4 = 0;
+		int nPlanes = 0;
+		int nWidePlanes = 0;
 		// Planes facing mostly along z fill both arrays. Planes facing mostly along x go only into
 		// frustrumPlanes, with their distance raised by one so points up to one unit outside still
 		// pass. No more than four are kept.
 		foreach (Plane plane in planes)
 		{
-			float num5 = Vector3.Dot(plane.normal, Vector3.forward);
-			if (Mathf.Abs(num5) > 0.5f && num3 < 4)
+			float fFacing = Vector3.Dot(plane.normal, Vector3.forward);
+			if (Mathf.Abs(fFacing) > 0.5f && nPlanes < 4)
 			{
-				frustrumPlanes[num3++] = plane;
-				if (num4 < 2)
+				frustrumPlanes[nPlanes++] = plane;
+				if (nWidePlanes < 2)
 				{
-					wideFrustrumPlanes[num4++] = plane;
+					wideFrustrumPlanes[nWidePlanes++] = plane;
 				}
 				continue;
 			}
-			num5 = Vector3.Dot(plane.normal, Vector3.right);
-			if (Mathf.Abs(num5) > 0.5f && num3 < 4)
+			fFacing = Vector3.Dot(plane.normal, Vector3.right);
+			if (Mathf.Abs(fFacing) > 0.5f && nPlanes < 4)
 			{
-				frustrumPlanes[num3] = plane;
-				frustrumPlanes[num3].distance++;
-				num3++;
+				frustrumPlanes[nPlanes] = plane;
+				frustrumPlanes[nPlanes].distance++;
+				nPlanes++;
 			}
 		}
 		// A ray from z -100 along +z crosses the two z-facing planes. Half the gap becomes range.z
@@ -435,8 +435,8 @@ public class GameCamera : MonoBehaviour
 		// Reads Camera.main, not _MainCamera, and combines its inverse rotation with half its
 		// field of view; element [2,1] of that rotation becomes m_fFastPosAlpha.
 		Quaternion rotation = Quaternion.Euler(90f, 0f, 0f) * Quaternion.Inverse(Camera.main.transform.rotation) * Quaternion.Euler(Camera.main.fieldOfView * 0.5f, 0f, 0f);
-		Matrix4x4 matrix4x = Matrix4x4.TRS(Vector3.zero, rotation, Vector3.one);
-		m_fFastPosAlpha = matrix4x[2, 1];
+		Matrix4x4 rotationMatrix = Matrix4x4.TRS(Vector3.zero, rotation, Vector3.one);
+		m_fFastPosAlpha = rotationMatrix[2, 1];
 		Vector3 position = CoTransform.position;
 		position.x = 0f;
 		m_vBoxMin = position + offset - range;
@@ -491,33 +491,33 @@ public class GameCamera : MonoBehaviour
 		// scale 1 the result is 1.5; at 0 the player x of 2 stays.
 		if (!m_bBonusStage && deltaTime > 0.01f && !m_bGameOver)
 		{
-			float x = position.x;
-			float num = x + Position.x;
+			float fPlayerX = position.x;
+			float fPlayerAndRigX = fPlayerX + Position.x;
 			Vector3 moveTarget = Player.singleton.MoveTarget;
-			float num2 = (num + moveTarget.x) * 0.5f;
-			float x3 = Player.singleton.MoveTargetOffset.x;
-			position.x = Mathf.Lerp(x, (num2 + x3) * 0.5f, Mathf.Clamp01(Time.timeScale));
+			float fMixX = (fPlayerAndRigX + moveTarget.x) * 0.5f;
+			float fTargetOffsetX = Player.singleton.MoveTargetOffset.x;
+			position.x = Mathf.Lerp(fPlayerX, (fMixX + fTargetOffsetX) * 0.5f, Mathf.Clamp01(Time.timeScale));
 		}
 		// Viewport x runs from 0 at the left edge to 1 at the right; y runs from bottom to top.
 		position = _MainCamera.WorldToViewportPoint(position);
-		float x4 = position.x;
-		float num3 = position.y;
+		float fViewportX = position.x;
+		float fViewportY = position.y;
 		if (m_bBonusStage)
 		{
 			// The view narrows as the player rises on screen; a start FOV of 60 at the top edge
 			// with a 0.7 multiplier gives 42.
-			m_fTargetFOV = m_fStartFOV * Mathf.Lerp(1f, _BonusMinFovMultiplier, num3);
-			float num4 = _MainCamera.fieldOfView;
-			num4 = Mathf.SmoothDamp(num4, m_fTargetFOV, ref m_fFovChangeVelocity, m_fFovChangeSmoothTime);
-			_MainCamera.fieldOfView = num4;
-			_BulletsCamera.fieldOfView = num4;
+			m_fTargetFOV = m_fStartFOV * Mathf.Lerp(1f, _BonusMinFovMultiplier, fViewportY);
+			float fFov = _MainCamera.fieldOfView;
+			fFov = Mathf.SmoothDamp(fFov, m_fTargetFOV, ref m_fFovChangeVelocity, m_fFovChangeSmoothTime);
+			_MainCamera.fieldOfView = fFov;
+			_BulletsCamera.fieldOfView = fFov;
 		}
 		else if (Mathf.Abs(m_fTargetFOV - m_fStartFOV) > 0.01f || Mathf.Abs(m_fTargetFOV - _MainCamera.fieldOfView) > 0.01f)
 		{
-			float num5 = _MainCamera.fieldOfView;
-			num5 = ((!(m_fFovChangeSmoothTime > 0.01f)) ? m_fTargetFOV : Mathf.SmoothDamp(num5, m_fTargetFOV, ref m_fFovChangeVelocity, m_fFovChangeSmoothTime));
-			_MainCamera.fieldOfView = num5;
-			_BulletsCamera.fieldOfView = num5;
+			float fFov = _MainCamera.fieldOfView;
+			fFov = ((!(m_fFovChangeSmoothTime > 0.01f)) ? m_fTargetFOV : Mathf.SmoothDamp(fFov, m_fTargetFOV, ref m_fFovChangeVelocity, m_fFovChangeSmoothTime));
+			_MainCamera.fieldOfView = fFov;
+			_BulletsCamera.fieldOfView = fFov;
 		}
 		// Before the stage starts, or during a bonus fly-in, there is no forward scroll and x
 		// follows the player scaled by fly-in progress. The early return skips the speed ramp, box
@@ -532,7 +532,7 @@ public class GameCamera : MonoBehaviour
 			position = LocalPosition;
 			if (!m_bBonusStage)
 			{
-				position.x = Mathf.Lerp(0f - LevelWidth, LevelWidth, x4) * Player.singleton.FlyingIntoNormalizedTime;
+				position.x = Mathf.Lerp(0f - LevelWidth, LevelWidth, fViewportX) * Player.singleton.FlyingIntoNormalizedTime;
 			}
 			LocalPosition = position;
 			return;
@@ -552,26 +552,26 @@ public class GameCamera : MonoBehaviour
 			// Maps viewport x 0, 0.5 and 1 to +1, 0 and -1. Example: x 0.1 gives 0.8, the 0.25
 			// margin turns that into 0.733, and at speed 20 the rig yaws about 14.7 degrees per
 			// second.
-			float num6 = (0f - x4) * 2f + 1f;
-			if (Mathf.Abs(num6) > _BonusRotationMargin)
+			float fSide = (0f - fViewportX) * 2f + 1f;
+			if (Mathf.Abs(fSide) > _BonusRotationMargin)
 			{
-				float num7 = Mathf.Sign(num6);
-				num6 = (Mathf.Abs(num6) - _BonusRotationMargin) / (1f - _BonusRotationMargin);
-				float num8 = num7 * num6 * deltaTime;
-				num8 *= _BonusRotationSpeed;
-				Quaternion quaternion = Quaternion.Euler(0f, num8, 0f);
-				CoTransform.rotation *= quaternion;
+				float fSign = Mathf.Sign(fSide);
+				fSide = (Mathf.Abs(fSide) - _BonusRotationMargin) / (1f - _BonusRotationMargin);
+				float fYaw = fSign * fSide * deltaTime;
+				fYaw *= _BonusRotationSpeed;
+				Quaternion yawRotation = Quaternion.Euler(0f, fYaw, 0f);
+				CoTransform.rotation *= yawRotation;
 			}
 		}
 		else
 		{
 			// The smooth time shrinks as the player nears an edge. Example: x 0.9 gives 0.8,
 			// InverseLerp gives 0.733 and the time is 0.217, then scaled by 60 times deltaTime.
-			float num9 = Mathf.Lerp(0f - LevelWidth, LevelWidth, x4);
-			float num10 = Mathf.Clamp01(Mathf.Abs(x4 - 0.5f) * 2f);
-			num10 = Mathf.Clamp01(Mathf.InverseLerp(_HScrollMinMargin, _HScrollMaxMargin, num10));
-			float num11 = Mathf.Lerp(_HScrollMaxSmoothTime, _HScrollMinSmoothTime, num10);
-			position.x = Mathf.SmoothDamp(position.x, num9, ref m_fHorizontalScrollVelocity, num11 * 60f * deltaTime);
+			float fTargetX = Mathf.Lerp(0f - LevelWidth, LevelWidth, fViewportX);
+			float fEdge = Mathf.Clamp01(Mathf.Abs(fViewportX - 0.5f) * 2f);
+			fEdge = Mathf.Clamp01(Mathf.InverseLerp(_HScrollMinMargin, _HScrollMaxMargin, fEdge));
+			float fScrollSmoothTime = Mathf.Lerp(_HScrollMaxSmoothTime, _HScrollMinSmoothTime, fEdge);
+			position.x = Mathf.SmoothDamp(position.x, fTargetX, ref m_fHorizontalScrollVelocity, fScrollSmoothTime * 60f * deltaTime);
 		}
 		LocalPosition = position;
 		// Example: ramping from 4 to 2 over 3 seconds with a linear curve gives 3 after 1.5
@@ -620,8 +620,8 @@ public class GameCamera : MonoBehaviour
 			return false;
 		}
 		bool result = true;
-		float num = CoTransform.position.z - frustrumOffset;
-		point.z -= num;
+		float fRigTravelZ = CoTransform.position.z - frustrumOffset;
+		point.z -= fRigTravelZ;
 		foreach (Plane plane in wideFrustrumPlanes)
 		{
 			if (plane.GetDistanceToPoint(point) < 0f)
@@ -651,14 +651,14 @@ public class GameCamera : MonoBehaviour
 			return false;
 		}
 		bool result = true;
-		float num = CoTransform.position.z - frustrumOffset;
-		point.z -= num;
-		Plane[] array = frustrumPlanes;
+		float fRigTravelZ = CoTransform.position.z - frustrumOffset;
+		point.z -= fRigTravelZ;
+		Plane[] planes = frustrumPlanes;
 		if (wide)
 		{
-			array = wideFrustrumPlanes;
+			planes = wideFrustrumPlanes;
 		}
-		foreach (Plane plane in array)
+		foreach (Plane plane in planes)
 		{
 			if (plane.GetDistanceToPoint(point) < 0f - radius)
 			{
@@ -720,8 +720,8 @@ public class GameCamera : MonoBehaviour
 	/// </summary>
 	public Vector3 GetMainPlanePosition(Vector3 pos)
 	{
-		Vector3 vector = mainCameraTransform.position - pos;
-		return new Vector3(pos.x - pos.y / vector.y * vector.x, 0f, pos.z - pos.y / vector.y * vector.z);
+		Vector3 toCamera = mainCameraTransform.position - pos;
+		return new Vector3(pos.x - pos.y / toCamera.y * toCamera.x, 0f, pos.z - pos.y / toCamera.y * toCamera.z);
 	}
 
 	/// <summary>
@@ -760,13 +760,13 @@ public class GameCamera : MonoBehaviour
 	/// </summary>
 	public Vector3 ClampScreenPosition(Vector3 pos, float margin)
 	{
-		Vector3 vector = mainCameraTransform.position - pos;
-		pos = new Vector3(pos.x - pos.y / vector.y * vector.x, 0f, pos.z - pos.y / vector.y * vector.z);
-		Vector3 vector2 = _MainCamera.WorldToScreenPoint(pos);
-		float num = ResizeViewport.Width * margin;
-		vector2.x = Mathf.Clamp(vector2.x, ResizeViewport.Left + num, ResizeViewport.Right - num);
-		vector2.y = Mathf.Clamp(vector2.y, (float)ScreenManager.Height * margin, (float)ScreenManager.Height * (1f - margin));
-		return _MainCamera.ScreenToWorldPoint(vector2);
+		Vector3 toCamera = mainCameraTransform.position - pos;
+		pos = new Vector3(pos.x - pos.y / toCamera.y * toCamera.x, 0f, pos.z - pos.y / toCamera.y * toCamera.z);
+		Vector3 screenPos = _MainCamera.WorldToScreenPoint(pos);
+		float fInset = ResizeViewport.Width * margin;
+		screenPos.x = Mathf.Clamp(screenPos.x, ResizeViewport.Left + fInset, ResizeViewport.Right - fInset);
+		screenPos.y = Mathf.Clamp(screenPos.y, (float)ScreenManager.Height * margin, (float)ScreenManager.Height * (1f - margin));
+		return _MainCamera.ScreenToWorldPoint(screenPos);
 	}
 
 	/// <summary>
@@ -776,12 +776,12 @@ public class GameCamera : MonoBehaviour
 	public Vector3 FixPopupVelocity(Vector3 position, Vector3 velocity, float margin)
 	{
 		Vector3 result = velocity;
-		Vector3 vector = _MainCamera.WorldToScreenPoint(position);
-		if ((vector.x <= m_vScreenSize.x * margin && velocity.x < 0f) || (vector.x >= m_vScreenSize.x * (1f - margin) && velocity.x > 0f))
+		Vector3 screenPos = _MainCamera.WorldToScreenPoint(position);
+		if ((screenPos.x <= m_vScreenSize.x * margin && velocity.x < 0f) || (screenPos.x >= m_vScreenSize.x * (1f - margin) && velocity.x > 0f))
 		{
 			result.x *= -1f;
 		}
-		if (vector.y <= m_vScreenSize.y * margin && velocity.z < 0f)
+		if (screenPos.y <= m_vScreenSize.y * margin && velocity.z < 0f)
 		{
 			result.z *= -1f;
 		}
@@ -866,10 +866,10 @@ public class GameCamera : MonoBehaviour
 	/// </summary>
 	public void SetFov(float fTargetFOV, float fTime, float fSmoothTime)
 	{
-		float num = Mathf.Lerp(m_fStartFOV, fTargetFOV, fTime);
-		if (num <= m_fTargetFOV + float.Epsilon)
+		float fFov = Mathf.Lerp(m_fStartFOV, fTargetFOV, fTime);
+		if (fFov <= m_fTargetFOV + float.Epsilon)
 		{
-			m_fTargetFOV = num;
+			m_fTargetFOV = fFov;
 			m_fFovChangeSmoothTime = fSmoothTime;
 		}
 	}
