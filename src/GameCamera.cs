@@ -425,12 +425,12 @@ public class GameCamera : MonoBehaviour
 		// offset as the camera.
 		if ((bool)_StartChmuryPrefab)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(_StartChmuryPrefab);
-			gameObject.transform.parent = base.transform;
-			Vector3 zero = _StartCloudsOffset;
-			zero.z += m_vCameraOffset.z;
-			gameObject.transform.localPosition = zero;
-			gameObject.transform.rotation = Quaternion.identity;
+			GameObject clouds = (GameObject)UnityEngine.Object.Instantiate(_StartChmuryPrefab);
+			clouds.transform.parent = base.transform;
+			Vector3 cloudsPosition = _StartCloudsOffset;
+			cloudsPosition.z += m_vCameraOffset.z;
+			clouds.transform.localPosition = cloudsPosition;
+			clouds.transform.rotation = Quaternion.identity;
 		}
 		// Reads Camera.main, not _MainCamera, and combines its inverse rotation with half its
 		// field of view; element [2,1] of that rotation becomes m_fFastPosAlpha.
