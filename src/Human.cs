@@ -216,7 +216,7 @@ public class Human : MonoBehaviour
             float num = 1f - Mathf.Clamp01(this.collectTimer / this.collectTime);
             Color color = this.gradient[0].color;
             this.progressRing.SetProgress(num);
-            if (num > 1.401298E-45f)
+            if (num > float.Epsilon)
             {
                 if (num >= 1f)
                 {
@@ -272,7 +272,7 @@ public class Human : MonoBehaviour
             {
                 this.PulseRing();
                 this.outOfRangeTimer -= deltaTime;
-                if (this.outOfRangeTimer <= 1.401298E-45f)
+                if (this.outOfRangeTimer <= float.Epsilon)
                 {
                     this.collectTimer = this.collectTime;
                     this.m_COAudio.Stop();
@@ -337,7 +337,7 @@ public class Human : MonoBehaviour
                 float target = this.m_fAngularSpeed * a3.x;
                 Mathf.SmoothDampAngle(0f, target, ref this.m_fAngularVelocity, this.m_fSmoothTime);
             }
-            if (Mathf.Abs(this.m_fAngularVelocity) > 1.401298E-45f)
+            if (Mathf.Abs(this.m_fAngularVelocity) > float.Epsilon)
             {
                 this._RotationPivot.rotation = Quaternion.Euler(0f, this.m_fAngularVelocity * Time.deltaTime, 0f) * this._RotationPivot.rotation;
             }
