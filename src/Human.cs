@@ -285,9 +285,8 @@ public class Human : MonoBehaviour
         if (this.m_rendLine.enabled)
         {
             Vector3 a2 = position + this.lineOffset;
-            Vector3 pos = mainPlanePosition;
             this.linePoints[0].pos = a2 - this.m_COTransform.position;
-            this.linePoints[1].pos = pos - this.m_COTransform.position;
+            this.linePoints[1].pos = mainPlanePosition - this.m_COTransform.position;
             this.lineRenderer.SetPoints(this.linePoints);
         }
         if (this.m_fStateChangeTimer > 0f)
