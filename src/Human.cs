@@ -157,8 +157,8 @@ public class Human : MonoBehaviour
 
     public virtual void Update()
     {
-        int num = GameCamera.singleton.FastPos - this.m_nFastPos;
-        if (num > 10 || num - this.m_nFastPosOffset < -12)
+        int nFastPosDelta = GameCamera.singleton.FastPos - this.m_nFastPos;
+        if (nFastPosDelta > 10 || nFastPosDelta - this.m_nFastPosOffset < -12)
         {
             this.ShowHuman(false);
             return;
@@ -213,12 +213,12 @@ public class Human : MonoBehaviour
         }
         else if (sqrMagnitude <= this.collectRadius * this.collectRadius)
         {
-            float num = 1f - Mathf.Clamp01(this.collectTimer / this.collectTime);
+            float fProgress = 1f - Mathf.Clamp01(this.collectTimer / this.collectTime);
             Color color = this.gradient[0].color;
-            this.progressRing.SetProgress(num);
-            if (num > float.Epsilon)
+            this.progressRing.SetProgress(fProgress);
+            if (fProgress > float.Epsilon)
             {
-                if (num >= 1f)
+                if (fProgress >= 1f)
                 {
                     color = this.gradient[this.gradient.Length - 1].color;
                 }
@@ -226,11 +226,11 @@ public class Human : MonoBehaviour
                 {
                     for (int i = 1; i < this.gradient.Length; i++)
                     {
-                        if (num <= this.gradient[i].time)
+                        if (fProgress <= this.gradient[i].time)
                         {
                             Human.GradientKey gradientKey = this.gradient[i - 1];
                             Human.GradientKey gradientKey2 = this.gradient[i];
-                            float t = Mathf.InverseLerp(gradientKey.time, gradientKey2.time, num);
+                            float t = Mathf.InverseLerp(gradientKey.time, gradientKey2.time, fProgress);
                             color = Color.Lerp(gradientKey.color, gradientKey2.color, t);
                             break;
                         }
@@ -284,8 +284,8 @@ public class Human : MonoBehaviour
         }
         if (this.m_rendLine.enabled)
         {
-            Vector3 a2 = position + this.lineOffset;
-            this.linePoints[0].pos = a2 - this.m_COTransform.position;
+            Vector3 lineStart = position + this.lineOffset;
+            this.linePoints[0].pos = lineStart - this.m_COTransform.position;
             this.linePoints[1].pos = mainPlanePosition - this.m_COTransform.position;
             this.lineRenderer.SetPoints(this.linePoints);
         }
@@ -321,19 +321,19 @@ public class Human : MonoBehaviour
         }
         if (this.m_bTrackPlayer)
         {
-            Vector3 a3 = mainPlanePosition - position;
-            a3.y = 0f;
-            a3.Normalize();
-            a3 = Quaternion.Inverse(this._RotationPivot.rotation) * a3;
-            a3.y = 0f;
-            a3.Normalize();
-            if (a3.z < 0f)
+            Vector3 toHuman = mainPlanePosition - position;
+            toHuman.y = 0f;
+            toHuman.Normalize();
+            toHuman = Quaternion.Inverse(this._RotationPivot.rotation) * toHuman;
+            toHuman.y = 0f;
+            toHuman.Normalize();
+            if (toHuman.z < 0f)
             {
-                a3.x = Mathf.Sign(a3.x);
+                toHuman.x = Mathf.Sign(toHuman.x);
             }
-            if (a3.z < 0f || Mathf.Abs(a3.x) > 0.3f)
+            if (toHuman.z < 0f || Mathf.Abs(toHuman.x) > 0.3f)
             {
-                float target = this.m_fAngularSpeed * a3.x;
+                float target = this.m_fAngularSpeed * toHuman.x;
                 Mathf.SmoothDampAngle(0f, target, ref this.m_fAngularVelocity, this.m_fSmoothTime);
             }
             if (Mathf.Abs(this.m_fAngularVelocity) > float.Epsilon)
@@ -367,13 +367,13 @@ public class Human : MonoBehaviour
         {
             return;
         }
-        int num = 0;
+        int nBubbleIndex = 0;
         foreach (Human.BubbleAnim bubbleAnim in this._TextBubbleStoryAnim)
         {
             if (eState == bubbleAnim._State)
             {
-                num = bubbleAnim._Index;
-                this.m_nBubbleStoryAnimIdx = 3 - Mathf.Clamp(num - 1, 0, 4);
+                nBubbleIndex = bubbleAnim._Index;
+                this.m_nBubbleStoryAnimIdx = 3 - Mathf.Clamp(nBubbleIndex - 1, 0, 4);
                 this.m_fBubbleStoryAnimSpeed = bubbleAnim._Speed;
             }
         }
@@ -393,14 +393,14 @@ public class Human : MonoBehaviour
         {
             this.m_fTextBubbleTimer = -1f;
         }
-        this.TextBubble.gameObject.SetActive(num != 0);
+        this.TextBubble.gameObject.SetActive(nBubbleIndex != 0);
     }
 
     private void AnimBubble()
     {
         this.m_fBubbleStoryAnimFrame = Mathf.Repeat(this.m_fBubbleStoryAnimFrame + Time.deltaTime * this.m_fBubbleStoryAnimSpeed, 4f);
-        int num = 3 - Mathf.Clamp(Mathf.FloorToInt(this.m_fBubbleStoryAnimFrame), 0, 4);
-        this.TextBubble.renderer.material.SetTextureOffset("_MainTex", new Vector2((float)num * 0.25f, (float)this.m_nBubbleStoryAnimIdx * 0.25f));
+        int nFrame = 3 - Mathf.Clamp(Mathf.FloorToInt(this.m_fBubbleStoryAnimFrame), 0, 4);
+        this.TextBubble.renderer.material.SetTextureOffset("_MainTex", new Vector2((float)nFrame * 0.25f, (float)this.m_nBubbleStoryAnimIdx * 0.25f));
     }
 
     private void UpdateFastPos()
@@ -415,11 +415,11 @@ public class Human : MonoBehaviour
     
     public virtual void OnCollected()
     {
-        Vector3 vector = (!this._Human) ? this.m_COTransform.position : this._Human.position;
-        vector = GameCamera.singleton.GetMainPlanePosition(vector);
+        Vector3 collectPosition = (!this._Human) ? this.m_COTransform.position : this._Human.position;
+        collectPosition = GameCamera.singleton.GetMainPlanePosition(collectPosition);
         if (this.CollectFxPrefab != null)
         {
-            UnityEngine.Object.Instantiate(this.CollectFxPrefab, vector, Quaternion.identity);
+            UnityEngine.Object.Instantiate(this.CollectFxPrefab, collectPosition, Quaternion.identity);
         }
         BonusManager.singleton.OnTournamentHumanRescued(this);
         if (this.VIP)
@@ -427,7 +427,7 @@ public class Human : MonoBehaviour
             if(Promocje.singleton)
             {
                 Promocje.singleton.VIPCollected();
-                BonusManager.singleton.EmitStarsBold(vector, GameSettings.SelectedStage * 50, 2f, false);
+                BonusManager.singleton.EmitStarsBold(collectPosition, GameSettings.SelectedStage * 50, 2f, false);
                 Stage.singleton.AddExtraStageStars(GameSettings.SelectedStage * 50);
                 if (Human.EventCollectedVip != null)
                 {
