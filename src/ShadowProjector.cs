@@ -69,8 +69,7 @@ public class ShadowProjector : MonoBehaviour
 				{
 					m_nFastPos = GameCamera.singleton.DistanceToFastPos(CoTransform.position.z);
 				}
-				GameObject[] blobShadows = _BlobShadows;
-				foreach (GameObject gameObject in blobShadows)
+				foreach (GameObject gameObject in _BlobShadows)
 				{
 					if ((bool)gameObject)
 					{
@@ -312,8 +311,7 @@ public class ShadowProjector : MonoBehaviour
 		if (_ShadowCastParents != null)
 		{
 			ClearObjects(ref m_ShadowCasters);
-			GameObject[] shadowCastParents = _ShadowCastParents;
-			foreach (GameObject gameObject in shadowCastParents)
+			foreach (GameObject gameObject in _ShadowCastParents)
 			{
 				ShadowCaster[] componentsInChildren = gameObject.GetComponentsInChildren<ShadowCaster>(true);
 				for (int j = 0; j < componentsInChildren.Length; j++)
@@ -331,8 +329,7 @@ public class ShadowProjector : MonoBehaviour
 			return;
 		}
 		ClearObjects(ref m_ShadowReceivers);
-		MeshFilter[] shadowReceivers = _ShadowReceivers;
-		foreach (MeshFilter meshFilter in shadowReceivers)
+		foreach (MeshFilter meshFilter in _ShadowReceivers)
 		{
 			if ((bool)meshFilter)
 			{
