@@ -69,12 +69,12 @@ public class ShadowProjector : MonoBehaviour
 				{
 					m_nFastPos = GameCamera.singleton.DistanceToFastPos(CoTransform.position.z);
 				}
-				foreach (GameObject gameObject in _BlobShadows)
+				foreach (GameObject blobShadow in _BlobShadows)
 				{
-					if ((bool)gameObject)
+					if ((bool)blobShadow)
 					{
-						gameObject.GetComponent<Renderer>().enabled &= gameObject.gameObject.activeSelf;
-						gameObject.SetActive(!_AnimatedProjector);
+						blobShadow.GetComponent<Renderer>().enabled &= blobShadow.gameObject.activeSelf;
+						blobShadow.SetActive(!_AnimatedProjector);
 					}
 				}
 				enabled = _AnimatedProjector;
@@ -216,8 +216,8 @@ public class ShadowProjector : MonoBehaviour
 			if ((bool)shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
 			{
 				Matrix4x4 identity = Matrix4x4.identity;
-				Transform transform = shadowReceiver._Transform;
-				identity = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+				Transform receiverTransform = shadowReceiver._Transform;
+				identity = Matrix4x4.TRS(receiverTransform.position, receiverTransform.rotation, receiverTransform.lossyScale);
 				shadowReceiver._Material2.SetMatrix("_ShadowProj", m_mtxProjection * identity);
 				shadowReceiver._Material2.mainTexture = m_ShadowTexture;
 				Graphics.DrawMesh(shadowReceiver._Mesh, identity, shadowReceiver._Material2, defaultLayer);
@@ -230,8 +230,8 @@ public class ShadowProjector : MonoBehaviour
 		if ((bool)shadowObject._GameObject && shadowObject._GameObject.activeSelf && shadowObject._GameObject.activeInHierarchy)
 		{
 			Matrix4x4 identity = Matrix4x4.identity;
-			Transform transform = shadowObject._Transform;
-			identity = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+			Transform objectTransform = shadowObject._Transform;
+			identity = Matrix4x4.TRS(objectTransform.position, objectTransform.rotation, objectTransform.lossyScale);
 			Graphics.DrawMesh(shadowObject._Mesh, identity, shadowObject._Material, layer, CoCamera);
 		}
 	}
@@ -311,9 +311,9 @@ public class ShadowProjector : MonoBehaviour
 		if (_ShadowCastParents != null)
 		{
 			ClearObjects(ref m_ShadowCasters);
-			foreach (GameObject gameObject in _ShadowCastParents)
+			foreach (GameObject shadowCastParent in _ShadowCastParents)
 			{
-				ShadowCaster[] componentsInChildren = gameObject.GetComponentsInChildren<ShadowCaster>(true);
+				ShadowCaster[] componentsInChildren = shadowCastParent.GetComponentsInChildren<ShadowCaster>(true);
 				for (int j = 0; j < componentsInChildren.Length; j++)
 				{
 					MeshFilter component = componentsInChildren[j].GetComponent<MeshFilter>();
