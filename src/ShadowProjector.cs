@@ -73,7 +73,7 @@ public class ShadowProjector : MonoBehaviour
 				{
 					if ((bool)blobShadow)
 					{
-						blobShadow.GetComponent<Renderer>().enabled &= blobShadow.gameObject.activeSelf;
+						blobShadow.GetComponent<Renderer>().enabled &= blobShadow.activeSelf;
 						blobShadow.SetActive(!_AnimatedProjector);
 					}
 				}
