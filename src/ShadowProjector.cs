@@ -215,12 +215,11 @@ public class ShadowProjector : MonoBehaviour
 		{
 			if ((bool)shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
 			{
-				Matrix4x4 identity = Matrix4x4.identity;
 				Transform receiverTransform = shadowReceiver._Transform;
-				identity = Matrix4x4.TRS(receiverTransform.position, receiverTransform.rotation, receiverTransform.lossyScale);
-				shadowReceiver._Material2.SetMatrix("_ShadowProj", m_mtxProjection * identity);
+				Matrix4x4 localToWorld = Matrix4x4.TRS(receiverTransform.position, receiverTransform.rotation, receiverTransform.lossyScale);
+				shadowReceiver._Material2.SetMatrix("_ShadowProj", m_mtxProjection * localToWorld);
 				shadowReceiver._Material2.mainTexture = m_ShadowTexture;
-				Graphics.DrawMesh(shadowReceiver._Mesh, identity, shadowReceiver._Material2, defaultLayer);
+				Graphics.DrawMesh(shadowReceiver._Mesh, localToWorld, shadowReceiver._Material2, defaultLayer);
 			}
 		}
 	}
@@ -229,10 +228,9 @@ public class ShadowProjector : MonoBehaviour
 	{
 		if ((bool)shadowObject._GameObject && shadowObject._GameObject.activeSelf && shadowObject._GameObject.activeInHierarchy)
 		{
-			Matrix4x4 identity = Matrix4x4.identity;
 			Transform objectTransform = shadowObject._Transform;
-			identity = Matrix4x4.TRS(objectTransform.position, objectTransform.rotation, objectTransform.lossyScale);
-			Graphics.DrawMesh(shadowObject._Mesh, identity, shadowObject._Material, layer, CoCamera);
+			Matrix4x4 localToWorld = Matrix4x4.TRS(objectTransform.position, objectTransform.rotation, objectTransform.lossyScale);
+			Graphics.DrawMesh(shadowObject._Mesh, localToWorld, shadowObject._Material, layer, CoCamera);
 		}
 	}
 
