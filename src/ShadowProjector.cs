@@ -137,8 +137,8 @@ public class ShadowProjector : MonoBehaviour
 		bool result = false;
 		if (Application.isPlaying)
 		{
-			int num = GameCamera.singleton.FastPos - m_nFastPos;
-			if (num < -20 || num > 10)
+			int nFastPosDelta = GameCamera.singleton.FastPos - m_nFastPos;
+			if (nFastPosDelta < -20 || nFastPosDelta > 10)
 			{
 			}
 			else if (!m_bInitialized || _AnimatedProjector || m_bActivated)
@@ -170,8 +170,8 @@ public class ShadowProjector : MonoBehaviour
 		{
 			if ((bool)shadowCaster._GameObject && shadowCaster._GameObject.activeSelf && shadowCaster._GameObject.activeInHierarchy)
 			{
-				Matrix4x4 matrix4x = Matrix4x4.TRS(shadowCaster._Transform.position, shadowCaster._Transform.rotation, shadowCaster._Transform.lossyScale);
-				shadowCaster._Material.SetMatrix("_ShadowClip", m_mtxClipping * matrix4x);
+				Matrix4x4 localToWorld = Matrix4x4.TRS(shadowCaster._Transform.position, shadowCaster._Transform.rotation, shadowCaster._Transform.lossyScale);
+				shadowCaster._Material.SetMatrix("_ShadowClip", m_mtxClipping * localToWorld);
 				DrawMesh(shadowCaster, dynamicShadowsLayer);
 			}
 		}
@@ -243,34 +243,34 @@ public class ShadowProjector : MonoBehaviour
 		CoCamera.aspect = 1f;
 		CoCamera.clearFlags = CameraClearFlags.Color;
 		CoCamera.backgroundColor = black;
-		Matrix4x4 matrix4x;
+		Matrix4x4 projection;
 		if (CoCamera.orthographic)
 		{
-			float num = CoCamera.orthographicSize * 0.5f;
-			matrix4x = Matrix4x4.Ortho(0f - num * CoCamera.aspect, num * CoCamera.aspect, 0f - num, num, CoCamera.nearClipPlane, CoCamera.farClipPlane);
+			float fHalfSize = CoCamera.orthographicSize * 0.5f;
+			projection = Matrix4x4.Ortho(0f - fHalfSize * CoCamera.aspect, fHalfSize * CoCamera.aspect, 0f - fHalfSize, fHalfSize, CoCamera.nearClipPlane, CoCamera.farClipPlane);
 		}
 		else
 		{
-			matrix4x = Matrix4x4.Perspective(CoCamera.fieldOfView, CoCamera.aspect, CoCamera.nearClipPlane, CoCamera.farClipPlane);
+			projection = Matrix4x4.Perspective(CoCamera.fieldOfView, CoCamera.aspect, CoCamera.nearClipPlane, CoCamera.farClipPlane);
 		}
-		Matrix4x4 matrix4x2 = Matrix4x4.TRS(base.transform.position, base.transform.rotation, base.transform.lossyScale);
-		Matrix4x4 inverse = matrix4x2.inverse;
-		Matrix4x4 matrix4x3 = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
-		Matrix4x4 matrix4x4 = Matrix4x4.Scale(new Vector3(0.5f, 0.5f, 1f));
-		Matrix4x4 matrix4x5 = Matrix4x4.TRS(new Vector3(0.5f, 0.5f, 0f), Quaternion.identity, Vector3.one);
-		m_mtxProjection = matrix4x5 * matrix4x * matrix4x3 * matrix4x4 * inverse;
+		Matrix4x4 localToWorld = Matrix4x4.TRS(base.transform.position, base.transform.rotation, base.transform.lossyScale);
+		Matrix4x4 inverse = localToWorld.inverse;
+		Matrix4x4 axes = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
+		Matrix4x4 scale = Matrix4x4.Scale(new Vector3(0.5f, 0.5f, 1f));
+		Matrix4x4 offset = Matrix4x4.TRS(new Vector3(0.5f, 0.5f, 0f), Quaternion.identity, Vector3.one);
+		m_mtxProjection = offset * projection * axes * scale * inverse;
 		if (!_FalloffTexture)
 		{
 			return;
 		}
-		float num2 = 1f / _FalloffDistance;
-		matrix4x4 = Matrix4x4.Scale(Vector3.one * num2);
-		matrix4x5 = Matrix4x4.TRS(Vector3.one * (0f - CoCamera.nearClipPlane), Quaternion.identity, Vector3.one);
-		matrix4x3 = Matrix4x4.identity;
-		matrix4x3[0, 0] = 0f;
-		matrix4x3[0, 1] = 0f;
-		matrix4x3[0, 2] = 1f;
-		m_mtxClipping = matrix4x3 * matrix4x4 * matrix4x5 * inverse;
+		float fInvFalloff = 1f / _FalloffDistance;
+		scale = Matrix4x4.Scale(Vector3.one * fInvFalloff);
+		offset = Matrix4x4.TRS(Vector3.one * (0f - CoCamera.nearClipPlane), Quaternion.identity, Vector3.one);
+		axes = Matrix4x4.identity;
+		axes[0, 0] = 0f;
+		axes[0, 1] = 0f;
+		axes[0, 2] = 1f;
+		m_mtxClipping = axes * scale * offset * inverse;
 	}
 
 	private void CreateTextures()
