@@ -104,10 +104,10 @@ public class Boss : Enemy
     {
         foreach (TowerSlot slot in towerSlots)
         {
-            if ((bool)slot.pivot)
+            if (slot.pivot)
             {
                 Enemy e = slot.pivot.GetComponent<Enemy>();
-                if ((bool)e && e.weaponSlots.Length > 0)
+                if (e && e.weaponSlots.Length > 0)
                     e.weaponSlots[0].inheritScrollSpeed = inherit;
             }
         }

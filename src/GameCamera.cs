@@ -423,7 +423,7 @@ public class GameCamera : MonoBehaviour
 		ScreenManager.ResolutionChangedEvent += EvResolutionChanged;
 		// The clouds are parented to the rig so they scroll with it, and shifted by the same z
 		// offset as the camera.
-		if ((bool)_StartChmuryPrefab)
+		if (_StartChmuryPrefab)
 		{
 			GameObject clouds = (GameObject)UnityEngine.Object.Instantiate(_StartChmuryPrefab);
 			clouds.transform.parent = base.transform;
@@ -542,7 +542,7 @@ public class GameCamera : MonoBehaviour
 		position = LocalPosition;
 		m_nFastPos = DistanceToFastPos(Position.z);
 		// The wrecks manager receives the full distance, including the speed-up.
-		if ((bool)WrecksManager.singleton)
+		if (WrecksManager.singleton)
 		{
 			WrecksManager.singleton.AddDistance(CurrentSpeed * deltaTime);
 		}
@@ -833,15 +833,15 @@ public class GameCamera : MonoBehaviour
 		_CubeFontsCamera.enabled = bEnable;
 		if (bSceneObjects)
 		{
-			if ((bool)m_WaveDir)
+			if (m_WaveDir)
 			{
 				m_WaveDir.SetActive(bEnable);
 			}
-			if ((bool)m_BackgroundDir)
+			if (m_BackgroundDir)
 			{
 				m_BackgroundDir.SetActive(bEnable);
 			}
-			if ((bool)m_TerrainDir)
+			if (m_TerrainDir)
 			{
 				m_TerrainDir.SetActive(bEnable);
 			}

@@ -71,7 +71,7 @@ public class ShadowProjector : MonoBehaviour
 				}
 				foreach (GameObject blobShadow in _BlobShadows)
 				{
-					if ((bool)blobShadow)
+					if (blobShadow)
 					{
 						blobShadow.GetComponent<Renderer>().enabled &= blobShadow.activeSelf;
 						blobShadow.SetActive(!_AnimatedProjector);
@@ -168,7 +168,7 @@ public class ShadowProjector : MonoBehaviour
 		int dynamicShadowsLayer = GameSettings.DynamicShadowsLayer;
 		foreach (ShadowObject shadowCaster in m_ShadowCasters)
 		{
-			if ((bool)shadowCaster._GameObject && shadowCaster._GameObject.activeSelf && shadowCaster._GameObject.activeInHierarchy)
+			if (shadowCaster._GameObject && shadowCaster._GameObject.activeSelf && shadowCaster._GameObject.activeInHierarchy)
 			{
 				Matrix4x4 localToWorld = Matrix4x4.TRS(shadowCaster._Transform.position, shadowCaster._Transform.rotation, shadowCaster._Transform.lossyScale);
 				shadowCaster._Material.SetMatrix("_ShadowClip", m_mtxClipping * localToWorld);
@@ -177,7 +177,7 @@ public class ShadowProjector : MonoBehaviour
 		}
 		foreach (ShadowObject shadowReceiver in m_ShadowReceivers)
 		{
-			if ((bool)shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
+			if (shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
 			{
 				DrawMesh(shadowReceiver, dynamicShadowsLayer);
 			}
@@ -213,7 +213,7 @@ public class ShadowProjector : MonoBehaviour
 		int defaultLayer = GameSettings.DefaultLayer;
 		foreach (ShadowObject shadowReceiver in m_ShadowReceivers)
 		{
-			if ((bool)shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
+			if (shadowReceiver._GameObject && shadowReceiver._GameObject.activeSelf && shadowReceiver._GameObject.activeInHierarchy)
 			{
 				Transform receiverTransform = shadowReceiver._Transform;
 				Matrix4x4 localToWorld = Matrix4x4.TRS(receiverTransform.position, receiverTransform.rotation, receiverTransform.lossyScale);
@@ -226,7 +226,7 @@ public class ShadowProjector : MonoBehaviour
 
 	private void DrawMesh(ShadowObject shadowObject, int layer)
 	{
-		if ((bool)shadowObject._GameObject && shadowObject._GameObject.activeSelf && shadowObject._GameObject.activeInHierarchy)
+		if (shadowObject._GameObject && shadowObject._GameObject.activeSelf && shadowObject._GameObject.activeInHierarchy)
 		{
 			Transform objectTransform = shadowObject._Transform;
 			Matrix4x4 localToWorld = Matrix4x4.TRS(objectTransform.position, objectTransform.rotation, objectTransform.lossyScale);
@@ -297,7 +297,7 @@ public class ShadowProjector : MonoBehaviour
 	[ContextMenu("Main Light Orientation")]
 	private void FixOrientation()
 	{
-		if ((bool)_MainLight)
+		if (_MainLight)
 		{
 			transform.rotation = _MainLight.transform.rotation;
 		}
@@ -315,7 +315,7 @@ public class ShadowProjector : MonoBehaviour
 				for (int j = 0; j < componentsInChildren.Length; j++)
 				{
 					MeshFilter component = componentsInChildren[j].GetComponent<MeshFilter>();
-					if ((bool)component)
+					if (component)
 					{
 						m_ShadowCasters.Add(CreateObject(component, _ShadowCastShader, null));
 					}
@@ -329,7 +329,7 @@ public class ShadowProjector : MonoBehaviour
 		ClearObjects(ref m_ShadowReceivers);
 		foreach (MeshFilter meshFilter in _ShadowReceivers)
 		{
-			if ((bool)meshFilter)
+			if (meshFilter)
 			{
 				m_ShadowReceivers.Add(CreateObject(meshFilter, _ShadowClearShader, _ShadowReceiverShader));
 			}
@@ -347,7 +347,7 @@ public class ShadowProjector : MonoBehaviour
 		shadowObject._Material = new Material(shader);
 		shadowObject._Material.hideFlags = HideFlags.HideAndDontSave;
 		shadowObject._Material.mainTexture = _FalloffTexture;
-		if ((bool)shader2)
+		if (shader2)
 		{
 			shadowObject._Material2 = new Material(shader2);
 			shadowObject._Material2.hideFlags = HideFlags.HideAndDontSave;
