@@ -540,10 +540,10 @@ public class HerokuStatistics : MonoBehaviour {
 							onDone(false, "Read error");
 							return;
 						}
-						string file = (string)table["file"].ToString();
-						string crc = (string)table["crc"].ToString();
+						string file = table["file"].ToString();
+						string crc = table["crc"].ToString();
 						string data_whole = file_name+file;
-						if ((String)crc != SHA1.Hash(data_whole))
+						if (crc != SHA1.Hash(data_whole))
 							onDone(false, "Bad CRC");
 						else
 							onDone(true, file);
