@@ -246,7 +246,7 @@ public class IDScrollableList : TDialogComponent
 	
 	public bool IsScrollingItems
 	{
-		get { return m_nTouchID != -1; }
+		get { return m_nTouchID != INVALID_TOUCH; }
 	}
 	
 	protected bool ColliderEnabled
@@ -357,14 +357,14 @@ public class IDScrollableList : TDialogComponent
 				EventTouchDown(this, nID, vPos, coCamera);
 		}
 		
-		return m_nTouchID != -1;
+		return m_nTouchID != INVALID_TOUCH;
 	}
 	
 	public override bool EvBtnUp(Ray coRay, int nID, Vector3 vPos, Camera coCamera, Action<TDialogComponent, int, Camera> performAction)
 	{
 		if (m_nTouchID == nID)
 		{
-			m_nTouchID = -1;
+			m_nTouchID = INVALID_TOUCH;
 			m_fTimeTorque = 0;
 			m_fSpeed = Mathf.Clamp((m_fDestinationScroll - m_fCurrentScroll) * _SpeedMultiplier, -_MaxSpeed, _MaxSpeed);
 			
@@ -557,7 +557,7 @@ public class IDScrollableList : TDialogComponent
 			m_vTotalDragDistance = Vector3.zero;
 			m_vCurrentDragDistance = Vector3.zero;
 
-			m_nTouchID = -1;
+			m_nTouchID = INVALID_TOUCH;
 			enabled = false;
 			
 			ScrollbarVisible = false;

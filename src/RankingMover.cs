@@ -210,7 +210,7 @@ public class RankingMover : TDialogComponent {
 	{
 		if(m_bItemsScrollTouchDown)
 		{
-			m_nTouchID = -1;
+			m_nTouchID = INVALID_TOUCH;
 			m_nPrevSelectedPage = m_nSelectedPage;
 			m_bDragging = false;
 			m_vDeltaMove = Vector3.zero;

@@ -49,12 +49,12 @@ public class TButton : TDialogComponent
                 if (_GameObjectOnTouchUp)
                     _GameObjectOnTouchUp.SetActive(m_bEnabled);
 
-                m_nTouchID = -1; 
+                m_nTouchID = INVALID_TOUCH; 
             }
         }
     }
 
-    public bool IsPressed { get { return m_nTouchID != -1; } }
+    public bool IsPressed { get { return m_nTouchID != INVALID_TOUCH; } }
 	#endregion
 	
 	#region Unity Methods
@@ -93,7 +93,7 @@ public class TButton : TDialogComponent
 	#region Member Methods
 	public override bool EvBtnDown(Ray coRay, int nID, Vector3 vPos, Camera coCamera, System.Action<TDialogComponent, int, Camera> performAction)
 	{
-        if (m_nTouchID == -1 && IsActive && m_bEnabled)
+        if (m_nTouchID == INVALID_TOUCH && IsActive && m_bEnabled)
 		{
 			RaycastHit hit;
 			
@@ -133,14 +133,14 @@ public class TButton : TDialogComponent
                 EnableFxOnTouchDown(true);
 			}
 		}
-		return m_nTouchID != -1;
+		return m_nTouchID != INVALID_TOUCH;
 	}
 	
 	public override bool EvBtnUp(Ray coRay, int nID, Vector3 vPos, Camera coCamera, System.Action<TDialogComponent, int, Camera> performAction)
 	{
 		if (m_nTouchID == nID)
 		{
-			m_nTouchID = -1;
+			m_nTouchID = INVALID_TOUCH;
 			
 			RaycastHit hit;
 
@@ -219,7 +219,7 @@ public class TButton : TDialogComponent
     {
         if (Visible && IsActive && Enabled)
         {
-            m_nTouchID = -1;
+            m_nTouchID = INVALID_TOUCH;
 
             if (performAction != null)
             {

@@ -60,7 +60,7 @@ public class TButtonSFR : TDialogComponent
     {
         get
         {
-            return m_nTouchID != -1;
+            return m_nTouchID != INVALID_TOUCH;
         }
     }
 
@@ -218,14 +218,14 @@ public class TButtonSFR : TDialogComponent
                     EventTouchDown(false);
             }
         }
-        return (m_nTouchID != -1 && Enabled);
+        return (m_nTouchID != INVALID_TOUCH && Enabled);
     }
 
     public override bool EvBtnUp(Ray coRay, int nID, Vector3 vPos, Camera coCamera, Action<TDialogComponent, int, Camera> performAction)
     {
         if (m_nTouchID == nID)
         {
-            m_nTouchID = -1;
+            m_nTouchID = INVALID_TOUCH;
             UpdateButtonStatus();
 
             PlayAudio(Enabled ? _SfxOnTouchUpActive : _SfxOnTouchUpDisabled);
@@ -283,7 +283,7 @@ public class TButtonSFR : TDialogComponent
     {
         if (Visible && IsActive && Enabled)
         {
-            m_nTouchID = -1;
+            m_nTouchID = INVALID_TOUCH;
             if (performAction != null)
             {
                 performAction(this, -1, null);

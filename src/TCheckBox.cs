@@ -63,7 +63,7 @@ public class TCheckBox : TDialogComponent
     #region Member Methods
     public override bool EvBtnDown(Ray coRay, int nID, Vector3 vPos, Camera coCamera, System.Action<TDialogComponent, int, Camera> performAction)
 	{
-		m_nTouchID = -1;
+		m_nTouchID = INVALID_TOUCH;
 		if (IsActive && m_bEnabled)
 		{
 	 		RaycastHit hit;
@@ -88,14 +88,14 @@ public class TCheckBox : TDialogComponent
                 }
 		    }
 		}
-		return m_nTouchID != -1;
+		return m_nTouchID != INVALID_TOUCH;
 	}
 	
 	public override bool EvBtnUp(Ray coRay, int nID, Vector3 vPos, Camera coCamera, System.Action<TDialogComponent, int, Camera> performAction)
 	{
 		if (m_nTouchID == nID)
 		{
-			m_nTouchID = -1;
+			m_nTouchID = INVALID_TOUCH;
 			
 			RaycastHit hit;
 
