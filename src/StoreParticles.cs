@@ -36,12 +36,12 @@ public class StoreParticles : MonoBehaviour
 	[ContextMenu("Store")]
 	private void Store()
 	{
-		ParticleSystem.Particle[] array = new ParticleSystem.Particle[100];
-		int particles = base.particleSystem.GetParticles(array);
-		this.particles = new ParticleSave[particles];
-		for (int i = 0; i < particles; i++)
+		ParticleSystem.Particle[] liveParticles = new ParticleSystem.Particle[100];
+		int nCount = base.particleSystem.GetParticles(liveParticles);
+		this.particles = new ParticleSave[nCount];
+		for (int i = 0; i < nCount; i++)
 		{
-			ParticleSystem.Particle particle = array[i];
+			ParticleSystem.Particle particle = liveParticles[i];
 			this.particles[i] = new ParticleSave();
 			this.particles[i].angularVelocity = particle.angularVelocity;
 			this.particles[i].color = particle.color;
