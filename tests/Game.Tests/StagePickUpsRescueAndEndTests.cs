@@ -1,10 +1,10 @@
-// The jobs of a stage, second part (J13-J15): pick-ups, rescued people, score and the stage's end; a stage
+// The jobs of a stage (J13-J15): pick-ups, rescued people, score and the stage's end; a stage
 // started as the player starts it (StageJobsTests.PlayStage).
 using System;
 using UnityEngine;
 using Xunit;
 
-public class StageJobs2Tests
+public class StagePickUpsRescueAndEndTests
 {
 	// A pick-up the stage's BonusManager puts ahead of the ship, started by the loop.
 	static T Put<T>(eBonusType eType) where T : Bonus
