@@ -235,7 +235,7 @@ public class StageJobs4Tests
 		Assert.True(Time.timeScale < 0.2f);
 
 		// A tap (a finger drives the mouse, as on a device) lets the stage run on while she still speaks.
-		StageJobs3Tests.LiftFinger();
+		HudWeaponsAndPauseTests.LiftFinger();
 		Assert.True(GameRun.Until(() => Time.timeScale > 0.95f, 60));
 		Assert.True(coRadio.IsShowing);
 		Assert.StartsWith("Girl_", Face(coRadio));

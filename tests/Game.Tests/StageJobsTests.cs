@@ -173,9 +173,9 @@ public class StageJobsTests
 
 		// The finger lifted shows the mega-bomb's button; touched, a wave goes out from the ship and ends at its
 		// range; the charge is spent.
-		StageJobs3Tests.LiftFinger();
-		StageJobs3Tests.Hold(coBomb);
-		StageJobs3Tests.Release();
+		HudWeaponsAndPauseTests.LiftFinger();
+		HudWeaponsAndPauseTests.Hold(coBomb);
+		HudWeaponsAndPauseTests.Release();
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 		GameRun.Frames(60);
@@ -183,8 +183,8 @@ public class StageJobsTests
 
 		// No charge left: the button hides; a finger where it was fires nothing.
 		Assert.False(coBomb.Visible);
-		StageJobs3Tests.Hold(coBomb);
-		StageJobs3Tests.Release();
+		HudWeaponsAndPauseTests.Hold(coBomb);
+		HudWeaponsAndPauseTests.Release();
 		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(BulletWave)));
 	}

@@ -1,4 +1,4 @@
-// The jobs of a stage, third part: the special weapons from the HUD in slow motion (J11: laser, energy shield,
+// The jobs of a stage: the special weapons from the HUD in slow motion (J11: laser, energy shield,
 // the ship panel's laser bar) and pause, quit, restart and screenshot (J16). A stage started as the player starts
 // it (StageJobsTests.PlayStage); the test's finger lifts to bring the slow motion and holds the buttons.
 using System;
@@ -6,7 +6,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class StageJobs3Tests
+public class HudWeaponsAndPauseTests
 {
 	// A stage with the laser and the energy shield bought, and the charges the player takes along.
 	static DialogGamePanel PlayWithCharges(int nLasers, int nShields)
