@@ -1,11 +1,11 @@
-// The jobs of a stage, fourth part (J17, J19): the bonus stage with its time bomb and endless loop, and the
+// The jobs of a stage (J17, J19): the bonus stage with its time bomb and endless loop, and the
 // radio messages of the story characters; stages reached as the player reaches them, the test plays the
 // physics part.
 using System;
 using UnityEngine;
 using Xunit;
 
-public class StageJobs4Tests
+public class BonusStageAndRadioTests
 {
 	// The bonus stage as the player reaches it: the player picks bonus stage 1 (opened earlier) on the
 	// SelectStage scene's map; GO and the news take the player into its own scene, whose news leads on to the
