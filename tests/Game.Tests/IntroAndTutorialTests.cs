@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class StageJobs5Tests
+public class IntroAndTutorialTests
 {
 	// ---- helpers ----------------------------------------------------------------------------------
 
