@@ -1,4 +1,4 @@
-// Online jobs, what issue 15 left: J29 an avatar bought with stars, J31 the new version notice, J32 the
+// Online jobs: J29 an avatar bought with stars, J31 the new version notice, J32 the
 // review prompt; through the scenes the host builds (GameRun), as a player past the tutorial.
 using System;
 using System.Globalization;
@@ -7,7 +7,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-public class OnlineJobs2Tests
+public class AvatarPurchaseVersionNoticeAndReviewTests
 {
 	// The server tells of a game version newer than the player's (SystemVersion._SystemVersion 1.1).
 	static void NewVersionOnServer(Store coData)
