@@ -1,10 +1,10 @@
-// Jobs J20 (cards), J24 (ads) and J34 (gamepad and the co-op ship), through the scenes the host builds.
+// Jobs J20 (a card from the cloud) and J24 (ads), through the scenes the host builds.
 using System;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class ProgressMoney2Tests
+public class CloudCardAndAdsTests
 {
 	// J20: a card the support tool sends for the player comes to the player's game at its start and gives its
 	// permanent effect: a card of hangar space makes room for one more plane, and stays after a restart.
