@@ -1,6 +1,6 @@
 // J20 cards: a card dropped in a stage, shown after it, its permanent effect and the luck that makes up for
 // games without one; the plane of a rewarded video only for a finished video (J24); the shop's sale price
-// and the ads' readiness by each network's own id (issue 11).
+// and the ads' readiness by each network's own id.
 using System;
 using UnityEngine;
 using Xunit;
@@ -229,7 +229,7 @@ public class CardsTests
 		GameRun.Frames(30);
 	}
 
-	// Issue 11: in a sale the struck-through price is twice the price shown, for the level the slot shows
+	// In a sale the struck-through price is twice the price shown, for the level the slot shows
 	// (its points and the extra ones), whether the player can pay it or not.
 	[Fact]
 	public void J08_SalePriceBeforeTheSaleIsTwiceThePriceShown()
@@ -275,7 +275,7 @@ public class CardsTests
 		"{\"Name\":\"TwoNetworks\",\"RefreshTime\":0,\"Banner\":false,\"ManualInit\":false,\"RandomAdapter\":true,\"AdsLimit\":0,\"HoursToRestoreAds\":0," +
 		"\"Adapters\":[{\"Name\":\"Chartboost\",\"Id\":\"first\",\"Prio\":1},{\"Name\":\"AdMob\",\"Id\":\"second\",\"Prio\":0}]}],\"AdsVersion\":3}";
 
-	// Issue 11: the first network picked has no ad; the next one is asked with its own ad id, and its ad
+	// The first network picked has no ad; the next one is asked with its own ad id, and its ad
 	// is shown there.
 	[Fact]
 	public void J24_AdOfTheNextNetworkFoundByItsOwnId()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 4: a touch on the screen goes through GameInput and DialogManager to the top dialog's button.
+// A touch on the screen goes through GameInput and DialogManager to the top dialog's button.
 public class DialogTouchTests
 {
 	// A finger (the mouse) down and up at a point of the screen.

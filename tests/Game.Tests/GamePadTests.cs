@@ -247,7 +247,7 @@ public class GamePadTests
 		}
 	}
 
-	// Issue 11: a dialog's pad controller whose start button is a plain button (no ButtonStartGame): the
+	// A dialog's pad controller whose start button is a plain button (no ButtonStartGame): the
 	// first A selects it, the second presses it.
 	[Fact]
 	public void Issue11_PadControllerPressesAPlainStartButton()

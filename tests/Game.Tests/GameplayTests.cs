@@ -1,4 +1,4 @@
-// Issue 6: the path of a wave parsed from its text.
+// The path of a wave parsed from its text.
 using System;
 using UnityEngine;
 using Xunit;

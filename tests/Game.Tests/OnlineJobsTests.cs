@@ -1,4 +1,4 @@
-// Online and social jobs (J25-J33) and the game server's own test (issue 9): the game starts from its first
+// Online and social jobs (J25-J33) and the game server's own test: the game starts from its first
 // scene as the host builds it, against the game-server stand-in on loopback and the plugin stand-ins.
 using System;
 using System.Collections;
@@ -58,7 +58,7 @@ public class OnlineJobsTests : IDisposable
 		return co != null && co.Visible ? co : null;
 	}
 
-	// ---------------------------------------------------------------- issue 9: the game's server
+	// ---------------------------------------------------------------- the game's server
 
 	[Fact]
 	public void Server_ConfigScoresAndCounters_LandInTheGame()

@@ -1,4 +1,4 @@
-// Issue 3: the Json replacement round-tripping what the game saves (the ads placements).
+// The Json replacement round-tripping what the game saves (the ads placements).
 using System.Linq;
 using Host;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 8: the timed gift on the server's clock.
+// The timed gift on the server's clock.
 using System;
 using UnityEngine;
 using Xunit;
