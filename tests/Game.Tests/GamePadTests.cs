@@ -250,7 +250,7 @@ public class GamePadTests
 	// A dialog's pad controller whose start button is a plain button (no ButtonStartGame): the
 	// first A selects it, the second presses it.
 	[Fact]
-	public void Issue11_PadControllerPressesAPlainStartButton()
+	public void J34_PadControllerPressesAPlainStartButton()
 	{
 		using (GameRun run = new GameRun())
 		{
