@@ -1,4 +1,4 @@
-// The jobs of a stage (J09-J19, J34): a stage scene built by the host's builders, started the way the
+// The jobs of a stage (J09-J12): a stage scene built by the host's builders, started the way the
 // selector starts it, then played through the game's own classes.
 using System;
 using System.Collections.Generic;
