@@ -1,4 +1,4 @@
-// Jobs J20-J24: cards, achievements, quests, in-app purchases and ads, through the scenes the host builds.
+// Jobs J21-J23: achievements, quests and in-app purchases, through the scenes the host builds.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
