@@ -40,7 +40,6 @@ public class BonusStageAndRadioTests
 		Assert.True(GameRun.Until(() => Stage.singleton.isStarted(), 300));
 	}
 
-	// Bonus stage 1, opened earlier, was the player's last pick (the selector starts on it).
 	// Bonus stage 1 opened earlier.
 	static void OpenBonusStage()
 	{
