@@ -240,7 +240,10 @@ public class MusicManager : TSingleton<MusicManager>
         if (m_nNumBossesOnStage == 1)
         {
             FadeOut();
-            if (m_coBossMusic != null) StopCoroutine(m_coBossMusic);
+            if (m_coBossMusic != null)
+            {
+                StopCoroutine(m_coBossMusic);
+            }
             m_coBossMusic = StartCoroutine(DelayPlayBossMusic(delay));
         }
     }
@@ -299,7 +302,10 @@ public class MusicManager : TSingleton<MusicManager>
             if (m_nNumBossesOnStage == 1)
             {
                 FadeOut();
-                if (m_coBossMusic != null) StopCoroutine(m_coBossMusic);
+                if (m_coBossMusic != null)
+                {
+                    StopCoroutine(m_coBossMusic);
+                }
                 m_coBossMusic = StartCoroutine(DelayPlayBossMusic(_DelayToPlayBossSong));
             }
         }
