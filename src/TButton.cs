@@ -223,7 +223,7 @@ public class TButton : TDialogComponent
 
             if (performAction != null)
             {
-                performAction(this, -1, null);
+                performAction(this, INVALID_TOUCH, null);
 
                 if (_SfxOnPerformAction)
                     PlayAudio(_SfxOnPerformAction);

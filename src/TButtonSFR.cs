@@ -286,7 +286,7 @@ public class TButtonSFR : TDialogComponent
             m_nTouchID = INVALID_TOUCH;
             if (performAction != null)
             {
-                performAction(this, -1, null);
+                performAction(this, INVALID_TOUCH, null);
                 if (_SfxOnPerformAction)
                 {
                     PlayAudio(_SfxOnPerformAction);

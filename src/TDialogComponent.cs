@@ -255,7 +255,7 @@ public class TDialogComponent : MonoBehaviour
         {
             if (performAction != null)
             {
-                performAction(this, -1, null);
+                performAction(this, INVALID_TOUCH, null);
             }
             SetNextComponent(_PadData._OnActionPerform);
         }
