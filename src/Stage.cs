@@ -399,14 +399,13 @@ public class Stage : MonoBehaviour
 		
 	private void onPlayerDestroyed(Player player)
 	{
-		CancelInvoke("_FireDelayedGameCompleted");
-		
 		Lifes--;
 		if (EventLivesChanged != null)
 			EventLivesChanged(Lifes);
 		
 		if (Lifes == 0)
 		{
+			CancelInvoke("_FireDelayedGameCompleted");
 			EvGameOver();
 		}
 	}

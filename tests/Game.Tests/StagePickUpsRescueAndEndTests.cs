@@ -214,6 +214,20 @@ public class StagePickUpsRescueAndEndTests
 		Assert.True(coGameOver.Visible);
 	}
 
+	// The ship lost while the stage's end is on its way, a life to spare: the stage still ends.
+	[Fact]
+	public void J15_ShipLostAfterTheEndMarkerWithALifeLeft_TheStageStillEnds()
+	{
+		Stage coStage = StageJobsTests.PlayStage(1);
+		coStage.Lifes = 2;
+		Assert.True(GameRun.Until(() => coStage.isGameCompleted(), 1500));
+		Player.singleton.TakeDamage(100000f, Player.singleton.Position);
+		Assert.Equal(1, coStage.Lifes);
+		DialogGamePanel coPanel = UnityEngine.Object.FindObjectOfType<DialogGamePanel>();
+		Assert.True(GameRun.Until(() => coPanel._BtnNext.Visible, 600));
+		Assert.False(coStage.isGameOver());
+	}
+
 	[Fact]
 	public void J15_StageEndReachedShowsTheSummaryWithTheHighScore()
 	{
