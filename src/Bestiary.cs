@@ -46,6 +46,7 @@ public class Bestiary : MonoBehaviour {
 	Vector3 cam_target_pos;
 	float	ortho_size_target;
 	
+	TKPinchRecognizer gesture_pinch;
 	TKPanRecognizer pan_recognizer;
 	bool			pan_gesture_active = false;
 	
@@ -96,6 +97,7 @@ public class Bestiary : MonoBehaviour {
 		Go.to( _Fader, 0.5f, tween_fader );
 
     	camera_zero = Cam.transform.position;
+		cam_start_pos = camera_zero;
 		GenerateZoom0( camera_zero );
 
         for (int i=0; i!=PositionsZoom0.Count; ++i)
@@ -119,7 +121,7 @@ public class Bestiary : MonoBehaviour {
 		
 		m_Selector.SetActive( false );
 
-		TKPinchRecognizer gesture_pinch = new TKPinchRecognizer();
+		gesture_pinch = new TKPinchRecognizer();
 		gesture_pinch.gestureRecognizedEvent += PinchInputBegin;
 		gesture_pinch.gestureCompleteEvent += PinchInputFinish;
 		TouchKit.addGestureRecognizer(gesture_pinch);
@@ -143,6 +145,14 @@ public class Bestiary : MonoBehaviour {
 		if (GoogleAnalytics.instance != null)
 			GoogleAnalytics.instance.LogScreen ("Bestiary");
     }
+
+	void OnDestroy()
+	{
+		TouchKit.removeGestureRecognizer(gesture_pinch);
+		TouchKit.removeGestureRecognizer(tap_recogniezer);
+		if( pan_gesture_active )
+			TouchKit.removeGestureRecognizer(pan_recognizer);
+	}
 
     void GenerateZoom0(Vector3 center)
 	{
@@ -243,6 +253,7 @@ public class Bestiary : MonoBehaviour {
 				else
 				{
 					zoom2_clicked_card = null;
+					pinch_active = false;
 					return;
 				}
 

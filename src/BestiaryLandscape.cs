@@ -84,6 +84,7 @@ public class BestiaryLandscape : MonoBehaviour
   private Vector3             cam_target_pos;
   private float               ortho_size_target;
 
+  private TKPinchRecognizer pinch_recognizer;
   private TKPanRecognizer pan_recognizer;
   bool                    pan_gesture_active          = false;
 
@@ -131,6 +132,7 @@ public class BestiaryLandscape : MonoBehaviour
       .onComplete( f => { _Fader.SetActive( false ); } ) );
 
     camera_zero = Cam.transform.position;
+    cam_start_pos = camera_zero;
     GenerateZoom0( camera_zero );
 
     for ( int i = 0; i != PositionsZoom0.Count; ++i )
@@ -160,6 +162,7 @@ public class BestiaryLandscape : MonoBehaviour
     recognizer.gestureRecognizedEvent   += PinchInputBegin;
     recognizer.gestureCompleteEvent     += PinchInputFinish;
     TouchKit.addGestureRecognizer( recognizer );
+    pinch_recognizer                    = recognizer;
 
     pan_recognizer                      = new TKPanRecognizer();
     pan_recognizer.gestureRecognizedEvent   += PanInputBegin;
@@ -180,6 +183,16 @@ public class BestiaryLandscape : MonoBehaviour
 
     if ( GoogleAnalytics.instance != null )
       GoogleAnalytics.instance.LogScreen( "Bestiary" );
+  }
+
+  void OnDestroy()
+  {
+    TouchKit.removeGestureRecognizer( pinch_recognizer );
+    TouchKit.removeGestureRecognizer( tap_recogniezer );
+    if ( pan_gesture_active )
+    {
+      TouchKit.removeGestureRecognizer( pan_recognizer );
+    }
   }
 
   void GenerateZoom0( Vector3 center )
@@ -291,6 +304,7 @@ public class BestiaryLandscape : MonoBehaviour
         else
         {
           zoom2_clicked_card      = null;
+          pinch_active            = false;
           return;
         }
         

@@ -2,6 +2,7 @@
 // games without one; the plane of a rewarded video only for a finished video (J24); the shop's sale price
 // and the ads' readiness by each network's own id.
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -168,8 +169,9 @@ public class CardsTests
 		}
 	}
 
-	// J20: in the album zoomed on a card, a finger drags the column half-way to the next card and a second
-	// finger joins to pinch the view out; letting go leaves the album zoomed out, and a tap zooms to a card again.
+	// J20: a pinch beside the cards zooms nowhere; in the album zoomed on a card, a finger drags the column
+	// half-way to the next card and a second finger joins to pinch the view out; letting go leaves the album
+	// zoomed out, and a tap zooms to a card again.
 	[Fact]
 	public void J20_AlbumPinchAfterDraggingBetweenCards()
 	{
@@ -184,6 +186,28 @@ public class CardsTests
 			GameRun.Frames(5);
 			BestiaryLandscape coAlbum = UnityEngine.Object.FindObjectOfType<BestiaryLandscape>();
 			BestiaryCard coFifth = Array.Find(UnityEngine.Object.FindObjectsOfType<BestiaryCard>(), c => c._Number.text == "05");
+
+			// Two fingers spread apart beside the cards, over none: the album stays zoomed out where it was.
+			Vector3 vHome = coAlbum.Cam.transform.position;
+			float fLeft = UnityEngine.Object.FindObjectsOfType<BestiaryCard>().Min(c => c.transform.position.x);
+			Vector3 vBeside = coAlbum.Cam.WorldToScreenPoint(new Vector3(fLeft - 4f, coFifth.transform.position.y, 0f));
+			Vector2 vLeft = new Vector2(vBeside.x - Screen.width * 0.05f, vBeside.y), vRight = new Vector2(vBeside.x + Screen.width * 0.05f, vBeside.y);
+			Input.SetTouches(new Touch(0, vLeft, TouchPhase.Began), new Touch(1, vRight, TouchPhase.Began));
+			GameRun.Frames(1);
+			for (int i = 0; i < 4; i++)
+			{
+				vLeft.x -= Screen.width * 0.05f;
+				vRight.x += Screen.width * 0.05f;
+				Input.SetTouches(new Touch(0, vLeft, TouchPhase.Moved), new Touch(1, vRight, TouchPhase.Moved));
+				GameRun.Frames(1);
+			}
+			Input.SetTouches(new Touch(0, vLeft, TouchPhase.Ended), new Touch(1, vRight, TouchPhase.Ended));
+			GameRun.Frames(1);
+			Input.SetTouches();
+			GameRun.Frames(30);
+			Assert.Equal(coAlbum._OrthoSize0, coAlbum.Cam.orthographicSize, 1);
+			Assert.Equal(vHome, coAlbum.Cam.transform.position);
+
 			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
 			Assert.Equal(coFifth.transform.position.y, coAlbum.Cam.transform.position.y, 1);
 
