@@ -1028,6 +1028,13 @@ public class IDAdsManager : TSingleton<IDAdsManager>
                                                         else
                                                             adapter.ShowBanner(sAdID);
                                                     }
+                                                    else if (bRequestOnly)
+                                                    {
+                                                        // Only loaded: it neither counts nor holds
+                                                        // back the next show.
+                                                        location._AdShowTime = Time.realtimeSinceStartup - location.RefreshTime;
+                                                        adapter.RequestInterstitial(sAdID);
+                                                    }
                                                     else
                                                     {
                                                         // Only an interstitial that was actually shown
