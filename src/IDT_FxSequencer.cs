@@ -3,9 +3,9 @@
  * play and stop, object or script toggling, messages, reparenting, rotation and animation. Start
  * schedules the first action with Invoke. ExecuteAction then performs the current action, picks
  * the next index and schedules itself again, so the chain runs on Invoke and direct recursion.
- * m_nActionIndex and each action's _Loops counter hold the progress. The component's enabled flag
- * is set while actions play and cleared once the list is done, and ResetSequence restarts from the
- * first action.
+ * m_nActionIndex and m_nLoop (the current action's runs so far) hold the progress. The component's
+ * enabled flag is set while actions play and cleared once the list is done, and ResetSequence
+ * restarts from the first action.
  */
 using UnityEngine;
 
@@ -197,6 +197,7 @@ public class IDT_FxSequencer : MonoBehaviour
     /// out.
     /// </summary>
     private int m_nActionIndex;
+    private int m_nLoop;
     /// <summary>
     /// Set by ResetSequence and read at the end of ExecuteAction, after the current action has been
     /// performed.
@@ -221,6 +222,7 @@ public class IDT_FxSequencer : MonoBehaviour
             // cold start
             CancelInvoke();
             m_nActionIndex = 0;
+            m_nLoop = 0;
             // Otherwise any pending call is dropped and the sequence starts directly from the
             // first action and its delay.
             Invoke("ExecuteAction", _Actions[0]._Time);
@@ -355,22 +357,22 @@ public class IDT_FxSequencer : MonoBehaviour
         {
             m_ResetSequence = false;
             m_nActionIndex = 0;
+            m_nLoop = 0;
             CancelInvoke();
             Invoke("ExecuteAction", _Actions[m_nActionIndex]._Time);
             return;
         }
 
-        // Example with _Loops 2: the count drops to 1, then 0, and only the third run advances the
-        // index.
-        if (_Actions[m_nActionIndex]._Loops == 0)
+        // Example with _Loops 2: the count of runs goes to 1, then 2, and only the third run
+        // advances the index.
+        if (m_nLoop == _Actions[m_nActionIndex]._Loops)
         {
+            m_nLoop = 0;
             m_nActionIndex++;
         }
         else
         {
-            // The count is used up on the stored action itself, so after one pass the action runs
-            // just once in later resets.
-            _Actions[m_nActionIndex]._Loops--;
+            m_nLoop++;
         }
 
         if (m_nActionIndex < _Actions.Length)
