@@ -148,7 +148,7 @@ public class CustomTextMesh : MonoBehaviour
 		for (int i = 0; i < strText.Length; i++)
 		{
 			Character ch = customFont.FindCharacter(strText[i]);
-			if (ch.id == '?')
+			if (strText[i] == '\n')
 			{
 
 				if(align == TextAlignment.Center){
