@@ -26,7 +26,7 @@ public class WindNode : MonoBehaviour
 		m_nFastPos = GameCamera.singleton.DistanceToFastPos(m_CoTransform.position.z);
 		
 		m_fPhaseStart = Random.Range(0.0f, 10.0f);
-		m_qInitialRotation = m_CoTransform.localRotation;
+		m_qInitialRotation = m_CoTransform.rotation;
 		
 		m_Integrator.k = 20.0f;
 		m_Integrator.b = 10.0f;
