@@ -187,7 +187,7 @@ public class LocalizationManager: TSingleton<LocalizationManager>
             {
                 if (_TextureResourcePath.Length > 0)
                 {
-                    m_COTexture = Resources.LoadAssetAtPath(_TextureResourcePath, typeof(Texture)) as Texture;
+                    m_COTexture = Resources.Load(_TextureResourcePath, typeof(Texture)) as Texture;
                 }
             }
         }
@@ -399,7 +399,7 @@ public class LocalizationManager: TSingleton<LocalizationManager>
 
     public Texture GetTextureText(string strID)
     {
-        return m_vTextureText[strID][(int)m_eSelectedLanguage].Texture;
+        return m_vTextureText[strID].LoadTexture((int)m_eSelectedLanguage);
     }
 
     public string GetText(ELanguageID elanguageID, string strID)
