@@ -41,7 +41,8 @@ public class BulletMissile : Bullet
 
 		m_bDestroyOutsideView = false;
 
-		Damage *= TSingleton<CardsManager>.singleton.MissileForceModificator;
+		if(projectedByPlayer)
+			Damage *= TSingleton<CardsManager>.singleton.MissileForceModificator;
 	}
 
 	public override void Init()
