@@ -47,7 +47,8 @@ public class WindNode : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		EventDestroyed(this);
+		if (EventDestroyed!=null)
+			EventDestroyed(this);
 	}
 	
 	public void AddSpring(Vector3 vForward, float fStrength, float fDist, float fDelay)
