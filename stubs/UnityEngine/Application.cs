@@ -265,8 +265,6 @@ namespace UnityEngine
 			return v.ToArray();
 		}
 
-		public static Object LoadAssetAtPath(string assetPath, Type type) { return null; }
-
 		public static Object GetBuiltinResource(Type type, string path) { return Load(path, type); }
 
 		public static void UnloadAsset(Object assetToUnload) { }

@@ -201,10 +201,7 @@ public class CardsTests
 				Input.SetTouches(new Touch(0, vLeft, TouchPhase.Moved), new Touch(1, vRight, TouchPhase.Moved));
 				GameRun.Frames(1);
 			}
-			Input.SetTouches(new Touch(0, vLeft, TouchPhase.Ended), new Touch(1, vRight, TouchPhase.Ended));
-			GameRun.Frames(1);
-			Input.SetTouches();
-			GameRun.Frames(30);
+			LetGo(vLeft, vRight);
 			Assert.Equal(coAlbum._OrthoSize0, coAlbum.Cam.orthographicSize, 1);
 			Assert.Equal(vHome, coAlbum.Cam.transform.position);
 
@@ -230,16 +227,22 @@ public class CardsTests
 			vSecond.x -= Screen.width * 0.05f;
 			Input.SetTouches(new Touch(0, vFinger, TouchPhase.Stationary), new Touch(1, vSecond, TouchPhase.Moved));
 			GameRun.Frames(1);
-			Input.SetTouches(new Touch(0, vFinger, TouchPhase.Ended), new Touch(1, vSecond, TouchPhase.Ended));
-			GameRun.Frames(1);
-			Input.SetTouches();
-			GameRun.Frames(30);
+			LetGo(vFinger, vSecond);
 
 			Assert.Equal(coAlbum._OrthoSize0, coAlbum.Cam.orthographicSize, 1);
 			Tap(coAlbum.Cam.WorldToScreenPoint(coFifth.transform.position));
 			Assert.Equal(coFifth.transform.position.x, coAlbum.Cam.transform.position.x, 1);
 			Assert.Equal(coFifth.transform.position.y, coAlbum.Cam.transform.position.y, 1);
 		}
+	}
+
+	// Two fingers lifted from those points of the screen.
+	static void LetGo(Vector2 vFirst, Vector2 vSecond)
+	{
+		Input.SetTouches(new Touch(0, vFirst, TouchPhase.Ended), new Touch(1, vSecond, TouchPhase.Ended));
+		GameRun.Frames(1);
+		Input.SetTouches();
+		GameRun.Frames(30);
 	}
 
 	// A finger's quick tap at that point of the screen.
